@@ -1,0 +1,75 @@
+using System;
+using ElbeRix.Flow.Client.Admin;
+using ElbeRix.Flow.Communication.DC.Monitoring;
+using ElbeRix.Flow.Designer.Presenter;
+
+namespace ElbeRix.Flow.Designer.Controls.Monitoring
+{
+    public partial class MonitoringTaskOverviewControl : System.Windows.Forms.UserControl, ISessionDependentObject
+    {
+        private MonitoringPresenter Presenter { get; set; }
+
+        private MonitoringTaskDetailsControl DetailsControl { get; }
+
+        private MonitoringTaskListControl ListControl { get; }
+
+        public MonitoringTaskOverviewControl()
+        {
+            InitializeComponent();
+
+            SessionHandler.Current.RegisterSessionDependentObject(this);
+
+            // Presenter is still null here unless ProvideSession already ran during registration.
+            // These controls hold on to the value they were given, and replacing Presenter later
+            // does not update them.
+            this.ListControl = new MonitoringTaskListControl(this.Presenter) { Dock = System.Windows.Forms.DockStyle.Fill };
+            // A list reload clears the details panel. Selecting a row shows that task.
+            this.ListControl.RefreshClicked += async () => { await DetailsControl.Reload(null); };
+            
+            this.ListControl.ShowDetailsClicked += async (obj) => { await DetailsControl.Reload(obj); };
+
+            this.splitContainer.Panel1.Controls.Add(this.ListControl);
+
+            this.DetailsControl = new MonitoringTaskDetailsControl(this.Presenter) { Dock = System.Windows.Forms.DockStyle.Fill };
+
+            // Changing a task reloads the list, which in turn clears the details panel through
+            // RefreshClicked.
+            this.DetailsControl.TaskModifed += async () => await this.DetailsControl_TaskModifed();
+
+            this.splitContainer.Panel2.Controls.Add(this.DetailsControl);
+        }
+
+        private async System.Threading.Tasks.Task DetailsControl_TaskModifed()
+        {
+            if (this.ListControl != null)
+            {
+                await this.ListControl.Reload();
+            }
+        }
+
+        public void ShowTasksByProcessId(string processId)
+        {
+            this.ListControl?.ShowTasksByProcessId(processId);
+        }
+
+        #region ISessionDependentObject
+
+        public void ProvideSession(AdminSession adminSession)
+        {
+            // Each new session creates a new presenter. Ending the session drops it.
+            this.Presenter = new MonitoringPresenter(adminSession);
+        }
+
+        public void SessionEnded(bool hard)
+        {
+            this.Presenter = null;
+        }
+
+        public bool TryUnloadSessionDependencies()
+        {
+            return true;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,13 @@
+namespace ElbeRix.Flow.Designer.Dockables
+{
+    public enum StartEditResult
+    {
+        /// <summary>
+        /// Failure is zero, so an unset result reads as failure.
+        /// </summary>
+        Failure,
+        Unexpected,
+        Success,
+        InProgress
+    }
+}

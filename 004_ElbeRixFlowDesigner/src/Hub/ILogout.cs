@@ -1,0 +1,10 @@
+namespace ElbeRix.Flow.Designer.Hub
+{
+    public interface ILogout
+    {
+        /// <summary>
+        /// Logs the current user out and is the only member of this contract.
+        /// </summary>
+        void Logout();
+    }
+}

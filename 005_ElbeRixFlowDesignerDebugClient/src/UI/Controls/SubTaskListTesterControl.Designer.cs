@@ -1,0 +1,50 @@
+namespace ElbeRix.Flow.Designer.DebugClient.UI.Controls
+{
+    using System.Drawing;
+    using System.Windows.Forms;
+    using ElbeRix.Flow.Engine.Runtime.UI;
+    
+
+    public partial class SubTaskListTesterControl
+    {
+        /// <summary> 
+        /// Required designer variable.
+        /// </summary>
+        private System.ComponentModel.IContainer components = null;
+
+        /// <summary> 
+        /// Clean up any resources being used.
+        /// </summary>
+        /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        #region Component Designer generated code
+
+        /// <summary> 
+        /// Required method for Designer support - do not modify 
+        /// the contents of this method with the code editor.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            this.SuspendLayout();
+            // 
+            // SubTaskListTesterControl
+            // 
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.Name = "SubTaskListTesterControl";
+            this.Size = new System.Drawing.Size(202, 114);
+            this.ResumeLayout(false);
+
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,35 @@
+using Engine.Scripting2.Parsing;
+using Engine.Scripting2.Syntax;
+using Engine.Scripting2.Syntax.Programs;
+using Engine.Scripting2.Syntax.Types;
+
+namespace Engine.Scripting2;
+
+/// <summary>
+/// Finds the innermost named module or function whose body span covers a source offset, qualified
+/// by its enclosing module or function.
+/// </summary>
+internal class FindQualifiedNameInterpreter : DefaultProgramInterpreter<Maybe<QualifiedName>, int> {
+    public static FindQualifiedNameInterpreter Instance { get; } = new();
+
+    // Hide this so there's exactly one instance.
+    private FindQualifiedNameInterpreter() : base(Maybe.None, Combine) { }
+
+    /// <summary>
+    /// The first branch that found a name wins; later siblings are ignored.
+    /// </summary>
+    private static Maybe<QualifiedName> Combine(Maybe<QualifiedName> left, Maybe<QualifiedName> right) => left.OrElse(right);
+
+    public override Maybe<QualifiedName> DefineModule(int context, Located<string> name, Located<Program> body) {
+        var moduleName = new QualifiedName(name.Item, QualifiedNameType.Module, Maybe.None);
+        // A position inside the body but not in any nested declaration yields the module itself;
+        // outside the body yields nothing.
+        return body.Contains(context) ? Run(body.Item, context).Select(qn => new QualifiedName(qn.Name, qn.Type, moduleName)).Otherwise(moduleName) : Maybe.None;
+    }
+
+    public override Maybe<QualifiedName> FunctionDeclaration(int context, Located<string> name, Maybe<Located<TypeExpression>> returnType, bool isSelfFunction, bool isPrivate, IReadOnlyList<Located<SynFunctionArgument>> arguments, IReadOnlyList<Located<string>> typeArguments, Maybe<string> docComment, Program body) {
+        var functionName = new QualifiedName(name.Item, QualifiedNameType.Function, Maybe.None);
+        // Same rule as for modules, so a nested function gets its enclosing function as parent.
+        return body.Contains(context) ? Run(body, context).Select(qn => new QualifiedName(qn.Name, qn.Type, functionName)).Otherwise(functionName) : Maybe.None;
+    }
+}

@@ -1,0 +1,10 @@
+namespace Engine.Scripting2.Typing.Analysis;
+
+/// <summary>
+/// Whether diagnostics are collected or suppressed during analysis.
+/// </summary>
+internal enum DiagnosticMode
+{
+    All,
+    None,
+}

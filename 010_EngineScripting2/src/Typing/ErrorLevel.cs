@@ -1,0 +1,6 @@
+namespace Engine.Scripting2.Typing;
+
+/// <summary>
+/// Severity of a diagnostic.
+/// </summary>
+public enum ErrorLevel { Error, Warning }
