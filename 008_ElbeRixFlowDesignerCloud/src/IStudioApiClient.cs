@@ -51,7 +51,7 @@ namespace ElbeRix.Flow.Designer.Cloud
         /// <summary>
         /// Each tuple holds an item id and a version id, all looked up in one batch.
         /// </summary>
-        Task<IReadOnlyCollection<VersionDto>> GetVersionInfo(Guid orgId, IEnumerable<(Guid, Guid)> appVersions);
+        Task<IReadOnlyCollection<VersionDto>> GetVersionInfo(Guid orgId, IEnumerable<(Guid appId, Guid version)> appVersions);
 
         Task<UserDto> GetUserInfo(Guid organizationId, Guid userId);
 
