@@ -52,7 +52,7 @@ namespace Connector.EdgeService.Html2PdfBuilder
 
     public class PdfMetadata
     {
-        public PageSize PageSize { get; set; }
+        public PdfSharp.PageSize PageSize { get; set; }
 
         public PageOrientation? PageOrientation { get; set; } = Connector.EdgeService.Html2Pdf.PageOrientation.Portrait;
 
