@@ -122,15 +122,28 @@ namespace ElbeRix.Flow.Designer
                 _ => throw new InvalidOperationException(),
             };
 
+            // ELBERIX_CLOUD_HOST (e.g. http://127.0.0.1:5080, the cloud service stand-in) sends every service
+            // call and the sign-in to that host, each URL keeping its path; unset, the URLs above are used.
+            var cloudHost = Environment.GetEnvironmentVariable("ELBERIX_CLOUD_HOST");
+            string AtCloudHost(string url) => string.IsNullOrEmpty(cloudHost) ? url : cloudHost.TrimEnd('/') + new Uri(url).AbsolutePath;
+            baseUrl = AtCloudHost(baseUrl);
+            baseVersionUrl = AtCloudHost(baseVersionUrl);
+            securityUrl = AtCloudHost(securityUrl);
+            organizationUrl = AtCloudHost(organizationUrl);
+            baseVariablesUrl = AtCloudHost(baseVariablesUrl);
+
             var secureStorageKey = installation.ToString();
             // The suffix gives tokens a storage slot separate from the bare environment name, so
             // tokens under that name are not read.
             secureStorageKey += "_new";
+            // Tokens of a stand-in host are kept apart from the installation's own.
+            if (!string.IsNullOrEmpty(cloudHost))
+                secureStorageKey += "_" + new Uri(cloudHost).Authority;
 
             // One token provider is shared by both API clients, so they use the same cached bearer
             // token.
             var tokenProvider = new TokenProvider(
-                new HubTokenUpdater(installation),
+                new HubTokenUpdater(installation, string.IsNullOrEmpty(cloudHost) ? null : cloudHost),
                 new SecureTokenStorage(secureStorage, secureStorageKey).WithCache());
 
             var apiClient = new StudioApiClient(
@@ -165,7 +178,7 @@ namespace ElbeRix.Flow.Designer
             };
 
             var adminConnectorNameClient = new ConnectorApiClient(
-                adminConnectorUrl,
+                AtCloudHost(adminConnectorUrl),
                 new HttpClient(),
                 tokenProvider.GetBearerToken
             );

@@ -6,6 +6,7 @@ using Microsoft.Extensions.Logging.Abstractions;
 using ElbeRix.Flow.Designer.Cloud;
 using System;
 using System.Collections.Generic;
+using System.Net.Http;
 using System.Threading.Tasks;
 using ElbeRix.Flow.Designer;
 using ElbeRix.Framework.Util;
@@ -19,10 +20,32 @@ namespace ElbeRix.Flow.Designer.Hub
     class HubTokenUpdater : ITokenUpdater
     {
         private readonly Installation _installation;
+        private readonly string _standInHost;
 
-        public HubTokenUpdater(Installation installation)
+        /// <summary>
+        /// standInHost, when given (see Program: ELBERIX_CLOUD_HOST), is a stand-in cloud service whose
+        /// /connect/token route hands out the tokens instead of the hub login.
+        /// </summary>
+        public HubTokenUpdater(Installation installation, string standInHost = null)
         {
             _installation = installation;
+            _standInHost = standInHost;
+        }
+
+        private async Task<TokenResponse> RequestStandInToken(string refreshToken)
+        {
+            using (var http = new HttpClient())
+            {
+                var address = _standInHost.TrimEnd('/') + "/connect/token";
+                return refreshToken == null
+                    ? await http.RequestClientCredentialsTokenAsync(new ClientCredentialsTokenRequest { Address = address, ClientId = "designer" })
+                    : await http.RequestRefreshTokenAsync(new RefreshTokenRequest { Address = address, ClientId = "designer", RefreshToken = refreshToken });
+            }
+        }
+
+        private static TokenBag ToTokenBag(TokenResponse response)
+        {
+            return new TokenBag(response.AccessToken, response.IdentityToken, response.RefreshToken, DateTimeOffset.Now.AddSeconds(response.ExpiresIn));
         }
 
         /// <summary>
@@ -31,6 +54,14 @@ namespace ElbeRix.Flow.Designer.Hub
         /// </summary>
         public async Task<IMaybe<TokenBag>> GetToken()
         {
+            if (_standInHost != null)
+            {
+                var standIn = await RequestStandInToken(null);
+                if (standIn.IsError)
+                    throw new Exception(standIn.ErrorDescription ?? standIn.Error);
+                return ToTokenBag(standIn).ToSome();
+            }
+
             var client = GetOidcClient(_installation);
             var result = await client.LoginAsync(new LoginRequest() { FrontChannelExtraParameters = new Parameters { { "prompt", "select_account" } } });
             if (result.IsError)
@@ -55,6 +86,12 @@ namespace ElbeRix.Flow.Designer.Hub
         /// </summary>
         public async Task<IMaybe<TokenBag>> UpdateToken(TokenBag token)
         {
+            if (_standInHost != null)
+            {
+                var standIn = await RequestStandInToken(token.RefreshToken);
+                return standIn.IsError ? Actually.No<TokenBag>() : ToTokenBag(standIn).ToSome();
+            }
+
             var result = await GetOidcClient(_installation).RefreshTokenAsync(token.RefreshToken);
             if (result.IsError)
             {
