@@ -13,6 +13,8 @@ public readonly struct Maybe<T>
 	/// default(Maybe&lt;T&gt;) has _hasValue false, so it is None.
 	/// </summary>
 	public static implicit operator Maybe<T>(NoneValue _) => default;
+
+	public static Maybe<T> None => default;
 	
 	// Just save people some syntax when something is a maybe.
 	public static implicit operator Maybe<T>(T t) => new Maybe<T>(t);

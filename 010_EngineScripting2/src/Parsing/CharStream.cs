@@ -118,9 +118,9 @@ namespace Engine.Scripting2.Parsing {
         /// </summary>
         public Located<string> Extract(int length) =>
             new Located<string>(
-                offset: _offset,
+                start: _offset,
                 length: length,
-                value: Options.Intern(Slice(length))
+                item: Options.Intern(Slice(length))
             );
 
         /// <summary>
@@ -130,9 +130,9 @@ namespace Engine.Scripting2.Parsing {
         /// </summary>
         public Located<string> Extract(int offset, int length) =>
             new Located<string>(
-                offset: offset,
+                start: offset,
                 length: length,
-                value: Options.Intern(SliceAt(offset, length))
+                item: Options.Intern(SliceAt(offset, length))
             );
 
         // -----------------------------------------------------------------
@@ -176,7 +176,7 @@ namespace Engine.Scripting2.Parsing {
         /// cursor position with a length of 1. Carries the absolute source offset.
         /// </summary>
         public Located<char> LocatedHead =>
-            new Located<char>(offset: _offset, length: 1, value: Head);
+            new Located<char>(start: _offset, length: 1, item: Head);
 
         /// <summary>
         /// Returns the character at the given relative offset from the current

@@ -1,4 +1,3 @@
-using Engine.Scripting2.Error;
 using Engine.Scripting2.Syntax;
 using System;
 using System.Collections.Generic;

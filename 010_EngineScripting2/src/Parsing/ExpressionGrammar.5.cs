@@ -86,7 +86,7 @@ internal static partial class ExpressionGrammar
             stream = afterOn;
         }
 
-        if (!Parse.CommaSeparated(JoinOnField, stream, goal, allowTrailingDelimiter: false).TryGetValue(out var fields, out var afterFields, out var err2))
+        if (!Parse.CommaSeparated(JoinOnField, stream, goal, allowTrailingSeparator: false).TryGetValue(out var fields, out var afterFields, out var err2))
         {
             // Even with no key pairs the join is still returned as a result, so one bad clause
             // does not fail the whole expression; the range stretches only as far as the 'on'
@@ -173,7 +173,7 @@ internal static partial class ExpressionGrammar
         // Stays empty when no columns parse, so the group-by node is still built with zero fields.
         var fields = new List<Located<SynFieldWithAlias>>();
 
-        var exprAndAlias = Parse.CommaSeparated(ValueWithAlias, stream, goal, allowTrailingDelimiter: false);
+        var exprAndAlias = Parse.CommaSeparated(ValueWithAlias, stream, goal, allowTrailingSeparator: false);
 
         // An empty column list counts as failure, so "group by" with nothing after it reports an
         // error instead of grouping by no columns.
@@ -224,7 +224,7 @@ internal static partial class ExpressionGrammar
         return ParseResult.Ok(expr.Replace(comb), stream, err);
     }
 
-    static ParseResult<IReadOnlyList<Located<WithClause>>> WithFields(CharStream stream, ParseGoal goal) => Parse.CommaSeparated(WithClauseFunc, stream, goal, allowTrailingDelimiter: false);
+    static ParseResult<IReadOnlyList<Located<WithClause>>> WithFields(CharStream stream, ParseGoal goal) => Parse.CommaSeparated(WithClauseFunc, stream, goal, allowTrailingSeparator: false);
 
     /// <summary>
     /// A clause is a record literal followed by "otherwise", by "when" and a condition, or by

@@ -228,7 +228,7 @@ internal static partial class ExpressionGrammar
                                             InvalidEscapeSequence)));
                                     break;
                                 }
-                                if (int.TryParse(chars, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out var hexNumber))
+                                if (int.TryParse(chars.ToString(), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out var hexNumber))
                                 {
                                     builder.Append((char)hexNumber);
                                 }
@@ -476,7 +476,7 @@ internal static partial class ExpressionGrammar
 #pragma warning disable CA1863
         // Digits alone can still overflow decimal; on failure the result is zero, yet the literal
         // is still consumed and reported with an error so parsing continues.
-        if (!decimal.TryParse(stream.Slice(length), NumberStyles.Number, CultureInfo.InvariantCulture, out decimal result))
+        if (!decimal.TryParse(stream.Slice(length).ToString(), NumberStyles.Number, CultureInfo.InvariantCulture, out decimal result))
 #pragma warning restore CA1863
         {
             errors = ImmutableArray.Create(new ParseError(new Location(stream.Offset, length).Replace("Numeric value cannot be parsed.")));

@@ -1,6 +1,4 @@
-using Engine.Core;
 using Engine.Core.Collections;
-using Engine.Core.Text;
 using Engine.Scripting2.Parsing.Goals;
 using Engine.Scripting2.Syntax;
 using Engine.Scripting2.Syntax.Programs;
@@ -100,7 +98,7 @@ internal static partial class ExpressionGrammar
     }
 
     private static ParseResult<IReadOnlyList<Located<Binding>>> Bindings(CharStream stream, ParseGoal goal)
-        => Parse.CommaSeparated(Binding, stream, goal, unterminatedOk: false);
+        => Parse.CommaSeparated(Binding, stream, goal, allowTrailingSeparator: false);
 
     // `given { n = expr, m = expr }` — folds the binding list into a Given expression around the subject.
     private static UnaryCombiner<ISynExpr> CreateGiven(IReadOnlyList<Binding> bindings)
@@ -281,7 +279,7 @@ internal static partial class ExpressionGrammar
     {
         // A single unparenthesized-style argument is tried first; only if that fails is the input
         // read as a parenthesized, comma-separated list.
-        if (ProgramGrammar.FunctionArgument(stream, goal, unparenthesized: false).TryGetValue(out var argument, out CharStream rest))
+        if (ProgramGrammar.FunctionArgument(stream, goal, allowDefaults: false).TryGetValue(out var argument, out CharStream rest))
         {
             IReadOnlyList<Located<SynFunctionArgument>> result = new FiniteCollection<Located<SynFunctionArgument>>(argument);
             // A successful single argument carries no errors; the null collection is passed as the
@@ -296,9 +294,9 @@ internal static partial class ExpressionGrammar
     {
         // unterminatedOk is true, which unlike given-bindings tolerates a trailing comma in
         // argument lists.
-        return Parse.CommaSeparated(LambdaArgument, stream, goal, unterminatedOk: true);
+        return Parse.CommaSeparated(LambdaArgument, stream, goal, allowTrailingSeparator: true);
     }
 
     private static ParseResult<SynFunctionArgument> LambdaArgument(CharStream stream, ParseGoal goal)
-        => ProgramGrammar.FunctionArgument(stream, goal, unparenthesized: false);
+        => ProgramGrammar.FunctionArgument(stream, goal, allowDefaults: false);
 }

@@ -156,6 +156,7 @@ public class ExpressionParser
             }
             
             stream = next;
+            start = stream.Offset;
             line++;
         }
 

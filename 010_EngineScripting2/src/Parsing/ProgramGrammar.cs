@@ -1,8 +1,6 @@
 using System.Collections.Immutable;
 using Engine.Scripting2.Parsing.Goals;
 using Engine.Scripting2.Syntax;
-using Engine.Scripting2.Syntax.Expressions;
-using Engine.Scripting2.Syntax.Operations;
 using Engine.Scripting2.Syntax.Programs;
 using Engine.Scripting2.Syntax.Types;
 
@@ -445,7 +443,7 @@ internal static class ProgramGrammar
             FunctionDeclaration partialStatement = new(functionName, Maybe.None, false, isPrivate, [], [], docComment, new Program());
             var currentLocation = privateToken.Value.Union(stream.LocatedHead);
             return ParseResult.Ok(
-                currentLocation.Replace(partialStatement),
+                currentLocation.Replace<IStatement>(partialStatement),
                 stream,
                 errors);
         }

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Immutable;
 using System.Linq;
-using Engine.Helper;
 using Engine.Scripting2.Syntax;
 using Engine.Scripting2.Syntax.Types;
 
@@ -88,7 +87,7 @@ internal static class TypeLevelGrammar
         // The location spans the first and last members; when trailing operands are missing this
         // is shorter than the consumed text.
         return ParseResult.Ok(
-            Located.Union(list[0], list[^1]).Replace(union),
+            Located.Union(list[0], list[^1]).Replace<TypeExpression>(union),
             stream,
             [.. allErrors]);
     }
@@ -252,7 +251,7 @@ internal static class TypeLevelGrammar
         var e = new FunctionTypeExpression([], [
             startExpression.Replace(new FunctionArgument<TypeExpression>(Maybe.None, startExpression))
         ], endExpression);
-        return ParseResult.Ok(combined.Replace(e),
+        return ParseResult.Ok(combined.Replace<TypeExpression>(e),
             stream,
             currentErrors);
     }
@@ -315,7 +314,7 @@ internal static class TypeLevelGrammar
         }
 
         return ParseResult.Ok(
-            argList.Union(end).Replace(new FunctionTypeExpression(typeParameters, argList.Item, end)),
+            argList.Union(end).Replace<TypeExpression>(new FunctionTypeExpression(typeParameters, argList.Item, end)),
             stream,
             currentErrors);
     }
@@ -406,7 +405,7 @@ internal static class TypeLevelGrammar
     public static ParseResult<TypeExpression> Parenthesized(CharStream stream, ParseGoal goal)
     {
         var expression = Parse.Enclosed('(', TypeExpressionFunc, ParseGoal.EndParenGoal, stream, goal);
-        return expression.SelectLocated(t => new ParenthesizedTypeExpression(t));
+        return expression.SelectLocated<TypeExpression>(t => new ParenthesizedTypeExpression(t));
     }
 
     public static ParseResult<TypeExpression> BooleanLiteral(CharStream stream, ParseGoal goal)
@@ -416,14 +415,14 @@ internal static class TypeLevelGrammar
         if (Parse.CaseInsensitiveString("true", stream)
             .TryGetValue(out var value, out var remainder))
         {
-            return ParseResult.Ok(value.Location.Replace(
+            return ParseResult.Ok(value.Location.Replace<TypeExpression>(
                     new BooleanLiteralTypeExpression(value.Location.Replace(true))), remainder);
         }
 
         if (Parse.CaseInsensitiveString("false", stream)
             .TryGetValue(out var value2, out var remainder2))
         {
-            return ParseResult.Ok(value2.Location.Replace(
+            return ParseResult.Ok(value2.Location.Replace<TypeExpression>(
                     new BooleanLiteralTypeExpression(value2.Location.Replace(false))),
                 remainder2);
         }
@@ -435,7 +434,7 @@ internal static class TypeLevelGrammar
     {
         if (ExpressionGrammar.TextLiteral(stream).TryGetValue(out var value, out var remainder))
         {
-            return ParseResult.Ok(value.Location.Replace(new TextLiteralTypeExpression(value)), remainder);
+            return ParseResult.Ok(value.Location.Replace<TypeExpression>(new TextLiteralTypeExpression(value)), remainder);
         }
 
         return ParseResult.None;
@@ -636,7 +635,7 @@ internal static class TypeLevelGrammar
         var location = start.Union(end);
         var expr = new TypeOfExpression(expression);
         return ParseResult.Ok(
-            location.Replace(expr),
+            location.Replace<TypeExpression>(expr),
             stream, errors);
     }
 
@@ -665,7 +664,7 @@ internal static class TypeLevelGrammar
         var location = start.Union(end);
         var expr = new ReturnTypeExpression(expression);
         return ParseResult.Ok(
-            location.Replace(expr),
+            location.Replace<TypeExpression>(expr),
             stream, errors);
     }
 
@@ -731,7 +730,7 @@ internal static class TypeLevelGrammar
             ExpressionGrammar.MemberName(stream)
                 .TryGetValue(out var accessName, out var accessStream))
         {
-            optionalT = Maybe.New(name.Location);
+            optionalT = Maybe.Some(name.Location);
             name = accessName;
             stream = accessStream;
         }
@@ -747,7 +746,7 @@ internal static class TypeLevelGrammar
                 out newStream,
                 out var typeErrors))
         {
-            type = Maybe.New(returnType);
+            type = Maybe.Some(returnType);
             stream = newStream;
             location = location.Union(returnType);
             errors = errors.AddRange(typeErrors);
@@ -760,7 +759,7 @@ internal static class TypeLevelGrammar
                 out newStream,
                 out var exprErrors))
         {
-            expr = Maybe.New(initialValue);
+            expr = Maybe.Some(initialValue);
             stream = newStream;
             location = location.Union(initialValue);
             errors = errors.AddRange(exprErrors);

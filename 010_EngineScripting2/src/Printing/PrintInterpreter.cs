@@ -452,7 +452,7 @@ public class PrintInterpreter : IInterpreter<Doc, PrintContext>
       ret += Doc.Line(true) + "order by " + Doc.CommaSeparatedBlock(
         "", orderByFields.Select(o =>
           Print(context, o.Item.Field) +
-          o.Item.Direction.Select(dir => Doc.Text(dir == SortDirection.Ascending ? " asc" : " desc")).Otherwise(Doc.Nil())
+          o.Item.Direction.Select(dir => Doc.Text(dir == SortDirection.Asc ? " asc" : " desc")).Otherwise(Doc.Nil())
         ).ToList(), ""
       );
     }
@@ -488,7 +488,7 @@ public class PrintInterpreter : IInterpreter<Doc, PrintContext>
     var fieldsDoc = fields
       .Select(f =>
         Print(context, f.Item.Field)
-        + f.Item.Direction.Select(d => Doc.Text(d == SortDirection.Ascending ? " asc" : " desc")).Otherwise(Doc.Nil())
+        + f.Item.Direction.Select(d => Doc.Text(d == SortDirection.Asc ? " asc" : " desc")).Otherwise(Doc.Nil())
       )
       .Intercalate(Doc.Text(",") + Doc.Line(true))
       .Compose()

@@ -56,7 +56,7 @@ internal class TypePrintInterpreter : ITypeInterpreter<Doc>
 		inner.Item + QuestionMark;
 
 	public Doc RecordTypeLiteral(
-		IEnumerable<(Located<string> label, Maybe<Located<Doc>> type, Maybe<Located<ISynExpr>> value, Maybe<Location> optionalLocation, Maybe<string> docComment)> fields,
+		IEnumerable<(Located<string> name, Maybe<Located<Doc>> typeExpr, Maybe<Located<ISynExpr>> defaultValue, Maybe<Location> annotation, Maybe<string> docComment)> fields,
 		int size)
 	{
 		// An empty record prints as "{}" rather than as an empty comma-separated block.

@@ -1,5 +1,4 @@
 using Engine.Scripting2.Parsing;
-using Engine.Scripting2.Syntax.Patterns;
 using Engine.Scripting2.Syntax.Programs;
 using Engine.Scripting2.Syntax.Types;
 
@@ -9,7 +8,7 @@ namespace Engine.Scripting2.Syntax;
 /// Base for all syntax nodes. Interpretation is double dispatch: each node calls the interpreter
 /// method for its own kind, so adding a node kind means adding an interpreter method.
 /// </summary>
-public abstract class SynExpr : ISynExpr
+public abstract partial class SynExpr : ISynExpr
 {
     public abstract T Interpret<T, TContext>(IInterpreter<T, TContext> interpreter, TContext context);
     /// <summary>

@@ -33,11 +33,11 @@ internal class TypeModuleFinder : ITypeInterpreter<ImmutableList<string>>
 
     public ImmutableList<string> RecordTypeLiteral(
         IEnumerable<(
-        Located<string> FieldName,
-        Maybe<Located<ImmutableList<string>>> Type,
-        Maybe<Located<ISynExpr>> Default,
-        Maybe<Location> DotDot,
-        Maybe<string> DocComment)> fields,
+        Located<string> name,
+        Maybe<Located<ImmutableList<string>>> typeExpr,
+        Maybe<Located<ISynExpr>> defaultValue,
+        Maybe<Location> annotation,
+        Maybe<string> docComment)> fields,
         int size)
     {
         // `size` only sets the initial capacity; the number of names can be larger or smaller.
@@ -45,14 +45,14 @@ internal class TypeModuleFinder : ITypeInterpreter<ImmutableList<string>>
 
         foreach (var f in fields)
         {
-            if (f.Type.TryGetValue(out var t))
+            if (f.typeExpr.TryGetValue(out var t))
             {
                 result.AddRange(t.Item);
             }
 
             // Default values are expressions, so their modules come from the expression finder
             // rather than from this type interpreter.
-            if (f.Default.TryGetValue(out var d))
+            if (f.defaultValue.TryGetValue(out var d))
             {
                 result.AddRange(d.Item.Interpret(ExpressionModuleFinder.Instance, Unit.Instance));
             }

@@ -13,7 +13,7 @@ public class DictionaryComplexContents : IComplexContents {
 
     public DictionaryComplexContents(
         IReadOnlyDictionary<string, Tau> contents,
-        bool isOpen,
+        bool isOpen = false,
         Func<string, bool>? isOptional = null) {
         _contents = contents;
         // A missing optionality predicate means every member is required.

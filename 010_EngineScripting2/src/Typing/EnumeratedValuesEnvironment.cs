@@ -26,9 +26,9 @@ internal class EnumeratedValuesEnvironment
         }
 
         return AutoCompleteItem.Verbatim(
-            label: name,
+            name: name,
             type: _type,
-            hasChildren: false,
+            isMemberAccess: false,
             action: AutoCompleteAction.Replace
         ).ToSome();
     }

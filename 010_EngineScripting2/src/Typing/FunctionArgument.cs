@@ -8,7 +8,7 @@ namespace Engine.Scripting2.Typing;
 public class FunctionArgument {
     public FunctionArgument(Maybe<string> name,
         Tau type,
-        Maybe<ISynExpr> defaultValue) {
+        Maybe<ISynExpr> defaultValue = default) {
         Name = name;
         Type = type;
         DefaultValue = defaultValue;

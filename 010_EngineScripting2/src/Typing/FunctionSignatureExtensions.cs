@@ -129,7 +129,7 @@ public static class FunctionSignatureExtensions
         => Enumerable.Range(0, signature.Args.Count)
             .Select(i => (signature.GetArgumentName(i), signature.GetArgumentType(i), signature.GetArgumentDefault(i)));
     
-    public static IEnumerable<(Maybe<string>, Tau)> Arguments(this IFunctionSignature signature)
+    public static IEnumerable<(Maybe<string> name, Tau type)> Arguments(this IFunctionSignature signature)
         => Enumerable.Range(0, signature.Args.Count)
             .Select(i => (signature.GetArgumentName(i), signature.GetArgumentType(i)));
 

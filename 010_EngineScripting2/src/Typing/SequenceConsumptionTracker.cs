@@ -232,10 +232,10 @@ internal sealed class SequenceConsumptionTracker
     /// <summary>
     /// Returns the live set, not a copy, when one exists.
     /// </summary>
-    public IReadOnlySet<string> GetConsumed() => _consumed ?? EmptyNames;
+    public IReadOnlyCollection<string> GetConsumed() => _consumed ?? EmptyNames;
     public IReadOnlyDictionary<string, Location> GetConsumptionSites() => _consumptionSites ?? EmptySites;
 
-    private static readonly IReadOnlySet<string> EmptyNames = new HashSet<string>();
+    private static readonly IReadOnlyCollection<string> EmptyNames = new HashSet<string>();
     private static readonly IReadOnlyDictionary<string, Location> EmptySites =
         new Dictionary<string, Location>();
 

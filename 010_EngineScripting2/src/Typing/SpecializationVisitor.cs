@@ -39,7 +39,7 @@ public class SpecializationVisitor : ITypeVisitor<Unit, Tau>
             signature.ReturnType.Accept(this, unit),
             signature.IsSelfFunction,
             signature.IsVariadic,
-            new DictionaryEnvironment<Tau>(_substititions, false).Select(t => new NullaryTypeConstructor(t))));
+            new DictionaryEnvironment<Tau>(_substititions, false).Select<Tau, TypeConstructor>(t => new NullaryTypeConstructor(t))));
 
     public Tau VisitNumber(Unit unit) => Tau.Number;
     public Tau VisitRecord(Unit unit, IComplexContents contents) => Tau.Record(contents.MapMemberType((_, t) => t.Accept(this, unit)));
@@ -105,7 +105,7 @@ internal class SpecializedFunctionSignature : IFunctionSignature
         Original = original;
         GenericArgumentNames = newTypeArguments.ToList();
         SubstitutionUniverse = original.SubstitutionUniverse.Extend(
-            new DictionaryEnvironment<Tau>(substitutions, false).Select(t => new NullaryTypeConstructor(t)));
+            new DictionaryEnvironment<Tau>(substitutions, false).Select<Tau, TypeConstructor>(t => new NullaryTypeConstructor(t)));
     }
 
     public TypeVariableScope Scope => Original.Scope;

@@ -10,6 +10,11 @@ public class Symbol(Tau type, Origin origin, string docComment)
 	public Origin Origin { get; } = origin;
 
 
+	/// <summary>
+	/// A live symbol holds a lazy sequence, which is consumed when it is read.
+	/// </summary>
+	public bool IsLive() => Type.IsLazySequence(out _);
+
 	public Symbol WithType(Tau newType)
 	{
 		return new(newType, Origin, DocComment);

@@ -26,6 +26,17 @@ public static class TauExtensions
         return t;
     }
     
+    /// <summary>
+    /// The type of a member in a grouped row: a sequence of the member's values. A member that is
+    /// already a sequence stays as it is.
+    /// </summary>
+    public static Tau Groupize(this Tau t) => t.IsSequence(out _) ? t : Tau.Sequence(t);
+
+    /// <summary>
+    /// The reverse of <see cref="Groupize"/>: the element type of a sequence, any other type as it is.
+    /// </summary>
+    public static Tau Ungroupize(this Tau t) => t.IsSequence(out var element) ? element : t;
+
     public static Tau Unrefine(this Tau type) 
         => type.Accept(UnrefinementVisitor.Instance, Unit.Instance);
     

@@ -1,12 +1,8 @@
 using System.Numerics;
-using Engine.Scripting2.Interpreting.Modules;
 using Engine.Scripting2.Lib;
 using Engine.Scripting2.Parsing;
 using Engine.Scripting2.Syntax.Types;
 using Engine.Scripting2.Typing.Analysis;
-using Engine.Scripting2.Typing.Constants;
-using Engine.Scripting2.Typing.Exceptions;
-using Engine.Scripting2.Typing.Expressions;
 using Engine.Scripting2.Typing.Types;
 
 namespace Engine.Scripting2.Typing;
@@ -224,7 +220,7 @@ public static class TypeChecker
             modules(Globals.Instance.Modules),
             Maybe.None,
             Maybe.None,
-            isModule ? ProgramType.Module : ProgramType.Script,
+            isModule ? ProgramType.Module : ProgramType.Program,
             DiagnosticMode.All,
             EffectiveOnModuleAccess(onModuleAccess)
         );

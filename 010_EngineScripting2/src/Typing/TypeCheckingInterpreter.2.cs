@@ -1,10 +1,7 @@
 using System.Collections.Immutable;
-using Engine.Collections;
 using Engine.Scripting2.Parsing;
 using Engine.Scripting2.Syntax;
-using Engine.Scripting2.Syntax.Filters;
 using Engine.Scripting2.Syntax.Types;
-using Engine.Scripting2.Syntax.Queries;
 using Engine.Scripting2.Typing.Analysis;
 using Engine.Scripting2.Typing.Tooling;
 

@@ -239,7 +239,8 @@ internal partial class TypeCheckingInterpreter : IInterpreter<TypeResult, TypeCh
         return RecordLiteral(
             context.WithExtendedEnvironment(record.ToEnvironment(Maybe.None, origin, true)).WithTargetType(Tau.Record(record)),
             Maybe.None,
-            update);
+            update,
+            new SynRecordLiteral(Maybe.None, update).Positions);
     }
 
     private TypeResult CombineNumbers(

@@ -174,7 +174,7 @@ internal partial class TypeCheckingInterpreter
         }
 
         // Partial application like F(1, _) yields a function that takes the placeholder arguments
-        if (functionSignature.IsGeneric && !placeholderArgIndices.Any())
+        if (functionSignature.IsGeneric() && !placeholderArgIndices.Any())
         {
             _diagnostics.AddError(function.Replace(TypeError.GenericFunctionMustBeSpecialized()));
             return argResult;
@@ -355,7 +355,7 @@ internal partial class TypeCheckingInterpreter
 
         if (result.Type.IsFunction(out var functionSignature))
         {
-            if (!functionSignature.IsGeneric)
+            if (!functionSignature.IsGeneric())
             {
                 _diagnostics.AddError(function.Replace(TypeError.FunctionIsNotGeneric()));
             }

@@ -43,21 +43,21 @@ internal partial class TypeCheckingInterpreter : IInterpreter<TypeResult, TypeCh
         if (sourceResult.Type.IsQueryable(out var queryElementType, out var complexSource))
         {
             result = sourceResult;
-            _diagnostics.AddErrors(groupByFields.Where(t => t.Item.Expression is not SynReferenceExpr).Select(t => t.Replace(TypeError.ExpectedAMemberReference())));
+            _diagnostics.AddErrors(groupByFields.Where(t => t.Item.Expression is not SynIdentifier).Select(t => t.Replace(TypeError.ExpectedAMemberReference())));
             if (other.TryGetValue(out var o))
             {
                 _diagnostics.AddError(o.Replace(TypeError.ExpressionNotTranslatable()));
             }
-            _diagnostics.AddErrors(fields.Where(t => t.Item.Expression is not SynReferenceExpr).Select(t => t.Replace(TypeError.ExpectedAMemberReference())));
+            _diagnostics.AddErrors(fields.Where(t => t.Item.Expression is not SynIdentifier).Select(t => t.Replace(TypeError.ExpectedAMemberReference())));
             var translationContext = new TranslationContext
                 (complexSource.ToRecord().Otherwise(EmptyComplexContents.Instance),
                  queryElementType.ToRecord().Otherwise(EmptyComplexContents.Instance)
                 );
             // An alias given to a selected field must name a member of the translatable shape;
             // otherwise it is reported as an unresolved member.
-            _diagnostics.AddErrors(fields.Choose(t => t.Item.Alias.Select(aliasName => t.Replace(aliasName))).Where(s => !translationContext.FleshOut(null).Members.ContainsKey(s.Item)).Select(s => s.Replace(TypeError.CouldNotResolveMember(s.Item))));
-            var untranslatable = filter.SelectOrEmpty(t => t.WildcardLocations(translationContext.FleshOut(null))).ToArray();
-            _diagnostics.AddErrors(untranslatable.Select(location => location.Replace(TypeError.NotTranslatable(location))));
+            _diagnostics.AddErrors(fields.Choose(t => t.Item.Alias.Select(aliasName => t.Replace(aliasName))).Where(s => translationContext.RowType.Member(s.Item).IsNone).Select(s => s.Replace(TypeError.UnknownMember(s.Item))));
+            var untranslatable = filter.SelectOrEmpty(t => t.FindUntranslatables(translationContext)).ToArray();
+            _diagnostics.AddErrors(untranslatable.Select(location => location.Replace(TypeError.ExpressionNotTranslatable())));
             // The whole-filter translatability check runs only when no wildcard locations were
             // reported, so one problem is not reported twice.
             if (!untranslatable.Any() && filter.TryGetValue(out var f) && !f.Item.IsTranslatable(translationContext))
@@ -83,7 +83,7 @@ internal partial class TypeCheckingInterpreter : IInterpreter<TypeResult, TypeCh
             // A field's name is its alias, or else the identifier of a plain reference. Fields
             // with neither, or repeating a name already taken, are reported and left out of
             // namedFields, so only the first of duplicates is typed.
-            if (String.IsNullOrEmpty(s = field.Item.Alias.Otherwise(() => (field.Item.Expression as SynReferenceExpr)?.Identifier ?? String.Empty)))
+            if (String.IsNullOrEmpty(s = field.Item.Alias.Otherwise(() => (field.Item.Expression as SynIdentifier)?.Name.Item ?? String.Empty)))
             {
                 _diagnostics.AddError(field.Replace(TypeError.FieldWithMissingAlias()));
                 continue;
@@ -101,7 +101,7 @@ internal partial class TypeCheckingInterpreter : IInterpreter<TypeResult, TypeCh
         {
             string s;
             if (String.IsNullOrEmpty(s = field.Item.Alias.Otherwise
-                                     (() => (field.Item.Expression as SynReferenceExpr)?.Identifier ?? String.Empty)))
+                                     (() => (field.Item.Expression as SynIdentifier)?.Name.Item ?? String.Empty)))
             {
                 _diagnostics.AddError(field.Replace(TypeError.FieldWithMissingAlias()));
                 continue;
@@ -121,7 +121,7 @@ internal partial class TypeCheckingInterpreter : IInterpreter<TypeResult, TypeCh
         if (type.IsFunction(out var signature) && signature.ReturnType.IsSequence(out _))
         {
             type = signature.ReturnType;
-            selectorSignature = signature;
+            selectorSignature = signature.ToSome();
         }
         if (type.IsSequence(out var elementType))
         {
@@ -151,7 +151,7 @@ internal partial class TypeCheckingInterpreter : IInterpreter<TypeResult, TypeCh
                         // Only record element types are extended; other element types keep their
                         // type, though the field is still added to the selection environment
                         // below.
-                        elementType = elementType.ToRecord().Bind(recordWithExpandedField.Extend).Otherwise(elementType);
+                        elementType = elementType.ToRecord().Select(_ => elementType.Extend(recordWithExpandedField)).Otherwise(elementType);
                         expandedFields.Add(new ValueTuple<string, Tau>(expansionName, rf.ReturnType));
                     }
                 }
@@ -192,7 +192,7 @@ internal partial class TypeCheckingInterpreter : IInterpreter<TypeResult, TypeCh
             else if (elementType.IsRecord(out var recordType))
             {
                 fieldEnvironment = recordType.ToEnvironment(sourceAlias, origin);
-                sourceMembers    = recordType;
+                sourceMembers    = recordType.ToSome();
             }
             else if (sourceAlias.TryGetValue(out var alias))
             {
@@ -214,7 +214,7 @@ internal partial class TypeCheckingInterpreter : IInterpreter<TypeResult, TypeCh
                 }
                 var groupKeysTypes = namedGroupFields.Select(t => (Name: t.Key, Result: t.Value.Interpret(this, context)));
                 result = result.Include(groupKeysTypes.Select(t => t.Result));
-                _diagnostics.AddErrors(groupByFields.Choose(t => !t.Item.Alias.TryGetValue(out _) && t.Item.Expression is not SynReferenceExpr
+                _diagnostics.AddErrors(groupByFields.Choose(t => !t.Item.Alias.TryGetValue(out _) && t.Item.Expression is not SynIdentifier
                                                                  ? t.Replace(TypeError.Expected("an alias for a field"))
                                                                  : Maybe<Located<TypeError>>.None)
                                       );
@@ -222,7 +222,7 @@ internal partial class TypeCheckingInterpreter : IInterpreter<TypeResult, TypeCh
                 // In a grouped selection every source symbol that is not already a sequence
                 // becomes a sequence, and the group keys are added on top, so only keys stay
                 // scalar.
-                selectionEnvironment = EnvironmentExtensions.Select(fieldEnvironment, (_, sourceSymbol) => sourceSymbol.Type.IsSequence(out _) ? sourceSymbol : Tau.Sequence(sourceSymbol.Type).ToSymbol(origin)).Extend(groupKeysEnv);
+                selectionEnvironment = EnvironmentExtensions.Select(fieldEnvironment, (_, sourceSymbol) => sourceSymbol.Type.IsSequence() ? sourceSymbol : Tau.Sequence(sourceSymbol.Type).ToSymbol(origin)).Extend(groupKeysEnv);
             }
             if (filter.TryGetValue(out var filterExpr))
             {
@@ -243,7 +243,7 @@ internal partial class TypeCheckingInterpreter : IInterpreter<TypeResult, TypeCh
                 result = result.Include(filterType.RequireType(Tau.Boolean, _diagnostics).Item);
             }
             var namedResult = namedFields.Select(t => (Name: t.Key, Result: t.Value.Interpret(this, context.WithEnvironment(selectionEnvironment))));
-            _diagnostics.AddErrors(fields.Choose(t => !t.Item.Alias.TryGetValue(out _) && t.Item.Expression is not SynReferenceExpr
+            _diagnostics.AddErrors(fields.Choose(t => !t.Item.Alias.TryGetValue(out _) && t.Item.Expression is not SynIdentifier
                                                       ? t.Replace(TypeError.FieldWithMissingAlias())
                                                       : Maybe<Located<TypeError>>.None));
             var selectionDictionary = namedResult.ToDictionary(t => t.Name, t => t.Result.Type);
@@ -299,7 +299,7 @@ internal partial class TypeCheckingInterpreter : IInterpreter<TypeResult, TypeCh
             }
             return result.WithType(incomingType);
         }
-        _diagnostics.AddError(source.Select(s => TypeError.NotQueryable(s.MatchExpression())));
+        _diagnostics.AddError(source.Replace(TypeError.TypeIsNotQueryable(sourceResult.Type)));
         return result;
     }
 }

@@ -1,6 +1,5 @@
 using Engine.Scripting2.Parsing;
 using Engine.Scripting2.Syntax;
-using Engine.Scripting2.Syntax.Pattern;
 using Engine.Scripting2.Syntax.Types;
 using Engine.Scripting2.Typing.Tooling;
 
@@ -16,7 +15,7 @@ internal partial class TypeCheckingInterpreter : IInterpreter<TypeResult, TypeCh
         "eval", "count", "sum", "join", "first", "last", "any",
         "average", "max", "min"
     };
-    private static readonly IReadOnlySet<string> EmptyConsumedNames = new HashSet<string>();
+    private static readonly IReadOnlyCollection<string> EmptyConsumedNames = new HashSet<string>();
     private static readonly IReadOnlyDictionary<string, Location> EmptyConsumptionSites =
         new Dictionary<string, Location>();
     private static readonly TypeResult EmptyText = TypeResult.FromType(Tau.Refined(Tau.Text, Tau.TextLiteral("")));
@@ -219,8 +218,8 @@ internal partial class TypeCheckingInterpreter : IInterpreter<TypeResult, TypeCh
             if (FullDiagnostics)
             {
                 Suggestion suggestion = Suggestion.FromTypingEnvironment(
-                    contents.ToEnvironment(Maybe.None, origin, false).Where((_, name) => contents.IsOptional(name)),
-                    replace: AutoCompleteAction.Replace);
+                    contents.ToEnvironment(Maybe.None, origin, false).Where((_, name) => contents.IsOptional(name)), true,
+                    action: AutoCompleteAction.Replace);
                 _diagnostics.AddSuggestion(label.Replace(in suggestion));
             }
         }

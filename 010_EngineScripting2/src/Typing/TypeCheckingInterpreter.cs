@@ -84,7 +84,7 @@ internal partial class TypeCheckingInterpreter(
     }
 
     /// <summary>Names of lazy-sequence variables already consumed in the current scope.</summary>
-    public IReadOnlySet<string> GetConsumedSequences() =>
+    public IReadOnlyCollection<string> GetConsumedSequences() =>
         _consumptionTracker?.GetConsumed() ?? EmptyConsumedNames;
 
     /// <summary>Returns the source location where each consumed name was first consumed in the current scope.</summary>
@@ -113,7 +113,7 @@ internal partial class TypeCheckingInterpreter(
         TypeCheckingContext context,
         Located<ISynExpr> left,
         Located<ISynExpr> right) =>
-        CombineBooleans(context, left, right, isConjunction: true);
+        CombineBooleans(context, left, right, conjunction: true);
 
     /// <summary>
     ///     The element type of the <c>Sequence</c> that the context's target type expects, which is also the type the
@@ -196,7 +196,7 @@ internal partial class TypeCheckingInterpreter(
             // The flag starts true but is always false when no expected element type exists,
             // because SelectOrFalse returns false on None.
             elementsAllFitAccepted = elementsAllFitAccepted &&
-                                     acceptedElementTarget.SelectOrFalse(tt => elementResult.Type.Satisfies(tt, allowAlsoTop: true));
+                                     acceptedElementTarget.SelectOrFalse(tt => elementResult.Type.Satisfies(tt, allowImplicitConversion: true));
 
             result = result.Include(elementResult);
 
@@ -305,7 +305,7 @@ internal partial class TypeCheckingInterpreter(
                 // A function defined in a module whose name matches one of the linear
                 // sequence consumers (e.g. `std.Filter`) is still a consumer; record it.
                 return FunctionCall(context, memberName.Replace(TypeResult.FromType(moduleMember.Type)),
-                    arguments, consumesLinearSequenceArg: ConsumingFunctionNames.Contains(memberName.Item));
+                    arguments, isConsuming: ConsumingFunctionNames.Contains(memberName.Item));
             }
 
             _diagnostics.AddError(memberName.Replace(TypeError.UnknownVariable(memberName.Item)));
@@ -494,7 +494,7 @@ internal partial class TypeCheckingInterpreter(
         // Provide auto-complete suggestions for self-functions which belong to the container type.
         var selfFunctionSuggestions = Suggestion.FromTypingEnvironment(context.Environment.Where(
             x => IsSelfFunctionForType(x.Type, containerResult.Type)),
-            allowFunctionCall: true, AutoCompleteAction.Insert);
+            isMemberList: true, AutoCompleteAction.Insert);
         // Self-function suggestions are always offered. Record-field and sequence-member
         // suggestions are added on top of them.
         var suggestion = selfFunctionSuggestions;
@@ -504,7 +504,7 @@ internal partial class TypeCheckingInterpreter(
         {
             var recordSuggestions =
                 Suggestion.FromTypingEnvironment(containerRecord.ToEnvironment(Maybe.None, containerOrigin),
-                    allowFunctionCall: true, AutoCompleteAction.Insert);
+                    isMemberList: true, AutoCompleteAction.Insert);
             suggestion = suggestion.Concat(recordSuggestions);
         }
 
@@ -515,9 +515,9 @@ internal partial class TypeCheckingInterpreter(
             {
                 var sequenceOfRecordSuggestions =
                     Suggestion.FromTypingEnvironment(
-                        sequenceRecord.ToEnvironment(Maybe.None, containerOrigin, allowMemberSequences: true)
+                        sequenceRecord.ToEnvironment(Maybe.None, containerOrigin)
                             .Select(x => Tau.Sequence(x.Type).ToSymbol(x.Origin)),
-                        allowFunctionCall: true, AutoCompleteAction.Insert);
+                        isMemberList: true, AutoCompleteAction.Insert);
                 suggestion = suggestion.Concat(sequenceOfRecordSuggestions);
             }
         }
@@ -709,8 +709,8 @@ internal partial class TypeCheckingInterpreter(
 
         // Satisfaction in either direction is enough, so Number compared with a refined or
         // narrower number type is allowed.
-        return (left.Satisfies(right, allowAlsoTop: true) ||
-                right.Satisfies(left, allowAlsoTop: true));
+        return (left.Satisfies(right, allowImplicitConversion: true) ||
+                right.Satisfies(left, allowImplicitConversion: true));
     }
 
     private TypeResult Equate(

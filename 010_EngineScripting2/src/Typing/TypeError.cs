@@ -27,6 +27,12 @@ public sealed class TypeError : IEquatable<TypeError>
     public static TypeError ParseError(string message) =>
         new(message, ErrorLevel.Error, ErrorKind.Parse);
 
+    public static TypeError Expected(string what) =>
+        new("Expected " + what + ".", ErrorLevel.Error, ErrorKind.Type);
+
+    public static TypeError ExpectedAMemberReference() =>
+        new("Expected a reference to a member of the query source.", ErrorLevel.Error, ErrorKind.Type);
+
     public static TypeError ExpressionNotTranslatable() =>
         new("Parts of this expression are not compatible with the query source.", ErrorLevel.Error, ErrorKind.Type);
 

@@ -1,5 +1,3 @@
-using Engine.Scripting2.Expressions;
-using Engine.Scripting2.Typing.Expressions;
 using Engine.Scripting2.Typing.Types;
 
 namespace Engine.Scripting2.Typing;

@@ -1,8 +1,8 @@
 using System.Collections.Frozen;
 using Engine.Scripting2.Parsing;
+using Engine.Scripting2.Syntax;
 using Engine.Scripting2.Syntax.Types;
 using Engine.Scripting2.Typing.Analysis;
-using Engine.Scripting2.Typing.Functions;
 using Engine.Scripting2.Typing.Tooling;
 using Engine.Scripting2.Typing.Types;
 
@@ -22,7 +22,7 @@ internal class TypeResolutionInterpreter(
     private readonly IEnvironment<ITypeContainer> _typeContainers = typeContainers;
 
     private readonly IEnumerable<string> _typeVariables = typeVariables;
-    private readonly TypeCheckingInterpreter _typeChecker = new(universe, EmptyEnvironment<IModule<Symbol>>.Instance, diagnostics, runtime ? DiagnosticMode.Runtime : DiagnosticMode.Interactive, null);
+    private readonly TypeCheckingInterpreter _typeChecker = new(universe, EmptyEnvironment<IModule<Symbol>>.Instance, diagnostics, runtime ? DiagnosticMode.None : DiagnosticMode.All, null);
     private readonly bool _isRuntime = runtime;
     private readonly TypeVariableScope _scope = scope;
     private readonly IDiagnostics _diagnostics = diagnostics;
@@ -199,7 +199,7 @@ internal class TypeResolutionInterpreter(
     /// The size parameter only presizes the dictionary; the count of fields actually added may
     /// differ.
     /// </summary>
-    public TypeResult RecordTypeLiteral(IEnumerable<(Located<string> Name, Maybe<Located<TypeResult>> Type, Maybe<Located<ISynExpr>> AssignedValue, Maybe<Location> Optional, Maybe<string> Comment)> fields, int size)
+    public TypeResult RecordTypeLiteral(IEnumerable<(Located<string> name, Maybe<Located<TypeResult>> typeExpr, Maybe<Located<ISynExpr>> defaultValue, Maybe<Location> annotation, Maybe<string> docComment)> fields, int size)
     {
         var fieldDefinitions = new Dictionary<string, TypeBodyField>(size);
         foreach (var (fieldName, fieldType, assignedValueExpr, optionalLocation, comment) in fields)

@@ -1,8 +1,8 @@
 using System.Diagnostics.CodeAnalysis;
+using Engine.Scripting2.Parsing;
 using Engine.Scripting2.Typing.Analysis;
 using Engine.Scripting2.Typing.Tooling;
 using Engine.Scripting2.Typing.Types;
-using Engine.Scripting2.Typing.Values;
 
 namespace Engine.Scripting2.Typing;
 
@@ -32,7 +32,7 @@ public readonly struct TypeResult
     {
         // Completion suggestions and hover hints are emitted only in interactive mode; the
         // returned type is the same in every mode.
-        if (diagnosticMode == DiagnosticMode.Interactive)
+        if (diagnosticMode == DiagnosticMode.All)
         {
             diagnostics.AddSuggestion(
                 name.Replace(Suggestion.FromTypingEnvironment(targetType, environment, false, AutoCompleteAction.Replace)));
@@ -71,7 +71,7 @@ public readonly struct TypeResult
 
     internal TypeResult WithImplication(ITypingImplication implication)
     {
-        return new TypeResult(Type, implication);
+        return new TypeResult(Type, implication.ToSome());
     }
 
     internal TypeResult AddConjunctImplication(ITypingImplication implication)

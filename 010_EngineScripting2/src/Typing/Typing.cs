@@ -3,16 +3,11 @@ using System.Collections.Immutable;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using Engine.Commons.Collections;
-using Engine.Scripting2.Metadata;
 using Engine.Scripting2.Parsing;
 using Engine.Scripting2.Syntax;
-using Engine.Scripting2.Syntax.SynPatUtils;
-using Engine.Scripting2.Tracing;
 using Engine.Scripting2.Translation;
 using Engine.Scripting2.Typing.Types;
 using static Engine.Scripting2.Syntax.SynExprExtensions;
-using static Engine.Scripting2.Syntax.SynPatUtils.SynPatExtensions;
 using _Type = Engine.Scripting2.Typing.Types.TypeNamespace;
 
 namespace Engine.Scripting2.Typing;

@@ -451,7 +451,7 @@ internal class AnalysisInterpreter2 : IProgramInterpreter<Unit, ProgramTypecheck
         }
 
         var scope = TypeVariableScope.New();
-        var universe = context.Universe;
+        IEnvironment<TypeConstructor> universe = context.Universe;
 
         // If the function is polymorphic, declare internal type variables (type arguments).
         if (uniqueTypeArgumentNames.Count > 0)
@@ -657,7 +657,7 @@ internal class AnalysisInterpreter2 : IProgramInterpreter<Unit, ProgramTypecheck
         {
             context.AddError(keywordLocation.Replace(TypeError.MixingReturnAndYield()));
         }
-        else if (context.ReturnMode == ReturnMode.Idle)
+        else if (context.ReturnMode == ReturnMode.Indeterminate)
         {
             context.SetReturnMode(ReturnMode.Return);
         }
@@ -918,7 +918,7 @@ internal class AnalysisInterpreter2 : IProgramInterpreter<Unit, ProgramTypecheck
             // Locals declared in the body are passed along so their consumption is not propagated;
             // they do not outlive the loop body.
             var bodyLocals = bodyContext.Locals.Except(context.Locals).ToHashSet();
-            var allSites = new Dictionary<string, Location>(loopBodyConsumed);
+            var allSites = loopBodyConsumed.ToDictionary(kv => kv.Key, kv => kv.Value);
             if (hasNew)
             {
                 foreach (var (key, loc) in postConditionSites)
@@ -972,7 +972,7 @@ internal class AnalysisInterpreter2 : IProgramInterpreter<Unit, ProgramTypecheck
 
         if (context.ReturnMode == ReturnMode.Return)
             context.AddError(keywordLocation.Replace(TypeError.MixingReturnAndYield()));
-        else if (context.ReturnMode == ReturnMode.Idle)
+        else if (context.ReturnMode == ReturnMode.Indeterminate)
             context.SetReturnMode(ReturnMode.Yield);
 
         return Unit.Instance;

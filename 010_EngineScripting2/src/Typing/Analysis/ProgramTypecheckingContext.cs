@@ -6,7 +6,6 @@ using Engine.Scripting2.Hoisting;
 using Engine.Scripting2.Parsing;
 using Engine.Scripting2.Syntax;
 using Engine.Scripting2.Syntax.Programs;
-using Engine.Scripting2.Tables;
 using Engine.Scripting2.Typing.Types;
 
 namespace Engine.Scripting2.Typing.Analysis;
@@ -41,7 +40,7 @@ internal class ProgramTypecheckingContext
     {
         // In FirstError mode the diagnostics sink discards everything, so collected errors, hints
         // and suggestions stay empty; the type checker gets the mode too.
-        var diagnostics = diagnosticMode == DiagnosticMode.FirstError
+        var diagnostics = diagnosticMode == DiagnosticMode.None
             ? (IDiagnostics)NullDiagnostics.Instance
             : new DefaultDiagnostics();
         // A root context starts with a one-element type stack, fresh empty return-type and local
@@ -321,9 +320,9 @@ internal class ProgramTypecheckingContext
         _locals.Add(name);
     }
 
-    public IReadOnlySet<string> Locals => _locals;
+    public IReadOnlyCollection<string> Locals => _locals;
 
-    public IReadOnlySet<string> GetConsumedSequences() => _typeChecker.GetConsumedSequences();
+    public IReadOnlyCollection<string> GetConsumedSequences() => _typeChecker.GetConsumedSequences();
     public IReadOnlyDictionary<string, Location> GetConsumptionSites() => _typeChecker.GetConsumptionSites();
     public void MergeConsumedSequences(IReadOnlyDictionary<string, Location> consumed) =>
         _typeChecker.MergeConsumedSequences(consumed);

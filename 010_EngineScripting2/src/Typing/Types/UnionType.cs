@@ -9,7 +9,7 @@ namespace Engine.Scripting2.Typing.Types;
 /// </summary>
 internal class UnionType : Tau
 {
-    public UnionType( IReadOnlyCollection<Tau> cases) : this(Join(cases), cases)
+    public UnionType( IReadOnlyCollection<Tau> cases) : this(Join(cases, false), cases)
     {
     }
 
@@ -23,7 +23,7 @@ internal class UnionType : Tau
     /// Keeps the names of the singleton cases next to the cases, so callers need not recompute
     /// them.
     /// </summary>
-    internal UnionType( IReadOnlyCollection<Tau> cases, ImmutableHashSet<string> singletonCaseNames) : this(Join(cases), cases)
+    internal UnionType( IReadOnlyCollection<Tau> cases, ImmutableHashSet<string> singletonCaseNames) : this(Join(cases, false), cases)
     {
         _singletonCaseNames = singletonCaseNames;
     }

@@ -41,7 +41,7 @@ public class CsvModule<T>
                 Tau.Text,
                 Tau.Sequence(
                     Tau.TypeVariable("T", typeScope)),
-                    "T");
+                    ["T"]);
             Functions.Add("deserialize", (deserialize, _=>_impl.Deserialize(deserialize)));
         }
         {

@@ -3,13 +3,9 @@ using System.IO.Compression;
 using System.Net.Mime;
 using System.Runtime.CompilerServices;
 using Cysharp.Text;
-using Engine.Scripting2.Bytecode;
-using Engine.Scripting2.Interpreting;
-using Engine.Scripting2.SyntaxTree;
 using Engine.Scripting2.Typing;
 using PuppeteerSharp;
 using PuppeteerSharp.Media;
-using static Engine.Scripting2.Typing.Checker;
 using static System.Collections.Specialized.BitVector32;
 
 namespace Engine.Scripting2.Lib.Modules.FileSystem;

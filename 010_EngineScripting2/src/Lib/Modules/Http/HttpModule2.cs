@@ -1,12 +1,9 @@
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Reactive.Linq;
-using Engine.Scripting2.Interpreting;
 using System.ComponentModel.Design;
 using Engine.Scripting2.Typing;
 using Cysharp.Text;
-using Engine.Scripting2.Bytecode;
-using static Engine.Scripting2.Typing.Checker;
 using System.Collections.Immutable;
 using System.Text.Json;
 using System.Text.Json.Serialization;

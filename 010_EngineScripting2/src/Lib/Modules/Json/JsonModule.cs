@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Collections.Immutable;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using Engine.Scripting2.Bytecode;
-using Engine.Scripting2.Interpreting;
 using Engine.Scripting2.Typing;
-using static Engine.Scripting2.Typing.Checker;
 
 namespace Engine.Scripting2.Lib.Modules.Json;
 

@@ -1,5 +1,3 @@
-using Engine.Scripting2.Bytecode;
-using Engine.Scripting2.Interpreting;
 using Engine.Scripting2.Typing;
 
 namespace Engine.Scripting2.Lib.Modules.LocalStorage;

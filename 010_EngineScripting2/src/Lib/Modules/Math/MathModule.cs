@@ -1,6 +1,5 @@
 using System;
 using Engine.Scripting2.Typing;
-using Engine.Scripting2.Evaluation;
 
 namespace Engine.Scripting2.Lib.Modules.Math
 {

@@ -1,5 +1,4 @@
 using Engine.Scripting2.Typing;
-using Engine.Scripting2.Evaluation;
 
 namespace Engine.Scripting2.Lib.Modules.Record
 {

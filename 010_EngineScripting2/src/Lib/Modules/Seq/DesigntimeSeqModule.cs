@@ -1,5 +1,4 @@
 using System.Collections.Immutable;
-using Engine.Scripting2.CodeAnalysis.Total.Runtime;
 using Engine.Scripting2.Typing;
 using static Engine.Scripting2.Typing.Tau;
 

@@ -1,6 +1,4 @@
 using System.Collections.Immutable;
-using Engine.Common;
-using Engine.Scripting2.CodeAnalysis.Total.Runtime;
 using Engine.Scripting2.Typing;
 using static Engine.Scripting2.Typing.Tau;
 

@@ -1,0 +1,42 @@
+using Engine.Scripting2.Parsing;
+using Engine.Scripting2.Typing;
+using Engine.Scripting2.Typing.Tooling;
+using Xunit;
+
+namespace Engine.Scripting2.Tests;
+
+public class PrintingAndToolingTests
+{
+    [Fact]
+    public void PrintsAScriptBackInItsOwnLayoutThatParsesAgain()
+    {
+        var printed = ExpressionParser.Instance.ParseProgram("let r = { a: 1 , b: 'q' }\nreturn   r.a*(2+3)").PrettyPrint();
+
+        Assert.Equal("let r = {a: 1, b: \"q\"};\nreturn r.a * (2 + 3);", printed.Replace("\r\n", "\n"));
+        Assert.Equal(printed, ExpressionParser.Instance.ParseProgram(printed).PrettyPrint());
+    }
+
+    [Fact]
+    public void CompletionAfterADotListsTheRecordFields()
+    {
+        const string source = "let rec = { alpha: 1, beta: 2 }\nreturn rec.";
+        var program = ExpressionParser.Instance.ParseProgram(source);
+        var completion = new ProgramAutoCompleteSource(program, TypeChecker.Check(program, EmptyEnvironment<Symbol>.Instance));
+
+        var names = completion.GetItems(source.LastIndexOf('.')).Select(i => i.Name).ToList();
+
+        Assert.Equal(new[] { "alpha", "beta" }, names.OrderBy(n => n));
+    }
+
+    [Fact]
+    public void CompletionOfANameOffersTheVariablesInScope()
+    {
+        const string source = "let counter = 1\nreturn cou";
+        var program = ExpressionParser.Instance.ParseProgram(source);
+        var completion = new ProgramAutoCompleteSource(program, TypeChecker.Check(program, EmptyEnvironment<Symbol>.Instance));
+
+        var items = completion.GetItems(source.LastIndexOf("cou")).ToList();
+
+        Assert.Contains(items, i => i.Name == "counter" && i.IsValue(out var type) && type == Tau.Number);
+    }
+}

@@ -1,0 +1,64 @@
+using Engine.Scripting2.Parsing;
+using Engine.Scripting2.Typing;
+using Xunit;
+
+namespace Engine.Scripting2.Tests;
+
+public class TypeCheckingTests
+{
+    private static Typing.Analysis.AnalysisResult Check(string source)
+        => TypeChecker.Check(ExpressionParser.Instance.ParseProgram(source), EmptyEnvironment<Symbol>.Instance);
+
+    [Fact]
+    public void AWellTypedScriptHasNoErrorsAndHintsTheTypesOfItsNames()
+    {
+        var result = Check("let x = 1 + 2\nreturn x * 3");
+
+        Assert.Empty(result.Errors);
+        Assert.Contains(result.Hints, h => h.Start == 4 && h.Item.ToString() == "x: number");
+    }
+
+    [Fact]
+    public void ACallWithAnArgumentOfTheWrongTypeIsReportedAtTheArgument()
+    {
+        const string source = "let f = (a: number) => a + 1\nreturn f('x')";
+
+        var error = Assert.Single(Check(source).Errors);
+
+        Assert.Equal(source.IndexOf("'x'"), error.Start);
+        Assert.Contains("expected to have type number", error.Item.Message);
+    }
+
+    [Fact]
+    public void AnUnknownNameIsReported()
+    {
+        var error = Assert.Single(Check("return foo(1)").Errors);
+
+        Assert.Equal(7, error.Start);
+        Assert.Contains("'foo' does not exist", error.Item.Message);
+    }
+
+    [Fact]
+    public void ParseErrorsAreReportedAmongTheTypeErrors()
+    {
+        var result = Check("let x = (1 + 2\nreturn x");
+
+        Assert.Contains(result.Errors, e => e.Item.Kind == ErrorKind.Parse && e.Item.Message == "Expected ')'");
+    }
+
+    [Fact]
+    public void ADocCommentBeforeADeclarationIsKeptWithTheSymbol()
+    {
+        var result = Check("/** how many */\nlet count = 1\nreturn count");
+
+        Assert.Contains(result.Hints, h => h.Item.Name == "count" && h.Item.Type.DocComment == "how many");
+    }
+
+    [Fact]
+    public void AnExpressionIsCheckedAgainstTheExpectedType()
+    {
+        var result = TypeChecker.Check(ExpressionParser.Instance.ParseExpression("'a' & 'b'"), EmptyEnvironment<Symbol>.Instance, Tau.Number);
+
+        Assert.NotEmpty(result.Errors);
+    }
+}
