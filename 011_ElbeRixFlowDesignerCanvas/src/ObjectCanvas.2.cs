@@ -284,7 +284,7 @@ namespace ElbeRix.Flow.Designer.Canvas
                 // unique one.
                 if (string.IsNullOrEmpty(addItem.Identity) || this.ItemIdentityExists(addItem.Identity))
                     addItem.Identity = this.CreateNewItemIdentity();
-                addItem.SetCanvasProvider((CanvasProvider) new DefaultCanvasProvider(this));
+                addItem.SetCanvasProvider((ICanvasProvider) new DefaultCanvasProvider(this));
                 if (this.IsRevisionAware)
                     this.PropertyMonitor.RegisterMonitoredObjectCreation((IMonitoredObject) addItem);
                 if (addItem is ArrowItem)
@@ -316,7 +316,7 @@ namespace ElbeRix.Flow.Designer.Canvas
                 else
                 {
                     this.items.Add(addItem);
-                    addItem.SetCanvasProvider((CanvasProvider) new DefaultCanvasProvider(this));
+                    addItem.SetCanvasProvider((ICanvasProvider) new DefaultCanvasProvider(this));
                 }
             }
 
@@ -345,7 +345,7 @@ namespace ElbeRix.Flow.Designer.Canvas
         {
             if (string.IsNullOrEmpty(item.Identity) || this.ItemIdentityExists(item.Identity))
                 item.Identity = this.CreateNewItemIdentity();
-            item.SetCanvasProvider((CanvasProvider) new DefaultCanvasProvider(this));
+            item.SetCanvasProvider((ICanvasProvider) new DefaultCanvasProvider(this));
             if (this.IsRevisionAware)
                 this.PropertyMonitor.RegisterMonitoredObjectCreation((IMonitoredObject) item);
             if (item is ArrowItem)
@@ -364,7 +364,7 @@ namespace ElbeRix.Flow.Designer.Canvas
             else
             {
                 this.items.Add(item);
-                item.SetCanvasProvider((CanvasProvider) new DefaultCanvasProvider(this));
+                item.SetCanvasProvider((ICanvasProvider) new DefaultCanvasProvider(this));
             }
 
             if (this.AutoAlign)

@@ -548,7 +548,7 @@ namespace ElbeRix.Flow.Designer.Canvas
                 // A horizontal segment keeps each point's X and takes the mouse Y; a vertical one
                 // keeps Y and takes the mouse X. This keeps the segment axis-aligned while it
                 // moves across.
-                PointF newPoint = (state.Direction == StateDragArrowSegment.Directions.Horizontal) ?
+                PointF newPoint = (state.Direction == BeforeArrowSegmentMoveEventArgs.Directions.NorthSouth) ?
                     new PointF(arrow.Points[arrow.ActiveSegment + index].X, screenPoint.Y) :
                     new PointF(screenPoint.X, arrow.Points[arrow.ActiveSegment + index].Y);
 
@@ -565,7 +565,7 @@ namespace ElbeRix.Flow.Designer.Canvas
                     PointF targetPoint = connectableItem.Center;
                     PointF oldTargetPoint = targetPoint;
 
-                    if (state.Direction == StateDragArrowSegment.Directions.Horizontal)
+                    if (state.Direction == BeforeArrowSegmentMoveEventArgs.Directions.NorthSouth)
                     {
                         targetPoint.Y = newPoint.Y;
                     }
@@ -625,7 +625,7 @@ namespace ElbeRix.Flow.Designer.Canvas
 
                     SwimlaneContainer.HandleMouseUp(screenPoint);
 
-                    RevisionManager.FinishRevision(commit: true);
+                    RevisionManager.FinishRevision(allowUndo: true);
 
                     Invalidate();
                 }
@@ -752,7 +752,7 @@ namespace ElbeRix.Flow.Designer.Canvas
                             {
                                 RevisionManager.StartRevision("Remove arrow joint");
                                 arrow.RemoveActiveJoint();
-                                RevisionManager.FinishRevision(commit: true);
+                                RevisionManager.FinishRevision(allowUndo: true);
                             }
                             IsDirty = true;
                         }

@@ -6,9 +6,7 @@ using System.Linq;
 using System.Windows.Forms;
 using ElbeRix.Flow.Designer.Canvas.CanvasProviders;
 using ElbeRix.Flow.Designer.Canvas.Items;
-using ElbeRix.Flow.Designer.Canvas.Items.ConnectableItem;
 using ElbeRix.Flow.Designer.Canvas.States;
-using ElbeRix.Flow.Designer.Util.Formatting;
 
 namespace ElbeRix.Flow.Designer.Canvas
 {
@@ -548,7 +546,7 @@ namespace ElbeRix.Flow.Designer.Canvas
 
             // The event tells handlers which end is being reconnected, so they can check the
             // connection from the right direction.
-            args.EventState = (State == StateInformation.States.DragTargetPoint) ? StatefulEventArgs.EventStates.DragTargetPoint : StatefulEventArgs.EventStates.DragSinkPoint;
+            args.EventState = (State == StateInformation.States.DragTargetPoint) ? StatefulEventArgs.EventStates.DragTarget : StatefulEventArgs.EventStates.DragSink;
             args.Location = e.Location;
 
             OnConnectableItemClick(this, args);

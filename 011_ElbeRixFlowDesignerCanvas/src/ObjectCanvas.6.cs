@@ -609,7 +609,7 @@ namespace ElbeRix.Flow.Designer.Canvas
             {
                 if (x == null)
                     return ConnectableItem.ConnectionEdge.Bottom;
-                var label = GetLabelByParentItem(x as CanvasItem);
+                var label = GetLabelByParentItem(x);
                 return label == null ? ConnectableItem.ConnectionEdge.Bottom : x.GetNearestEdge(label.Center);
             });
 

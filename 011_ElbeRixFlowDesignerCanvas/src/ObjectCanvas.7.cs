@@ -3,15 +3,9 @@ using ElbeRix.Flow.Designer.Canvas.Items;
 using ElbeRix.Flow.Designer.Canvas.Swimlanes;
 using ElbeRix.Flow.Designer.Canvas.Swimlanes.Phases;
 using ElbeRix.Flow.Designer.Canvas.States;
-using ElbeRix.Flow.Designer.Canvas.States.StateInformation;
-using ElbeRix.Flow.Designer.Interface.OverlayIndicator;
 using ElbeRix.Flow.Designer.Util;
-using ElbeRix.Flow.Designer.Util.NotRemoveable;
-using ElbeRix.Framework.Mono;
 using ElbeRix.Framework.Util;
-using ElbeRix.Util.Extensions;
 using Elberix.Flow.Studio.Common.Extensions;
-using NTS;
 using PdfSharp.Drawing;
 using PdfSharp.Drawing.Layout;
 using PdfSharp.Pdf;
@@ -59,7 +53,7 @@ namespace ElbeRix.Flow.Designer.Canvas
                     // Clips to the page area so content past the page bounds is cut off on the
                     // form.
                     formgfx.Graphics.Clip = new Region(new Rectangle(0, 0, pageWidth, pageHeight));
-                    XBrush background = new XSolidBrush(printFriendly ? Color.White : BackColor);
+                    XBrush background = new XSolidBrush((printFriendly ? Color.White : BackColor).ToXColor());
                     formgfx.DrawRectangle(background, 0, 0, pageWidth, pageHeight);
 
                     // Shifts content so the smallest point lands at half the padding plus the
@@ -117,8 +111,8 @@ namespace ElbeRix.Flow.Designer.Canvas
             // The text box is inset by 5 but keeps the full page width, so long titles wrap
             // against the right edge of the page rather than inside the inset.
             var layoutRect = new Rectangle(5, 5, pageWidth, 100);
-            var titleFont = new XFont(Font.FontFamily.Name, 1.5 * Font.Size, XFontStyle.Regular);
-            XTextFormatter tf = new XTextFormatter(gfx) { LayoutRectangle = layoutRect };
+            var titleFont = new XFont(Font.FontFamily.Name, 1.5 * Font.Size, XFontStyleEx.Regular);
+            XTextFormatter tf = new XTextFormatter(gfx) { LayoutRectangle = layoutRect.ToXRect() };
             tf.DrawString(pageTitle, titleFont, XBrushes.Black, layoutRect, XStringFormats.TopLeft);
         }
 
@@ -573,7 +567,7 @@ namespace ElbeRix.Flow.Designer.Canvas
 
                 // Dropping the last point draws the outline only along the first two chevron
                 // points.
-                g.DrawLines(pen, chevPoint.Reverse().Skip(1).Reverse().ToArray());
+                g.DrawLines(pen, Enumerable.Reverse(chevPoint).Skip(1).Reverse().ToArray());
                 // Moves the base points down by 2 so the fill overlaps the box border and hides
                 // the seam.
                 chevPoint[0].Y = chevPoint[0].Y += 2;

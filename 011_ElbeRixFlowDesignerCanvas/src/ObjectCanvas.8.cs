@@ -609,6 +609,7 @@ namespace ElbeRix.Flow.Designer.Canvas
         {
             public enum Directions
             {
+                None,
                 NorthSouth,
                 WestEast
             }

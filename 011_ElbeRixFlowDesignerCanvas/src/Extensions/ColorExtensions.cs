@@ -28,7 +28,7 @@ namespace ElbeRix.Flow.Designer.Canvas.Extensions
         /// Requires a leading '#' and six hex digits; the match is not anchored, so the digits are
         /// read from offsets 1, 3 and 5 regardless of where the match was found.
         /// </summary>
-        public static Color GetFromHex(string hexString)
+        public static Color GetFromHex(this string hexString)
         {
             if (!Regex.IsMatch(hexString, "[#]([0-9]|[a-f]|[A-F]){6}\\b"))
             {

@@ -43,7 +43,7 @@ namespace ElbeRix.Flow.Designer.Canvas.Extensions
                     {
                         g.MultiplyTransform(transform.Matrix);
                     }
-                    var path = new XGraphicsPath(vis.Path(renderer).PathPoints.ToArray(), vis.Path(renderer).PathTypes, vis.Path(renderer).FillMode);
+                    var path = GdiConvert.ToXGraphicsPath(vis.Path(renderer).PathPoints.ToArray(), vis.Path(renderer).PathTypes, vis.Path(renderer).FillMode);
 
                     var fill = vis.Fill?.GetBrush(vis, renderer, vis.FillOpacity, false);
                     if (fill != null)

@@ -122,9 +122,9 @@ namespace ElbeRix.Flow.Designer.Canvas.Items
                 _renderedRectangle = new Rectangle((int)pts[0].X + PADDING, (int)pts[0].Y + PADDING, (int)Width - PADDING, (int)Height - PADDING);
 		        // The PDF font is 1.4 times the screen point size, so 8.25pt Segoe UI becomes
 		        // 11.55pt.
-		        var font = new XFont(Font.FontFamily.Name, 1.4 * Font.Size, XFontStyle.Regular);
-		        var formatter = new XTextFormatter(g) { LayoutRectangle = new XRect(_renderedRectangle) };
-		        formatter.DrawString(Text, font, XBrushes.Black, new XRect(_renderedRectangle), XStringFormats.TopLeft);
+		        var font = new XFont(Font.FontFamily.Name, 1.4 * Font.Size, XFontStyleEx.Regular);
+		        var formatter = new XTextFormatter(g) { LayoutRectangle = _renderedRectangle.ToXRect() };
+		        formatter.DrawString(Text, font, XBrushes.Black, _renderedRectangle.ToXRect(), XStringFormats.TopLeft);
 	        }
         }
 

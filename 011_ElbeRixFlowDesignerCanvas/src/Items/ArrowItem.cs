@@ -423,7 +423,7 @@ namespace ElbeRix.Flow.Designer.Canvas.Items
                     var p3 = Geometry.CreateRelativePoint(segments[segments.Length - 1], ArrowLength, (float)(angle + 160 * Math.PI / 180));
                     var arrowPoints = new PointF[] { p1, p2, p3 };
 
-                    g.DrawPolygon(new XSolidBrush(penColor), arrowPoints, XFillMode.Alternate);
+                    g.DrawPolygon(new XSolidBrush(penColor.ToXColor()), arrowPoints, XFillMode.Alternate);
 
                     // Adornments are drawn after the line and the head in PDF output, whatever
                     // their RenderOrder.

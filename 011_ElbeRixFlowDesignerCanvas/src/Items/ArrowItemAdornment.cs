@@ -153,7 +153,7 @@ namespace ElbeRix.Flow.Designer.Canvas.Items
             PointF loc2 = Geometry.CreateRelativePoint(loc, (float)7.0f, (float)(segmentAngle + Math.PI / 2));
             PointF loc3 = Geometry.CreateRelativePoint(loc, (float)7.0f, (float)(segmentAngle - Math.PI / 2));
             // Print-friendly output forces black regardless of render state.
-            g.DrawLine(new XPen(printFriendly ? Color.Black : connector.GetPenColor(CanvasItem.RenderState.Default), connector.PenWidth), loc2, loc3);
+            g.DrawLine(new XPen((printFriendly ? Color.Black : connector.GetPenColor(CanvasItem.RenderState.Default)).ToXColor(), connector.PenWidth), loc2, loc3);
         }
     }
 }

@@ -60,6 +60,14 @@ namespace ElbeRix.Flow.Designer.Canvas.Items
 
         public virtual bool WantsToShowTooltip { get { return false; } }
         public virtual bool HasActionMenu { get { return false; } }
+
+        /// <summary>
+        /// The menu shown under an item whose HasActionMenu is true; items with a menu override it.
+        /// </summary>
+        public virtual ActionMenuConfiguration CreateActionMenuConfiguration(ObjectCanvas canvas)
+        {
+            return null;
+        }
         public IEnumerable<BoundedItemAdornment> Adornments { get; set; }
 
         public virtual GraphicsPath Outline { get; set; }

@@ -14,7 +14,7 @@ namespace ElbeRix.Flow.Designer.Canvas.Items
     /// </summary>
     public abstract class CanvasItem : IMonitoredObject
     {
-        public enum RenderState { Disabled, Default, Hover, Selected, Targeted, Editing, Resizing, Error }
+        public enum RenderState { Disabled, Default, Hover, Selected, Targeted, Editing, Resizing, Error, Hidden, Printing }
 
         private readonly MonitoredProperty<object> monitoredTag;
         private ICanvasProvider canvasProvider;

@@ -299,7 +299,7 @@ namespace ElbeRix.Flow.Designer.Canvas.Items
 
                 var formatter = new XTextFormatter(g)
                 {
-                    LayoutRectangle = bounds,
+                    LayoutRectangle = bounds.ToXRect(),
                     Alignment = XParagraphAlignment.Center
                 };
 

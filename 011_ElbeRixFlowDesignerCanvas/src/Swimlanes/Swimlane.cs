@@ -3,11 +3,10 @@
 
 using ElbeRix.Flow.Designer.Canvas.Extensions;
 using ElbeRix.Flow.Designer.Canvas.Helpers;
-using ElbeRix.Flow.Designer.Canvas.Interfaces;
 using ElbeRix.Flow.Designer.Canvas.Items;
 using ElbeRix.Flow.Designer.Canvas.Monitoring;
 using ElbeRix.Flow.Designer.Canvas.Swimlanes.Phases;
-using Elberix.Flow.Studio.Common.Interfaces;
+using PdfSharp.Drawing;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 
-using ElbeRix.Flow.Designer.Canvas.Backgrounds;
 using ElbeRix.Flow.Designer.Canvas.Items;
-using ElbeRix.Flow.Designer.Canvas.Revisions;
 using ElbeRix.Flow.Designer.Canvas.Swimlanes.Phases;
 
 namespace ElbeRix.Flow.Designer.Canvas.Swimlanes
@@ -224,7 +222,7 @@ namespace ElbeRix.Flow.Designer.Canvas.Swimlanes
             var swimlan = Swimlanes.FirstOrDefault(s => s.HitTestAddSwimlaneButton(itemAtScreenPoint));
             if (swimlan != null)
             {
-                CreateMiddleSwimlaneBetween(swimlan.HigherOrEqualSwimlanes(this), swimlan.LowerSwimlanes(this));
+                CreateMiddleSwimlaneBetween(this.HigherOrEqualSwimlanes(swimlan), this.LowerSwimlanes(swimlan));
                 Canvas.IsDirty = true;
                 Canvas.Invalidate();
             }

@@ -28,12 +28,12 @@ namespace ElbeRix.Flow.Designer.Canvas.Swimlanes
             }
 
             var font = new Font(new FontFamily("Segoe UI"), 9, FontStyle.Regular, GraphicsUnit.World);
-            var formatter = new XTextFormatter(g) { LayoutRectangle = drawingRectangle, Alignment = XParagraphAlignment.Center };
+            var formatter = new XTextFormatter(g) { LayoutRectangle = drawingRectangle.ToXRect(), Alignment = XParagraphAlignment.Center };
 
             g.Save();
             // Rotating -90 degrees about the strip's centre turns the text to read upwards, so the
             // layout box below has to be swapped into the rotated frame.
-            g.RotateAtTransform(-90, new XPoint(drawingRectangle.CenterPoint()));
+            g.RotateAtTransform(-90, drawingRectangle.CenterPoint().ToXPoint());
 
             var swap = drawingRectangle.Width;
             drawingRectangle.Width = drawingRectangle.Height;

@@ -37,6 +37,15 @@ namespace ElbeRix.Flow.Designer.Canvas.Swimlanes
             }
         }
 
+        // The splitter is drawn by its lane (Render with the lane rectangle), not as a canvas item.
+        public override void Render(Graphics g, RenderState state, bool renderAsImage)
+        {
+        }
+
+        public override void RenderAsMiniature(Graphics g, float scale)
+        {
+        }
+
         public override bool HitTest(PointF point)
         {
             RectangleF splitter = SplitterRect.Clone();

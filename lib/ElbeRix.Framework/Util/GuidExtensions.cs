@@ -14,5 +14,25 @@ namespace ElbeRix.Framework.Util
                 .Replace('/', '_')
                 .Replace('+', '-');
         }
+
+        /// <summary>
+        /// Reads a Guid written by ToShortGuid; Guid.Empty when the text is not one.
+        /// </summary>
+        public static Guid ParseShortGuid(this string shortGuid)
+        {
+            if (shortGuid == null || shortGuid.Length != 22)
+            {
+                return Guid.Empty;
+            }
+
+            try
+            {
+                return new Guid(Convert.FromBase64String(shortGuid.Replace('_', '/').Replace('-', '+') + "=="));
+            }
+            catch (FormatException)
+            {
+                return Guid.Empty;
+            }
+        }
     }
 }

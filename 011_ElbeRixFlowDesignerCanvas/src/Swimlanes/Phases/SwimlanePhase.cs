@@ -93,7 +93,7 @@ namespace ElbeRix.Flow.Designer.Canvas.Swimlanes.Phases
             using (var font = new Font("Segoe UI", 9, FontStyle.Regular, GraphicsUnit.World))
             {
                 aRect.Y += aRect.Height / 2f - font.Height / 2;
-                var formatter = new XTextFormatter(g) { Font = font, Alignment = XParagraphAlignment.Center, LayoutRectangle = aRect };
+                var formatter = new XTextFormatter(g) { Font = font.ToXFont(), Alignment = XParagraphAlignment.Center, LayoutRectangle = aRect.ToXRect() };
                 formatter.DrawString(Name ?? "New phase name", font, Brushes.Black, aRect);
             }
         }

@@ -21,6 +21,19 @@ namespace ElbeRix.Flow.Designer.Canvas.Swimlanes.Phases
             this.Phase = phase;
         }
         
+        // The button is drawn by its phase (Render(Graphics)), not as a canvas item.
+        public override void Render(Graphics graphics, RenderState state, bool renderAsImage)
+        {
+        }
+
+        public override void RenderAsPdf(PdfSharp.Drawing.XGraphics g, RenderState state, bool printFriendly)
+        {
+        }
+
+        public override void RenderAsMiniature(Graphics g, float scale)
+        {
+        }
+
         public override bool HitTest(PointF point)
         {
             return ConfigurationButtonRect.Contains(point);

@@ -14,6 +14,19 @@ namespace ElbeRix.Flow.Designer.Canvas.Swimlanes.Phases
             SwimlanePhase = phase;
         }
 
+        // The splitter is drawn by its phase (Render with the phase rectangle), not as a canvas item.
+        public override void Render(Graphics graphics, RenderState state, bool renderAsImage)
+        {
+        }
+
+        public override void RenderAsPdf(PdfSharp.Drawing.XGraphics g, RenderState state, bool printFriendly)
+        {
+        }
+
+        public override void RenderAsMiniature(Graphics g, float scale)
+        {
+        }
+
         public override bool HitTest(PointF point)
         {
             return this.SplitterRect.Contains(point);
