@@ -142,8 +142,7 @@ namespace ElbeRix.Flow.Connector.UI
 
             switch (connector.DatabaseType)
             {
-                case DatabaseType.MySqlManged:
-                case DatabaseType.MySqlUnmanaged:
+                case DatabaseType.MySql:
                     // MySQL connectors are never offered the script call type.
                     foreach (var type in commandTypeLocalNames.Where(t => t.LocalName != "script"))
                     {
@@ -158,7 +157,7 @@ namespace ElbeRix.Flow.Connector.UI
                     break;
             }
 
-            if (connector.DatabaseType == DatabaseType.EBus || connector.DatabaseType == DatabaseType.EBusUnmanaged)
+            if (connector.DatabaseType == DatabaseType.IFS || connector.DatabaseType == DatabaseType.IFS10)
             {
                 runAsLabel.Visible = true;
                 runAsField.Visible = true;
@@ -428,16 +427,14 @@ namespace ElbeRix.Flow.Connector.UI
         {
             switch (databaseType)
             {
-                case DatabaseType.OracleManaged:
-                case DatabaseType.OracleUnmanaged:
-                case DatabaseType.EBus:
-                case DatabaseType.EBusUnmanaged:
+                case DatabaseType.OracleDatabaseManaged:
+                case DatabaseType.OracleDatabase:
+                case DatabaseType.IFS:
+                case DatabaseType.IFS10:
                     return "plsql";
-                case DatabaseType.SqlServerManaged:
-                case DatabaseType.SqlServerUnmanaged:
+                case DatabaseType.MicrosoftSqlServer:
                     return "mssql";
-                case DatabaseType.MySqlManged:
-                case DatabaseType.MySqlUnmanaged:
+                case DatabaseType.MySql:
                     return "sql";
                 default:
                     throw new ArgumentException($"Unknown database type '{databaseType}'");
@@ -553,13 +550,13 @@ namespace ElbeRix.Flow.Connector.UI
                 var connectionProps = new List<string>();
                 switch (connector.DatabaseType)
                 {
-                    case DatabaseType.OracleManaged:
-                    case DatabaseType.OracleUnmanaged:
-                    case DatabaseType.SqlServerManaged:
+                    case DatabaseType.OracleDatabaseManaged:
+                    case DatabaseType.OracleDatabase:
+                    case DatabaseType.MicrosoftSqlServer:
                         connectionProps.Add("Schema");
                         break;
-                    case DatabaseType.EBus:
-                    case DatabaseType.EBusUnmanaged:
+                    case DatabaseType.IFS:
+                    case DatabaseType.IFS10:
                         connectionProps.Add("AppOwner");
                         break;
                 }
@@ -753,7 +750,7 @@ namespace ElbeRix.Flow.Connector.UI
                         connector.ParameterPrefix + unknownVar.VariableName).Select(m =>
                         new DataBaseCommandSqlValidationError(m.StartingLine.Number + 1,
                             m.Start - m.StartingLine.StartPosition + 1, 0,
-                            "Unknown variable " + unknownVar.VariableName, "", SqlValidationErrorType.UnknownColumn)
+                            "Unknown variable " + unknownVar.VariableName, "", SqlValidationErrorType.Unspecified)
                     ));
             }
 
@@ -792,7 +789,7 @@ namespace ElbeRix.Flow.Connector.UI
         {
             var prohibitedSqlCodeErrors = new List<DataBaseCommandSqlValidationError>();
 
-            if (connector.DatabaseType == DatabaseType.EBus || connector.DatabaseType == DatabaseType.EBusUnmanaged)
+            if (connector.DatabaseType == DatabaseType.IFS || connector.DatabaseType == DatabaseType.IFS10)
             {
                 var prohibitedMethodNames = new List<string>
                 {
@@ -807,7 +804,7 @@ namespace ElbeRix.Flow.Connector.UI
                                 m.StartingLine.Number + 1, m.Start - m.StartingLine.StartPosition + 1, -1,
                                 "Prohibited Method Usage: " + methodName,
                                 methodName,
-                                SqlValidationErrorType.ProhibitedMethodUsage)));
+                                SqlValidationErrorType.ProhibitedSqlCodeUsed)));
                 }
             }
 
@@ -818,7 +815,7 @@ namespace ElbeRix.Flow.Connector.UI
         {
             var inadvisableSqlCodeErrors = new List<DataBaseCommandSqlValidationError>();
 
-            if (connector.DatabaseType == DatabaseType.EBus || connector.DatabaseType == DatabaseType.EBusUnmanaged)
+            if (connector.DatabaseType == DatabaseType.IFS || connector.DatabaseType == DatabaseType.IFS10)
             {
                 var inadvisableApiNames = new List<string>
                 {
@@ -834,7 +831,7 @@ namespace ElbeRix.Flow.Connector.UI
                                 m.StartingLine.Number + 1, m.Start - m.StartingLine.StartPosition + 1, -1,
                                 "Inadvisable API Usage: " + apiName,
                                 apiName,
-                                SqlValidationErrorType.InadvisableApiUsage)));
+                                SqlValidationErrorType.InadvisableSqlCodeUsed)));
                 }
             }
 

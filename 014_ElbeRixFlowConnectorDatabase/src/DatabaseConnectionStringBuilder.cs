@@ -4,11 +4,7 @@ using System.Data.OleDb;
 using System.Text;
 using System.Linq;
 using ElbeRix.Flow.Connector;
-using ElbeRix.Flow.Engine.Runtime.Connector;
 using ElbeRix.Flow.Engine.Runtime.Data;
-using ElbeRix.Framework.Component.Activities;
-using ElbeRix.Framework.Component.Configuration;
-using ElbeRix.Connector.Database.Oracle;
 
 namespace ElbeRix.Flow.Connector.Database
 {

@@ -6,8 +6,6 @@ using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using ElbeRix.Flow.Engine.Runtime.Data;
-using ElbeRix.Flow.Engine.Runtime.Authorization;
-using ElbeRix.Flow.Engine.Runtime.Connector;
 
 namespace ElbeRix.Flow.Connector.Database
 {

@@ -14,7 +14,7 @@ namespace ElbeRix.Flow.Connector.Database
                 return new StringTrinket("");
 
             // A null in a numeric column becomes NaN instead of text.
-            if (type.IsNumericType() && source is DBNull)
+            if (type.IsNumericType() && (source == null || source is DBNull))
                 return NumericTrinket.NotANumber();
 
             return SimpleTrinket.ConvertToTrinket(source);

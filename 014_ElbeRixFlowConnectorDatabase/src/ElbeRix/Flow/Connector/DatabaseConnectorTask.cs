@@ -23,7 +23,6 @@ using ElbeRix.Framework;
 using ElbeRix.Framework.Diagnostic;
 using ElbeRix.Framework.Extensions;
 using ElbeRix.Framework.Json;
-using ElbeRix.Framework.Multilanguage;
 using ElbeRix.Framework.Search;
 using ElbeRix.Framework.Serialization;
 using ElbeRix.Framework.Util;
@@ -362,7 +361,7 @@ namespace ElbeRix.Flow.Connector
                     // up by the language before it is rethrown. Only the message is kept; the
                     // original exception is not attached as the inner exception.
                     var exception = new Exception(databaseConnectionParameters.Language.WashErrorMessage(
-                        Database.ErrorTranslator.TranslateException(databaseConnectionParameters.DatabaseType, e)
+                        Database.ErrorTranslator.TranslateException(databaseConnectionParameters.DatabaseType, e, false)
                             .Message));
                     executeTimeMeasurementOrNull?.LogContextError("ConnectorException", exception);
                     throw exception;
@@ -379,7 +378,7 @@ namespace ElbeRix.Flow.Connector
             if (WorkflowSearch.TryMatchString(command.CommandText, searchCondition, false, false, ":", " ",
                     out searchMatch))
                 return true;
-            if (WorkflowSearch.TryMatchString(TaskConfig.RunAs, searchCondition, ref searchMatch))
+            if (WorkflowSearch.TryMatchString(TaskConfig.RunAs, searchCondition, out searchMatch))
                 return true;
 
             searchMatch = null;

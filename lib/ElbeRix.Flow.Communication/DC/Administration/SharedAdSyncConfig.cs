@@ -1,0 +1,32 @@
+using System;
+
+namespace ElbeRix.Flow.Communication.DC.Administration
+{
+
+    /// <summary>
+    /// When users are synchronised from a directory.
+    /// </summary>
+    [Serializable]
+    public class SharedAdSyncConfig
+    {
+        public SharedAdSyncConfig()
+        {
+        }
+
+        public SharedAdSyncConfig(bool scheduleSync, int syncHour, int syncMinute, string lastSynchronization)
+        {
+            this.ScheduleSync = scheduleSync;
+            this.SyncHour = syncHour;
+            this.SyncMinute = syncMinute;
+            this.LastSynchronization = lastSynchronization;
+        }
+
+        public bool ScheduleSync { get; set; }
+
+        public int SyncHour { get; set; }
+
+        public int SyncMinute { get; set; }
+
+        public string LastSynchronization { get; set; }
+    }
+}

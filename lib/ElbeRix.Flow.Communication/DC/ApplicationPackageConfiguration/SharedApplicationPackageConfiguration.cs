@@ -1,0 +1,25 @@
+using System;
+using System.Collections.Generic;
+using ElbeRix.Flow.Communication.DC.Administration;
+
+namespace ElbeRix.Flow.Communication.DC.ApplicationPackageConfiguration
+{
+
+    /// <summary>
+    /// All settings of an application package.
+    /// </summary>
+    [Serializable]
+    public class SharedApplicationPackageConfiguration : SharedApplicationPackageBasic
+    {
+        public List<SharedApplicationPackageConnector> ConnectorConfigurations { get; set; } = new List<SharedApplicationPackageConnector>();
+
+        public List<SharedRoleTree> RoleTrees { get; set; } = new List<SharedRoleTree>();
+
+        public List<SharedCustomProperty> Properties { get; set; } = new List<SharedCustomProperty>();
+
+        /// <summary>
+        /// The codes of the portal tabs the package shows.
+        /// </summary>
+        public List<Guid> PortalTabs { get; set; } = new List<Guid>();
+    }
+}

@@ -1,0 +1,21 @@
+using System;
+using System.Collections.Generic;
+using ElbeRix.Flow.Communication.DC.Administration;
+
+namespace ElbeRix.Flow.Communication.DC
+{
+
+    /// <summary>
+    /// What the server tells the designer about itself.
+    /// </summary>
+    [Serializable]
+    public class SharedDesignerServerInfo
+    {
+        public SharedDesignerServerInfo()
+        {
+            this.RoleTrees = new List<SharedRoleTree>();
+        }
+
+        public List<SharedRoleTree> RoleTrees { get; set; }
+    }
+}

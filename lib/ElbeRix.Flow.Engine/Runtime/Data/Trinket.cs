@@ -1,0 +1,29 @@
+using System;
+
+namespace ElbeRix.Flow.Engine.Runtime.Data
+{
+    /// <summary>
+    /// A value of a running workflow: text, number, boolean, date, binary data, record or table.
+    /// </summary>
+    [Serializable]
+    public abstract class Trinket
+    {
+        /// <summary>
+        /// The value as a plain .NET object (string, decimal, bool, DateTime, dictionaries, ...).
+        /// </summary>
+        public abstract object ToNativeType();
+
+        /// <summary>
+        /// Returns this trinket as T. Any simple value converts to text; other conversions are
+        /// not possible and throw.
+        /// </summary>
+        public T Convert<T>() where T : Trinket
+        {
+            if (this is T same)
+                return same;
+            if (typeof(T) == typeof(StringTrinket) && this is SimpleTrinket)
+                return (T)(Trinket)new StringTrinket(ToString());
+            throw new InvalidCastException(string.Format("Cannot convert a {0} to a {1}.", GetType().Name, typeof(T).Name));
+        }
+    }
+}

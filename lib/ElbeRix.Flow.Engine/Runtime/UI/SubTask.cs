@@ -1,0 +1,21 @@
+using System;
+
+namespace ElbeRix.Flow.Engine.Runtime.UI
+{
+    /// <summary>
+    /// A task of a user step that runs the subworkflow of WorkflowVersion.
+    /// OnFinishedSubworkflow is invoked when such a run ends.
+    /// </summary>
+    public abstract class SubTask
+    {
+        public string Text { get; set; }
+
+        public string IconString { get; set; }
+
+        public Guid WorkflowVersion { get; set; }
+
+        public bool IsComplete { get; set; }
+
+        public EventHandler OnFinishedSubworkflow;
+    }
+}

@@ -1,0 +1,8 @@
+// Replacement for gudusoft.gsqlparser's SQL text holder (TGSqlParser.SqlText / FormattedSqlText).
+namespace gudusoft.gsqlparser
+{
+    public class TSqlText
+    {
+        public string Text { get; set; } = string.Empty;
+    }
+}
