@@ -179,14 +179,14 @@ namespace ElbeRix.Flow.Connector
             var env = new VariableSpaceEnvironment(variableSpace, emptyModules: ac);
             IEnvironment<TypeConstructor> uni = EmptyEnvironment<TypeConstructor>.Instance;
             foreach (var err in TaskConfig.GetNonBinaryTemplateStrings()
-                .SelectMany(s => s.FindErrors(env, uni: uni, emptyModules: EmptyEnvironment<IModule<Tau>>.Instance)))
+                .SelectMany(s => s.FindErrors(env, universe: uni, modules: EmptyEnvironment<IModule<Tau>>.Instance)))
                 yield return new TaskConfigurationError(err.Item.Message, true, null);
 
             if (!string.IsNullOrEmpty(TaskConfig.AttachmentScript))
             {
                 var attachmentBinaryScript = FlowTextTemplate.Parse(TaskConfig.AttachmentScript);
-                foreach (var binaryErr in attachmentBinaryScript.FindErrors(env, uni: uni,
-                    emptyModules: EmptyEnvironment<IModule<Tau>>.Instance))
+                foreach (var binaryErr in attachmentBinaryScript.FindErrors(env, universe: uni,
+                    modules: EmptyEnvironment<IModule<Tau>>.Instance))
                     yield return new TaskConfigurationError(binaryErr.Item.Message, true, null);
             }
         }

@@ -59,6 +59,7 @@ namespace ElbeRix.Flow.Connector.UI
             if (TaskConfig.Script != scriptCodeEditor.Text)
             {
                 TaskConfig.Script = scriptCodeEditor.Text;
+                InvokeAcceptableChanged();
             }
         }
 

@@ -2,7 +2,6 @@ using ElbeRix.Controls;
 using ElbeRix.Controls.TypeControls;
 using ElbeRix.Flow.Connector.UI.Http.Rest;
 using ElbeRix.Flow.Engine.Model.Variables;
-using ElbeRix.Flow.Engine.Text.Variables;
 using ElbeRix.Framework.DotNet;
 using System;
 using System.Collections.Generic;

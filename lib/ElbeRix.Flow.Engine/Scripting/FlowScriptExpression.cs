@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 namespace ElbeRix.Flow.Engine.Scripting
 {
@@ -17,6 +18,12 @@ namespace ElbeRix.Flow.Engine.Scripting
         public string Code { get; }
 
         public override string ToString() => Code;
+
+        /// <summary>
+        /// True when the code only names a variable, or a member path in one ("order.id").
+        /// </summary>
+        public bool IsSingleVariable =>
+            Code.Trim().Length > 0 && Code.Trim().Split('.').All(p => Model.Variables.WorkflowVariable.IsValidVariableName(p.Trim(), true));
 
         /// <summary>
         /// True for a word of the script language that is well formed as a name but reserved, so

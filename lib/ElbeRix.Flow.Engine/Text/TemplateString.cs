@@ -59,6 +59,21 @@ namespace ElbeRix.Flow.Engine.Text
         public bool IsEmpty => Text.Length == 0;
 
         /// <summary>
+        /// True when the whole text is one expression in braces, with nothing around it.
+        /// </summary>
+        public bool IsSingleExpression => Segments.Count == 1 && Segments[0] is ExpressionSegment;
+
+        /// <summary>
+        /// The expression of a single-expression template; any other template throws.
+        /// </summary>
+        public FlowScriptExpression GetSingleExpression()
+        {
+            if (!IsSingleExpression)
+                throw new InvalidOperationException("The template '" + Text + "' is not a single expression.");
+            return ((ExpressionSegment)Segments[0]).Expression;
+        }
+
+        /// <summary>
         /// Fills in each expression from the values: an expression is a variable name, or a
         /// path of record members ("order.customer.id"). With throwOnMissing false, an expression
         /// whose variable is not there stays in the text as written, braces and all; with true

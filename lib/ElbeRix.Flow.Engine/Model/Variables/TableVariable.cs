@@ -19,6 +19,22 @@ namespace ElbeRix.Flow.Engine.Model.Variables
 
         public override VariableType Type => VariableType.Table;
 
+        /// <summary>
+        /// The columns as a variable space (the names a row's expressions can use).
+        /// </summary>
+        public IVariableSpace ToVariableSubspace() => new WorkflowVariableCollection(Members.Values);
+
+        /// <summary>
+        /// The columns layered over the outer variables: a column hides an outer variable of the
+        /// same name.
+        /// </summary>
+        public IVariableSpace ToVariableSubspace(IVariableSpace outer) => ToVariableSubspace().Chain(outer);
+
+        /// <summary>
+        /// One row of this table, as a record of the given name.
+        /// </summary>
+        public RecordVariable ToRowVariable(string name) => new RecordVariable(name, Members.Values);
+
         public override WorkflowVariable CloneAndRename(string newName) => new TableVariable(newName, Members.Values);
     }
 }

@@ -6,6 +6,28 @@ namespace ElbeRix.Flow.Engine.Model.Variables
 {
     public static partial class VariableSpaceExtensions
     {
+        /// <summary>
+        /// This space with the other one behind it: this space's variables hide the other's of
+        /// the same name.
+        /// </summary>
+        public static IVariableSpace Chain(this IVariableSpace variableSpace, IVariableSpace fallback)
+        {
+            return new ChainedVariableSpace(variableSpace, fallback);
+        }
+
+        /// <summary>
+        /// This space without the variables of the given names.
+        /// </summary>
+        public static IVariableSpace Exclude(this IVariableSpace variableSpace, IEnumerable<string> names)
+        {
+            return new ChainedVariableSpace(variableSpace, null, names);
+        }
+
+        public static bool ContainsSimpleVariable(this IVariableSpace variableSpace, string name)
+        {
+            return variableSpace.GetVariableOrNull(name)?.IsSimple() ?? false;
+        }
+
         public static bool ContainsTableVariable(this IVariableSpace variableSpace, string name)
         {
             return variableSpace.GetVariableOrNull(name) is TableVariable;

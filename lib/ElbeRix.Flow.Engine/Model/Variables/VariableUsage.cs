@@ -52,6 +52,19 @@ namespace ElbeRix.Flow.Engine.Model.Variables
 
         public T ResolveVariable<T>(IVariableSpace variableSpace) where T : WorkflowVariable => variableSpace.Resolve<T>(this);
 
+        public T TryResolveVariableOrNull<T>(IVariableSpace variableSpace) where T : WorkflowVariable
+        {
+            return variableSpace.CanResolve(this) ? variableSpace.Resolve(this) as T : null;
+        }
+
+        /// <summary>
+        /// The columns of the table this usage names, layered over the given space.
+        /// </summary>
+        public IVariableSpace ToVariableSubspace(IVariableSpace variableSpace)
+        {
+            return variableSpace.Resolve<TableVariable>(this).ToVariableSubspace(variableSpace);
+        }
+
         public override string ToString() => string.Join(".", Path);
 
         public override bool Equals(object obj) => obj is VariableUsage other && other.ToString() == ToString() && other.ExpectedType == ExpectedType;

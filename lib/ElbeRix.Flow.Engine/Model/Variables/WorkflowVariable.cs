@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.RegularExpressions;
 
 namespace ElbeRix.Flow.Engine.Model.Variables
@@ -73,6 +74,20 @@ namespace ElbeRix.Flow.Engine.Model.Variables
             if (string.IsNullOrEmpty(name) || !NamePattern.IsMatch(name))
                 return false;
             return allowReservedWords || !ReservedWords.Contains(name);
+        }
+
+        /// <summary>
+        /// Makes a valid variable name of any text: characters that may not stand in a name
+        /// become '_', and a name that would start with a digit, be empty or be reserved gets a
+        /// leading '_'.
+        /// </summary>
+        public static string NormalizeName(string name)
+        {
+            var chars = (name ?? string.Empty).Select(c => c < 128 && (char.IsLetterOrDigit(c) || c == '_') ? c : '_').ToArray();
+            var result = new string(chars);
+            if (result.Length == 0 || char.IsDigit(result[0]) || ReservedWords.Contains(result))
+                result = "_" + result;
+            return result;
         }
 
         public static bool IsValidName(string name) => IsValidVariableName(name, false);

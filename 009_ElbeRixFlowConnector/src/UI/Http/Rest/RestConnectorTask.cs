@@ -4,7 +4,6 @@ using ElbeRix.Flow.Engine.Model.Machine;
 using ElbeRix.Flow.Engine.Model.Variables;
 using ElbeRix.Flow.Engine.Runtime.Data;
 using ElbeRix.Flow.Engine.Text;
-using ElbeRix.Flow.Engine.Text.Variables;
 using ElbeRix.Framework;
 using ElbeRix.Framework.Diagnostic;
 using ElbeRix.Framework.DotNet;

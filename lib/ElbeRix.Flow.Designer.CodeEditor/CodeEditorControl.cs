@@ -1,0 +1,158 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace ElbeRix.Flow.Designer.CodeEditor
+{
+    /// <summary>
+    /// A text editor for scripts and templates that colours the text by its tokenizer.
+    /// </summary>
+    public class CodeEditorControl : UserControl
+    {
+        private static readonly Dictionary<CodeTokenKind, Color> Colors = new Dictionary<CodeTokenKind, Color>
+        {
+            { CodeTokenKind.Keyword, Color.Blue },
+            { CodeTokenKind.Variable, Color.DarkCyan },
+            { CodeTokenKind.Module, Color.DarkMagenta },
+            { CodeTokenKind.Number, Color.DarkOrange },
+            { CodeTokenKind.String, Color.DarkRed },
+            { CodeTokenKind.Comment, Color.Green }
+        };
+
+        private readonly RichTextBox box;
+        private ITokenizer tokenizer;
+        private bool highlighting;
+
+        public CodeEditorControl()
+        {
+            box = new RichTextBox
+            {
+                Dock = DockStyle.Fill,
+                BorderStyle = BorderStyle.None,
+                DetectUrls = false,
+                Multiline = false,
+                WordWrap = false,
+                AcceptsTab = true
+            };
+            box.TextChanged += Box_TextChanged;
+            Controls.Add(box);
+        }
+
+        public new event EventHandler TextChanged;
+
+        public override string Text
+        {
+            get { return box.Text; }
+            set { box.Text = value ?? string.Empty; }
+        }
+
+        public override Font Font
+        {
+            get { return base.Font; }
+            set
+            {
+                base.Font = value;
+                if (box != null)
+                    box.Font = value;
+            }
+        }
+
+        public bool Multiline
+        {
+            get { return box.Multiline; }
+            set
+            {
+                box.Multiline = value;
+                box.ScrollBars = value ? RichTextBoxScrollBars.Both : RichTextBoxScrollBars.None;
+            }
+        }
+
+        public bool WrapText
+        {
+            get { return box.WordWrap; }
+            set { box.WordWrap = value; }
+        }
+
+        public bool IsEditable
+        {
+            get { return !box.ReadOnly; }
+            set { box.ReadOnly = !value; }
+        }
+
+        /// <summary>
+        /// Whether the editor may offer the script pop-up editor for its text.
+        /// </summary>
+        public bool SupportsFlowScriptPopUp { get; set; }
+
+        /// <summary>
+        /// The tokenizer that colours the text.
+        /// </summary>
+        public ITokenizer Tokenizer
+        {
+            get { return tokenizer; }
+            set
+            {
+                tokenizer = value;
+                Highlight();
+            }
+        }
+
+        /// <summary>
+        /// A lighter tokenizer for long texts; when set it is used instead of Tokenizer.
+        /// </summary>
+        public ITokenizer QuickTokenizer { get; set; }
+
+        public int SelectionStart
+        {
+            get { return box.SelectionStart; }
+            set { box.SelectionStart = Math.Max(0, Math.Min(value, box.TextLength)); }
+        }
+
+        public int SelectionLength
+        {
+            get { return box.SelectionLength; }
+            set { box.SelectionLength = Math.Max(0, value); }
+        }
+
+        public int SelectionEnd
+        {
+            get { return box.SelectionStart + box.SelectionLength; }
+            set { box.SelectionLength = Math.Max(0, value - box.SelectionStart); }
+        }
+
+        private void Box_TextChanged(object sender, EventArgs e)
+        {
+            if (highlighting)
+                return;
+            Highlight();
+            TextChanged?.Invoke(this, e);
+        }
+
+        private void Highlight()
+        {
+            var active = QuickTokenizer ?? tokenizer;
+            if (active == null || box.TextLength == 0)
+                return;
+            highlighting = true;
+            int start = box.SelectionStart, length = box.SelectionLength;
+            try
+            {
+                box.SelectAll();
+                box.SelectionColor = ForeColor;
+                foreach (var token in active.Tokenize(box.Text))
+                {
+                    if (token.Length <= 0 || !Colors.TryGetValue(token.Kind, out var color))
+                        continue;
+                    box.Select(token.Start, token.Length);
+                    box.SelectionColor = color;
+                }
+            }
+            finally
+            {
+                box.Select(start, length);
+                highlighting = false;
+            }
+        }
+    }
+}

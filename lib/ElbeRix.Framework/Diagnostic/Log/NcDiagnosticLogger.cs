@@ -1,0 +1,9 @@
+namespace ElbeRix.Framework.Diagnostic.Log
+{
+    /// <summary>
+    /// The diagnostic logger the designer registers.
+    /// </summary>
+    public class NcDiagnosticLogger : INcDiagnosticLogger
+    {
+    }
+}
