@@ -10,5 +10,13 @@ namespace ElbeRix.Framework
         public ProgrammerSanityException(string message) : base(message)
         {
         }
+
+        /// <summary>
+        /// For a value of a type that a conversion has no case for.
+        /// </summary>
+        public static ProgrammerSanityException MissingMapping(string typeName)
+        {
+            return new ProgrammerSanityException("No mapping for " + typeName + ".");
+        }
     }
 }

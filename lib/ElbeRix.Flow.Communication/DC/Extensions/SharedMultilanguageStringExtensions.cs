@@ -35,7 +35,15 @@ namespace ElbeRix.Flow.Communication.DC.Extensions
             return string.IsNullOrEmpty(match?.Value) ? defaultValue : match.Value;
         }
 
-        public static string ToSimpleString(this SharedMultilanguageString value)
+        /// <summary>
+    /// The text in exactly that language, or null.
+    /// </summary>
+    public static string GetTranslationOrNull(this SharedMultilanguageString value, string languageCode)
+    {
+        return value?.Translations?.FirstOrDefault(t => t.LanguageCode == languageCode)?.Value;
+    }
+
+    public static string ToSimpleString(this SharedMultilanguageString value)
         {
             if (value?.Translations == null)
             {

@@ -10,7 +10,10 @@ namespace ElbeRix.Flow.Communication.DC.MenuConfiguration
     [Serializable]
     public class SharedDesignerMenuItem
     {
-        public Guid ItemIdentifier { get; set; }
+        /// <summary>
+        /// The identifier of the workflow item or inbox the entry holds.
+        /// </summary>
+        public Guid ItemIdentifier => this.WorkflowItemOrNull?.ItemIdentifier ?? this.InboxConfigurationOrNull?.Identifier ?? Guid.Empty;
 
         public SharedFlowMenuWorkflowItem WorkflowItemOrNull { get; set; }
 

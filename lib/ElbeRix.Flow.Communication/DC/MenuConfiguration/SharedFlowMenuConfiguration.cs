@@ -36,5 +36,14 @@ namespace ElbeRix.Flow.Communication.DC.MenuConfiguration
         public List<SharedFlowMenuCategory> Categories { get; set; }
 
         public List<string> RoleNames { get; set; }
+
+        /// <summary>
+        /// Orders the menus shown to a user.
+        /// </summary>
+        public int Priority { get; set; }
+
+        public bool DontShowInPortal { get; set; }
+
+        public bool DontShowInClient { get; set; }
     }
 }

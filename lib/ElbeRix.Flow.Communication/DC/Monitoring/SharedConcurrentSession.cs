@@ -1,0 +1,14 @@
+using System;
+
+namespace ElbeRix.Flow.Communication.DC.Monitoring
+{
+
+    /// <summary>
+    /// A user session open on the server.
+    /// </summary>
+    [Serializable]
+    public class SharedConcurrentSession
+    {
+        public string Login { get; set; }
+    }
+}
