@@ -234,7 +234,7 @@ namespace Connector.EdgeService.EngineScripting.Sftp
                 Binary binary = default;
                 // Text, numbers and other value kinds are rejected here, before any remote call is
                 // made.
-                if (!(list[0].IsBinary(ref binary)))
+                if (!(list[0].IsBinary(out binary)))
                 {
                     throw new FunctionException("Unsupported content type. Only binary is supported.");
                 }

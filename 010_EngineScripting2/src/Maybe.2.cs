@@ -55,6 +55,11 @@ public readonly struct Maybe<T>
 
 	public bool IsNone => !_hasValue;
 
+	// The runtime (015) matches on these: { Success: true, Value: var v }.
+	public bool Success => _hasValue;
+
+	public T Value => _value;
+
 	public T Otherwise(T fallback) => _hasValue ? _value : fallback;
 
 	public T Otherwise(Func<T> fallback) => _hasValue ? _value : fallback();

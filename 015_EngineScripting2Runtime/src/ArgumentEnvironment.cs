@@ -28,7 +28,7 @@ namespace Engine.Scripting2.Runtime
             // unknown name yields an absent result rather than null.
             return _positions.TryGetValue(name, out var pos)
                 ? (pos < _argumentValues.Count ? _argumentValues[pos] : _argumentDefaults[pos])
-                : default;
+                : Maybe<Value>.None;
         }
 
         public IEnumerable<string> KnownNames() => _positions.Keys;

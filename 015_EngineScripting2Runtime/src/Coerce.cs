@@ -22,7 +22,7 @@ public static class Coerce
     /// Null becomes empty text; numbers and booleans use the current culture, dates the round-trip
     /// "o" format.
     /// </summary>
-    public static bool AsText(Value value, [NotNullWhen(true)] out string? text)
+    public static bool AsText(this Value value, [NotNullWhen(true)] out string? text)
     {
         if (value.IsText(out text))
             return true;
@@ -62,7 +62,7 @@ public static class Coerce
     /// <summary>
     /// Null gives 0 and booleans give 1 or 0; text that does not parse fails.
     /// </summary>
-    public static bool AsNumber(Value value, out decimal number)
+    public static bool AsNumber(this Value value, out decimal number)
     {
         if (value.IsNumber(out number))
             return true;
@@ -104,7 +104,7 @@ public static class Coerce
     /// <summary>
     /// Null counts as false and any nonzero number as true; only values outside these kinds fail.
     /// </summary>
-    public static bool AsBoolean(Value value, out bool boolean)
+    public static bool AsBoolean(this Value value, out bool boolean)
     {
         if (value == Value.True)
         {
@@ -165,7 +165,7 @@ public static class Coerce
     /// <summary>
     /// Null fails here, unlike the other conversions where null maps to an empty or zero value.
     /// </summary>
-    public static bool AsDateTime(Value value, out DateTimeOffset dateTime)
+    public static bool AsDateTime(this Value value, out DateTimeOffset dateTime)
     {
         if (value.IsNull())
         {

@@ -1,12 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Engine.Scripting2.Compiler;
 using Engine.Scripting2.Parsing;
 using Engine.Scripting2.Runtime.Lib;
 using Engine.Scripting2.Syntax;
 using Engine.Scripting2.Typing;
-using static Engine.Scripting2.Syntax.SynExprMaker;
 
 namespace Engine.Scripting2.Runtime;
 
@@ -17,7 +15,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
 	/// left side always come first. Each operand is coerced through its own location so a failed
 	/// coercion reports the right span.
 	/// </summary>
-	async ValueTask<Value> IInterpreter<ValueTask<Value>, EvalContext>.SynDivide(EvalContext context, SynDivide associativity, Located<ISynExpr> left, Located<ISynExpr> right)
+	async ValueTask<Value> IInterpreter<ValueTask<Value>, EvalContext>.Through(EvalContext context, Located<ISynExpr> left, Located<ISynExpr> right)
 	{
 		var leftValue = await left.Item.Interpret(this, context);
 		var leftNumber = left.Replace(leftValue).ForceCoerceToNumber();
@@ -30,7 +28,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
 	/// Both sides are evaluated before either is coerced, so a coercion error on the left only
 	/// surfaces after the right side has run.
 	/// </summary>
-	async ValueTask<Value> IInterpreter<ValueTask<Value>, EvalContext>.SynMultiply(EvalContext context, SynMultiply associativity, Located<ISynExpr> left, Located<ISynExpr> right)
+	async ValueTask<Value> IInterpreter<ValueTask<Value>, EvalContext>.Times(EvalContext context, Located<ISynExpr> left, Located<ISynExpr> right)
 	{
 		var leftValue = await left.Item.Interpret(this, context);
 
@@ -39,10 +37,10 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
 		return Value.CreateNumber(leftNumber * right.Replace(rightValue).ForceCoerceToNumber());
 	}
 
-	async ValueTask<Value> IInterpreter<ValueTask<Value>, EvalContext>.SynWith(
+	async ValueTask<Value> IInterpreter<ValueTask<Value>, EvalContext>.With(
 		EvalContext context,
-		Maybe<string> alias,
 		Located<ISynExpr> source,
+		Maybe<string> alias,
 		IReadOnlyList<Located<WithClause>> clauses)
 	{
 		var scopeValue = await source.Item.Interpret(this, context);
@@ -86,22 +84,11 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
 		// whose environment is frozen to the clause names.
 		if (scopeValue.ToSequence().TryGetValue(out var sequence))
 		{
-			// Collects the labels each clause may write, looking one level into a filtered update;
-			// other update shapes contribute no names.
-			var clauseNames = clauses.SelectMany(clause => clause.Item.Update.Item switch
+			// Collects the labels each clause's record literal writes; the parser (010) builds no
+			// other update shapes, and any other expression contributes no names.
+			var clauseNames = clauses.SelectMany(clause => clause.Item.Update switch
 			{
-				SynRecordAccess { Label: var l } => [l.Item],
-				SynRecordLiteral { Definitions: var defs } => defs.Select(def => def.Item.Label.Item),
-				SynUpdateAt { Label: var l } => [l.Item],
-				SynUpdateList { Label: var l } => [l.Item],
-				SynFilteredUpdate { Update: var u } => u.Item switch
-				{
-					SynRecordAccess { Label: var l } => [l.Item],
-					SynRecordLiteral { Definitions: var defs } => defs.Select(d => d.Item.Label.Item),
-					SynUpdateAt { Label: var l } => [l.Item],
-					SynUpdateList { Label: var l } => [l.Item],
-					_ => (IEnumerable<string>)[],
-				},
+				SynRecordLiteral { Fields: var defs } => defs.Select(def => def.Item.Label.Item),
 				_ => (IEnumerable<string>)[],
 			});
 			// The per-row interpreter gets an environment built from the current one and the
@@ -125,7 +112,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
 		));
 	}
 
-	async ValueTask<Value> IInterpreter<ValueTask<Value>, EvalContext>.SynScope(
+	async ValueTask<Value> IInterpreter<ValueTask<Value>, EvalContext>.Within(
 	EvalContext context,
 	Located<ISynExpr> scope,
 	Located<ISynExpr> inner)

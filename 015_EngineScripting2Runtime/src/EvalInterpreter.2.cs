@@ -1,9 +1,6 @@
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
-using Engine.Scripting2.Json;
 using Engine.Scripting2.Parsing;
-using Engine.Scripting2.Runtime.Await;
-using Engine.Scripting2.Runtime.Metadata;
 using Engine.Scripting2.Runtime.Table;
 using Engine.Scripting2.Runtime.Util;
 using Engine.Scripting2.Runtime.Values;
@@ -16,6 +13,7 @@ namespace Engine.Scripting2.Runtime;
 
 internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, EvalContext>, IFunctionCallContext
 {
+#if false // duplicate: the copy in EvalInterpreter.9.cs is built
     public async ValueTask<Value> RecordLiteral(
         EvalContext context,
         Maybe<Located<TypeApplication>> type,
@@ -52,6 +50,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
             () => throw new ScriptException(type.Match(loc => loc.Replace($"Failed to construct record type {recordType.Type}"), () => Location.Nowhere.Replace($"Failed to construct anonymous record type {recordType.Type}")))
         );
     }
+#endif
 
     public async ValueTask<Value> ArrayLiteral(EvalContext context, IReadOnlyList<Located<ISynExpr>> elements)
     {
@@ -69,6 +68,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
         return Value.CreateSequence(new Sequence(values, Tau.Unknown));
     }
 
+#if false // duplicate: the copy in EvalInterpreter.5.cs is built
     /// <summary>
     /// The left operand is always evaluated before the right. All four ordering operators share
     /// this one three-way comparison.
@@ -79,6 +79,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
         Primitive rightPrimitive = await right.InterpretPrimitiveValue(this, context);
         return Primitive.Compare(leftPrimitive, rightPrimitive);
     }
+#endif
 
     public async ValueTask<Value> LessThanOrEqual(EvalContext context, Located<ISynExpr> left, Located<ISynExpr> right)
     {
@@ -108,13 +109,16 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
         return Value.CreateBoolean(cmp > 0);
     }
 
+#if false // duplicate: the copy in EvalInterpreter.8.cs is built
     public async ValueTask<Value> Not(EvalContext context, Located<ISynExpr> value)
     {
         Primitive prim = await value.InterpretPrimitiveValue(this, context);
         // Negation uses truthiness, so any primitive can be negated, not only booleans.
         return Value.CreateBoolean(!prim.IsTruthy);
     }
+#endif
 
+#if false // duplicate: the copy in EvalInterpreter.8.cs is built
     public async ValueTask<Value> Negate(EvalContext context, Located<ISynExpr> value)
     {
         Primitive prim = await value.InterpretPrimitiveValue(this, context);
@@ -123,6 +127,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
             () => throw new ScriptException(value.Location.Replace($"Cannot negate value of type {prim.AsTau()}"))
         );
     }
+#endif
 
     /// <summary>
     /// A starred expression wraps its single value in a one-element sequence.
@@ -133,6 +138,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
         return Value.CreateSequence(new Sequence([x], Tau.Unknown));
     }
 
+#if false // duplicate: the copy in EvalInterpreter.6.cs is built
     public async ValueTask<Value> FunctionCall(
         EvalContext context,
         Located<ISynExpr> function,
@@ -142,6 +148,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
         IFunctionImplementation func = await function.Item.InterpretFunctionValue(this, context);
         return await CallFunction(context, function.Location, func, arguments);
     }
+#endif
 
     private static bool IsDiscard(ISynExpr expr)
     {
@@ -252,6 +259,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
         }
     }
 
+#if false // duplicate: the copy in EvalInterpreter.4.cs is built
     public async ValueTask<Value> Case(
         EvalContext context,
         IReadOnlyList<Located<SynCase>> cases,
@@ -268,6 +276,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
         // The default branch is evaluated only when no case matched.
         return await defaultCase.Item.Interpret(this, context);
     }
+#endif
 
     public async ValueTask<Value> TypeNarrowing(
         EvalContext context,
@@ -283,6 +292,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
         return Value.CreateBoolean(isNegated ? !result : result);
     }
 
+#if false // duplicate: the copy in EvalInterpreter.6.cs is built
     public async ValueTask<Value> FunctionSpecialization(
         EvalContext context,
         Located<ISynExpr> function,
@@ -350,15 +360,16 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
         );
         return Value.CreateFunction(newImpl);
     }
+#endif
 
     public ValueTask<Value> Default(EvalContext context, Located<TypeExpression> type)
     {
-        RuntimeTypeResult<IModule<Value>> result = type.Item.ToRuntimeTypeResult(_universe, _modules);
+        var result = type.Item.ToRuntimeTypeResult(_universe, _modules);
         // A type without a default is reported as a script error, using the type's inline source
         // text.
         return result.Type
             .ToDefault()
-            .Otherwise(() => throw new ScriptException(type.Location.Replace($"Type {type.Item.Unparse(UnparseOptions.Inline)} has no default value.")))
+            .Otherwise(() => throw new ScriptException(type.Location.Replace($"Type {type.Item.Interpret(Engine.Scripting2.Printing.TypePrintInterpreter.Instance).ToString(int.MaxValue)} has no default value.")))
             .ToValueTask();
     }
 
@@ -373,7 +384,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
         string sourceText = (await source.Item.Interpret(this, context)).ForceCoerceToText(source.Location);
         string patternText = (await pattern.Item.Interpret(this, context)).ForceCoerceToText(pattern.Location);
         // The LIKE pattern is compiled anew on every evaluation.
-        Regex sqlPattern = SqlLikePatternCompiler.Compile(patternText);
+        var sqlPattern = SqlLikePatternCompiler.Compile(patternText);
         return Value.CreateBoolean(sqlPattern.IsMatch(sourceText));
     }
 
@@ -422,6 +433,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
         );
     }
 
+#if false // duplicate: the copy in EvalInterpreter.4.cs is built
     private async ValueTask<IAsyncEnumerable<QueryRow>?> BeginQuery(
         EvalContext context,
         Located<Sequence> source,
@@ -532,6 +544,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
         IAsyncEnumerable<QueryRow> full = joined.Concat(pivoted);
         return expansions.Count > 0 ? await this.ExpandQueryRows(context, full, expansions) : full;
     }
+#endif
 
     private static IEnumerable<ISynExpr> AllExpressions(SynJoinOnField field)
     {
@@ -543,6 +556,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
         return expressions.SelectMany(e => e.AllIdentifiers());
     }
 
+#if false // duplicate: the copy in EvalInterpreter.9.cs is built
     public async ValueTask<Value> Selection(
         EvalContext context,
         Located<ISynExpr> source,
@@ -656,7 +670,9 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
         // name.
         return Value.CreateQueryable(new Queryable(t => t, denestedRows, source.Replace(new ResidentExecutableRows(denestedRows, fields.Select(f => ToImplicitNameStrippingAlias(f.Item.Field.Item).Or(string.Empty)).ToArray()))));
     }
+#endif
 
+#if false // duplicate: the copy in EvalInterpreter.6.cs is built
     private async ValueTask<(string, IComplexContents)> ExpansionRowType(Located<ISynExpr> expansion, EvalContext context, Maybe<string> sourceAlias)
     {
         // An expansion must evaluate to an Expandable. Anything else fails the cast here.
@@ -664,6 +680,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
         IComplexContents expandedSource = await expandable.ExpandsTo(this, sourceAlias);
         return (expandable.ContentName, expandedSource);
     }
+#endif
 
     private static Value ToSelectionRecord(SelectionExpression selection)
     {
@@ -679,6 +696,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
         return expr.ToImplicitName();
     }
 
+#if false // duplicate: the copy in EvalInterpreter.5.cs is built
     private async ValueTask<Value> CreateQuerySpec(
         EvalContext context,
         IReadOnlyList<Located<SynFieldWithAlias>> fields,
@@ -729,6 +747,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
 
         return Value.CreateRecord(spec);
     }
+#endif
 
     private async ValueTask<Value> RunQueryable(
         EvalContext context,

@@ -67,7 +67,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
             rows = rows.OrderByOrThenByAwait((value, _) =>
                 GetValueFromExpression(context, value, field.Field, sourceAlias, refRow, interpreter),
                 ValueComparer.Instance,
-                field.Direction.Otherwise(SortDirection.Ascending));
+                field.Direction.Otherwise(SortDirection.Asc));
         }
         return Value.CreateSequence(new Sequence(rows, seq.ElementType));
     }

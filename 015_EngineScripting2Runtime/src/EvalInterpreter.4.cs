@@ -11,8 +11,7 @@ internal sealed partial class EvalInterpreter
 	: IInterpreter<ValueTask<Value>, EvalContext>, IFunctionCallContext
 {
 	// Boolean logic (AND): the right side is only evaluated when the left side holds
-	private async ValueTask<Value> EvaluateBooleanAnd(Located<ISynExpr> left, Located<ISynExpr> right,
-		EvalContext context)
+	public async ValueTask<Value> And(EvalContext context, Located<ISynExpr> left, Located<ISynExpr> right)
 	{
 		var leftValue = await left.Item.Interpret(this, context);
 
@@ -24,7 +23,7 @@ internal sealed partial class EvalInterpreter
 		return Value.CreateBoolean(right.Replace(rightValue).ForceCoerceToBoolean());
 	}
 
-	private async ValueTask<IAsyncEnumerable<QueryRow>> CreateQueryRows(EvalContext context, Located<Sequence> source,
+	private async ValueTask<IAsyncEnumerable<QueryRow>> BeginQuery(EvalContext context, Located<Sequence> source,
 		Maybe<string> sourceAlias, Maybe<Located<ISynExpr>> other, Maybe<string> otherAlias,
 		Maybe<IReadOnlyList<Located<SynJoinOnField>>> joinOnFields, JoinOnType joinType,
 		IReadOnlyList<Located<ISynExpr>> expansions)
@@ -53,8 +52,7 @@ internal sealed partial class EvalInterpreter
 		return QueryHelper.ToQueryRows(left, right, joinType, joinOnFields.SelectOrEmpty(x => x).ToArray());
 	}
 
-	private async ValueTask<Value> EvaluateCases(IReadOnlyList<Located<SynCase>> cases, Located<ISynExpr> defaultCase,
-		EvalContext context)
+	public async ValueTask<Value> Case(EvalContext context, IReadOnlyList<Located<SynCase>> cases, Located<ISynExpr> defaultCase)
 	{
 		// Cases are tried in order and the first whose condition holds wins; later conditions are
 		// never evaluated.

@@ -7,8 +7,6 @@ using Engine.Scripting2.Parsing;
 using Engine.Scripting2.Runtime.Translation;
 using Engine.Scripting2.Runtime.Util;
 using Engine.Scripting2.Runtime.Values;
-using Engine.Scripting2.Runtime.Values.Json;
-using Engine.Scripting2.Runtime.Values.Xml;
 using Engine.Scripting2.Syntax;
 using Engine.Scripting2.Typing;
 
@@ -24,10 +22,10 @@ namespace Engine.Scripting2.Runtime;
 
 sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, EvalContext>, IFunctionCallContext {
 
-	async ValueTask<int> IInterpreter<ValueTask<Value>, EvalContext>.InterpretBinaryComparison(
+	private async ValueTask<int> ComparePrimitives(
+		EvalContext context,
 		Located<ISynExpr> left,
-		Located<ISynExpr> right,
-		EvalContext context
+		Located<ISynExpr> right
 	) {
 		var leftValue = await left.Item.Interpret(this, context);
 		var rightValue = await right.Item.Interpret(this, context);
@@ -60,10 +58,10 @@ sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, EvalContex
 		}
 	}
 
-	async ValueTask<Value> IInterpreter<ValueTask<Value>, EvalContext>.InterpretCompositionApplication(
+	async ValueTask<Value> IInterpreter<ValueTask<Value>, EvalContext>.Composition(
+		EvalContext context,
 		Located<ISynExpr> left,
-		Located<ISynExpr> right,
-		EvalContext context
+		Located<ISynExpr> right
 	) {
 		var leftValue = await left.Item.Interpret(this, context);
 		var rightValue = await right.Item.Interpret(this, context);
@@ -79,10 +77,11 @@ sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, EvalContex
 		}
 	}
 
-	async ValueTask<Value> IInterpreter<ValueTask<Value>, EvalContext>.InterpretContainerAccess(
+	public async ValueTask<Value> Dot(
+		EvalContext context,
 		Located<ISynExpr> container,
 		Located<Maybe<string>> member,
-		EvalContext context
+		Located<Unit> dotCharacter
 	) {
 		if (!member.Item.TryGetValue(out var memberName)) {
 			var missingMessage = "missing a member name";
@@ -147,7 +146,7 @@ sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, EvalContex
 		));
 
 		var selectedFields = fields.Choose(f =>
-			SelectionExpression.Create(f.Item.Expression, in f.Item.ExpressionResultShape, f.Item.Alias, alias, rowType)
+			SelectionExpression.TryCreate(f.Item, alias)
 		);
 
 		var selection = Value.CreateSequence(new Sequence(
@@ -173,7 +172,7 @@ sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, EvalContex
 
 		var orderFieldValues = orderByFields.Select(r => new Dictionary<string, Value>() {
 			{ "field", Value.CreateText(ToImplicitNameStrippingAlias(r.Item.Field).Otherwise("Field")) },
-			{ "descending", Value.CreateBoolean(r.Item.Direction.SelectOrFalse(d => d == SortDirection.Descending)) },
+			{ "descending", Value.CreateBoolean(r.Item.Direction.SelectOrFalse(d => d == SortDirection.Desc)) },
 		}).Select(d => Value.CreateRecord(new Record(d))).ToArray();
 
 		var orderBy = Value.CreateSequence(new Sequence(
@@ -194,7 +193,7 @@ sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, EvalContex
 			IReadOnlyList<Located<SynOrderByField>> subOrderByFields = default;
 			IReadOnlyList<Located<ISynExpr>> subExpansions = default;
 
-			if (expansion.Item.PeelParentheses().IsMemberPath(ref path)) {
+			if (expansion.Item.PeelParentheses().IsMemberPath(out path)) {
 				// A bare member path expands the relation with no sub-query, so its "query" entry
 				// is null.
 				expansionValues.Add(Value.CreateRecord(new Record(new Dictionary<string, Value>() {
@@ -202,8 +201,8 @@ sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, EvalContex
 					{ "query", Value.Null },
 				})));
 			} else if (
-				expansion.Item.PeelParentheses().IsSelection(ref source, ref subFields, ref subFilter, ref subGroupByFields, ref subOrderByFields, ref subExpansions)
-				&& source.Item.IsMemberPath(ref path)
+				expansion.Item.PeelParentheses().IsSelection(out source, out subFields, out subFilter, out subGroupByFields, out subOrderByFields, out subExpansions)
+				&& source.Item.IsMemberPath(out path)
 			) {
 				// A nested selection is built recursively against the expansion's own row type,
 				// with no alias, so its fields are resolved relative to the expanded rows.

@@ -7,7 +7,6 @@ using CSharpFunctionalExtensions;
 using Engine.Scripting2.Parsing;
 using Engine.Scripting2.Runtime.Values;
 using Engine.Scripting2.Syntax;
-using Engine.Scripting2.Syntax.Templates;
 using Engine.Scripting2.Syntax.Types;
 using Engine.Scripting2.Typing;
 
@@ -23,7 +22,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
     /// Evaluates the message expression and always throws; the value is never returned. The error
     /// is raised at the message expression's location.
     /// </summary>
-    public async ValueTask<Value> InterpretSynExpr(
+    public async ValueTask<Value> Error(
         EvalContext context,
         Located<ISynExpr> message)
     {
@@ -45,11 +44,11 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
     /// Merges a "with" update literal into leftRec, producing a new record and leaving leftRec
     /// unchanged.
     /// </summary>
-    public static async ValueTask<Record> InterpretSynExpr(
-        EvalInterpreter interpreter,
+    private static async ValueTask<Record> EvaluateUpdateToRecord(
         EvalContext context,
-        Located<ISynExpr> update,
-        Record leftRec)
+        EvalInterpreter interpreter,
+        Record leftRec,
+        Located<ISynExpr> update)
     {
         var value = await update.Item.Interpret(interpreter, context);
 
@@ -59,7 +58,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
             // only when its key is absent on the right. For example, left {a:1,b:2} merged with
             // right {b:3} gives {b:3,a:1}.
             Dictionary<string, Value> members = rightRecord.Members
-                .Concat(leftRec.Members.Where(x => !rightRecord.Members.ContainsKey(x.Key)))
+                .Concat(leftRec.Members.Where(x => !rightRecord.TryGetMember(x.Key, out _)))
                 .ToDictionary(x => x.Key, x => x.Value);
 
             return new Record(members);
@@ -77,10 +76,10 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
     }
 
     /// <summary>
-    /// Removes every row equal to the except value, compared with XPathComparer, so all matches are
+    /// Removes every row equal to the except value, compared with ValueEqualityComparer, so all matches are
     /// dropped, not just the first.
     /// </summary>
-    public async ValueTask<Value> InterpretSynExpr(
+    public async ValueTask<Value> Except(
         EvalContext context,
         Located<ISynExpr> source,
         Located<ISynExpr> except)
@@ -110,7 +109,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
         // The element type of the source is kept.
         return Value.CreateSequence(new Sequence(
             sourceSequence.Rows()
-                .Where((row, cancellationToken) => ValueTask.FromResult(!XPathComparer.Instance.Equals(
+                .Where((row, cancellationToken) => ValueTask.FromResult(!ValueEqualityComparer.Instance.Equals(
                     valueToRemove,
                     row))),
             sourceSequence.ElementType));
@@ -120,7 +119,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
     /// Where-clause: builds a filtering interpreter whose environment is the frozen outer
     /// identifiers extended by a replaceable scope.
     /// </summary>
-    public async ValueTask<Value> InterpretSynExpr(
+    public async ValueTask<Value> ExceptWhere(
         EvalContext context,
         Located<ISynExpr> source,
         Located<ISynExpr> filter,
@@ -167,10 +166,10 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
     /// Returns the last member-path name together with the record contents of the row type. This
     /// works for a bare member path, or for a selection whose source is a member path.
     /// </summary>
-    private async ValueTask<(string, IComplexContents)> GetExpansionRowType(
+    private async ValueTask<(string, IComplexContents)> ExpansionRowType(
         Located<ISynExpr> expansion,
-        Maybe<string> sourceAlias,
-        EvalContext context)
+        EvalContext context,
+        Maybe<string> sourceAlias)
     {
         MemberPath memberPath = default;
         Located<ISynExpr> dotTarget = default;
@@ -187,19 +186,19 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
         ISynExpr rowSource = null;
         string rowName = "";
 
-        if (expansion.Item.PeelParentheses().IsMemberPath(ref memberPath))
+        if (expansion.Item.PeelParentheses().IsMemberPath(out memberPath))
         {
             rowSource = expansion.Item;
             rowName = memberPath.AllNames.Last();
         }
         else if (expansion.Item.PeelParentheses().IsSelection(
-                ref selectionSource,
-                ref selectors,
-                ref selectionFilter,
-                ref extraSelectors,
-                ref orderBy,
-                ref groupBy)
-            && selectionSource.Item.IsMemberPath(ref memberPath))
+                out selectionSource,
+                out selectors,
+                out selectionFilter,
+                out extraSelectors,
+                out orderBy,
+                out groupBy)
+            && selectionSource.Item.IsMemberPath(out memberPath))
         {
             rowSource = selectionSource.Item;
             rowName = memberPath.AllNames.Last();
@@ -212,7 +211,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
 
         // A path that starts with the source alias, such as alias.member, is rewritten to the bare
         // member so it resolves in the current scope.
-        if (rowSource.IsDot(ref dotTarget, ref dotMember)
+        if (rowSource.IsDot(out dotTarget, out dotMember)
             && sourceAlias.TryGetValue(out var aliasName)
             && dotTarget.Item.IsSingleIdentifier(out var identifier)
             && identifier == aliasName)
@@ -228,13 +227,13 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
             .Select(f => f.Signature.ReturnType)
             .Otherwise(Tau.Unknown);
 
-        if (rowType.IsRecord(ref rowContents))
+        if (rowType.IsRecord(out rowContents))
         {
             return (rowName, rowContents);
         }
 
         // Both a single record and a sequence of records count as a row type.
-        if (rowType.IsSequence(ref elementType) && elementType.IsRecord(ref rowContents))
+        if (rowType.IsSequence(out elementType) && elementType.IsRecord(out rowContents))
         {
             return (rowName, rowContents);
         }
@@ -242,7 +241,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
         throw new ScriptException(expansion.Replace("Unable to determine row type of expansion."));
     }
 
-    public async ValueTask<Value> InterpretSynExpr(
+    public async ValueTask<Value> FunctionCall(
         EvalContext context,
         Located<ISynExpr> function,
         IReadOnlyList<Located<ISynExpr>> arguments)
@@ -258,7 +257,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
         return value;
     }
 
-    public async ValueTask<Value> InterpretSynExpr(
+    public async ValueTask<Value> FunctionSpecialization(
         EvalContext context,
         Located<ISynExpr> function,
         IEnumerable<Located<TypeExpression>> arguments)

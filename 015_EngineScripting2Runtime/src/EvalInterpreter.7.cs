@@ -1,13 +1,10 @@
-using Engine.Lexer;
 using Engine.Scripting2.Parsing;
-using Engine.Scripting2.Runtime.Records;
 using Engine.Scripting2.Runtime.Table;
 using Engine.Scripting2.Runtime.Util;
 using Engine.Scripting2.Runtime.Values;
 using Engine.Scripting2.Syntax;
 using Engine.Scripting2.Syntax.Programs;
 using Engine.Scripting2.Typing;
-using Eng.Scripting;
 using System.Collections.Concurrent;
 using System.Runtime.ExceptionServices;
 using System.Text.Json;
@@ -43,6 +40,7 @@ namespace Engine.Scripting2.Runtime
         return value;
     }
 
+#if false // not an interface member; its MatchVisitor exists nowhere. "has" is answered by Has (EvalInterpreter.Has.cs)
     async ValueTask<Value> IInterpreter<ValueTask<Value>, EvalContext>.CountQuery(Located<string> label, Located<ISynExpr> container, EvalContext context)
     {
         var v = (await container.Item.Interpret(this, context)).ToRecord();
@@ -51,8 +49,9 @@ namespace Engine.Scripting2.Runtime
         // because All holds vacuously.
         return Value.CreateBoolean(v.SelectOrFalse(x => x.All((key, value) => value.Visit(valueVisitor: new MatchVisitor(), args: (label.Item, context)))));
     }
+#endif
 
-    async ValueTask<Value> IInterpreter<ValueTask<Value>, EvalContext>.GetIndexedCollectionValue(Located<ISynExpr> sequenceExpression, EvalContext context, Located<ISynExpr> indexExpression)
+    async ValueTask<Value> IInterpreter<ValueTask<Value>, EvalContext>.Indexer(EvalContext context, Located<ISynExpr> sequenceExpression, Located<ISynExpr> indexExpression)
     {
         var value = await sequenceExpression.Item.Interpret(this, context);
 
@@ -98,7 +97,7 @@ namespace Engine.Scripting2.Runtime
         }
     }
 
-    async ValueTask<Value> IInterpreter<ValueTask<Value>, EvalContext>.WithClause(Located<ISynExpr> source, IReadOnlyList<Located<SynFieldWithAlias>> fields, Maybe<string> sourceAlias, EvalContext context)
+    async ValueTask<Value> IInterpreter<ValueTask<Value>, EvalContext>.GroupBy(EvalContext context, Located<ISynExpr> source, Maybe<string> sourceAlias, IReadOnlyList<Located<SynFieldWithAlias>> fields)
     {
         var value = (await source.Item.Interpret(this, context));
 
@@ -118,7 +117,7 @@ namespace Engine.Scripting2.Runtime
         }
     }
 
-    async ValueTask<Value> IInterpreter<ValueTask<Value>, EvalContext>.FunctionValue(Located<IReadOnlyList<Located<SynFunctionArgument>>> arguments, IReadOnlyList<Located<string>> typeArguments, bool isSelfFunction, EvalContext context, Syntax.Programs.Program body)
+    async ValueTask<Value> IInterpreter<ValueTask<Value>, EvalContext>.Lambda(EvalContext context, Located<IReadOnlyList<Located<SynFunctionArgument>>> arguments, IReadOnlyList<Located<string>> typeArguments, bool isSelfFunction, Syntax.Programs.Program body)
     {
         var signature = this.CreateSignature(arguments.Item, typeArguments, isSelfFunction: isSelfFunction);
 
@@ -140,7 +139,7 @@ namespace Engine.Scripting2.Runtime
             }
         }
 
-        return new Runtime.Values.FunctionValue(new Hybrid.HybridFunctionImplementation(arguments.Replace(signature), defaults, body, host: this));
+        return new Runtime.Values.FunctionValue(new Hybrid.HybridFunctionImplementation(arguments.Replace(signature), defaults, body, context: this));
     }
 
     private async IAsyncEnumerable<Value> UpdateRows(IEnvironment<Value> frozenEnv, Located<Sequence> seq, ISynExpr update, EvalContext context)

@@ -8,9 +8,9 @@ namespace Engine.Scripting2.Runtime;
 
 internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, EvalContext>, IFunctionCallContext
 {
-    private async ValueTask<Value> DoRecordUpdateExpr(
+    public async ValueTask<Value> MapAs(EvalContext context,
         Located<ISynExpr> source,
-        IReadOnlyList<Located<SynRecordField>> update, EvalContext context)
+        IReadOnlyList<Located<SynRecordField>> update)
     {
         Value v = await source.Item.Interpret(this, context);
         // The update fields become a record literal that Map evaluates once for each item of the
@@ -27,7 +27,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
         
         ImmutableArray<Value> vs =
             [
-                ..await Map(context, source.Replace(s), e, _env)
+                ..await UpdateRows(_env, source.Replace(s), e, context)
                     .ToArrayAsync()
             ];
 
@@ -35,9 +35,9 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
         return Value.CreateSequence(new Sequence(vs, Tau.Unknown));
     }
 
-    private async ValueTask<Value> DoQualifiedApply(
-        Located<string> memberName, Located<ISynExpr> container,
-        EvalContext context, IReadOnlyList<Located<ISynExpr>> arguments)
+    public async ValueTask<Value> MemberCall(EvalContext context,
+        Located<ISynExpr> container, Located<string> memberName,
+        IReadOnlyList<Located<ISynExpr>> arguments, Located<Unit> dotCharacter)
     {
         // A module member is resolved without evaluating the container, so the container's side
         // effects run only on the record and receiver paths below.
@@ -45,7 +45,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
         {
             // A missing member becomes null, which fails the function conversion and reaches the
             // same error as a member that is not a function.
-            if (!mod.Environment.Get(memberName.Item).Otherwise(() => null!)
+            if (!mod.Environment.Get(memberName.Item).Otherwise(Value.Null)
                     .ToFunction().TryGetValue(out IFunctionImplementation f))
                 throw new ScriptException(
                     memberName.Replace($"Cannot resolve module member to function {memberName.Item}"));
@@ -75,8 +75,8 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
                 v1.IsNull() ? "Cannot call function on a null value" : "Unknown member"));
     }
 
-    private async ValueTask<Value> DoSubtractExpr(
-        Located<ISynExpr> left, Located<ISynExpr> right, EvalContext context)
+    public async ValueTask<Value> Minus(EvalContext context,
+        Located<ISynExpr> left, Located<ISynExpr> right)
     {
         Value v1 = await left.Item.Interpret(this, context);
         Value v2 = await right.Item.Interpret(this, context);
@@ -100,9 +100,8 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
         return Value.CreateNumber(l - right.Replace(v2).ForceCoerceToNumber());
     }
 
-    private async ValueTask<Value> DoModuloExpr(
-        Located<ISynExpr> left, Located<ISynExpr> right,
-        EvalContext context)
+    public async ValueTask<Value> Mod(EvalContext context,
+        Located<ISynExpr> left, Located<ISynExpr> right)
     {
         Value lv = await left.Item.Interpret(this, context);
         Value rv = await right.Item.Interpret(this, context);
@@ -116,8 +115,8 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
         return Value.CreateNumber(l % r);
     }
 
-    private async ValueTask<Value> DoNegativeExpr(
-        Located<ISynExpr> value, EvalContext context)
+    public async ValueTask<Value> Negate(EvalContext context,
+        Located<ISynExpr> value)
     {
         Value v = await value.Item.Interpret(this, context);
         decimal d = value.Replace(v).ForceCoerceToNumber();
@@ -125,15 +124,14 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
         return Value.CreateNumber(-d);
     }
 
-    private async ValueTask<Value> DoNegateExpr(Located<ISynExpr> value, EvalContext context)
+    public async ValueTask<Value> Not(EvalContext context, Located<ISynExpr> value)
     {
         Value v = await value.Item.Interpret(this, context);
 
         return Value.CreateBoolean(!value.Replace(v).ForceCoerceToBoolean());
     }
 
-    private async ValueTask<Value> DoConditionalOr(Located<ISynExpr> left, Located<ISynExpr> right,
-        EvalContext context)
+    public async ValueTask<Value> Or(EvalContext context, Located<ISynExpr> left, Located<ISynExpr> right)
     {
         Value lv = await left.Item.Interpret(this, context);
         Located<Value> lval = left.Replace(lv);

@@ -1,7 +1,5 @@
 using System.Collections.Immutable;
 
-using Engine.Scripting2.Functions;
-using Engine.Scripting2.Lexing;
 using Engine.Scripting2.Parsing;
 using Engine.Scripting2.Runtime;
 using Engine.Scripting2.Runtime.Util;
@@ -17,7 +15,7 @@ namespace Engine.Scripting2.Runtime;
 /// </summary>
 internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, EvalContext>, IFunctionCallContext
 {
-    private async ValueTask<Value> InterpretAdd(Located<ISynExpr> left, EvalContext context, Located<ISynExpr> right)
+    public async ValueTask<Value> Plus(EvalContext context, Located<ISynExpr> left, Located<ISynExpr> right)
     {
         var leftValue = await left.Item.Interpret(this, context);
         var rightValue = await right.Item.Interpret(this, context);
@@ -28,7 +26,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
         // A date on the left takes any right operand as a day count, possibly fractional, so date
         // + date is coerced rather than rejected; a date on the right falls through to numeric
         // coercion.
-        if (leftValue.IsDateTimeOffset(out var leftDateTimeOffset))
+        if (leftValue.IsDateTime(out var leftDateTimeOffset))
         {
             var daysAsValue = right.Replace(rightValue);
             return new DateTimeValue(leftDateTimeOffset.AddDays(Convert.ToDouble(daysAsValue.ForceCoerceToNumber())));
@@ -41,11 +39,11 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
         return Value.CreateNumber(leftAsNumber + rightAsValue.ForceCoerceToNumber());
     }
 
-    private async ValueTask<Value> InterpretRecordLiteral(
+    public async ValueTask<Value> RecordLiteral(
+        EvalContext context,
         Maybe<Located<TypeApplication>> type,
         IReadOnlyList<Located<SynRecordField>> fields,
-        Lazy<IReadOnlyDictionary<string, int>> positions,
-        EvalContext context)
+        Lazy<IReadOnlyDictionary<string, int>> positions)
     {
         if (type.IsNone)
         {
@@ -112,18 +110,18 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
         // data is stored as evaluated.
         if (complexContents.TryGetValue(out var ct))
         {
-            await TypeNormalizer.Normalize(data, ct, _universe, _modules);
+            await TypeNormalizer.Normalize(data, ct, _universe, _modules, false);
         }
 
         return Value.CreateRecord(new Record(data));
     }
 
-    private async ValueTask<Value> InterpretSql(
-        Maybe<string> sourceAlias,
-        Maybe<string> otherAlias,
-        Located<ISynExpr> source,
+    public async ValueTask<Value> Selection(
         EvalContext context,
+        Located<ISynExpr> source,
+        Maybe<string> sourceAlias,
         Maybe<Located<ISynExpr>> other,
+        Maybe<string> otherAlias,
         Maybe<IReadOnlyList<Located<SynJoinOnField>>> joinOnFields,
         JoinOnType joinType,
         bool distinct,
@@ -217,6 +215,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
                         e);
                 }
 
+#if false // left out: it wraps the argument list in a Record, which has no constructor from a list (only from named members)
                 if (Converter.TryGetIEnumerable(new Record(xs), out var e2))
                 {
                     return await RunQuery(
@@ -240,6 +239,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
                         usedIdentifiers,
                         e2);
                 }
+#endif
 
                 throw new InvalidOperationException("Expected a sequence value.");
             }));
@@ -270,6 +270,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
             sequence);
     }
 
+#if false // duplicate: Minus (EvalInterpreter.8.cs) is built
     private async ValueTask<Value> InterpretDateDifference(
         Located<ISynExpr> left, EvalContext context, Located<ISynExpr> right)
     {
@@ -281,7 +282,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
 
         // Subtraction mirrors addition: a date minus any right operand shifts back by that many
         // days, e.g. a date minus 1.5 is 36 hours earlier.
-        if (leftValue.IsDateTimeOffset(out var leftDto))
+        if (leftValue.IsDateTime(out var leftDto))
         {
             var daysToAdd = right.Replace(rightValue);
             return new DateTimeValue(leftDto.AddDays(-Convert.ToDouble(daysToAdd.ForceCoerceToNumber())));
@@ -300,4 +301,5 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
         var rightAsValue = right.Replace(rightValue);
         return Value.CreateNumber(leftAsNumber - rightAsValue.ForceCoerceToNumber());
     }
+#endif
 }

@@ -4,11 +4,9 @@ using System.Runtime.ExceptionServices;
 using System.Text;
 using Engine.Scripting2.Parsing;
 using Engine.Scripting2.Runtime.Lib.ContextParams;
-using Engine.Scripting2.Runtime.Plugin;
 using Engine.Scripting2.Runtime.Util;
 using Engine.Scripting2.Syntax;
 using Engine.Scripting2.Syntax.Programs;
-using Engine.Scripting2.Syntax.Statements;
 using Engine.Scripting2.Typing;
 #pragma warning disable CS1998
 
@@ -122,6 +120,7 @@ internal sealed partial class EvalInterpreter : Engine.Scripting2.Syntax.IInterp
 		return Value.Null.ToValueTask();
 	}
 
+#if false // duplicate: the copy in EvalInterpreter.9.cs is built
 	/// <inheritdoc />
 	public async ValueTask<Value> Plus(EvalContext context,
 		Located<ISynExpr> left,
@@ -132,7 +131,9 @@ internal sealed partial class EvalInterpreter : Engine.Scripting2.Syntax.IInterp
 
 		return leftResult.Plus(rightResult, CancellationToken);
 	}
+#endif
 
+#if false // duplicate: the copy in EvalInterpreter.10.cs is built
 	/// <inheritdoc />
 	public async ValueTask<Value> Times(EvalContext context,
 		Located<ISynExpr> left,
@@ -143,7 +144,9 @@ internal sealed partial class EvalInterpreter : Engine.Scripting2.Syntax.IInterp
 
 		return leftResult.Times(rightResult, CancellationToken);
 	}
+#endif
 
+#if false // duplicate: the copy in EvalInterpreter.8.cs is built
 	/// <inheritdoc />
 	public async ValueTask<Value> Minus(EvalContext context,
 		Located<ISynExpr> left,
@@ -154,7 +157,9 @@ internal sealed partial class EvalInterpreter : Engine.Scripting2.Syntax.IInterp
 
 		return leftResult.Minus(rightResult, CancellationToken);
 	}
+#endif
 
+#if false // duplicate: the copy in EvalInterpreter.8.cs is built
 	/// <inheritdoc />
 	public async ValueTask<Value> Mod(EvalContext context,
 		Located<ISynExpr> left,
@@ -165,7 +170,9 @@ internal sealed partial class EvalInterpreter : Engine.Scripting2.Syntax.IInterp
 
 		return leftResult.Mod(rightResult, CancellationToken);
 	}
+#endif
 
+#if false // duplicate: the copy in EvalInterpreter.10.cs is built
 	/// <inheritdoc />
 	public async ValueTask<Value> Through(EvalContext context,
 		Located<ISynExpr> left,
@@ -176,6 +183,7 @@ internal sealed partial class EvalInterpreter : Engine.Scripting2.Syntax.IInterp
 
 		return leftResult.Through(rightResult, CancellationToken);
 	}
+#endif
 
 	/// <inheritdoc />
 	public async ValueTask<Value> Equal(EvalContext context,
@@ -211,6 +219,7 @@ internal sealed partial class EvalInterpreter : Engine.Scripting2.Syntax.IInterp
 		return Value.CreateBoolean(!await ValueComparer.EqualsAwait(leftResult, rightResult));
 	}
 
+#if false // duplicate: the copy in EvalInterpreter.4.cs is built
 	/// <inheritdoc />
 	public async ValueTask<Value> And(EvalContext context,
 		Located<ISynExpr> left,
@@ -228,7 +237,9 @@ internal sealed partial class EvalInterpreter : Engine.Scripting2.Syntax.IInterp
 
 		return Value.FalseV;
 	}
+#endif
 
+#if false // duplicate: the copy in EvalInterpreter.8.cs is built
 	/// <inheritdoc />
 	public async ValueTask<Value> Or(EvalContext context,
 		Located<ISynExpr> left,
@@ -245,6 +256,7 @@ internal sealed partial class EvalInterpreter : Engine.Scripting2.Syntax.IInterp
 
 		return Value.CreateBoolean(rightResult.Truthy(CancellationToken));
 	}
+#endif
 
 	/// <inheritdoc />
 	public async ValueTask<Value> Where(EvalContext context,
@@ -315,6 +327,7 @@ internal sealed partial class EvalInterpreter : Engine.Scripting2.Syntax.IInterp
 		return env.Extend(new DictionaryEnvironment<Value>(frozen, true));
 	}
 
+#if false // duplicate: the copy in EvalInterpreter.6.cs is built
 	/// <inheritdoc />
 	public async ValueTask<Value> ExceptWhere(EvalContext context,
 		Located<ISynExpr> source,
@@ -348,7 +361,9 @@ internal sealed partial class EvalInterpreter : Engine.Scripting2.Syntax.IInterp
 
 		return Value.CreateSequence(filtered);
 	}
+#endif
 
+#if false // duplicate: the copy in EvalInterpreter.6.cs is built
 	/// <inheritdoc />
 	public async ValueTask<Value> Except(EvalContext context,
 		Located<ISynExpr> source,
@@ -389,6 +404,7 @@ internal sealed partial class EvalInterpreter : Engine.Scripting2.Syntax.IInterp
 
 		return Value.CreateSequence(sequence);
 	}
+#endif
 
 	/// <summary>
 	/// Two records match when every member of the removal record exists in the source record with
@@ -494,6 +510,7 @@ internal sealed partial class EvalInterpreter : Engine.Scripting2.Syntax.IInterp
 		return leftValue;
 	}
 
+#if false // duplicate: the copy in EvalInterpreter.7.cs is built
 	/// <inheritdoc />
 	public async ValueTask<Value> Lambda(EvalContext context, Located<IReadOnlyList<Located<SynFunctionArgument>>> arguments,
 		IReadOnlyList<Located<string>> typeArguments, bool isSelfFunction, Program body)
@@ -505,6 +522,7 @@ internal sealed partial class EvalInterpreter : Engine.Scripting2.Syntax.IInterp
 			new IExecutableUserFunction.Concrete((ctx, vars) => FunctionLibrary.MakeParamsAndComplete(ctx,
 				body, arguments, vars)));
 	}
+#endif
 
 	private UserDefinedFunctionSignature CreateSignature(
 		IReadOnlyList<Located<SynFunctionArgument>> arguments,
@@ -541,16 +559,17 @@ internal sealed partial class EvalInterpreter : Engine.Scripting2.Syntax.IInterp
 		}
 
 		var signature =
-			new UserDefinedFunctionSignature(Returns: Tau.Any,
-				Arguments: runtimeArguments,
-				FunctionArgumentNames: functionArgumentNames,
-				TypeArguments: typeArguments2,
-				PreferredTypeVariables: TypeVariableScope.New(),
-				IsSelfFunction: isSelfFunction,
+			new UserDefinedFunctionSignature(returnType: Tau.Any,
+				arguments: runtimeArguments,
+				declaredArgumentNames: functionArgumentNames,
+				typeArgumentNames: typeArguments2,
+				scope: TypeVariableScope.New(),
+				isSelfFunction: isSelfFunction,
 				arguments.Count > 0 && arguments[^1].Item.HasVariadicMarker);
 		return signature;
 	}
 
+#if false // duplicate: the copy in EvalInterpreter.10.cs is built
 	/// <inheritdoc />
 	public async ValueTask<Value> With(EvalContext context, Located<ISynExpr> source, Maybe<string> alias,
 		IReadOnlyList<Located<WithClause>> clauses)
@@ -565,6 +584,7 @@ internal sealed partial class EvalInterpreter : Engine.Scripting2.Syntax.IInterp
 		// lazily when enumerated.
 		return sourceSequence.WithRows(rows).Located(source.Location).Value;
 	}
+#endif
 
 	/// <summary>
 	/// Creates a query plan that, for each incoming row, creates a new row with updated fields according to the updates specified
@@ -575,28 +595,25 @@ internal sealed partial class EvalInterpreter : Engine.Scripting2.Syntax.IInterp
 	{
 		return rows.SelectAwaitWithoutCancellation(async value =>
 		{
-			var rowEnv = new ReplacementStackEnvironment<Value>(
-				new ReplaceableEnvironment<Value>(), runtimeEnv);
+			var rowEnv = new RuntimeEnvironment(runtimeEnv);
 
 			// With an alias, the whole row is bound under that name; without one, a record row's
 			// fields become plain identifiers. A non-record row without an alias binds nothing.
 			if (sourceAlias.TryGetValue(out var aliasValue))
 			{
-				rowEnv.Replace(aliasValue, source.WithItem(value).Map(ValueDescriptor.Instance));
+				rowEnv.Write(aliasValue, value);
 			}
 			else if (value.ToRecord().TryGetValue(out var record))
 			{
-				foreach (var (k, v) in record.Values)
-				{
-					rowEnv.Replace(k, source.WithItem(v).Map(ValueDescriptor.Instance));
-				}
+				rowEnv.OverwriteFromRecord(record);
 			}
 
-			return await GetUpdateField(context, value, clauses, interpreter.ExtendScope(rowEnv),
-				value.ToRecord().OrFailure());
+			return await EvaluateWithClauses(clauses, interpreter.ExtendScope(rowEnv), context,
+				value.ToRecord().Otherwise(Record.Empty), value);
 		});
 	}
 
+#if false // duplicate: EvaluateWithClauses (EvalInterpreter.7.cs) is built
 	[SuppressMessage("Roslynator", "RCS1046:Asynchronous method name should end with \'Async\'.")]
 	private async ValueTask<Value> GetUpdateField(EvalContext context, Value value, IReadOnlyList<Located<WithClause>> clauses,
 		EvalInterpreter rowInterpreter, Record rowRecord)
@@ -649,7 +666,9 @@ internal sealed partial class EvalInterpreter : Engine.Scripting2.Syntax.IInterp
 
 		return Value.CreateRecord(newRecord);
 	}
+#endif
 
+#if false // duplicate: the copy in EvalInterpreter.6.cs is built
 	private static async ValueTask<Record> EvaluateUpdateToRecord(EvalContext context,
 		EvalInterpreter interpreter,
 		Record leftRec, Located<ISynExpr> update)
@@ -657,7 +676,9 @@ internal sealed partial class EvalInterpreter : Engine.Scripting2.Syntax.IInterp
 		var evaluated = await update.Item.Interpret(interpreter, context);
 		return evaluated.AssertRecord(update);
 	}
+#endif
 
+#if false // duplicate: the copy in EvalInterpreter.8.cs is built
 	/// <summary>
 	/// Implements a member call (i.e., a function call with additional arguments prepended with the left-hand expression being used as the first argument)
 	/// </summary>
@@ -705,6 +726,7 @@ internal sealed partial class EvalInterpreter : Engine.Scripting2.Syntax.IInterp
 
 		return await call.Interpret(evaluationInterpreter, context);
 	}
+#endif
 
 	/// <summary>
 	/// Resolves a chain like a.b.c to a nested module only when every step names a module; anything
@@ -731,6 +753,7 @@ internal sealed partial class EvalInterpreter : Engine.Scripting2.Syntax.IInterp
 		return Maybe.None;
 	}
 
+#if false // duplicate: the copy in EvalInterpreter.5.cs is built
 	/// <summary>
 	/// Implements a dot expression (i.e., a member access where the expression on the right is treated as a constant string)
 	/// </summary>
@@ -770,4 +793,5 @@ internal sealed partial class EvalInterpreter : Engine.Scripting2.Syntax.IInterp
 		// With no member name the dot returns the container record itself.
 		return Value.CreateRecord(leftRec);
 	}
+#endif
 }

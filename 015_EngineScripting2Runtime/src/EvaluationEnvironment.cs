@@ -32,7 +32,7 @@ public sealed class EvaluationEnvironment : IEnvironment<Value>, IDisposable
 			RuntimeGlobals.Instance.Modules.Extend(modules),
 			options,
 			_bag,
-			ContextParams.NullContextParams.Instance,
+			Lib.ContextParams.NullContextParams.Instance,
 			new CallDepthGuard(options.MaxCallDepth),
 			cancellationToken);
 	}

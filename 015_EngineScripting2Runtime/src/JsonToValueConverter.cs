@@ -95,7 +95,7 @@ public static class JsonToValueConverter
 
             // Element types are not inferred, so the sequence is tagged with Tau.Unknown; an
             // unterminated array still returns what it has read.
-            return Value.CreateSequence(new(array, Tau.Unknown));
+            return Value.CreateSequence(new Sequence(array, Tau.Unknown));
         }
         return null;
     }

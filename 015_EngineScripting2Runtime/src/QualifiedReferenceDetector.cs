@@ -18,10 +18,9 @@ internal sealed class QualifiedReferenceDetector : ITypeInterpreter<bool>
         IEnumerable<Located<bool>> arguments) =>
         secondPart.IsSome || firstPart.Parent.IsSome || arguments.Any(a => a.Item);
     /// <summary>
-    /// For record literals only optional fields whose flag is true count; field types are not
-    /// inspected.
+    /// A record literal counts when the type of any of its fields does.
     /// </summary>
-    public bool RecordTypeLiteral(IEnumerable<(Located<string> name, Maybe<Located<bool>> isOptional, Maybe<Located<ISynExpr>> defaultValue, Maybe<Location> annotation, Maybe<string> constraintKind)> fields, int size) => fields.Any(f => f.isOptional.TryGetValue(out var b) && b.Item);
+    public bool RecordTypeLiteral(IEnumerable<(Located<string> name, Maybe<Located<bool>> typeExpr, Maybe<Located<ISynExpr>> defaultValue, Maybe<Location> annotation, Maybe<string> docComment)> fields, int size) => fields.Any(f => f.typeExpr.TryGetValue(out var b) && b.Item);
     public bool SequenceType(Located<bool> element) => element.Item;
     public bool NullableType(Located<bool> inner, Located<Unit> annotation) => inner.Item;
     public bool Parenthesized(Located<bool> inner) => inner.Item;

@@ -24,7 +24,7 @@ internal class Record : IEnvironment<Value>
     public bool TryGetMember(string name, [MaybeNullWhen(false)] out Value value) => _values.TryGetValue(name, out value);
 
     public Maybe<Value> Member(string name) =>
-        _values.TryGetValue(name, out var value) ? value.ToMaybe() : Maybe.None;
+        _values.TryGetValue(name, out var value) ? value.ToSome() : Maybe.None;
     
     public IEnumerable<KeyValuePair<string, Value>> Members => _values;
 

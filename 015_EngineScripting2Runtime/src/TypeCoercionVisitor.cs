@@ -68,7 +68,7 @@ internal class TypeCoercionVisitor : ITypeVisitor<Value, Maybe<Value>>
     {
         var value = Coerce.ToDateTime(context);
 
-        return value.Select(d => new DateTimeValue(d));
+        return value.Select<Value>(d => new DateTimeValue(d));
     }
 
     public Maybe<Value> VisitFunction(Value context, IFunctionSignature signature)

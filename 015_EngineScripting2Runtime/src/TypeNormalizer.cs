@@ -104,7 +104,8 @@ public static class TypeNormalizer
             RuntimeOptions.Default,
             disposal,
             Lib.ContextParams.NullContextParams.Instance,
-            new CallDepthGuard(RuntimeOptions.Default.MaxCallDepth)
+            new CallDepthGuard(RuntimeOptions.Default.MaxCallDepth),
+            CancellationToken.None
         );
 
         while (members.MoveNext())

@@ -54,7 +54,7 @@ internal sealed class ValueRewriterVisitor : ITopDownValueVisitor<ValueTask<Mayb
             // record allocates nothing and returns None.
             if (MayChange(member.Value) 
                 && (await member.Value.Accept(this)).TryGetValue(out var mapped))
-                (changed ??= new(record))[member.Key] = mapped;
+                (changed ??= record.ToDictionary(p => p.Key, p => p.Value))[member.Key] = mapped;
         }
         return changed is null ? Maybe.None : (Value)new Runtime.Values.RecordValue(new Record(changed));
     }

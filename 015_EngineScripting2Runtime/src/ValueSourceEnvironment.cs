@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Engine.Scripting2.Binding;
 
 namespace Engine.Scripting2.Runtime;
 

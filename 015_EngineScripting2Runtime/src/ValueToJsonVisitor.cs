@@ -13,11 +13,11 @@ namespace Engine.Scripting2.Runtime;
 /// </summary>
 public class ValueToJsonVisitor : IValueVisitor<ValueTask<JsonNode?>>
 {
-    public ValueTask<JsonNode?> VisitNull() => JsonValue.Create((string?)null).ToValueTask();
-    public ValueTask<JsonNode?> Visit(decimal numeric) => JsonValue.Create(numeric).ToValueTask();
-    public ValueTask<JsonNode?> Visit(string text) => JsonValue.Create(text).ToValueTask();
-    public ValueTask<JsonNode?> Visit(bool boolean) => JsonValue.Create(boolean).ToValueTask();
-    public ValueTask<JsonNode?> Visit(DateTimeOffset dateTime) => JsonValue.Create(dateTime).ToValueTask();
+    public ValueTask<JsonNode?> VisitNull() => JsonValue.Create((string?)null).ToValueTask<JsonNode?>();
+    public ValueTask<JsonNode?> Visit(decimal numeric) => JsonValue.Create(numeric).ToValueTask<JsonNode?>();
+    public ValueTask<JsonNode?> Visit(string text) => JsonValue.Create(text).ToValueTask<JsonNode?>();
+    public ValueTask<JsonNode?> Visit(bool boolean) => JsonValue.Create(boolean).ToValueTask<JsonNode?>();
+    public ValueTask<JsonNode?> Visit(DateTimeOffset dateTime) => JsonValue.Create(dateTime).ToValueTask<JsonNode?>();
 
     public async ValueTask<JsonNode?> Visit(
         IEnumerable<KeyValuePair<string, ValueTask<JsonNode?>>> record)
@@ -53,7 +53,7 @@ public class ValueToJsonVisitor : IValueVisitor<ValueTask<JsonNode?>>
     {
         // The whole entry is buffered in memory before encoding, so memory use grows with the
         // stored size.
-        await using var stream = await storageReader.Read(entryId);
+        using var stream = await storageReader.Read(entryId);
         using var memoryStream = new MemoryStream();
         await stream.CopyToAsync(memoryStream);
         return JsonValue.Create(Convert.ToBase64String(memoryStream.ToArray()));

@@ -87,7 +87,7 @@ public class Globals
         // The in-language context sees only the module entries already in the dictionary at this
         // point. The second argument passed here is true, while the final Modules environment
         // below passes false.
-        InLanguageModuleContext = new ModuleContext(Environment, new DictionaryEnvironment<IModule<Symbol>>(b, true));
+        InLanguageModuleContext = new ModuleContext(Environment, new DictionaryEnvironment<IModule<Symbol>>(b.ToFrozenDictionary(), true));
 
         // Modules written in the language itself are added after InLanguageModuleContext exists,
         // because each one is constructed from that context. They are wrapped in LazyModule, so

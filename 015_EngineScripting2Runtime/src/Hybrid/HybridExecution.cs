@@ -175,7 +175,7 @@ internal sealed class HybridExecution : IAsyncDisposable {
 			// Return.
 			var op = _ops[pc++];
 
-			if (op.Code == OperationCode.Label) {
+			if (op.Code == OperationCode.Branch) {
 				pc = op.LabelOffset;
 				continue;
 			}
@@ -188,14 +188,14 @@ internal sealed class HybridExecution : IAsyncDisposable {
 						? Maybe.None
 						: await op.ExprArg.Interpret(_interpreter, EvalContext.Instance);
 
-				case OperationCode.Store:
+				case OperationCode.Assign:
 					_environment.Write(
 						op.NameArg,
 						await op.ExprArg.Interpret(_interpreter, EvalContext.Instance));
 					break;
 
 				// A condition that is not a boolean takes the jump, just like false.
-				case OperationCode.JumpIfFalse:
+				case OperationCode.BranchIfFalse:
 					if (Coerce.AsBoolean(await op.ExprArg.Interpret(_interpreter, EvalContext.Instance), out var boolValue)
 						&& boolValue
 					) {
@@ -205,11 +205,11 @@ internal sealed class HybridExecution : IAsyncDisposable {
 					pc = op.LabelOffset;
 					break;
 
-				case OperationCode.Evaluate:
+				case OperationCode.Eval:
 					await op.ExprArg.Interpret(_interpreter, EvalContext.Instance);
 					break;
 
-				case OperationCode.BeginLoop:
+				case OperationCode.OpenIterator:
 					var value = await op.ExprArg.Interpret(_interpreter, EvalContext.Instance);
 					currentEnumerator = LoopValues(value, Location.Empty)
 						.WithCancellation(_interpreter.CancellationToken)
@@ -217,7 +217,7 @@ internal sealed class HybridExecution : IAsyncDisposable {
 					_enumerators.Push(currentEnumerator.Value);
 					break;
 
-				case OperationCode.Continue:
+				case OperationCode.PullFromIterator:
 					// Without an open loop, or when the sequence is exhausted, control jumps past
 					// the loop body.
 					if (await CanContinue()) {
@@ -228,13 +228,13 @@ internal sealed class HybridExecution : IAsyncDisposable {
 					pc = op.LabelOffset;
 					break;
 
-				case OperationCode.Exit:
+				case OperationCode.CloseIterator:
 					// Exit leaves the innermost loop and makes the enclosing loop current again.
 					await _enumerators.Pop().DisposeAsync();
 					currentEnumerator = _enumerators.Count == 0 ? null : _enumerators.Peek();
 					break;
 
-				case OperationCode.CheckCancellation:
+				case OperationCode.CheckCancelled:
 					_interpreter.CancellationToken.ThrowIfCancellationRequested();
 					break;
 			}

@@ -1,7 +1,5 @@
 global using static Engine.Scripting2.Typing.KeywordSignatures;
 
-using Engine.Scripting2.Collections;
-using Engine.Scripting2.Lexing;
 using Engine.Scripting2.Runtime.Util;
 using Engine.Scripting2.Typing;
 

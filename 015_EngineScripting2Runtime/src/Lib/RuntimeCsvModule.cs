@@ -78,11 +78,11 @@ class RuntimeCsvModule : ICsvModuleImplementation<Value>
             // Each row writes columns in the order of the element type's members, matching the
             // header; a member missing from a row or lacking a text form becomes an empty field,
             // so the column count stays fixed.
-            sb.Append(row.Member(xs[0]).Select(x => ToCsvFieldText(x, delimiter)).Otherwise(""));
+            sb.Append(row.Member(xs[0]).Then(x => ToCsvFieldText(x, delimiter)).Otherwise(""));
             for (int i = 1; i < xs.Length; i++)
             {
                 sb.Append(delimiter);
-                sb.Append(row.Member(xs[i]).Select(x => ToCsvFieldText(x, delimiter)).Otherwise(""));
+                sb.Append(row.Member(xs[i]).Then(x => ToCsvFieldText(x, delimiter)).Otherwise(""));
             }
             sb.Append(Environment.NewLine);
         }
@@ -95,7 +95,7 @@ class RuntimeCsvModule : ICsvModuleImplementation<Value>
         {
             // Non-text values are written by their text form without quoting, so a delimiter
             // inside them is not escaped.
-            return v.ToText();
+            return Coerce.ToText(v);
         }
         return ToCsvFieldText(s, delimiter);
     }

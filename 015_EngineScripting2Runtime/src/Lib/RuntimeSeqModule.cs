@@ -271,7 +271,7 @@ internal class RuntimeSeqModule : ISeqModuleImplementation<Value>
 
         var updated = sequence.Rows().UpdateAt(idx, newValue);
 
-        return Value.CreateSequence(new(
+        return Value.CreateSequence(new Sequence(
             updated,
             Tau.Unknown
         ));
@@ -300,7 +300,7 @@ internal class RuntimeSeqModule : ISeqModuleImplementation<Value>
             .Rows()
             .Reverse();
 
-        return Value.CreateSequence(new(
+        return Value.CreateSequence(new Sequence(
             reversed,
             Tau.Unknown
         ));
@@ -449,7 +449,7 @@ internal class RuntimeSeqModule : ISeqModuleImplementation<Value>
         // next row.
         return ValueTask.FromResult(
             Value.CreateSequence(
-                new(
+                new Sequence(
                     sequence
                         .Rows()
                         .ScanAwait(
@@ -568,7 +568,7 @@ internal class RuntimeSeqModule : ISeqModuleImplementation<Value>
         );
 
         return Value.CreateSequence(
-            new(
+            new Sequence(
                 zipped
                     .SelectAwaitWithoutCancellation(
                         async x =>
@@ -615,7 +615,7 @@ internal class RuntimeSeqModule : ISeqModuleImplementation<Value>
         );
 
         return Value.CreateSequence(
-            new(
+            new Sequence(
                 FilterSequenceAsync(
                     sequence.Rows(),
                     impl,
@@ -781,7 +781,7 @@ internal class RuntimeSeqModule : ISeqModuleImplementation<Value>
 
         // The element type is taken from the first argument's declared sequence type and falls
         // back to Any when the signature does not describe a sequence.
-        var elementType = signature.ArgumentTypes
+        var elementType = signature.ArgumentTypes()
             .First()
             .ToSequence()
             .Otherwise(Tau.Any);
@@ -828,7 +828,7 @@ internal class RuntimeSeqModule : ISeqModuleImplementation<Value>
                             "key"] = g.Key,
                         [
                             "values"] = Value.CreateSequence(
-                            new(g.ToAsyncEnumerable(), elementType)
+                            new Sequence(g.ToAsyncEnumerable(), elementType)
                         )
                     }
                 )
@@ -874,7 +874,7 @@ internal class RuntimeSeqModule : ISeqModuleImplementation<Value>
         // first, positive means b, and a non-numeric result counts as 0, i.e. equal. For example,
         // 0.7 truncates to 0 and is treated as equal.
         return Value.CreateSequence(
-            new(
+            new Sequence(
                 seq
                     .Rows()
                     .OrderByAwait(
@@ -929,7 +929,7 @@ internal class RuntimeSeqModule : ISeqModuleImplementation<Value>
         // Keys are compared with ValueComparer, so the ordering of mixed key types follows that
         // comparer. The selector is called once per row.
         return Value.CreateSequence(
-            new(
+            new Sequence(
                 seq
                     .Rows()
                     .OrderBy(
@@ -979,7 +979,7 @@ internal class RuntimeSeqModule : ISeqModuleImplementation<Value>
         // Same as SortBy but descending; ties keep whatever order the library's OrderByDescending
         // gives.
         return Value.CreateSequence(
-            new(
+            new Sequence(
                 seq
                     .Rows()
                     .OrderByDescending(
@@ -1029,7 +1029,7 @@ internal class RuntimeSeqModule : ISeqModuleImplementation<Value>
         // Stops at the first row whose predicate is false or not coercible to a boolean; a
         // non-boolean result therefore ends the sequence.
         return Value.CreateSequence(
-            new(
+            new Sequence(
                 seq
                     .Rows()
                     .TakeWhile(
@@ -1080,7 +1080,7 @@ internal class RuntimeSeqModule : ISeqModuleImplementation<Value>
         // A non-boolean predicate result counts as false, so skipping ends at that row and it and
         // all later rows are yielded.
         return Value.CreateSequence(
-            new(
+            new Sequence(
                 seq
                     .Rows()
                     .SkipWhile(
@@ -1131,7 +1131,7 @@ internal class RuntimeSeqModule : ISeqModuleImplementation<Value>
         // The first row for each key is kept; later rows whose key is equal under
         // ValueEqualityComparer are dropped.
         return Value.CreateSequence(
-            new(
+            new Sequence(
                 seq
                     .Rows()
                     .DistinctByAwait(

@@ -35,7 +35,7 @@ internal class RuntimeStdlib : IStdlibImplementation<Value>
 	}
 
 	public Value Count(IFunctionSignature sig) =>
-		new FunctionValue(HostedLibraryImplementer.Implement<Value>(CountImpl, sig));
+		new FunctionValue(HostedLibraryImplementer.Implement(CountImpl, sig));
 
 	private static async ValueTask<Value> CountDistinctImpl(Value sequence, IFunctionCallContext context)
 	{
@@ -63,7 +63,7 @@ internal class RuntimeStdlib : IStdlibImplementation<Value>
 	}
 
 	public Value CountDistinct(IFunctionSignature sig) =>
-		new FunctionValue(HostedLibraryImplementer.Implement<Value>(CountDistinctImpl, sig));
+		new FunctionValue(HostedLibraryImplementer.Implement(CountDistinctImpl, sig));
 
 	private static async ValueTask<Value> AverageImpl(Value values, IFunctionCallContext context)
 	{
@@ -85,7 +85,7 @@ internal class RuntimeStdlib : IStdlibImplementation<Value>
 	}
 
 	public Value Average(IFunctionSignature sig) =>
-		new FunctionValue(HostedLibraryImplementer.Implement<Value>(AverageImpl, sig));
+		new FunctionValue(HostedLibraryImplementer.Implement(AverageImpl, sig));
 
 	private static Value CeilImpl(Value value) =>
 		Value.CreateNumber(Math.Ceiling(Coerce.ToNumber(value).Otherwise(0)));
@@ -188,7 +188,7 @@ internal class RuntimeStdlib : IStdlibImplementation<Value>
 	}
 
 	public Value Max(IFunctionSignature sig) =>
-		new FunctionValue(HostedLibraryImplementer.Implement<Value>(MaxImpl, sig));
+		new FunctionValue(HostedLibraryImplementer.Implement(MaxImpl, sig));
 
 	private static async ValueTask<Value> MinImpl(Value values, IFunctionCallContext context)
 	{
@@ -213,7 +213,7 @@ internal class RuntimeStdlib : IStdlibImplementation<Value>
 	}
 
 	public Value Min(IFunctionSignature sig) =>
-		new FunctionValue(HostedLibraryImplementer.Implement<Value>(MinImpl, sig));
+		new FunctionValue(HostedLibraryImplementer.Implement(MinImpl, sig));
 
 	private static Value IsNumberImpl(Value value) => new BooleanValue(Coerce.ToNumber(value).IsSome);
 
@@ -469,7 +469,7 @@ internal class RuntimeStdlib : IStdlibImplementation<Value>
 	}
 
 	public Value Rgb(IFunctionSignature sig) =>
-		new FunctionValue(HostedLibraryImplementer.Implement<Value, Value, Value>(RgbImpl, sig));
+		new FunctionValue(HostedLibraryImplementer.Implement(RgbImpl, sig));
 
 	private static ValueTask<Value> EmptyImpl(Value seq)
 	{
@@ -502,7 +502,7 @@ internal class RuntimeStdlib : IStdlibImplementation<Value>
 		throw new FunctionException(seq.IsNull() ? "Cannot use first() on null" : "Can not use first() on an empty sequence.");
 	}
 
-	public Value First(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement<Value>(FirstImpl, sig));
+	public Value First(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement(FirstImpl, sig));
 
 	private static async ValueTask<Value> FirstOrNullImpl(Value seq, IFunctionCallContext context)
 	{
@@ -518,7 +518,7 @@ internal class RuntimeStdlib : IStdlibImplementation<Value>
 		return value ?? Value.Null;
 	}
 
-	public Value FirstOrNull(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement<Value>(FirstOrNullImpl, sig));
+	public Value FirstOrNull(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement(FirstOrNullImpl, sig));
 
 	private static async ValueTask<Value> LastOrNullImpl(Value seq, IFunctionCallContext context)
 	{
@@ -534,11 +534,11 @@ internal class RuntimeStdlib : IStdlibImplementation<Value>
 		return value ?? Value.Null;
 	}
 
-	public Value LastOrNull(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement<Value>(LastOrNullImpl, sig));
+	public Value LastOrNull(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement(LastOrNullImpl, sig));
 
 	private static async ValueTask<Value> FirstOrEmptyImpl(Value seq, IFunctionCallContext context) => await FirstOrNullImpl(seq, context);
 
-	public Value FirstOrEmpty(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement<Value>(FirstOrEmptyImpl, sig));
+	public Value FirstOrEmpty(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement(FirstOrEmptyImpl, sig));
 
 	private static async ValueTask<Value> FirstOrDefaultImpl(Value seq, Value defaultValue)
 	{
@@ -554,7 +554,7 @@ internal class RuntimeStdlib : IStdlibImplementation<Value>
 		return value ?? defaultValue;
 	}
 
-	public Value FirstOrDefault(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement<Value, Value>(FirstOrDefaultImpl, sig));
+	public Value FirstOrDefault(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement(FirstOrDefaultImpl, sig));
 
 	private static async ValueTask<Value> AnyImpl(Value seq)
 	{
@@ -588,11 +588,11 @@ internal class RuntimeStdlib : IStdlibImplementation<Value>
 		throw new FunctionException(sequence.IsNull() ? "can not use last() on null." : "can not use last on a empty sequence.");
 	}
 
-	public Value Last(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement<Value>(LastImpl, sig));
+	public Value Last(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement(LastImpl, sig));
 
 	private static ValueTask<Value> LastOrEmptyImpl(Value sequence, IFunctionCallContext context) => LastOrNullImpl(sequence, context);
 
-	public Value LastOrEmpty(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement<Value>(LastOrEmptyImpl, sig));
+	public Value LastOrEmpty(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement(LastOrEmptyImpl, sig));
 
 	private static async ValueTask<Value> LastOrDefaultImpl(Value seq, Value defaultValue, IFunctionCallContext context)
 	{
@@ -608,7 +608,7 @@ internal class RuntimeStdlib : IStdlibImplementation<Value>
 		return value ?? defaultValue;
 	}
 
-	public Value LastOrDefault(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement<Value, Value>(LastOrDefaultImpl, sig));
+	public Value LastOrDefault(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement(LastOrDefaultImpl, sig));
 
 	private static Value SkipImpl(Value sequence, Value count)
 	{
@@ -620,7 +620,7 @@ internal class RuntimeStdlib : IStdlibImplementation<Value>
 		return sequence;
 	}
 
-	public Value Skip(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement<Value, Value>(SkipImpl, sig));
+	public Value Skip(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement(SkipImpl, sig));
 
 	private static Value TakeImpl(Value sequence, Value count)
 	{
@@ -632,7 +632,7 @@ internal class RuntimeStdlib : IStdlibImplementation<Value>
 		return sequence;
 	}
 
-	public Value Take(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement<Value, Value>(TakeImpl, sig));
+	public Value Take(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement(TakeImpl, sig));
 	
 	private static async ValueTask<Value> EvalImpl(Value sequence, IFunctionCallContext context)
 	{
@@ -650,7 +650,7 @@ internal class RuntimeStdlib : IStdlibImplementation<Value>
 		return sequence;
 	}
 
-	public Value Eval(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement<Value>(EvalImpl, sig));
+	public Value Eval(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement(EvalImpl, sig));
 
 	private static Value FlattenImpl(Value sequence, IFunctionSignature signature)
 	{
@@ -665,7 +665,7 @@ internal class RuntimeStdlib : IStdlibImplementation<Value>
 		throw new FunctionException("Value is not a sequence.");
 	}
 
-	public Value Flatten(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement<Value, IFunctionSignature, Value>(FlattenImpl, sig));
+	public Value Flatten(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement(FlattenImpl, sig));
 
 	private static async ValueTask<Value> JoinImpl(Value sequence, Value separatorValue, IFunctionCallContext context)
 	{
@@ -699,7 +699,7 @@ internal class RuntimeStdlib : IStdlibImplementation<Value>
 		throw new FunctionException(sequence.IsNull() ? "Can not use join() on null" : "Can not use join on a non-sequence value.");
 	}
 
-	public Value Join(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement<Value, Value, IFunctionCallContext>(JoinImpl, sig));
+	public Value Join(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement(JoinImpl, sig));
 
 	private static Value RangeImpl(Value fromValue, Value countValue)
 	{
@@ -711,16 +711,15 @@ internal class RuntimeStdlib : IStdlibImplementation<Value>
 			.ToAsyncEnumerable(), Tau.Number));
 	}
 
-	public Value Range(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement<Value, Value>(RangeImpl, sig));
+	public Value Range(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement(RangeImpl, sig));
 
 	private static async ValueTask<Value> SumImpl(Value seqValue) =>
-		(await seqValue.ToSequence()
+		Value.CreateNumber(await seqValue.ToSequence()
 				.Select(seq => seq.Rows())
 				.Select(rows => rows.Choose(Coerce.ToNumber).SumAsync())
-				.Otherwise(0M))
-		.Apply(Value.CreateNumber);
+				.Otherwise(0M));
 
-	public Value Sum(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement<Value>(SumImpl, sig));
+	public Value Sum(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement(SumImpl, sig));
 	
 	private static Encoding GetEncoding(string codepage)
 	{
@@ -744,7 +743,7 @@ internal class RuntimeStdlib : IStdlibImplementation<Value>
 		return Value.CreateBinary(new InMemoryBinary(GetEncoding(codepage).GetBytes(text)));
 	}
 
-	public Value EncodeText(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement<Value, Value>(EncodeTextImpl, sig));
+	public Value EncodeText(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement(EncodeTextImpl, sig));
 	
 	private static async ValueTask<Value> DecodeTextImpl(Value dataValue, Value codepageValue)
 	{
@@ -760,7 +759,7 @@ internal class RuntimeStdlib : IStdlibImplementation<Value>
 		return Value.CreateText(await reader.ReadToEndAsync());
 	}
 
-	public Value DecodeText(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement<Value, Value>(DecodeTextImpl, sig));
+	public Value DecodeText(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement(DecodeTextImpl, sig));
 
 	private static string ConvertStreamToBase64(Stream stream, int size)
 	{
@@ -803,25 +802,25 @@ internal class RuntimeStdlib : IStdlibImplementation<Value>
 		return Value.CreateText(Convert.ToBase64String(bytes));
 	}
 
-	public Value Base64Encode(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement<Value>(Base64EncodeImpl, sig));
+	public Value Base64Encode(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement(Base64EncodeImpl, sig));
 
 	private static Value Base64DecodeImpl(Value text)
 	{
 		var maybeText = Coerce.ToText(text);
 		// Invalid Base64 makes FromBase64String throw; only non-text input becomes empty binary.
 		var maybeBytes = maybeText.Select(Convert.FromBase64String);
-		var data = maybeBytes.Select(bytes => new InMemoryBinary(bytes))
+		var data = maybeBytes.Select<Binary>(bytes => new InMemoryBinary(bytes))
 			.Otherwise(Binary.Empty);
 
 		return Value.CreateBinary(data);
 	}
 	
-	public Value Base64Decode(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement<Value>(Base64DecodeImpl, sig));
+	public Value Base64Decode(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement(Base64DecodeImpl, sig));
 
 	private static async ValueTask<Value> HashImpl(Value value) =>
 		Value.CreateNumber(await ValueHash.GetHashAsync(value));
 
-	public Value Hash(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement<Value>(HashImpl, sig));
+	public Value Hash(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement(HashImpl, sig));
 
 	private static ValueTask<Value> IdentityImpl(Value value) => new(value);
 
@@ -853,8 +852,8 @@ internal class RuntimeStdlib : IStdlibImplementation<Value>
 		throw new FunctionException("Could not memoize the given value as it is not a function.");
 	}
 
-	public Value Memoize(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement<Value, IFunctionCallContext, IFunctionSignature>(MemoizeImpl, sig));
-	public Value Uncurry(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement<Value, IFunctionSignature, Value>(UncurryImpl, sig));
+	public Value Memoize(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement(MemoizeImpl, sig));
+	public Value Uncurry(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement(UncurryImpl, sig));
 
 	private static Value UncurryImpl(Value funcValue, IFunctionSignature signature)
 	{
@@ -905,5 +904,5 @@ internal class RuntimeStdlib : IStdlibImplementation<Value>
 		return Value.CreateNumber(sleepTimeInMilliseconds);
 	}
 
-	public Value Sleep(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement<Value, Value, IFunctionCallContext>(SleepImpl, sig));
+	public Value Sleep(IFunctionSignature sig) => new FunctionValue(HostedLibraryImplementer.Implement(SleepImpl, sig));
 }

@@ -20,7 +20,7 @@ class RuntimeTextModule : ITextModuleImplementation<Value>
     }
     public Value Concat(IFunctionSignature signature)
     {
-        return new FunctionValue(HostedLibraryImplementer.Implement<Value, Value>(ConcatImpl, signature));
+        return new FunctionValue(HostedLibraryImplementer.Implement(ConcatImpl, signature));
     }
     static Value ContainsImpl(Value text, Value lookFor)
     {
@@ -32,7 +32,7 @@ class RuntimeTextModule : ITextModuleImplementation<Value>
     }
     public Value Contains(IFunctionSignature signature)
     {
-        return new FunctionValue(HostedLibraryImplementer.Implement<Value, Value>(ContainsImpl, signature));
+        return new FunctionValue(HostedLibraryImplementer.Implement(ContainsImpl, signature));
     }
     static Value LikeImpl(Value text, Value pattern)
     {
@@ -44,7 +44,7 @@ class RuntimeTextModule : ITextModuleImplementation<Value>
     }
     public Value Like(IFunctionSignature signature)
     {
-        return new FunctionValue(HostedLibraryImplementer.Implement<Value, Value>(LikeImpl, signature));
+        return new FunctionValue(HostedLibraryImplementer.Implement(LikeImpl, signature));
     }
     static Value GetCharCodeImpl(Value text, Value index)
     {
@@ -59,7 +59,7 @@ class RuntimeTextModule : ITextModuleImplementation<Value>
     }
     public Value GetCharCode(IFunctionSignature signature)
     {
-        return new FunctionValue(HostedLibraryImplementer.Implement<Value, Value>(GetCharCodeImpl, signature));
+        return new FunctionValue(HostedLibraryImplementer.Implement(GetCharCodeImpl, signature));
     }
     static Value NewlineImpl()
     {

@@ -9,7 +9,7 @@ namespace Engine.Scripting2.Runtime.Table;
 
 internal static class QueryHelper
 {
-    public static IAsyncEnumerable<QueryRow> ToQueryRows(Located<AliasedSequence> sequence)
+    public static IAsyncEnumerable<QueryRow> ToQueryRows(this Located<AliasedSequence> sequence)
     {
         return sequence.Item.Sequence.Rows()
             .Select(t =>
@@ -122,7 +122,7 @@ internal static class QueryHelper
     }
 
     public static IAsyncEnumerable<QueryRow> GroupBy(
-        IAsyncEnumerable<QueryRow> input,
+        this IAsyncEnumerable<QueryRow> input,
         IReadOnlyList<Located<SynFieldWithAlias>> locatedGroups,
         EvalInterpreter interpreter,
         Func<string, bool> shouldReturnBottomValues,
@@ -153,7 +153,7 @@ internal static class QueryHelper
             }, ValueListComparer.Instance)
             .Select(g => new QueryRow(
                     new TransposingEnvironment<Value>(g.Select(r => r.Environment).ToList(),
-                        vs => Value.CreateSequence(new(vs.ToAsyncEnumerable(), Tau.Unknown)),
+                        vs => Value.CreateSequence(new Sequence(vs.ToAsyncEnumerable(), Tau.Unknown)),
                         shouldReturnBottomValues,
                         Value.Null)
                         .Extend(new DictionaryEnvironment<Value>(new PositionalDictionary<string, Value>(g.Key,
@@ -371,7 +371,7 @@ internal static class QueryHelper
     /// isExpanded is not used; every row is rebuilt from its known labels.
     /// </summary>
     public static async IAsyncEnumerable<Value> Finalize(
-        IAsyncEnumerable<QueryRow> input,
+        this IAsyncEnumerable<QueryRow> input,
         bool isExpanded)
     {
         // One set is reused across rows and cleared per row to avoid a new allocation each time.

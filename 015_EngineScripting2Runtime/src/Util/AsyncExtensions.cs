@@ -48,10 +48,10 @@ internal static class AsyncExtensions
         // refines the earlier sort instead of replacing it. Any direction other than Ascending
         // sorts descending.
         return e is IOrderedAsyncEnumerable<T> ordered
-            ? direction != SortDirection.Ascending
+            ? direction != SortDirection.Asc
                 ? ordered.ThenByDescending(selector, comparer)
                 : ordered.ThenBy(selector, comparer)
-            : direction != SortDirection.Ascending
+            : direction != SortDirection.Asc
                 ? e.OrderByDescending(selector, comparer)
                 : e.OrderBy(selector, comparer);
     }

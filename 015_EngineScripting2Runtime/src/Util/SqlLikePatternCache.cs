@@ -78,7 +78,7 @@ internal static class SqlLikePatternCache
             }
             // Stamps increase from the most recent access, so a higher stamp means the entry was
             // used more recently.
-            stamp = Volatile.Read(in last.LastAccessStamp);
+            stamp = Volatile.Read(ref last.LastAccessStamp);
         }
             
         // Reads _maxCacheSize without the lock; a stale read just means one extra cache hit or
@@ -119,13 +119,13 @@ internal static class SqlLikePatternCache
                 }
                 var random = bulk ? Random.Next(CacheList.Count) : 0;
                 // we must not ignore the initial random assignment or we'll solely rely on randomness
-                var dropStamp = Volatile.Read(in CacheList[random].LastAccessStamp);
+                var dropStamp = Volatile.Read(ref CacheList[random].LastAccessStamp);
                 for (int ii = 1; ii < examine; ii++)
                 {
                     var next = bulk ? Random.Next(CacheList.Count) : ii;
                     // we'll drop the first item with the lowest stamp
                     // (most likely item to be overwritten before it is accessed)
-                    var nextStamp = Volatile.Read(in CacheList[next].LastAccessStamp);
+                    var nextStamp = Volatile.Read(ref CacheList[next].LastAccessStamp);
                     if (nextStamp < dropStamp)
                     {
                         random = next;
@@ -144,7 +144,7 @@ internal static class SqlLikePatternCache
             if (last != null)
             {
                 // A new node gets the newest stamp, so it is not the first one dropped.
-                node.LastAccessStamp = Volatile.Read(in last.LastAccessStamp) + 1;
+                node.LastAccessStamp = Volatile.Read(ref last.LastAccessStamp) + 1;
             }
             _lastAccessed = node;
             CacheList.Add(node);

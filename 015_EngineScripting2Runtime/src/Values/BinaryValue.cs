@@ -34,7 +34,7 @@ internal sealed class BinaryValue : Value {
     /// Coercion is allowed, so a Binary may satisfy types other than Binary itself when the type
     /// system allows it.
     /// </summary>
-    public override async ValueTask<bool> Satisfies(Tau type) => (await ToType()).Satisfies(type, tryCoerce: true);
+    public override async ValueTask<bool> Satisfies(Tau type) => (await ToType()).Satisfies(type, allowImplicitConversion: true);
 
     internal override Maybe<Binary> ToBinary() => _binary;
     internal override Maybe<bool> ToBoolean() => Maybe.None;

@@ -77,5 +77,5 @@ internal sealed class BooleanValue(bool value) : Value
             : new(
                 Tau.Boolean.Satisfies(
                     type,
-                    coerce: true));
+                    allowImplicitConversion: true));
 }

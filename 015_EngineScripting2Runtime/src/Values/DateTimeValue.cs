@@ -87,5 +87,5 @@ internal sealed class DateTimeValue(
         (await ToType())
             .Satisfies(
                 type,
-                coerce: true);
+                allowImplicitConversion: true);
 }

@@ -86,5 +86,5 @@ internal sealed class FunctionValue(
         (await ToType())
             .Satisfies(
                 type,
-                coerce: true);
+                allowImplicitConversion: true);
 }

@@ -61,5 +61,5 @@ internal sealed class NullValue : Value
         (await ToType())
             .Satisfies(
                 type,
-                coerce: true);
+                allowImplicitConversion: true);
 }

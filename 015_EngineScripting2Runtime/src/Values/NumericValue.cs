@@ -110,5 +110,5 @@ internal sealed class NumericValue : Value
             Tau.Number
                 .Satisfies(
                     type,
-                    coerce: true));
+                    allowImplicitConversion: true));
 }

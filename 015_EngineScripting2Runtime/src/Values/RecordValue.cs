@@ -102,7 +102,7 @@ internal sealed class RecordValue(
                         Value: await x.Value.ToType()))
                 .ToDictionaryAsync(
                     p => p.Key,
-                    p => p.Value));
+                    p => p.Value), false);
 
     // If the member is non-optional, fail unless it exists in the record and satisfies the type.
     // If the member is optional, pass if it does not exist in the record, or if it exists and satisfies the type.

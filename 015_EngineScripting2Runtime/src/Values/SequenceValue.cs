@@ -1,4 +1,3 @@
-using Engine.Scripting2.IO;
 using Engine.Scripting2.Typing;
 using System.Diagnostics.CodeAnalysis;
 

@@ -42,5 +42,5 @@ internal sealed class TextValue : Value
     /// Checks the literal type of this exact text rather than plain Tau.Text, so literal and
     /// union-of-literal types can match with variance.
     /// </summary>
-    public override ValueTask<bool> Satisfies(Tau type) => new(Tau.TextLiteral(_text).Satisfies(type, variance: true));
+    public override ValueTask<bool> Satisfies(Tau type) => new(Tau.TextLiteral(_text).Satisfies(type, allowImplicitConversion: true));
 }

@@ -224,7 +224,7 @@ public class DefaultCryptographyProvider : ICryptographyProvider
     /// The tag is returned separately and is always 16 bytes; the ciphertext has the same length as
     /// data.
     /// </summary>
-    public ValueTask<(byte[] ciphertextWithTag, byte[] tag)> AesGcmEncrypt(byte[] key, byte[] data, byte[] nonce)
+    public ValueTask<(byte[] ciphertext, byte[] tag)> AesGcmEncrypt(byte[] key, byte[] data, byte[] nonce)
     {
         if (nonce.Length != 12)
         {

@@ -49,7 +49,7 @@ public interface ICryptographyProvider
   /// <summary>
   /// Generates a new RSA key pair.
   /// </summary>
-  ValueTask<(byte[] publicKey, byte[] privateKey)> GenerateRsaKeyPair(int keySize = 2048);
+  ValueTask<(byte[] privateKey, byte[] publicKey)> GenerateRsaKeyPair(int keySize = 2048);
 
   /// <summary>
   /// Creates a digital signature for <paramref name="data"/> with the RSA private key

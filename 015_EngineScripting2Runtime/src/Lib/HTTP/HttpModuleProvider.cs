@@ -1,5 +1,4 @@
 using System.Net.Http.Headers;
-using Engine.Scripting2.Runtime.Lib.Http;
 using Engine.Scripting2.Runtime.Lib.Logging;
 using Engine.Scripting2.Runtime.Util;
 using Engine.Scripting2.Typing;
@@ -117,7 +116,7 @@ public class HttpModuleProvider
             responseConsumed = true;
         }
 
-        return Value.CreateRecord(new Record(new()
+        return Value.CreateRecord(new Record(new Dictionary<string, Value>()
         {
             ["statusCode"] = statusCode,
             ["reasonPhrase"] = reasonPhrase,
@@ -354,11 +353,11 @@ public class HttpModuleProvider
     /// and then content headers, and a repeated header keeps all its values.
     /// </summary>
     private static Value ConvertHeaders(HttpResponseHeaders headers, HttpContentHeaders contentHeaders)
-        => Value.CreateSequence(new Sequence([..headers.Select(p => Value.CreateRecord(new Record(new()
+        => Value.CreateSequence(new Sequence([..headers.Select(p => Value.CreateRecord(new Record(new Dictionary<string, Value>()
              {
                  ["name"] = Value.CreateText(p.Key),
                  ["values"] = Value.CreateSequence(new Sequence([.. p.Value.Select(Value.CreateText)], Tau.Text))
-             }))), ..contentHeaders.Select(p => Value.CreateRecord(new Record(new()
+             }))), ..contentHeaders.Select(p => Value.CreateRecord(new Record(new Dictionary<string, Value>()
              {
                  ["name"] = Value.CreateText(p.Key),
                  ["values"] = Value.CreateSequence(new Sequence([.. p.Value.Select(Value.CreateText)], Tau.Text))
@@ -369,7 +368,7 @@ public class HttpModuleProvider
     /// form, and a missing body is logged as "-". Response headers in the log leave out content
     /// headers.
     /// </summary>
-    private static HttpLog ToLog(DateTimeOffset timeSent, DateTimeOffset timeReceived, Maybe<Value> requestBody, Record requestHeaders, string requestUri, string requestMethod, HttpResponseMessage response, Maybe<Value> responseBody)
+    private static HttpLog ToLog(DateTimeOffset timeSent, DateTimeOffset timeReceived, Maybe<Value> requestBody, Record requestHeaders, string requestUri, string requestMethod, Http.HttpResponseMessage response, Maybe<Value> responseBody)
     {
         var requestLog = new HttpRequestLog(
             timeSent,

@@ -32,6 +32,6 @@ public class RuntimeTraceModule : ITraceModuleImplementation<Value>
 
     public Value Log(IFunctionSignature signature)
     {
-        return new FunctionValue(HostedLibraryImplementer.Implement<Value, IFunctionCallContext, Value>(LogValueImpl, signature));
+        return new FunctionValue(HostedLibraryImplementer.Implement(LogValueImpl, signature));
     }
 }
