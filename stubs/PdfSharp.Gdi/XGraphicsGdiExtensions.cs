@@ -90,6 +90,8 @@ namespace PdfSharp.Drawing
 
         public static void DrawEllipse(this XGraphics g, Brush brush, RectangleF rect) => g.DrawEllipse(brush.ToXBrush(), rect.ToXRect());
 
+        public static void DrawString(this XGraphics g, string s, Font font, Brush brush, RectangleF layoutRectangle, XStringFormat format) => g.DrawString(s, font.ToXFont(), brush.ToXBrush(), layoutRectangle.ToXRect(), format);
+
         public static void DrawPath(this XGraphics g, Pen pen, XGraphicsPath path) => g.DrawPath(pen.ToXPen(), path);
 
         public static void DrawPath(this XGraphics g, Brush brush, XGraphicsPath path) => g.DrawPath(brush.ToXBrush(), path);

@@ -17,5 +17,10 @@ namespace ElbeRix.Flow.Communication.DC
         }
 
         public List<SharedRoleTree> RoleTrees { get; set; }
+
+        /// <summary>
+        /// The workflows the server starts on system events.
+        /// </summary>
+        public List<SharedEventConfiguration> EventConfigurations { get; set; } = new List<SharedEventConfiguration>();
     }
 }

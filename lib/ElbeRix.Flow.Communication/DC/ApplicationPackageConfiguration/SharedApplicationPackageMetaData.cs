@@ -31,5 +31,11 @@ namespace ElbeRix.Flow.Communication.DC.ApplicationPackageConfiguration
         public string FlowVersion { get; set; }
 
         public string Type { get; set; }
+
+        /// <summary>
+        /// The package's own entries (owner, business segment, customer process, colour, image),
+        /// by name.
+        /// </summary>
+        public System.Collections.Generic.Dictionary<string, string> ApplicationMetaData { get; set; } = new System.Collections.Generic.Dictionary<string, string>();
     }
 }

@@ -9,5 +9,14 @@ namespace ElbeRix.Flow.Communication.DC.Environment
     [Serializable]
     public class SharedLicenseInfo
     {
+        /// <summary>
+        /// The licensed rights, as the JSON of a FlowServerUsageRights.
+        /// </summary>
+        public string FlowServerUsageRightsSerialized { get; set; }
+
+        /// <summary>
+        /// The server's current usage, as the JSON of a FlowServerUsageRights.
+        /// </summary>
+        public string FlowServerUsageStateSerialized { get; set; }
     }
 }

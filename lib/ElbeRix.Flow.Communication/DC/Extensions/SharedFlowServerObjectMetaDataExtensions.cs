@@ -51,6 +51,16 @@ namespace ElbeRix.Flow.Communication.DC.Extensions
         }
     }
 
+    /// <summary>
+    /// The index of the object's background colour; 0 when none is stored or it is not a
+    /// number.
+    /// </summary>
+    public static int GetBackgroundColorIndex(this SharedFlowServerObjectMetaData metaData)
+    {
+        int index;
+        return int.TryParse(Get(metaData, "BackgroundColorIndex"), out index) ? index : 0;
+    }
+
     private static string Get(SharedFlowServerObjectMetaData metaData, string key)
         {
             string value = null;

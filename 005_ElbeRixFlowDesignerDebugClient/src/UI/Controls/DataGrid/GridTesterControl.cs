@@ -10,6 +10,7 @@ using SourceGrid.Cells.Models;
 using GridCell = ElbeRix.Flow.Engine.Runtime.UI.Grid.GridCell;
 using GridColumn = ElbeRix.Flow.Engine.Runtime.UI.Grid.GridColumn;
 using GridRow = ElbeRix.Flow.Engine.Runtime.UI.Grid.GridRow;
+using GridItem = ElbeRix.Flow.Engine.Runtime.UI.Grid.GridItem;
 
 namespace ElbeRix.Flow.Designer.DebugClient.UI.Controls.DataGrid
 {

@@ -6,5 +6,9 @@ namespace ElbeRix.Flow.Engine.Runtime.Data.SQLite.Platform
     /// </summary>
     public interface ISQLitePlatform
     {
+        /// <summary>
+        /// Opens the database file at path; null where the platform opens none.
+        /// </summary>
+        ISQLiteConnection Connect(string path);
     }
 }

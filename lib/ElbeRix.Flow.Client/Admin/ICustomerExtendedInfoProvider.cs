@@ -1,0 +1,7 @@
+namespace ElbeRix.Flow.Client.Admin
+{
+    public interface ICustomerExtendedInfoProvider
+    {
+        CustomerExtendedInfo GetCustomerExtendedInfo();
+    }
+}

@@ -1,0 +1,20 @@
+namespace ElbeRix.Flow.Client
+{
+    /// <summary>
+    /// The client program's link to Flow servers and its client context.
+    /// </summary>
+    public class FlowClient
+    {
+        public FlowClient(FlowClientContext clientContext)
+        {
+            ClientContext = clientContext;
+        }
+
+        public FlowClientContext ClientContext { get; }
+
+        /// <summary>
+        /// The address of the server the client talks to; null before one is set.
+        /// </summary>
+        public string ServerAddress { get; set; }
+    }
+}

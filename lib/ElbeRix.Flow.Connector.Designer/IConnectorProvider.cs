@@ -1,0 +1,24 @@
+using System.Collections.Generic;
+using ElbeRix.Flow.Communication.DC;
+
+namespace ElbeRix.Flow.Connector.Designer
+{
+    /// <summary>
+    /// The connectors the designer can use for a workflow, including those an application package
+    /// configures under a name of its own.
+    /// </summary>
+    public interface IConnectorProvider
+    {
+        IEnumerable<SharedApplicationPackageDesignerConnector> ApplicationPackageConnectorConfigurations { get; }
+
+        /// <summary>
+        /// Reads the environment's connectors from the server again.
+        /// </summary>
+        void ReloadConnectors(bool silent, bool checkLicense);
+
+        /// <summary>
+        /// Reads the environment's custom properties from the server again.
+        /// </summary>
+        void ReloadCustomProperties(bool silent);
+    }
+}
