@@ -6,8 +6,6 @@ using ElbeRix.Flow.Designer.Interfaces;
 using ElbeRix.Flow.Designer.MessagePassing;
 using ElbeRix.Flow.Designer.Model;
 using ElbeRix.Flow.Designer.Properties;
-using Engine.Scripting2.Runtime.Task;
-using ElbeRix.Flow.Designer.Forms.DialogsAndWizards;
 
 namespace ElbeRix.Flow.Designer
 {
@@ -31,7 +29,7 @@ namespace ElbeRix.Flow.Designer
             MessageChangeType messageChangeType)
         {
             // Only updates trigger a re-check. Created and deleted display messages are ignored.
-            if (messageChangeType == MessageChangeType.updated)
+            if (messageChangeType == MessageChangeType.Change)
             {
                 foreach (var currentForm in forms)
                 {
@@ -97,19 +95,19 @@ namespace ElbeRix.Flow.Designer
         public void MessageReceived(IRealignableForm messageObject, MessageChangeType messageChangeType)
         {
             // Created forms are only tracked here; positioning happens on the updated message.
-            if (messageChangeType == MessageChangeType.created)
+            if (messageChangeType == MessageChangeType.Create)
             {
                 forms.Add(messageObject);
                 return;
             }
 
-            if (messageChangeType == MessageChangeType.updated)
+            if (messageChangeType == MessageChangeType.Change)
             {
                 SetSavedPosition(messageObject);
                 return;
             }
 
-            if (messageChangeType == MessageChangeType.deleted) forms.Remove(messageObject);
+            if (messageChangeType == MessageChangeType.Delete) forms.Remove(messageObject);
         }
     }
 }

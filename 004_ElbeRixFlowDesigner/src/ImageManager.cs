@@ -39,7 +39,7 @@ namespace ElbeRix.Flow.Designer
         {
             var fullResoureceName = "ElbeRix.Flow.Designer." + folder + "." + fileName;
             var resourceStream =
-                typeof(MainForm).Assembly.GetManifestResourceStream(fullResoureceName);
+                typeof(ImageManager).Assembly.GetManifestResourceStream(fullResoureceName);
             if (resourceStream == null)
             {
                 throw new Exception(string.Format("Unable to load embedded resource '{0}'. The resource is missing.",
@@ -53,7 +53,7 @@ namespace ElbeRix.Flow.Designer
         {
             var fullResoureceName = "ElbeRix.Flow.Designer.Resources.Auto." + imageName + ".svg";
             var resourceStream =
-                typeof(MainForm).Assembly.GetManifestResourceStream(fullResoureceName);
+                typeof(ImageManager).Assembly.GetManifestResourceStream(fullResoureceName);
             return SvgDocument.Open<SvgDocument>(resourceStream);
         }
 
@@ -108,7 +108,7 @@ namespace ElbeRix.Flow.Designer
 
             var fullResoureceName = "ElbeRix.Flow.Designer.Resources.Auto." + imageName + ".svg";
             var resourceStream =
-                typeof(MainForm).Assembly.GetManifestResourceStream(fullResoureceName);
+                typeof(ImageManager).Assembly.GetManifestResourceStream(fullResoureceName);
             var doc = SvgDocument.Open<SvgDocument>(resourceStream);
             doc = transformation.Invoke(doc);
             // The view box becomes a square of the larger side so the drawing keeps its aspect

@@ -28,12 +28,12 @@ namespace ElbeRix.Flow.Designer
             // Prefers the latest committed version and falls back to the head version when nothing
             // is committed yet, always on the main branch.
             var reference = new FlowAppReference(
-                isNonLatestAppVersion: false,
-                organizationId: _organizationId,
-                releaseId: Actually.No<Guid>(),
-                id: module.Id,
-                versionId: module.LatestCommittedVersionId ?? module.HeadVersionId,
-                branchId: module.MainBranchId,
+                edit: true,
+                orgId: _organizationId,
+                packageId: Actually.No<Guid>(),
+                appId: module.Id,
+                appVersion: module.LatestCommittedVersionId ?? module.HeadVersionId,
+                branch: module.MainBranchId,
                 FlowAppReference.ItemType.Module
             );
             var maybeDesignData = await _apiClient.GetDesignData(reference);

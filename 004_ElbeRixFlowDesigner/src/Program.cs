@@ -194,7 +194,7 @@ namespace ElbeRix.Flow.Designer
 
         private static void SystemEvents_DisplaySettingsChanged(object sender, EventArgs e)
         {
-            var message = new Message<DesignerDisplaySettings>(new DesignerDisplaySettings(), MessageChangeType.Updated);
+            var message = new Message<DesignerDisplaySettings>(new DesignerDisplaySettings(), MessageChangeType.Change);
             DesignerDisplaySettingsMessageHandler.Publish(message);
         }
     }

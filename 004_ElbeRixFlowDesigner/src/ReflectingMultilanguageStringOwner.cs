@@ -1,5 +1,4 @@
 using ElbeRix.Flow.Engine.Model.Variables;
-using Engine.Scripting2.Runtime.Task;
 using ElbeRix.Flow.Designer.Util;
 using System;
 using System.Collections.Generic;

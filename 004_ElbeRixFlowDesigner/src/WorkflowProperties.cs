@@ -1,7 +1,6 @@
 using ElbeRix.Controls.PropertyGrid;
 using ElbeRix.Flow.Communication.DC.WorkflowAdministration;
 using ElbeRix.Flow.Designer.Util;
-using ElbeRix.Framework.Attributes;
 using System;
 using System.ComponentModel;
 

@@ -40,7 +40,7 @@ namespace ElbeRix.Flow.Designer.Model
         /// silentFailure is passed unchanged to the session, which decides how a failed reload is
         /// reported.
         /// </summary>
-        public void ReloadMenuConfigurations(bool silentFailure)
+        public void ReloadMenuConfigurations(bool silentFailure = false)
         {
             this.menuSession.ReloadMenuConfigurations(
                 silentFailure);

@@ -96,6 +96,11 @@ namespace ElbeRix.Flow.Client
 
         public ElbeRix.Flow.Communication.DC.Environment.SharedLicenseInfo LicenseInfo { get; set; } = new ElbeRix.Flow.Communication.DC.Environment.SharedLicenseInfo();
 
+        /// <summary>
+        /// What the last licence check found the environment's use to exceed; empty when within the licence.
+        /// </summary>
+        public List<ElbeRix.Flow.Communication.DC.Environment.SharedLicenseViolation> LicenseViolations { get; } = new List<ElbeRix.Flow.Communication.DC.Environment.SharedLicenseViolation>();
+
         public List<ElbeRix.Flow.Communication.DC.Administration.SharedHelpRequest> HelpRequests { get; } = new List<ElbeRix.Flow.Communication.DC.Administration.SharedHelpRequest>();
 
         public List<ElbeRix.Flow.Communication.DC.Monitoring.SharedMonitoringTask> MonitoringTasks { get; } = new List<ElbeRix.Flow.Communication.DC.Monitoring.SharedMonitoringTask>();

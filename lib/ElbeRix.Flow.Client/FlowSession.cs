@@ -11,11 +11,17 @@ namespace ElbeRix.Flow.Client
         {
             this.FlowServerContact = flowServerContact;
             this.Login = login;
+            this.UserFullName = login;
         }
 
         public FlowServerContact FlowServerContact { get; }
 
         public string Login { get; }
+
+        /// <summary>
+        /// The user's full name once the server told it; the login until then.
+        /// </summary>
+        public string UserFullName { get; set; }
 
         /// <summary>
         /// Every role the user holds on the server.

@@ -13,5 +13,12 @@ namespace ElbeRix.Flow.Client
         IEnumerable<string> AllUserRoles { get; }
 
         FlowClient FlowClient { get; }
+
+        FlowServerContact FlowServerContact { get; }
+
+        /// <summary>
+        /// The signed-in user's name as shown in the designer.
+        /// </summary>
+        string UserFullName { get; }
     }
 }

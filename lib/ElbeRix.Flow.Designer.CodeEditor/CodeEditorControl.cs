@@ -23,6 +23,7 @@ namespace ElbeRix.Flow.Designer.CodeEditor
         private readonly RichTextBox box;
         private ITokenizer tokenizer;
         private bool highlighting;
+        private string lastText = string.Empty;
 
         public CodeEditorControl()
         {
@@ -40,6 +41,32 @@ namespace ElbeRix.Flow.Designer.CodeEditor
         }
 
         public new event EventHandler TextChanged;
+
+        /// <summary>
+        /// Raised after text was put in at one place (typed, pasted or inserted), with that text.
+        /// </summary>
+        public event EventHandler<TextInsertedEventArgs> TextInserted;
+
+        public class TextInsertedEventArgs : EventArgs
+        {
+            public TextInsertedEventArgs(int position, string text)
+            {
+                Position = position;
+                Text = text;
+            }
+
+            public int Position { get; }
+
+            public string Text { get; }
+        }
+
+        /// <summary>
+        /// Puts text in place of the selection and leaves the caret after it.
+        /// </summary>
+        public void Insert(string text)
+        {
+            box.SelectedText = text ?? string.Empty;
+        }
 
         public override string Text
         {
@@ -78,6 +105,15 @@ namespace ElbeRix.Flow.Designer.CodeEditor
         {
             get { return !box.ReadOnly; }
             set { box.ReadOnly = !value; }
+        }
+
+        /// <summary>
+        /// Draws a thin frame around the editor.
+        /// </summary>
+        public bool HasBorder
+        {
+            get { return BorderStyle != BorderStyle.None; }
+            set { BorderStyle = value ? BorderStyle.FixedSingle : BorderStyle.None; }
         }
 
         /// <summary>
@@ -126,7 +162,20 @@ namespace ElbeRix.Flow.Designer.CodeEditor
             if (highlighting)
                 return;
             Highlight();
+            string before = lastText, after = box.Text;
+            lastText = after;
             TextChanged?.Invoke(this, e);
+            if (after.Length > before.Length)
+            {
+                int start = 0;
+                while (start < before.Length && before[start] == after[start])
+                    start++;
+                int tail = 0;
+                while (tail < before.Length - start && before[before.Length - 1 - tail] == after[after.Length - 1 - tail])
+                    tail++;
+                if (start + tail == before.Length)
+                    TextInserted?.Invoke(this, new TextInsertedEventArgs(start, after.Substring(start, after.Length - before.Length)));
+            }
         }
 
         private void Highlight()

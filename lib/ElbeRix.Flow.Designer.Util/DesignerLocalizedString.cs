@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ElbeRix.Flow.Communication.DC;
+using ElbeRix.Framework.Localization;
 
 namespace ElbeRix.Flow.Designer.Util
 {
@@ -33,6 +34,15 @@ namespace ElbeRix.Flow.Designer.Util
 
             public string Text { get; set; }
 
+            /// <summary>
+            /// The text on one line, for labels: line breaks and runs of white space become single
+            /// spaces, the ends are trimmed; no text gives an empty string.
+            /// </summary>
+            public string GetCleanText()
+            {
+                return string.Join(" ", (Text ?? string.Empty).Split((char[])null, StringSplitOptions.RemoveEmptyEntries));
+            }
+
             public override string ToString() => LanguageCode;
         }
 
@@ -42,6 +52,10 @@ namespace ElbeRix.Flow.Designer.Util
         }
 
         public DesignerLocalizedString(IEnumerable<string> languages) : this(languages, l => string.Empty)
+        {
+        }
+
+        public DesignerLocalizedString(IEnumerable<Language> languages) : this(languages.Select(l => l.Code))
         {
         }
 
@@ -64,6 +78,23 @@ namespace ElbeRix.Flow.Designer.Util
         }
 
         public List<LanguageString> Strings { get; set; }
+
+        /// <summary>
+        /// The text of one language (null when the string does not hold it); setting a language it
+        /// does not hold adds it.
+        /// </summary>
+        public string this[string languageCode]
+        {
+            get => GetLanguageStringOrNull(languageCode)?.Text;
+            set
+            {
+                var languageString = GetLanguageStringOrNull(languageCode);
+                if (languageString == null)
+                    Strings.Add(new LanguageString(languageCode, value));
+                else
+                    languageString.Text = value;
+            }
+        }
 
         public LanguageString GetLanguageStringOrNull(string languageCode)
         {

@@ -12,7 +12,7 @@ namespace ElbeRix.Flow.Icons
     {
         private static readonly Dictionary<(string, int), Image> cache = new Dictionary<(string, int), Image>();
 
-        public static Image GetWorkflowItemIcon(string iconString, Bitmap baseImage, int size)
+        public static Image GetWorkflowItemIcon(string iconString, Image baseImage, int size)
         {
             size = size <= 0 ? 1 : size;
             if (string.IsNullOrEmpty(iconString))

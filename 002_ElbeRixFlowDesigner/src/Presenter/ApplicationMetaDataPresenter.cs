@@ -1,4 +1,4 @@
-using ElbeRix.Flow.Designer.Client.Administration;
+using ElbeRix.Flow.Client.Admin;
 using ElbeRix.Flow.Designer.Model;
 using ElbeRix.Flow.Designer.Presenter.Interfaces;
 using System;

@@ -437,5 +437,13 @@ namespace ElbeRix.Flow.Designer.Presenter
             // A null result is passed through, not turned into an empty sequence.
             return Task.Run(() => AdminSession.BasicAdminSession.GetUsersByRole(role));
         }
+
+        /// <summary>
+        /// This presenter does not open object versions.
+        /// </summary>
+        protected override void PerformOpenObjectVersion(Guid objectIdentifier, Guid versionIdentifier, string name, int versionNumber, Task<string> dataLoadTask)
+        {
+            throw new ElbeRix.Framework.ProgrammerSanityException("BasicAdminPresenter does not open object versions.");
+        }
     }
 }

@@ -64,7 +64,7 @@ namespace ElbeRix.Flow.Designer.Presenter
         {
             // The message is published before the save runs, so listeners see the change even if
             // the save later returns false or throws.
-            Message<SharedTheme> message = new Message<SharedTheme>(sharedTheme, isNew ? MessageChangeType.Insert : MessageChangeType.Change);
+            Message<SharedTheme> message = new Message<SharedTheme>(sharedTheme, isNew ? MessageChangeType.Create : MessageChangeType.Change);
             MessageHandler.Publish(message);
 
             return Task.Run(() => AdminSession.BrandingSession.SaveTheme(sharedTheme));

@@ -10,7 +10,6 @@ using ElbeRix.Flow.Designer.Model.Nodes;
 using ElbeRix.Flow.Designer.Presenter.Extensions;
 using ElbeRix.Flow.Designer.Presenter.Helpers;
 using ElbeRix.Flow.Designer.Presenter.Interfaces;
-using ElbeRix.Flow.Engine.Extensions;
 using ElbeRix.Framework;
 using System;
 using System.Collections.Generic;

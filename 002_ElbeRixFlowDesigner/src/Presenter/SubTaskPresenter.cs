@@ -96,5 +96,13 @@ namespace ElbeRix.Flow.Designer.Presenter
         {
             return AdminSession.WorkflowAdminSession.GetServerObjectFromVersionIdentifier(versionIdentifier, false).Identifier;
         }
+
+        /// <summary>
+        /// This presenter does not open object versions.
+        /// </summary>
+        protected override void PerformOpenObjectVersion(Guid objectIdentifier, Guid versionIdentifier, string name, int versionNumber, Task<string> dataLoadTask)
+        {
+            throw new ElbeRix.Framework.ProgrammerSanityException("SubTaskPresenter does not open object versions.");
+        }
     }
 }

@@ -316,7 +316,7 @@ namespace ElbeRix.Flow.Designer.Presenter
         {
             switch (messageChangeType)
             {
-                case MessageChangeType.Created:
+                case MessageChangeType.Create:
                     // Only newly created distributions are handled. They mark the matching version
                     // node as shared.
                     model.SetNodeAsShared(messageObject.VersionIdentifier);

@@ -9,8 +9,6 @@ using ElbeRix.Flow.Engine.Model.Analysis;
 using ElbeRix.Flow.Designer.Canvas;
 using ElbeRix.Flow.Designer.Canvas.Items;
 using ElbeRix.Flow.Designer.CanvasItems;
-using ElbeRix.Flow.Designer.CanvasItems.Items;
-using ElbeRix.Flow.Designer.Plugins;
 using ElbeRix.Flow.Designer.Util;
 using ElbeRix.Flow.Engine.Model.Variables;
 using System;

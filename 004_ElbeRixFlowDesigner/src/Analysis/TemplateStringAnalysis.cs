@@ -1,6 +1,5 @@
 using Engine.Scripting2;
 using ElbeRix.Flow.Designer.CanvasItems;
-using ElbeRix.Flow.Designer.Plugins;
 using ElbeRix.Flow.Designer.Scripting;
 using ElbeRix.Flow.Designer.Util;
 using ElbeRix.Flow.Engine.Model.Variables;

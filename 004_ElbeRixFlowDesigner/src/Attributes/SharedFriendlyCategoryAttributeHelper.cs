@@ -9,7 +9,7 @@ namespace ElbeRix.Flow.Designer.Attributes
 		/// </summary>
 		public static string GetPropertyValue(PropertyInfo propertyInfo)
 		{
-			if (propertyInfo.GetCustomAttribute(typeof(Communication.DC.SharedFriendlyCategoryAttribute)) is Communication.DC.SharedFriendlyCategoryAttribute attr)
+			if (propertyInfo.GetCustomAttribute(typeof(Flow.Communication.DC.SharedFriendlyCategoryAttribute)) is Flow.Communication.DC.SharedFriendlyCategoryAttribute attr)
 			{
 				return attr.Name;
 			}

@@ -7,7 +7,7 @@ namespace ElbeRix.Flow.Designer.Attributes
 		public static bool GetPropertyValue(PropertyInfo propertyInfo)
 		{
 			// False when the attribute is absent.
-			return ((propertyInfo.GetCustomAttribute(typeof(Communication.DC.SharedMultilineAttribute)) as Communication.DC.SharedMultilineAttribute)?.Multiline) ?? false;
+			return ((propertyInfo.GetCustomAttribute(typeof(Flow.Communication.DC.SharedMultilineAttribute)) as Flow.Communication.DC.SharedMultilineAttribute)?.Multiline) ?? false;
 		}
 	}
 }

@@ -14,19 +14,19 @@ namespace ElbeRix.Flow.Designer.CanvasItems
         {
             RenderStatePenColors = new Dictionary<RenderState, Color>()
             {
-				{ RenderState.AutoSelected, Color.DarkGreen },
-				{ RenderState.AutoSelectedHovered, Color.ForestGreen },
-				{ RenderState.Hovered, Color.ForestGreen },
-				{ RenderState.Normal, Color.Gray },
-				{ RenderState.SelectedHovered, Color.MediumSeaGreen },
-				{ RenderState.Warning, Color.DarkRed }
+				{ RenderState.Default, Color.DarkGreen },
+				{ RenderState.Hover, Color.ForestGreen },
+				{ RenderState.Selected, Color.ForestGreen },
+				{ RenderState.Disabled, Color.Gray },
+				{ RenderState.Targeted, Color.MediumSeaGreen },
+				{ RenderState.Error, Color.DarkRed }
             };
         }
 
         public override bool LockedArrow => true;
 
-        public override ValidationDirectionValues ValidationDirections => ValidationDirectionValues.DestinationToSource |
-            ValidationDirectionValues.SourceToDestination;
+        public override ValidationDirectionValues ValidationDirections => ValidationDirectionValues.Upstream |
+            ValidationDirectionValues.Downstream;
 
         /// <summary>
         /// All association arrows share one static pen, so changing it alters every instance.

@@ -11,16 +11,16 @@ namespace ElbeRix.Flow.Designer.CanvasItems
         public DataArrow()
             : base()
         {
-            // Each render state maps to a pen colour. FindTargeted uses dark red to stand out from
+            // Each render state maps to a pen colour. Error uses dark red to stand out from
             // the green palette.
             this.RenderStatePenColors = new Dictionary<CanvasItem.RenderState, Color>
 			{
                 {CanvasItem.RenderState.Default, Color.DarkGreen},				
-				{CanvasItem.RenderState.SelectedMouseHover, Color.ForestGreen},				
-				{CanvasItem.RenderState.SelectedMouseDown, Color.ForestGreen},				
+				{CanvasItem.RenderState.Selected, Color.ForestGreen},				
+				{CanvasItem.RenderState.Hover, Color.ForestGreen},				
 				{CanvasItem.RenderState.Disabled, Color.Gray},				
-				{CanvasItem.RenderState.TargetedMouseHover, Color.MediumSeaGreen},
-                {CanvasItem.RenderState.FindTargeted, Color.DarkRed }				
+				{CanvasItem.RenderState.Targeted, Color.MediumSeaGreen},
+                {CanvasItem.RenderState.Error, Color.DarkRed }				
 			};
         }
 

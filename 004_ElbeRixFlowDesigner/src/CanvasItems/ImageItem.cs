@@ -13,7 +13,6 @@ using ElbeRix.Flow.Designer.Util;
 namespace ElbeRix.Flow.Designer.CanvasItems
 {
     using System.ComponentModel;
-    using ElbeRix.Flow.Designer.CanvasItems.Layout;
     using ElbeRix.Flow.Designer.StepConfiguration;
 
     using Svg;
@@ -143,7 +142,7 @@ public abstract class ImageItem : ConnectableItem
             if (state == CanvasItem.RenderState.Disabled)
                 return;
 
-            var pen = new XPen(System.Drawing.Color.Black)
+            var pen = new XPen(XColors.Black)
             {
                 DashStyle = XDashStyle.Solid
             };
@@ -152,7 +151,7 @@ public abstract class ImageItem : ConnectableItem
             g.DrawLine(pen, 0.0, 0.0, 0.0, 0.0);
 
             if (Adornments != null)
-                foreach (var adornment in Adornments)
+                foreach (var adornment in System.Linq.Enumerable.OfType<WorkflowItemAdornment>(Adornments))
                     adornment.RenderAsPdf(this, g);
 
             // The vector image is looked up by name. Without one the base PDF rendering is used,
@@ -170,7 +169,7 @@ public abstract class ImageItem : ConnectableItem
                 };
 
                 // Print-friendly output recolours the SVG to black.
-                g.DrawSvg(image, r, printFriendly ? XGraphicsExtensions.SvgOptions.Black : XGraphicsExtensions.SvgOptions.Unmodified);
+                g.DrawSvg(image, r, printFriendly ? XGraphicsExtensions.SvgOptions.Wireframe : XGraphicsExtensions.SvgOptions.None);
             }
             else
                 base.RenderAsPdf(g, state, printFriendly);
@@ -201,9 +200,9 @@ public abstract class ImageItem : ConnectableItem
                 if (ItemBackColor != null)
                 {
                     var backColor = ItemBackColor.Value;
-                    if (state == CanvasItem.RenderState.SelectedMouseHover)
+                    if (state == CanvasItem.RenderState.Selected)
                     {
-                        // On hover the back colour drops to alpha 80 so the selection shading
+                        // When selected the back colour drops to alpha 80 so the selection shading
                         // below still shows.
                         backColor = Color.FromArgb(80, backColor);
                     }
@@ -215,22 +214,22 @@ public abstract class ImageItem : ConnectableItem
             }
             
             //Handle the most common selected state
-            if (state != CanvasItem.RenderState.Default && state != CanvasItem.RenderState.Disabled && state != CanvasItem.RenderState.Vanished )
+            if (state != CanvasItem.RenderState.Default && state != CanvasItem.RenderState.Disabled && state != CanvasItem.RenderState.Hidden )
             {
-                if (state == CanvasItem.RenderState.SelectedMouseHover)
+                if (state == CanvasItem.RenderState.Selected)
                 {
                     g.FillPath(SelectedBackgroundBrush, Outline);
                 }
 
-                bool isTargeted = state == CanvasItem.RenderState.TargetedMouseHover;
+                bool isTargeted = state == CanvasItem.RenderState.Targeted;
                 g.DrawPath(isTargeted ? TargetedPen : UntargetedPen, Outline);
             }
 
             if (Image == null)
                 return;
 
-		    // The hover image is used only while the mouse is down, despite its name.
-		    var image = HoverImage != null && state == CanvasItem.RenderState.SelectedMouseDown ? HoverImage.GetImage(Canvas.ViewScale) : Image.GetImage(Canvas.ViewScale);
+		    // The hover image is used while the mouse is over the item.
+		    var image = HoverImage != null && state == CanvasItem.RenderState.Hover ? HoverImage.GetImage(Canvas.ViewScale) : Image.GetImage(Canvas.ViewScale);
             // Center
             var r = new Rectangle
             {

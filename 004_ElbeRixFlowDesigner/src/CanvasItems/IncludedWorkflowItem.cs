@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using ElbeRix.Flow.Designer.Canvas;
 using ElbeRix.Flow.Designer.Extensions;
 using ElbeRix.Flow.Designer.Properties;
-using ElbeRix.Flow.Designer.Services.Remote;
 using ElbeRix.Flow.Designer.Tooltips;
 using Svg;
 

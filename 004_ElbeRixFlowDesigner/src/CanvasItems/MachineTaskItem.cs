@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Linq;
 using ElbeRix.Flow.Designer.Canvas;
 using ElbeRix.Flow.Designer.Canvas.Swimlanes;
-using ElbeRix.Flow.Designer.Canvas.Utils;
 using ElbeRix.Flow.Designer.Compilation;
 using ElbeRix.Flow.Designer.StepConfiguration;
 using ElbeRix.Framework.Search;
@@ -23,10 +22,10 @@ namespace ElbeRix.Flow.Designer.CanvasItems
         }
 
         /// <summary>
-        /// Becomes strict in swimlanes when it feeds data into an online-seeded initial step;
+        /// Counts as online when it feeds data into an online-seeded initial step;
         /// otherwise the base item decides.
         /// </summary>
-        public override SwimlaneMode SwimlaneMode => this.IsDataSourceToOnlineSeededInitialStep() ? SwimlaneMode.Strict : base.SwimlaneMode;
+        public override SwimlaneMode SwimlaneMode => this.IsDataSourceToOnlineSeededInitialStep() ? SwimlaneMode.Online : base.SwimlaneMode;
        
         public override MultiScaleImage Image
         {

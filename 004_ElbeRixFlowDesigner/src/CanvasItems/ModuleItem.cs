@@ -66,7 +66,7 @@ namespace ElbeRix.Flow.Designer.CanvasItems
         {
             // Renders as relative time, a colon, then the message in quotes; a null message yields
             // empty quotes.
-            return new TextTooltipRenderer(CommitTimestamp.ToRelativeDayAndTimeString() + ": \"" + CommitMessage + "\"");
+            return new TextTooltipRenderer(CommitTimestamp.ToRelativeDayAndTimeString(System.Globalization.CultureInfo.CurrentCulture) + ": \"" + CommitMessage + "\"");
         }
 
         public static SvgDocument ChangeModuleIconColor(SvgDocument svgDocument, Color color)

@@ -6,6 +6,7 @@ using ElbeRix.Flow.Designer.Canvas;
 using ElbeRix.Flow.Designer.Canvas.Extensions;
 using ElbeRix.Flow.Designer.Canvas.Swimlanes;
 using ElbeRix.Flow.Designer.Canvas.Items;
+using PdfSharp.Drawing;
 
 namespace ElbeRix.Flow.Designer.CanvasItems
 {
@@ -133,6 +134,11 @@ namespace ElbeRix.Flow.Designer.CanvasItems
 
             // The scaled font is built per call and has to be released here.
             font.Dispose();
+        }
+
+        // The canvas navigator draws only arrows and images; attachments leave no miniature.
+        public override void RenderAsMiniature(Graphics g, float scale)
+        {
         }
 
         private Color GetBackgroundColor(RenderState state)

@@ -5,6 +5,9 @@ namespace ElbeRix.Flow.Designer.CanvasItems
 {
     public class RhombicItem : ImageItem
     {
+        // Inset of the diamond from the item's bounds on every side.
+        private const float MARGIN = 2f;
+
         public override bool IsRectangular => false;
         
         /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using ElbeRix.Flow.Designer.Canvas;
 using ElbeRix.Flow.Designer.Canvas.Items;
-using ElbeRix.Flow.Designer.CanvasMenuItems;
 using ElbeRix.Flow.Designer.StepConfiguration;
 using ElbeRix.Flow.Designer.Tooltips;
 using ElbeRix.Flow.Designer.Extensions;

@@ -34,12 +34,12 @@ namespace ElbeRix.Flow.Designer.CanvasItems
             _monitoredSwimlaneSwitchConfig = new MonitoredProperty<SwimlaneSwitchConfiguration>(this);
             // Pen colours per render state; validation errors use green here.
             this.RenderStatePenColors = new System.Collections.Generic.Dictionary<Canvas.Items.CanvasItem.RenderState, Color>() {
-                { RenderState.Normal, ColorExtensions.GetFromHex("#4f7eb7") },
+                { RenderState.Default, ColorExtensions.GetFromHex("#4f7eb7") },
                 { RenderState.Selected, Color.Blue },
                 { RenderState.Hover, Color.Blue },
                 { RenderState.Disabled, Color.DimGray },
-                { RenderState.ValidationError, Color.Green },
-                { RenderState.Breakpoint, Color.MidnightBlue }
+                { RenderState.Error, Color.Green },
+                { RenderState.Targeted, Color.MidnightBlue }
             };
             // Any path change recomputes the lane-change markers.
             PathChanged += (s, e) => RefreshIntersectionAttachments();
@@ -77,7 +77,7 @@ namespace ElbeRix.Flow.Designer.CanvasItems
         public bool InTransaction { get; set; }
 
 
-        public override ValidationDirectionValues ValidationDirections => ValidationDirectionValues.Sink;
+        public override ValidationDirectionValues ValidationDirections => ValidationDirectionValues.Upstream | ValidationDirectionValues.Downstream;
 
         public override Pen Pen => DefaultPen;
 

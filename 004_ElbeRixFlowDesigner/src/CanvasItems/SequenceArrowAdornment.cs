@@ -36,7 +36,7 @@ namespace ElbeRix.Flow.Designer.CanvasItems
                 }
             }
             // Middle adornments have no outline and rely only on the extended renderers.
-            if (Location != AdornmentLocation.Middle)
+            if (Location != AdornmentLocation.EntireArrow)
             {
                 base.Render(arrow, g, state);
             }
@@ -53,7 +53,7 @@ namespace ElbeRix.Flow.Designer.CanvasItems
 
             // A vertical bar 14 units tall at the arrow end, turned with the line.
             backingPath.AddLine(new Point(0, 7), new Point(0, -7));
-            return new SequenceArrowAdornment(AdornmentLocation.Destination)
+            return new SequenceArrowAdornment(AdornmentLocation.NearTarget)
             {
                 Outline = backingPath,
                 RotateWithLine = true,
@@ -75,7 +75,7 @@ namespace ElbeRix.Flow.Designer.CanvasItems
             backingPath.AddLine(new Point(-10, 15), new Point(-10, -15));
             backingPath.AddLine(new Point(-10, -15), new Point(0, -15));
 
-            return new SequenceArrowAdornment(AdornmentLocation.Destination)
+            return new SequenceArrowAdornment(AdornmentLocation.NearTarget)
             {
                 Outline = backingPath,
                 RotateWithLine = true,
@@ -99,7 +99,7 @@ namespace ElbeRix.Flow.Designer.CanvasItems
             backingPath.AddLine(new Point(0, 15), new Point(0, -15));
             backingPath.AddLine(new Point(0, -15), new Point(-10, -15));
 
-            return new SequenceArrowAdornment(AdornmentLocation.Source)
+            return new SequenceArrowAdornment(AdornmentLocation.NearSink)
             {
                 Outline = backingPath,
                 RotateWithLine = true,
@@ -118,7 +118,7 @@ namespace ElbeRix.Flow.Designer.CanvasItems
         public static SequenceArrowAdornment CreateInTransactionAdornment(
                               IEnumerable<Action<System.Drawing.Graphics, ArrowItem, ArrowItemAdornment.AdornmentLocation, CanvasItem.RenderState>> extendedRenderers = null)
         {
-            return new SequenceArrowAdornment(AdornmentLocation.Middle)
+            return new SequenceArrowAdornment(AdornmentLocation.EntireArrow)
             {
                 HighlightPenWidth = 30,
                 Highlight = true,

@@ -3,7 +3,6 @@ using ElbeRix.Flow.Designer.Canvas;
 using ElbeRix.Flow.Designer.Canvas.Items;
 using ElbeRix.Flow.Designer.Helpers;
 using ElbeRix.Flow.Designer.StepConfiguration;
-using ElbeRix.Flow.Designer.Utilities;
 using ElbeRix.Framework.Search;
 using System;
 using System.Collections.Generic;
@@ -120,7 +119,10 @@ namespace ElbeRix.Flow.Designer.CanvasItems
             if (null == Configuration)
                 return new CanvasItemList();
 
-            return Configuration.Items.Clone();
+            var items = new CanvasItemList();
+            foreach (var item in Configuration.Items)
+                items.Add(item);
+            return items;
         }
 
 	}

@@ -34,7 +34,7 @@ namespace ElbeRix.Flow.Designer.CanvasItems
 			: base(arrow)
 		{
 			this.Intersection = intersection;
-			this.Positioning = AttachmentPositioning.Local;
+			this.Positioning = AttachmentPositioning.Absolute;
             // The marker stays where the arrow meets the splitter and cannot be dragged away.
             this.Position = Intersection.IntersectionPoint;
             this.firstSwimlane = intersection.IntersectedObject.Swimlane;
@@ -55,7 +55,7 @@ namespace ElbeRix.Flow.Designer.CanvasItems
 			g.FillRectangle(new LinearGradientBrush(b, firstColor, secondColor, 90f), b);
 			g.DrawImageNoScaleTransform(image, b.Left + (b.Width - settingsImage.Width + 2) / 2,
 										b.Top + (b.Height - settingsImage.Height + 2) / 2);
-			g.DrawRoundRectangle(state == RenderState.Highlighted ? Pens.Black : Pens.Gray, b.Location.X, b.Location.Y, b.Width,
+			g.DrawRoundRectangle(state == RenderState.Hover ? Pens.Black : Pens.Gray, b.Location.X, b.Location.Y, b.Width,
 								 b.Height, 1f);
 		}
 
@@ -65,6 +65,11 @@ namespace ElbeRix.Flow.Designer.CanvasItems
 		public override void RenderAsPdf(XGraphics g, RenderState state, bool printFriendly)
 		{
 
+		}
+
+		// The canvas navigator draws only arrows and images; attachments leave no miniature.
+		public override void RenderAsMiniature(Graphics g, float scale)
+		{
 		}
 	}
 }

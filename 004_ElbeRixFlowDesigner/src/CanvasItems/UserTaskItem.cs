@@ -91,7 +91,7 @@ namespace ElbeRix.Flow.Designer.CanvasItems
 				{
 					// Lists each input instruction's target as a variable of its kind, only for
 					// display; unknown kinds show as simple text variables.
-					return new VariableListTooltipRenderer(userInput.Instructions.OfType<InputInstructionBase>().Select(i =>
+					return new VariableListTooltipRenderer(userInput.Instructions.OfType<InputInstructionBase>().Select<InputInstructionBase, WorkflowVariable>(i =>
 						{
 							switch (i.TargetType)
 							{

@@ -5,6 +5,7 @@ using ElbeRix.Flow.Designer.Canvas;
 using ElbeRix.Flow.Designer.Canvas.Items;
 using ElbeRix.Flow.Designer.Properties;
 using ElbeRix.Flow.Designer.Util;
+using PdfSharp.Drawing;
 
 namespace ElbeRix.Flow.Designer.CanvasItems
 {
@@ -31,7 +32,7 @@ namespace ElbeRix.Flow.Designer.CanvasItems
         {
             return new WorkflowItemAdornment
                        {
-                           Placement = AdornmentLocation.BottomRight,
+                           Placement = AdornmentLocation.LowerRight,
                            Image =
                                new MultiScaleImage(
                                ImageManager.GetAllImages(Resources.Loop_adornment),
@@ -43,7 +44,7 @@ namespace ElbeRix.Flow.Designer.CanvasItems
         {
             return new WorkflowItemAdornment
                        {
-                           Placement = AdornmentLocation.BottomLeft,
+                           Placement = AdornmentLocation.LowerLeft,
                            Image =
                                new MultiScaleImage(
                                ImageManager.GetAllImages(Resources.Pencil_adornment),
@@ -55,7 +56,7 @@ namespace ElbeRix.Flow.Designer.CanvasItems
         {
             return new WorkflowItemAdornment
             {
-                Placement = AdornmentLocation.BottomLeft,
+                Placement = AdornmentLocation.LowerLeft,
                 Image = new MultiScaleImage(ImageManager.GetAllImages(Resources.Document_adornment), 16)
             };
         }
@@ -109,6 +110,18 @@ namespace ElbeRix.Flow.Designer.CanvasItems
             }
 
 
+        }
+
+        /// <summary>
+        /// Draws the base-size image at the adornment's place into the PDF.
+        /// </summary>
+        public void RenderAsPdf(BoundedItem item, XGraphics g)
+        {
+            if (Image == null)
+                return;
+
+            SetLocation(item, Image.BaseSizeImage);
+            g.DrawImage(Image.BaseSizeImage, Location.X, Location.Y);
         }
     }
 }

@@ -9,9 +9,7 @@ using System.ServiceModel.Dispatcher;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
 using System.Windows.Forms;
-using ElbeRix.Flow.Client.Admin.Translation;
 using System.ComponentModel;
-using ElbeRix.Framework.DotNet.Delegates;
 using Elberix.Flow.Studio.Common.Communication;
 
 namespace ElbeRix.Flow.Designer.Communication

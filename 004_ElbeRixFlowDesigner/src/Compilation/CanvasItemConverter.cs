@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
-using DevAge.IO;
+using System.IO;
 using Engine.Scripting2;
 using Engine.Scripting2.Parsing;
 using Engine.Scripting2.Typing;

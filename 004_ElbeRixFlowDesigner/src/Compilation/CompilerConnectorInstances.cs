@@ -19,9 +19,9 @@ namespace ElbeRix.Flow.Designer.Compilation
 		/// Keyed by instance name alone, or by name and id when an id is set. The species is not
 		/// part of the key, so the first instance added for a key wins.
 		/// </summary>
-		private readonly Dictionary<string, Communication.DC.SharedConnectorInstance> _instances = new Dictionary<string, Communication.DC.SharedConnectorInstance>();
+		private readonly Dictionary<string, Flow.Communication.DC.SharedConnectorInstance> _instances = new Dictionary<string, Flow.Communication.DC.SharedConnectorInstance>();
 
-		public void AddConnectorInstance(Communication.DC.SharedConnectorInstance connectorInstance)
+		public void AddConnectorInstance(Flow.Communication.DC.SharedConnectorInstance connectorInstance)
 		{
 			// Instances without a name or species are dropped silently. Duplicates by key are
 			// ignored rather than replacing the stored one.
@@ -33,7 +33,7 @@ namespace ElbeRix.Flow.Designer.Compilation
 
 		public void AddConnectorInstance(string instanceName, string instanceSpecie, Guid? instanceId)
 		{
-			AddConnectorInstance(new Communication.DC.SharedConnectorInstance
+			AddConnectorInstance(new Flow.Communication.DC.SharedConnectorInstance
 			{
 				InstanceName = instanceName,
 				InstanceId = instanceId,
@@ -41,7 +41,7 @@ namespace ElbeRix.Flow.Designer.Compilation
 			});
 		}
 
-		private string InstanceKey(Communication.DC.SharedConnectorInstance connectorInstance)
+		private string InstanceKey(Flow.Communication.DC.SharedConnectorInstance connectorInstance)
 		{
 			// With no id, the key is the bare name. So "Email" without an id and "Email" with an
 			// id are stored as two separate entries.
@@ -52,12 +52,12 @@ namespace ElbeRix.Flow.Designer.Compilation
 			return connectorInstance.InstanceName + "-" + connectorInstance.InstanceId.ToString();
 		}
 
-		private bool ContainsConnectorInstance(Communication.DC.SharedConnectorInstance connectorInstance)
+		private bool ContainsConnectorInstance(Flow.Communication.DC.SharedConnectorInstance connectorInstance)
 		{
 			return _instances.ContainsKey(InstanceKey(connectorInstance));
 		}
 
-		private bool IsValid(Communication.DC.SharedConnectorInstance connectorInstance)
+		private bool IsValid(Flow.Communication.DC.SharedConnectorInstance connectorInstance)
 		{
 			return !String.IsNullOrEmpty(connectorInstance.InstanceName) &&
 			       !String.IsNullOrEmpty(connectorInstance.Species);
@@ -73,7 +73,7 @@ namespace ElbeRix.Flow.Designer.Compilation
 		}
 
 
-		public void Include(IEnumerable<Communication.DC.SharedConnectorInstance> instances)
+		public void Include(IEnumerable<Flow.Communication.DC.SharedConnectorInstance> instances)
 		{
 			instances.ForEach(AddConnectorInstance);
 		}
@@ -81,7 +81,7 @@ namespace ElbeRix.Flow.Designer.Compilation
 		/// <summary>
 		/// Returns a new list each call, so changing it does not alter this collection.
 		/// </summary>
-		public List<Communication.DC.SharedConnectorInstance> GetInstances()
+		public List<Flow.Communication.DC.SharedConnectorInstance> GetInstances()
 		{
 			return _instances.Select(i => i.Value).ToList();
 		}

@@ -21,7 +21,6 @@ using ElbeRix.Flow.Engine.Runtime;
 using ElbeRix.Flow.Engine.Text;
 using ElbeRix.Framework;
 using ElbeRix.Framework.Util;
-using ElbeRix.Framework.Util.Extensions;
 
 namespace ElbeRix.Flow.Designer.Compilation
 {
@@ -150,7 +149,7 @@ namespace ElbeRix.Flow.Designer.Compilation
 		}
 
 		public static WorkflowCompilationResult CompileForRuntime(string applicationName,
-			IEnumerable<Communication.DC.Administration.SharedLanguage> languages,
+			IEnumerable<Flow.Communication.DC.Administration.SharedLanguage> languages,
 			Guid objectIdentifier,
 			Guid versionIdentifier,
 			WorkflowModelControl editor,

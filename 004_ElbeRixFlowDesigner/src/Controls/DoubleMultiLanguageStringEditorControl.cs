@@ -1,6 +1,7 @@
 using Engine.Scripting2;
 using Engine.Scripting2.Typing;
 using ElbeRix.Flow.Designer.CodeEditor;
+using ElbeRix.Flow.Icons;
 using ElbeRix.Flow.Designer.Util;
 using ElbeRix.Flow.Engine.Model.Variables;
 using System;

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using ElbeRix.Flow.Designer.CodeEditor;
+using ElbeRix.Flow.Icons;
 using ElbeRix.Flow.Designer.Util;
 
 using Engine.Scripting2.Runtime;

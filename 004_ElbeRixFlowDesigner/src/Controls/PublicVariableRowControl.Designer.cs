@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using ElbeRix.Flow.Client.Admin.Forms;
 using ElbeRix.Flow.Communication.DC;
 using ElbeRix.Flow.Designer.Properties;
 using ElbeRix.Flow.Designer.Util;
 using wyDay.Controls;
 
-using ElbeRix.Controls.Localization.Editors;
 namespace ElbeRix.Flow.Designer.Controls
 {
   public class PublicVariableRowControl : UserControl

@@ -1,4 +1,3 @@
-using Engine.Scripting2.EngineIntegration2;
 using ElbeRix.Controls;
 using ElbeRix.Flow.Client.Admin;
 using ElbeRix.Flow.Communication.DC.WorkflowAdministration;

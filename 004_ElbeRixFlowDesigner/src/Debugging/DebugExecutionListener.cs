@@ -17,7 +17,6 @@ using ElbeRix.Flow.Designer.DebugClient.Exceptions;
 using ElbeRix.Flow.Designer.DebugClient.UI;
 using ElbeRix.Flow.Designer.DebugClient.UI.Controls;
 using ElbeRix.Flow.Designer.Services.Breakpoints;
-using ElbeRix.Flow.Designer.Util.ImageUtil;
 using ElbeRix.Flow.Designer.Util.PublishSubscribeData.TestBenchBreakpoint;
 using ElbeRix.Flow.Engine;
 using ElbeRix.Flow.Engine.Context;

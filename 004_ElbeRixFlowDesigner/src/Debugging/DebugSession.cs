@@ -5,8 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using ElbeRix.Flow.Client.Admin;
-using ElbeRix.Flow.Client.Admin.Implemented;
-using ElbeRix.Flow.Client.Admin.Models;
 using ElbeRix.Flow.Client.Admin.Providers;
 using ElbeRix.Flow.Client.Runtime;
 using ElbeRix.Flow.Communication.DC;
@@ -14,7 +12,6 @@ using ElbeRix.Flow.Connector.Designer;
 using ElbeRix.Flow.Designer.Canvas.Items;
 using ElbeRix.Flow.Designer.CanvasItems;
 using ElbeRix.Flow.Designer.Compilation;
-using ElbeRix.Flow.Designer.Compilation.Exceptions;
 using ElbeRix.Flow.Designer.Controls.WorkflowModel;
 using ElbeRix.Flow.Designer.DebugClient;
 using ElbeRix.Flow.Designer.DebugClient.UI;
@@ -30,7 +27,6 @@ using ElbeRix.Flow.Engine.Runtime.State;
 using ElbeRix.Flow.Engine.Runtime.State.Extensions;
 using ElbeRix.Framework.Storage;
 using ElbeRix.Framework.Util;
-using ElbeRix.Framework.WinForms.Util.Progressions.Services;
 using WeifenLuo.WinFormsUI.Docking;
 
 namespace ElbeRix.Flow.Designer.Debugging

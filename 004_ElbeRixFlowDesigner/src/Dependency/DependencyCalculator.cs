@@ -50,7 +50,7 @@ namespace ElbeRix.Flow.Designer.Dependency
                 var superiorVersions = coreOperationBasePresenter.GetSuperiorVersions(serverObjectId);
                 // Versions that carry their dependency list are matched against any version of the
                 // target object without loading data.
-                var allSuperiorVersionsWithDependencies = new List<Communication.DC.WorkflowAdministration.SharedFlowServerObjectVersion>(superiorVersions.Where(v => v.DirectDependenciesOrNull != null && v.DirectDependenciesOrNull.Any(g1 => serverObject.Versions.Any(v2 => v2.VersionIdentifier == g1))));
+                var allSuperiorVersionsWithDependencies = new List<Flow.Communication.DC.WorkflowAdministration.SharedFlowServerObjectVersion>(superiorVersions.Where(v => v.DirectDependenciesOrNull != null && v.DirectDependenciesOrNull.Any(g1 => serverObject.Versions.Any(v2 => v2.VersionIdentifier == g1))));
                 // Versions with no stored dependency list are loaded and parsed one by one, so the
                 // cost grows with their count.
                 var allSuperiorVersionsWithoutDependencies = superiorVersions.Where(v => v.DirectDependenciesOrNull == null);

@@ -1,5 +1,4 @@
 using ElbeRix.Flow.Communication.DC.WorkflowAdministration;
-using ElbeRix.Flow.Designer.Canvas.Configuration;
 using ElbeRix.Flow.Designer.Canvas.Items;
 using ElbeRix.Flow.Designer.CanvasItems;
 using ElbeRix.Flow.Designer.Data;

@@ -109,7 +109,7 @@ namespace ElbeRix.Flow.Designer.Dockables
         public void MessageReceived(SharedApplicationPackageBasic messageObject,
             MessageChangeType messageChangeType)
         {
-            if (messageChangeType == MessageChangeType.Update)
+            if (messageChangeType == MessageChangeType.Change)
             {
                 if (messageObject.Identifier == ApplicationPackageIdentifier)
                 {

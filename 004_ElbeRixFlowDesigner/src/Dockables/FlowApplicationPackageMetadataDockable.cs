@@ -202,7 +202,7 @@ namespace ElbeRix.Flow.Designer.Dockables
         /// </summary>
         public void MessageReceived(SharedApplicationPackageBasic messageObject, MessageChangeType messageChangeType)
         {
-            if (messageChangeType.Equals(MessageChangeType.Update))
+            if (messageChangeType.Equals(MessageChangeType.Change))
             {
                 if (messageObject.Identifier.Equals(ApplicationPackageIdentifier))
                 {

@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using ElbeRix.Flow.Designer.Analysis;
 using ElbeRix.Flow.Designer.Controls;
 using ElbeRix.Flow.Designer.Controls.WorkflowModel;
+using ElbeRix.Flow.Designer.Presenter.CommonControls;
 
 namespace ElbeRix.Flow.Designer.Dockables
 {

@@ -10,6 +10,7 @@ using ElbeRix.Flow.Designer.Analysis;
 using ElbeRix.Flow.Designer.Canvas.Items;
 using ElbeRix.Flow.Designer.Controls;
 using ElbeRix.Flow.Designer.Controls.WorkflowModel;
+using ElbeRix.Flow.Designer.Presenter.CommonControls;
 using ElbeRix.Framework.Search;
 
 namespace ElbeRix.Flow.Designer.Dockables

@@ -6,12 +6,10 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Elberix.Flow.Studio.Common;
-using ElbeRix.Coding.Copilot;
 using ElbeRix.Coding.FeatureFlags;
 using ElbeRix.Flow.Client.Admin;
 using ElbeRix.Flow.Communication.DC.Administration;
 using ElbeRix.Flow.Communication.DC.MenuConfiguration;
-using ElbeRix.Flow.Communication.DC.Providers;
 using ElbeRix.Flow.Designer.Controls;
 using ElbeRix.Flow.Designer.Forms;
 using ElbeRix.Flow.Designer.Model;
@@ -20,9 +18,6 @@ using ElbeRix.Flow.Designer.Presenter;
 using ElbeRix.Flow.Designer.Presenter.Helpers;
 using ElbeRix.Flow.Designer.Presenter.Interfaces;
 using ElbeRix.Flow.Designer.Presenter.ApplicationPackage;
-using ElbeRix.Flow.Designer.Presenter.Copilot;
-using ElbeRix.Flow.Designer.Presenter.Navigation;
-using ElbeRix.Flow.Designer.Presenter.WorkflowOperations;
 using ElbeRix.Flow.Designer.ServerContent;
 using ElbeRix.Flow.Designer.Services;
 using ElbeRix.Flow.Designer.Util;
@@ -32,14 +27,7 @@ using System.Threading.Tasks;
 using Aga.Controls.Tree;
 using ElbeRix.Flow.Communication.DC.Extensions;
 using Application = System.Windows.Forms.Application;
-using ElbeRix.Flow.Client.Runtime.Runtime.Impl;
 using ElbeRix.Flow.Client.Runtime;
-using ElbeRix.Flow.Client.Runtime.DataModel;
-using ElbeRix.Flow.Designer.Presenter.InboxConfiguration;
-using ElbeRix.Flow.Designer.Presenter.Menu;
-using ElbeRix.Flow.Designer.Presenter.Metadata;
-using ElbeRix.Flow.Designer.Presenter.ServerContent;
-using ElbeRix.Flow.Designer.Util.Helper;
 using TreeNode = ElbeRix.Flow.Designer.Model.TreeNode;
 
 
@@ -792,7 +780,7 @@ namespace ElbeRix.Flow.Designer.Dockables
             using var form = new ClientAccessForm(GetMenuConfig((Guid)Tag));
             if (form.ShowDialog() == DialogResult.OK)
             {
-                mainPresenter.SaveMenuClientAccess(form.ShowInPortal, form.ShowInClient);
+                mainPresenter.SaveMenuClientAccess(!form.ShowInPortal, !form.ShowInClient);
             }
         }
 

@@ -28,7 +28,7 @@ namespace ElbeRix.Flow.Designer.Dockables
         private void InitializeComponent()
         {
             this.pickerControl = new ElbeRix.Flow.Designer.Controls.ServerContentPickerControl();
-            this.helpProvider = new ElbeRix.Flow.Designer.Controls.FlowHelpProvider();
+            this.helpProvider = new ElbeRix.Flow.Designer.FlowHelpProvider();
             this.SuspendLayout();
             // 
             // pickerControl
@@ -67,7 +67,7 @@ namespace ElbeRix.Flow.Designer.Dockables
         #endregion
 
         private Controls.ServerContentPickerControl pickerControl;
-        private Controls.FlowHelpProvider helpProvider;
+        private ElbeRix.Flow.Designer.FlowHelpProvider helpProvider;
 
     }
 }

@@ -28,7 +28,7 @@ namespace ElbeRix.Flow.Designer.Dockables
         /// </summary>
         private void InitializeComponent()
         {
-            this.flowHelpProvider1 = new ElbeRix.Flow.Designer.Controls.FlowHelpProvider();
+            this.flowHelpProvider1 = new ElbeRix.Flow.Designer.FlowHelpProvider();
             this.versionPickerControl = new ElbeRix.Flow.Designer.Controls.VersionPickerControl();
             this.SuspendLayout();
             // 
@@ -67,6 +67,6 @@ namespace ElbeRix.Flow.Designer.Dockables
         #endregion
 
         private Controls.VersionPickerControl versionPickerControl;
-        private Controls.FlowHelpProvider flowHelpProvider1;
+        private ElbeRix.Flow.Designer.FlowHelpProvider flowHelpProvider1;
     }
 }

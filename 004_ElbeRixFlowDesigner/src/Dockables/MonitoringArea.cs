@@ -266,7 +266,7 @@ namespace ElbeRix.Flow.Designer.Dockables
             this.textOnlyButton1 = new ElbeRix.Controls.TextOnlyButton();
             this.textOnlyButton2 = new ElbeRix.Controls.TextOnlyButton();
             this.textOnlyButton3 = new ElbeRix.Controls.TextOnlyButton();
-            this.flowHelpProvider = new ElbeRix.Flow.Designer.Controls.FlowHelpProvider();
+            this.flowHelpProvider = new ElbeRix.Flow.Designer.FlowHelpProvider();
             this.textOnlyButton4 = new ElbeRix.Controls.TextOnlyButton();
             this.SuspendLayout();
             // 

@@ -110,7 +110,7 @@ namespace ElbeRix.Flow.Designer.Dockables
 
 		private string GenerateEmptyWorkflow(FlowAppReference appref)
 		{
-			return ModelSerializer.InitialWorkflowContent(SharedWorkflowOutputType.NONE, SharedPredefinedWorkflowInput.NONE, new WorkflowProperties { IconStringName = "", Title = new DesignerLocalizedString(), Type = ServerObjectType.Workflow });
+			return ModelSerializer.InitialWorkflowContent(SharedWorkflowOutputType.Empty, SharedPredefinedWorkflowInput.Empty, new WorkflowProperties { IconStringName = "", Title = new DesignerLocalizedString(), Type = ServerObjectType.Workflow });
 		}
 
 		private bool IsAlreadyOpen(FlowAppReference appref)
@@ -257,10 +257,10 @@ namespace ElbeRix.Flow.Designer.Dockables
 				else
 				{
 					var workflowEditor = new WorkflowModelControl(
-							inRepairmode: false,
+							isMachineWorkflow: false,
 							mainDockPanel: _mainDockPanel,
-							messageHandler: NcDependencyResolver.Instance.Resolve<IMessageHandler<IRealignableForm>>(),
-							tag: tag,
+							realignableFormMessageHandler: NcDependencyResolver.Instance.Resolve<IMessageHandler<IRealignableForm>>(),
+							editorTag: tag,
 							isComponent: appref.IsComponent)
 					{
 						WorkflowHeader = new WorkflowHeader
@@ -778,7 +778,7 @@ namespace ElbeRix.Flow.Designer.Dockables
 				}
 				else
 				{
-					await updateHelper.UpdateContentInEditor(wmc, workflowTag, serverData, markEditorAsDirty: false);
+					await updateHelper.UpdateContentInEditor(wmc, workflowTag, serverData, isDirty: false);
 				}
 
 				// The caller's dirty flag is replaced by the editor's own state after the content
@@ -1208,7 +1208,7 @@ namespace ElbeRix.Flow.Designer.Dockables
 			using (var newWorkflowDialog = new NewWorkflowForm())
 			{
 				// If we do not do this, the new dialog will end up behind the workflow area
-				messageHandler.Publish(new Message<IRealignableForm>(newWorkflowDialog));
+				messageHandler.Publish(new Message<IRealignableForm>(newWorkflowDialog, MessageChangeType.Create));
 
 				if (newWorkflowDialog.ShowDialog() != DialogResult.OK)
 				{
@@ -1219,7 +1219,7 @@ namespace ElbeRix.Flow.Designer.Dockables
 				var type = newWorkflowDialog.SelectedServerObjectType;
 				if (string.IsNullOrEmpty(title))
 				{
-					messageHandler.Publish(new Message<IRealignableForm>(newWorkflowDialog, MessageChangeType.Reset));
+					messageHandler.Publish(new Message<IRealignableForm>(newWorkflowDialog, MessageChangeType.Delete));
 					MessageBox.Show(@"Missing workflow title", @"Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
 					return false;
 				}
@@ -1234,7 +1234,7 @@ namespace ElbeRix.Flow.Designer.Dockables
 				// An empty id from the presenter means the object was not created.
 				if (serverObjectIdentifier == Guid.Empty)
 				{
-					messageHandler.Publish(new Message<IRealignableForm>(newWorkflowDialog, MessageChangeType.Reset));
+					messageHandler.Publish(new Message<IRealignableForm>(newWorkflowDialog, MessageChangeType.Delete));
 					MessageBox.Show(@"Could not create workflow", @"Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
 					return false;
 				}
@@ -1244,7 +1244,7 @@ namespace ElbeRix.Flow.Designer.Dockables
 				var firstVersion = _presenter.GetLatestFlowServerObjectVersion(serverObjectIdentifier);
 				if (firstVersion == null)
 				{
-					messageHandler.Publish(new Message<IRealignableForm>(newWorkflowDialog, MessageChangeType.Reset));
+					messageHandler.Publish(new Message<IRealignableForm>(newWorkflowDialog, MessageChangeType.Delete));
 					MessageBox.Show(@"Could find created version", @"Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
 					return false;
 				}

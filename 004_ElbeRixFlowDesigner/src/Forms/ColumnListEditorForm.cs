@@ -7,6 +7,7 @@ using ElbeRix.Controls.PropertyGrid;
 using ElbeRix.Controls.ViewListBox;
 using ElbeRix.Coding.FeatureFlags;
 using ElbeRix.Flow.Designer.CodeEditor;
+using ElbeRix.Flow.Icons;
 using ElbeRix.Flow.Designer.Controls;
 using ElbeRix.Flow.Designer.Controls.GridEditor;
 using ElbeRix.Flow.Designer.Scripting;

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Forms;
 using ElbeRix.Flow.Designer.CodeEditor;
+using ElbeRix.Flow.Icons;
 
 namespace ElbeRix.Flow.Designer.Forms
 {

@@ -2,6 +2,7 @@ namespace ElbeRix.Flow.Designer.Forms
 {
     using ElbeRix.Controls;
     using ElbeRix.Flow.Designer.CodeEditor;
+    using ElbeRix.Flow.Icons;
     using ElbeRix.Flow.Engine.Model.Variables;
     using ElbeRix.Framework.Util;
     using System.Collections.Generic;

@@ -18,10 +18,8 @@ using ElbeRix.Flow.Designer.Properties;
 using ElbeRix.Flow.Designer.StepConfiguration;
 using ElbeRix.Flow.Designer.TaskList;
 using ElbeRix.Flow.Engine.Model.Variables;
-using ElbeRix.Flow.Engine.Scripting.Runtime;
-using ElbeRix.Flow.Engine.Scripting.Runtime.Util;
+using Engine.Scripting2.Runtime.Util;
 using ElbeRix.Framework.DependencyInjection;
-using ElbeRix.Framework.DotNet.Util.Cloning;
 using ElbeRix.Framework.Util;
 using ElbeRix.Framework.WinForms.Wrappers;
 

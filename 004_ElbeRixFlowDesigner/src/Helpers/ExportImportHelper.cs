@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using Aga.Controls.Tree;
 using ElbeRix.Framework.DependencyInjection;
-using ElbeRix.Framework.Util.File;
 using ElbeRix.Flow.Client.Admin;
 using ElbeRix.Flow.Communication.DC.WorkflowAdministration;
 using ElbeRix.Flow.Designer.Controls.WorkflowModel;

@@ -15,9 +15,12 @@ using ElbeRix.Flow.Data;
 using ElbeRix.Flow.Client.Connector.Applications;
 using ElbeRix.Flow.Designer.CodeEditor;
 using ElbeRix.Flow.Designer;
-using _GUI5_.Helpers;
+using ElbeRix.Flow.Designer.Canvas.CanvasProviders;
+using ElbeRix.Flow.Designer.Canvas.Swimlanes;
+using ElbeRix.Flow.Designer.CanvasItems;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 
 namespace ElbeRix.Flow.Designer.Helpers
@@ -99,6 +102,64 @@ public class PublishHelper : BaseHelper, IPublishService
             // as the outcome of the publish.
             return await progressService.ExecuteWithProgress(
                 presenter.PublishAsync(header, workflowPackage, connectorTasksPackage, reloadServerObjects));
+        }
+
+        /// <summary>
+        /// Compiles a version that no editor has open, from its saved content, and publishes it
+        /// like the editor does. False when the content does not compile or the publish fails.
+        /// </summary>
+        public async Task<bool> CompileAndPublishUnopenVersion(Guid objectIdentifier, Guid versionIdentifier, bool doPublish = true, bool reloadServerObjects = true)
+        {
+            var data = await progressService.ExecuteWithProgress(presenter.GetVersionDataAsync(versionIdentifier));
+            var container = ModelSerializer.DeserializeContainer(data);
+            var workflowHeader = ModelSerializer.GetHeaderFromContainer(container);
+            var swimlanes = ModelSerializer.DeserializeSwimlanes(container);
+            var items = ModelSerializer.DeserializeItems(container).ToList();
+
+            // The items get an offscreen canvas, as in the editor; machine workflows keep their
+            // lanes hidden.
+            var canvasProvider = new OffscreenCanvasProvider(swimlanes, items, null, workflowHeader.Properties.Type == ServerObjectType.MachineWorkflowType ? SwimlaneMode.Hidden : SwimlaneMode.Visible);
+            items.ForEach(i => i.SetCanvasProvider(canvasProvider));
+
+            var initialStep = items.OfType<InitialStepItem>().FirstOrDefault();
+            if (initialStep == null)
+            {
+                return false;
+            }
+
+            WorkflowCompilationResult result;
+            try
+            {
+                result = WorkflowCompiler.CompileForRuntime(objectIdentifier, versionIdentifier, initialStep, new WorkflowItemsProvider(),
+                    workflowHeader.PublicVariables ?? Enumerable.Empty<WorkflowConfiguration.PublicVariableDefinition>(), workflowHeader.OutputVariableNames);
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+
+            if (!doPublish)
+            {
+                return true;
+            }
+
+            // The lane of the initial step decides who can start the workflow and where it starts.
+            var startLane = initialStep.ParentSwimlane;
+            var type = workflowHeader.Properties.Type;
+            var canBeStartedIndependently = type != ServerObjectType.Fragment && type != ServerObjectType.SubWorkflow && type != ServerObjectType.GeneralSubworkflow
+                                            && type != ServerObjectType.ReusableWorkflow && type != ServerObjectType.ReusableMachineWorkflow;
+
+            return await Publish(objectIdentifier,
+                versionIdentifier,
+                result,
+                startLane?.Roles?.ToList() ?? new List<string>(),
+                swimlanes.Any(),
+                canBeStartedIndependently,
+                items.OfType<SuitcaseItem>().Where(i => i.Configuration != null && i.Configuration.VersionIdentifier != Guid.Empty).Select(i => i.Configuration.VersionIdentifier).Distinct().ToList(),
+                startLane?.IsOfflineSwimlane() ?? false,
+                startLane?.IsMachineSwimlane() ?? false,
+                workflowHeader,
+                reloadServerObjects);
         }
 
     }

@@ -3,6 +3,7 @@ using Aga.Controls.Tree;
 using Aga.Controls.Tree.NodeControls;
 using ElbeRix.Flow.Designer.CodeEditor;
 using ElbeRix.Flow.Engine.Runtime.Data;
+using ElbeRix.Flow.Icons;
 
 namespace ElbeRix.Flow.Designer.Helpers
 {

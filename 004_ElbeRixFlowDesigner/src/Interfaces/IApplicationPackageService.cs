@@ -7,7 +7,6 @@ using Elberix.Flow.Studio.Common;
 using ElbeRix.Flow.Communication.DC;
 using ElbeRix.Flow.Communication.DC.Administration;
 using ElbeRix.Flow.Communication.DC.ApplicationPackageConfiguration;
-using ElbeRix.Flow.Communication.DC.Studio;
 using ElbeRix.Flow.Communication.DC.WorkflowAdministration;
 using ElbeRix.Flow.Connector.Designer;
 using ElbeRix.Flow.Designer.Presenter.Interfaces;

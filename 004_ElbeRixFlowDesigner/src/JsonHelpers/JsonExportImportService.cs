@@ -1,6 +1,6 @@
 using ElbeRix.Flow.Communication.DC.Administration;
 using ElbeRix.Flow.Designer.Controls.Admin;
-using ElbeRix.Flow.Designer.Controls.Admin.AdminMenu;
+using static ElbeRix.Flow.Designer.Controls.Admin.AdminMenu;
 using ElbeRix.Flow.Designer.Controls.Admin.Details;
 using ElbeRix.Flow.Designer.Interfaces;
 using ElbeRix.Flow.Designer.Presenter;

@@ -30,6 +30,8 @@ namespace ElbeRix.Flow.Designer.Scripting
 
         public bool IsOpen => false;
 
+        public Maybe<Tau> MemberUpperBound => Maybe.None;
+
         public Maybe<string> MemberDocComment(string name) => Maybe.None;
 
         public Maybe<Tau> Member(string name) => _environment.Get(name);

@@ -8,6 +8,7 @@ using ElbeRix.Flow.Engine.Model.Variables;
 using ElbeRix.Flow.Designer.Analysis;
 using ElbeRix.Flow.Engine.Scripting;
 using ElbeRix.Flow.Designer.CanvasItems;
+using IComplexContents = Engine.Scripting2.Typing.IComplexContents;
 
 
 

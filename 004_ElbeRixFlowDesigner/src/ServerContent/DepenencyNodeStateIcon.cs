@@ -1,5 +1,4 @@
 using ElbeRix.Flow.Communication.DC.WorkflowAdministration;
-using ElbeRix.Flow.Designer.Model.Settings;
 using System.Drawing;
 using ElbeRix.Flow.Designer.Model;
 using Aga.Controls.Tree.NodeControls;

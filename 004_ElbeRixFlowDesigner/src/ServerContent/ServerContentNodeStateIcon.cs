@@ -118,11 +118,11 @@ namespace ElbeRix.Flow.Designer.ServerContent
         {
             switch (flowNode.Type)
             {
-                case Communication.DC.WorkflowAdministration.ServerObjectType.User:
+                case Flow.Communication.DC.WorkflowAdministration.ServerObjectType.User:
                     return userImage;
-                case Communication.DC.WorkflowAdministration.ServerObjectType.Fragment:
+                case Flow.Communication.DC.WorkflowAdministration.ServerObjectType.Fragment:
                     return fragmentImage;
-                case Communication.DC.WorkflowAdministration.ServerObjectType.Machine:
+                case Flow.Communication.DC.WorkflowAdministration.ServerObjectType.Machine:
                     return machineImage;
                 default:
                     throw new System.NotImplementedException();

@@ -1,4 +1,5 @@
 using ElbeRix.Flow.Designer.Model;
+using ApplicationMetaDataListValues = ElbeRix.Flow.Designer.Model.ApplicationMetaDataListValues;
 using System.Collections.Generic;
 
 namespace ElbeRix.Flow.Designer.Services

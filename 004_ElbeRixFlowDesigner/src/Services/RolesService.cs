@@ -123,7 +123,7 @@ namespace ElbeRix.Flow.Designer.Services
             if (includeEnvironmentRoles)
             {
                 var environmentRoleTrees = await Presenter.GetEnvironmentRoleTrees();
-                sharedRoleDomains.Add(new SharedRoleDomain() { RoleTrees = environmentRoleTrees, Name = "Environment" });
+                sharedRoleDomains.Add(new SharedRoleDomain() { RoleTrees = environmentRoleTrees.ToList(), Name = "Environment" });
             }
 
             if (ApplicationPackageService.IsApplicationPackage && includePackageRoles)

@@ -1,5 +1,6 @@
 using Elberix.Framework.Common;
 using ElbeRix.Flow.Communication.DC;
+using ElbeRix.Framework;
 
 namespace ElbeRix.Flow.Designer.Services
 {

@@ -10,22 +10,17 @@ using ElbeRix.Flow.Designer.Cloud;
 using ElbeRix.Flow.Designer.Model;
 using ElbeRix.Flow.Designer.Rules;
 using ElbeRix.Flow.Designer.Search;
-using ElbeRix.Flow.Designer.Serialization;
 using ElbeRix.Flow.Designer.Util;
 using ElbeRix.Flow.Engine.Model.Variables;
-using ElbeRix.Flow.Engine.Serialization;
 using ElbeRix.Framework;
 using ElbeRix.Controls.PropertyGrid;
 using ElbeRix.Framework.Search;
-using ElbeRix.Framework.WinForms.TextBoxes;
 using Newtonsoft.Json;
 using Elberix.Flow.Studio.Common.Extensions;
 using System.Xml.Serialization;
 using ElbeRix.Flow.Connector.Designer;
 using ElbeRix.Flow.Designer.Scripting;
-using ElbeRix.Flow.DC.Data;
 using ElbeRix.Framework.Util;
-using ElbeRix.Framework.Util.Monads;
 using Engine.Scripting2;
 using Engine.Scripting2.Typing;
 using Engine.Scripting2.Parsing;
@@ -92,7 +87,7 @@ namespace ElbeRix.Flow.Designer.StepConfiguration
         {
             // Rules is dereferenced here and in SearchForText without a null check, unlike
             // GetOutput.
-            return TemplateStringAnalysis.FindProblems(ErrorMessage, variableSpace, modules, step, allowOnlyDataResourceFunctions: true)
+            return TemplateStringAnalysis.FindProblems(ErrorMessage, variableSpace, modules, step, true)
                    .Concat(Rules.FindProblems(variableSpace, modules, step));
         }
 

@@ -8,31 +8,18 @@ using ElbeRix.Flow.Designer.Canvas;
 using ElbeRix.Flow.Designer.CanvasItems;
 using ElbeRix.Flow.Designer.Cloud;
 using ElbeRix.Flow.Designer.Model;
-using ElbeRix.Flow.Designer.OutlineView;
 using ElbeRix.Flow.Designer.Search;
-using ElbeRix.Flow.Designer.Serialization;
 using ElbeRix.Flow.Engine.Model;
-using ElbeRix.Flow.Engine.Serialization;
 using ElbeRix.Framework;
 using ElbeRix.Framework.Search;
-using ElbeRix.Framework.WinForms.TextBoxes;
 using ElbeRix.Controls.PropertyGrid;
-using ElbeRix.Framework.Flow.Scripting;
 using ElbeRix.Framework.WinForms;
-using ElbeRix.Framework.WinForms.Common;
 using Elberix.Flow.Studio.Common.Extensions;
 using System.Xml.Serialization;
-using ElbeRix.Flow.Communication.Command;
 using ElbeRix.Flow.Connector.Designer;
-using ElbeRix.Flow.DC;
-using ElbeRix.Flow.DC.Data;
 using ElbeRix.Flow.Designer.Properties;
 using ElbeRix.Flow.Designer.Scripting;
-using ElbeRix.Framework.NodeGraph.Editor;
-using ElbeRix.Framework.WinForms.Extensions;
 using ElbeRix.Framework.Util;
-using ElbeRix.Framework.Util.Monads;
-using ElbeRix.Flow.Connector.Designer.Communication.Command.Designer;
 using Newtonsoft.Json;
 using Engine.Scripting2;
 using Engine.Scripting2.Typing;
@@ -93,7 +80,7 @@ namespace ElbeRix.Flow.Designer.StepConfiguration
         {
             // An invalid name stops further checks for that assignment, so expression problems
             // stay hidden until it is fixed.
-            if (!WorkflowVariable.IsValidVariableName(assignment.TargetVariable))
+            if (!WorkflowVariable.IsValidVariableName(assignment.TargetVariable, false))
                 return WorkflowProblem.Blocker("Assigned variable '" + assignment.TargetVariable + "' has invalid name", step).Yield();
 
             // Names set by a local data resource cannot be targeted here.

@@ -3,25 +3,21 @@ using System.ComponentModel;
 using ElbeRix.Flow.Designer.Analysis;
 using ElbeRix.Flow.Designer.CanvasItems;
 using ElbeRix.Flow.Designer.Cloud;
-using ElbeRix.Flow.Designer.Serialization;
 using ElbeRix.Flow.Designer.Util;
 using ElbeRix.Flow.Engine.Model;
 using ElbeRix.Flow.Engine.Model.Variables;
-using ElbeRix.Framework.Annotations;
 using ElbeRix.Controls.PropertyGrid;
 using ElbeRix.Flow.Designer.Properties;
 using System.Xml.Serialization;
-using ElbeRix.Flow.Communication.Command.Result;
 using ElbeRix.Flow.Connector;
 using ElbeRix.Flow.Connector.Designer;
-using ElbeRix.Flow.Connector.Designer.Communication.Command.Designer;
 using ElbeRix.Flow.Designer.Search;
 using ElbeRix.Framework.Search;
 using ElbeRix.Framework.Util;
-using ElbeRix.Framework.Util.Monads;
 using System.Windows.Forms;
 using Engine.Scripting2;
 using Engine.Scripting2.Typing;
+using ElbeRix.Framework;
 
 namespace ElbeRix.Flow.Designer.StepConfiguration
 {

@@ -7,14 +7,11 @@ using ElbeRix.Flow.Designer.CanvasItems;
 using ElbeRix.Flow.Designer.Cloud;
 using ElbeRix.Flow.Designer.Search;
 using ElbeRix.Flow.Engine.Model.Variables;
-using ElbeRix.Flow.Engine.Serialization;
 using ElbeRix.Controls.PropertyGrid;
-using ElbeRix.Flow.Designer.Serialization;
 using ElbeRix.Flow.Designer.Properties;
 using System.Xml.Serialization;
 using System.Linq;
 using Engine.Scripting2;
-using Engine.Scripting2.Lexing;
 using ElbeRix.Flow.Connector.Designer;
 using ElbeRix.Framework.Search;
 using Engine.Scripting2.Typing;
@@ -58,8 +55,8 @@ namespace ElbeRix.Flow.Designer.StepConfiguration
             IEnvironment<IModule<Symbol>> modules, IReadOnlyDictionary<Guid, Asset> components, HashSet<string> suitcaseVariableNames, bool isSubworkflow = false)
         {
             // Union drops problems that appear for both the title and the text.
-            return TemplateStringAnalysis.FindProblems(Title, variableSpace, modules, step, allowOnlyDataResourceFunctions: true)
-                .Union(TemplateStringAnalysis.FindProblems(Text, variableSpace, modules, step, allowOnlyDataResourceFunctions: true));
+            return TemplateStringAnalysis.FindProblems(Title, variableSpace, modules, step, true)
+                .Union(TemplateStringAnalysis.FindProblems(Text, variableSpace, modules, step, true));
         }
 
         /// <summary>

@@ -4,7 +4,6 @@ using Engine.Scripting2.Typing;
 using ElbeRix.Flow.Designer.Analysis;
 using ElbeRix.Flow.Designer.Cloud;
 using ElbeRix.Flow.Designer.CanvasItems;
-using ElbeRix.Flow.Designer.Forms.EventEditors;
 using ElbeRix.Flow.Designer.Scripting;
 using ElbeRix.Flow.Designer.Util;
 using ElbeRix.Flow.Engine.Model.Variables;

@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.Serialization;
+using ElbeRix.Flow.Designer.Scripting;
 using ElbeRix.Flow.Engine.Model.Variables;
 using ElbeRix.Flow.Engine.Scripting;
 using System.Security.Permissions;

@@ -3,15 +3,11 @@ using ElbeRix.Flow.Communication.DC;
 using ElbeRix.Flow.Connector.Designer;
 using ElbeRix.Flow.Designer.Analysis;
 using ElbeRix.Flow.Designer.Canvas.Swimlanes;
-using ElbeRix.Flow.Designer.Canvas.Utils;
 using ElbeRix.Flow.Designer.CanvasItems;
 using ElbeRix.Flow.Designer.Cloud;
 using ElbeRix.Flow.Designer.Compilation;
-using ElbeRix.Flow.Designer.RuntimeClient.Processing;
 using ElbeRix.Flow.Designer.Scripting;
 using ElbeRix.Flow.Designer.Search;
-using ElbeRix.Flow.Designer.Template;
-using ElbeRix.Flow.Designer.Template.CustomConfig;
 using ElbeRix.Flow.Designer.Util;
 using ElbeRix.Flow.Engine.Model.Machine;
 using ElbeRix.Flow.Engine.Model.Variables;
@@ -232,7 +228,7 @@ namespace ElbeRix.Flow.Designer.StepConfiguration
 
             // Offline output
             WorkflowVariable offlineOut = GetOfflineScriptOutputOrNull(variableSpace);
-            bool showOffline = this.ShouldShowOffline(step);
+            bool showOffline = ShouldShowOffline(step);
             if (offlineOut != null && showOffline)
             {
                 this.CachedOutputVariable = offlineOut;
@@ -432,7 +428,7 @@ namespace ElbeRix.Flow.Designer.StepConfiguration
                 return true;
             }
 
-            if (WorkflowSearch.TryMatchString(this.TargetVariableName, searchTerm, ignoreCase: true, out matchingText))
+            if (WorkflowSearch.TryMatchString(this.TargetVariableName, searchTerm, true, out matchingText))
                 return true;
 
             matchingText = null;
@@ -610,7 +606,7 @@ namespace ElbeRix.Flow.Designer.StepConfiguration
                 foreach (var problem in program.FindProgramProblems(variableSpace,
                              mod => mod.Extend(modules),
                              allowFileSystem: allowFileSystem,
-                             context: step))
+                             step: step))
                 {
                     yield return problem;
                 }
@@ -634,7 +630,7 @@ namespace ElbeRix.Flow.Designer.StepConfiguration
                     program.AllIdentifiers().Distinct().Where(variableSpace.ContainsVariable)
                         .Select(variableSpace.GetVariable));
 
-                var result = program.TryGetReturnValueOrNull(variableSpace, modules, allowEmptyType: true);
+                var result = program.TryGetReturnValueOrNull(variableSpace, modules, true);
                 if (result is not null && WorkflowVariable.IsValidName(this.TargetVariableName))
                 {
                     return CachedOutputVariables =
@@ -648,7 +644,7 @@ namespace ElbeRix.Flow.Designer.StepConfiguration
         public bool SearchForText(SearchCondition searchTerm, out SearchMatch matchingText)
         {
             if (DesignerWorkflowSearch.TryMatchScript(this.Script ?? string.Empty, searchTerm, out matchingText) ||
-                WorkflowSearch.TryMatchString(this.TargetVariableName, searchTerm, ignoreCase: true, out matchingText))
+                WorkflowSearch.TryMatchString(this.TargetVariableName, searchTerm, true, out matchingText))
                 return true;
 
             matchingText = null;

@@ -49,7 +49,7 @@ namespace ElbeRix.Flow.Designer.StepConfiguration
             // shared offscreen provider using the step's swimlane mode.
             if (Items.Any(i => i.Canvas == null)) // If no items has been drawn yet, i.Canvas will be null.
             {
-                OffscreenCanvasProvider offscreenCanvasProvider = new OffscreenCanvasProvider(new List<Swimlane>(), Items, step.SwimlaneMode);
+                OffscreenCanvasProvider offscreenCanvasProvider = new OffscreenCanvasProvider(new List<Swimlane>(), Items, step.SwimlaneMode, null);
                 Items.ForEach(i => i.SetCanvasProvider(offscreenCanvasProvider));
             }
             

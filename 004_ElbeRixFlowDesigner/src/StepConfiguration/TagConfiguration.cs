@@ -5,7 +5,6 @@ using ElbeRix.Flow.Engine.Model.Variables;
 using ElbeRix.Flow.Designer.CanvasItems;
 using ElbeRix.Flow.Designer.Data;
 using ElbeRix.Flow.Designer.Util;
-using ElbeRix.Flow.Designer.Platform;
 using ElbeRix.Flow.Designer.Cloud;
 using Engine.Scripting2;
 using Engine.Scripting2.Typing;

@@ -1,6 +1,7 @@
 using ElbeRix.Controls;
 using ElbeRix.Flow.Designer.Canvas;
 using ElbeRix.Flow.Designer.CodeEditor;
+using ElbeRix.Flow.Icons;
 using ElbeRix.Flow.Engine.Model.Variables;
 using System;
 using System.Collections.Generic;

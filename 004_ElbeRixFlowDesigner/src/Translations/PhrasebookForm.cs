@@ -1,6 +1,5 @@
 using Engine.Scripting2;
 using Engine.Scripting2.I18N;
-using Engine.Scripting2.Util;
 using ElbeRix.Framework.Localization;
 using System;
 using System.Collections.Generic;

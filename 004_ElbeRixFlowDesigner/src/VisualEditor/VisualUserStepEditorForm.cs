@@ -6,18 +6,14 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using Engine.Scripting2;
 using Engine.Scripting2.Typing;
-using Engine.Scripting2.Typing.BuiltIn;
-using Engine.Scripting2.Typing.BuiltIn.Types;
 using ElbeRix.Flow.Designer.Controls.WorkflowModel;
 using ElbeRix.Flow.Engine.Model.Variables;
 using ElbeRix.Flow.Designer.Interfaces;
 using ElbeRix.Framework.DependencyInjection;
 using ElbeRix.Flow.Designer.StepConfiguration.User;
 using ElbeRix.Framework.Localization;
-using ElbeRix.Flow.Designer.Models.Interfaces;
 
 using ElbeRix.Flow.Designer.MessagePassing;
-using ElbeRix.Framework.WinForms.Windows;
 using ElbeRix.Flow.Designer.Dockables;
 using ElbeRix.Flow.Designer.Properties;
 using ElbeRix.Coding.FeatureFlags;

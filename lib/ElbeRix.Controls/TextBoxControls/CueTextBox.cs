@@ -17,6 +17,8 @@ namespace ElbeRix.Controls.TextBoxControls
             set { cue = value; Invalidate(); }
         }
 
+        public Color CueColor { get; set; } = SystemColors.GrayText;
+
         protected override void OnGotFocus(System.EventArgs e)
         {
             base.OnGotFocus(e);
@@ -37,7 +39,7 @@ namespace ElbeRix.Controls.TextBoxControls
                 using (var g = CreateGraphics())
                 {
                     TextRenderer.DrawText(g, cue, Font, new Rectangle(1, 1, ClientSize.Width - 2, ClientSize.Height - 2),
-                        SystemColors.GrayText, BackColor, TextFormatFlags.Left | TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis);
+                        CueColor, BackColor, TextFormatFlags.Left | TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis);
                 }
             }
         }

@@ -78,7 +78,7 @@ namespace ElbeRix.Flow.Client.Admin
         {
             return this.ApplicationPackageBasicConfigurations.Select(p => new SharedApplicationPackageRoleTrees
             {
-                ApplicationPackageIdentifier = p.Identifier,
+                ApplicationPackageId = p.Identifier,
                 ApplicationPackageName = p.Name,
                 SharedRoleTrees = this.Settings(p.Identifier).RoleTrees.ToList(),
             }).ToList();

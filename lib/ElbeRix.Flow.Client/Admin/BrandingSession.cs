@@ -129,7 +129,7 @@ namespace ElbeRix.Flow.Client.Admin
         /// </summary>
         public bool GetLogoContent(Action<Stream> logoContentAction)
         {
-            var content = this.repository.Logo?.Content;
+            var content = this.repository.Logo?.Data;
             if (content == null)
             {
                 return false;

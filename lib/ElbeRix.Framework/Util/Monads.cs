@@ -15,5 +15,33 @@ namespace ElbeRix.Framework.Util
         {
             return value == null ? failureValue : evaluator(value);
         }
+
+        /// <summary>
+        /// The evaluator's result for the value, or the default when the value is null.
+        /// </summary>
+        public static TResult Return<TInput, TResult>(TInput value, Func<TInput, TResult> evaluator)
+            where TInput : class
+        {
+            return Return(value, evaluator, default(TResult));
+        }
+
+        /// <summary>
+        /// The evaluator's result for the value, or the default when the value is null or the
+        /// evaluator throws.
+        /// </summary>
+        public static TResult Try<TInput, TResult>(TInput value, Func<TInput, TResult> evaluator)
+            where TInput : class
+        {
+            if (value == null)
+                return default(TResult);
+            try
+            {
+                return evaluator(value);
+            }
+            catch (Exception)
+            {
+                return default(TResult);
+            }
+        }
     }
 }

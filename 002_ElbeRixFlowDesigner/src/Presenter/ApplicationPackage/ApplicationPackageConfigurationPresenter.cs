@@ -1,5 +1,4 @@
 using ElbeRix.Flow.Client.Admin;
-using ElbeRix.Flow.Client.Admin.Interfaces;
 using ElbeRix.Flow.Communication.DC.Administration;
 using ElbeRix.Flow.Communication.DC.ApplicationPackageConfiguration;
 using ElbeRix.Flow.Communication.DC.MenuConfiguration;

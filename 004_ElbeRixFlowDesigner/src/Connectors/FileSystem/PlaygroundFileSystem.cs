@@ -82,12 +82,12 @@ namespace ElbeRix.Flow.Designer.Connectors.FileSystem
             CompressionLevel actualCompressionLevel;
             switch (compressionLevel)
             {
-                case ZipCompressionLevel.None:
+                case ZipCompressionLevel.NoCompression:
                     {
                         actualCompressionLevel = CompressionLevel.NoCompression;
                         break;
                     }
-                case ZipCompressionLevel.Fast:
+                case ZipCompressionLevel.Fastest:
                     {
                         actualCompressionLevel = CompressionLevel.Fastest;
                         break;
@@ -189,7 +189,7 @@ namespace ElbeRix.Flow.Designer.Connectors.FileSystem
                 // A missing orientation means portrait; otherwise the value is carried across by
                 // its number, so both enums must keep the same numbering.
                 PageOrientation = metadata.PageOrientation == null ? (global::Connector.EdgeService.Html2Pdf.PageOrientation?)global::Connector.EdgeService.Html2Pdf.PageOrientation.Portrait : (global::Connector.EdgeService.Html2Pdf.PageOrientation?)(int)metadata.PageOrientation,
-                PageSize = metadata.PageSize,
+                PageSize = (PdfSharp.PageSize)(int)metadata.PageSize,
                 MarginTop = metadata.MarginTop,
                 MarginBottom = metadata.MarginBottom,
                 MarginLeft = metadata.MarginLeft,

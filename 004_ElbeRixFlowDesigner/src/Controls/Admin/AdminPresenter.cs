@@ -1,8 +1,5 @@
 using ElbeRix.Flow.Communication.DC;
 using ElbeRix.Flow.Communication.DC.Environment;
-using ElbeRix.Flow.Communication.DC.Organizing;
-using ElbeRix.Flow.Communication.DC.Roles;
-using ElbeRix.Flow.Communication.DC.SystemEvents;
 
 namespace ElbeRix.Flow.Designer.Controls.Admin
 {

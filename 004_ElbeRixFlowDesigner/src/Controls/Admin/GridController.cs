@@ -1,10 +1,10 @@
 using System;
 using System.Windows.Forms;
-using ElbeRix.Flow.Designer.DataControllers;
 using ElbeRix.Flow.Designer.Presenter;
 using ElbeRix.Framework.WinForms;
 using SourceGrid;
 using BorderStyle = System.Windows.Forms.BorderStyle;
+using DataGrid = SourceGrid.DataGrid;
 
 namespace ElbeRix.Flow.Designer.Controls.Admin
 {

@@ -186,7 +186,7 @@ namespace ElbeRix.Flow.Designer.Controls.Branding
         /// </summary>
         public void MessageReceived(SharedTheme messageObject, MessageChangeType messageChangeType)
         {
-            if (messageChangeType == MessageChangeType.Modified)
+            if (messageChangeType == MessageChangeType.Change)
                 activateButton.Enabled = deleteButton.Enabled = !messageObject.IsActive;
         }
     }

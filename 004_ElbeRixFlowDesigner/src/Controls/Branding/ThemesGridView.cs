@@ -103,12 +103,12 @@ namespace ElbeRix.Flow.Designer.Controls.Branding
         {
             switch (messageChangeType)
             {
-                case MessageChangeType.Added:
+                case MessageChangeType.Create:
                     // Ignores an added theme that already has a row, such as one delivered again.
                     if (!themeRows.ContainsKey(messageObject.Identifier))
                         AddRow(messageObject);
                     break;
-                case MessageChangeType.Modified:
+                case MessageChangeType.Change:
                     // Only one theme may be active, so every other row is marked inactive before
                     // this theme's row is updated.
                     if (messageObject.IsActive)
@@ -116,7 +116,7 @@ namespace ElbeRix.Flow.Designer.Controls.Branding
                     if (themeRows.ContainsKey(messageObject.Identifier))
                         SetRowValues(messageObject, themeRows[messageObject.Identifier]);
                     break;
-                case MessageChangeType.Deleted:
+                case MessageChangeType.Delete:
                     if (themeRows.ContainsKey(messageObject.Identifier))
                         ClearRow(themeRows[messageObject.Identifier]);
                     break;

@@ -1,6 +1,5 @@
 using ElbeRix.Flow.Designer.StepConfiguration.User.DataGrid;
 using ElbeRix.Flow.Designer.Util;
-using ElbeRix.Flow.Engine.Model.Scripting.Engine;
 using ElbeRix.Flow.Engine.Model.Variables;
 using System;
 using System.Collections.Generic;

@@ -1,3 +1,4 @@
+using BradSmith.Controls;
 using ElbeRix.Framework.Util;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,7 @@
 using Aga.Controls.Tree;
 using Aga.Controls.Tree.NodeControls;
 using ElbeRix.Flow.Designer.CodeEditor;
+using ElbeRix.Flow.Icons;
 using ElbeRix.Flow.Engine.Model.Variables;
 using System.Collections.Generic;
 using System.Drawing;

@@ -16,7 +16,6 @@ using ElbeRix.Flow.Designer.StepConfiguration;
 using ElbeRix.Flow.Designer.StepConfiguration.Rest;
 using ElbeRix.Flow.Designer.Translations;
 using ElbeRix.Flow.Designer.Util;
-using ElbeRix.Flow.Designer.Widgets;
 using ElbeRix.Flow.Engine.Model.Variables;
 using System.Collections.Generic;
 using System.Data;
@@ -28,17 +27,10 @@ using Engine.Scripting2;
 using Engine.Scripting2.Typing;
 using ElbeRix.Flow.Client;
 using ElbeRix.Flow.Designer.DebugClient;
-using ElbeRix.Flow.Designer.Resources;
-using ElbeRix.Flow.Engine.Constants;
 using ElbeRix.Flow.Icons;
-using ElbeRix.Flow.Designer.Interfaces.Icons;
-using ElbeRix.Flow.Designer.Dtos.Icons;
 using ElbeRix.Framework.DependencyInjection;
 using ElbeRix.Framework.Serialization;
-using ElbeRix.Flow.Designer.Controls.WorkflowModel.Helper;
-using ElbeRix.Flow.Designer.MessagePassing.Handler;
 using Newtonsoft.Json;
-using ElbeRix.Flow.Designer.Dtos.WorkflowModel;
 
 namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
 {

@@ -1,10 +1,8 @@
-using ElbeRix.Flow.Designer.Presenter.ApplicationPackage.Dto;
 using System;
 using System.IO;
 using System.IO.Compression;
 using System.Threading.Tasks;
 using Elberix.Flow.Studio.Common;
-using ElbeRix.Flow.Designer.Editor.Dto;
 using ElbeRix.Flow.Designer.Presenter.ApplicationPackage;
 
 namespace ElbeRix.Flow.Designer.Services.ApplicationPackage;

@@ -1,7 +1,5 @@
 using Elberix.Framework.Common;
 using Newtonsoft.Json;
-using ElbeRix.Flow.Designer.Editor.Dto;
-using ElbeRix.Flow.Designer.Presenter.ApplicationPackage.Dto;
 using ElbeRix.Flow.Designer.Util;
 using System;
 using System.Collections.Generic;

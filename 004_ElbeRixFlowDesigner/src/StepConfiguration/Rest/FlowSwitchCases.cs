@@ -87,13 +87,13 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.Rest
             return InferenceResult.Complete;
         }
 
-        public InferenceResult VisitRecord(Unit context, IComplexContents contents)
+        public InferenceResult VisitRecord(Unit context, global::Engine.Scripting2.Typing.IComplexContents contents)
         {
             // Seeded with Complete, so a record with no members is Complete.
             return contents.Members.Select((KeyValuePair<string, Tau> m) => m.Value.Accept(this, Unit.Instance)).Aggregate(InferenceResult.Complete, Combine);
         }
 
-        public InferenceResult VisitSequence(Unit context, Tau elementType)
+        public InferenceResult VisitSequence(Unit context, Tau elementType, bool isLazy)
         {
             return elementType.Accept(this, Unit.Instance);
         }
@@ -329,7 +329,7 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.Rest
                     }
                     else if (BodyVariable.VariableUsage.ResolveVariable(variableSpace)!.ToType() is Tau tau)
                     {
-                        if (!tau.Satisfies(Tau.Text, unify: true))
+                        if (!tau.Satisfies(Tau.Text, true))
                         {
                             yield return WorkflowProblem.Blocker("Request body variable is not of type text", step);
                         }
@@ -347,7 +347,7 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.Rest
                     }
                     else if (BodyVariable.VariableUsage.ResolveVariable(variableSpace)!.ToType() is Tau tau2)
                     {
-                        if (!tau2.Satisfies(Tau.Binary, unify: true))
+                        if (!tau2.Satisfies(Tau.Binary, true))
                         {
                             yield return WorkflowProblem.Blocker("Request body variable is not of type binary", step);
                         }

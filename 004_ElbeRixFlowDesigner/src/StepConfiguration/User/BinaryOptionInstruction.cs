@@ -6,10 +6,8 @@ using System.Xml.Serialization;
 using ElbeRix.Controls.PropertyGrid;
 using ElbeRix.Flow.Designer.CanvasItems;
 using ElbeRix.Flow.Designer.Analysis;
-using ElbeRix.Flow.Designer.PropertyGrid;
 using ElbeRix.Flow.Designer.Util;
 using ElbeRix.Flow.Engine.Model.Variables;
-using ElbeRix.Flow.Designer.Model.Messages;
 using ElbeRix.Flow.Designer.Search;
 using ElbeRix.Flow.Designer.Scripting;
 using Engine.Scripting2;
@@ -71,11 +69,11 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.User
         public override IEnumerable<WorkflowProblem> FindProblems(IVariableSpace variableSpace, ImageItem parent, IEnvironment<IModule<Symbol>> modules)
         {
             foreach (WorkflowProblem b in base.FindProblems(variableSpace, parent, modules))
-                yield return b.ToInstructionProblem((object)this, "ConditionToHideTemplate");
+                yield return b.ToInstructionProblem(this, "ConditionToHideTemplate");
             foreach (WorkflowProblem c in TemplateStringAnalysis.FindProblems(this.Option1Text, variableSpace, modules, parent, true))
-                yield return c.ToInstructionProblem((object)this, "Option1Text");
+                yield return c.ToInstructionProblem(this, "Option1Text");
             foreach (WorkflowProblem d in TemplateStringAnalysis.FindProblems(this.Option2Text, variableSpace, modules, parent, true))
-                yield return d.ToInstructionProblem((object)this, "Option2Text");
+                yield return d.ToInstructionProblem(this, "Option2Text");
             // Unlike the checkbox, null values are passed to Parse without a fallback.
             foreach (WorkflowProblem e in FlowTextTemplate.Parse(Option1Value).FindProblems(variableSpace, modules, parent))
                 yield return e.ToInstructionProblem(this, "Option1Value");

@@ -1,20 +1,17 @@
 using System;
 using ElbeRix.Controls.PropertyGrid;
-using ElbeRix.Flow.Designer.PropertyGrid;
 using ElbeRix.Flow.Designer.Util;
 using System.ComponentModel;
 using System.ComponentModel.Design;
 using ElbeRix.Framework;
 using ElbeRix.Framework.Search;
 using ElbeRix.Flow.Engine.Model.Variables;
-using ElbeRix.Flow.Designer.Model.Messages;
 using ElbeRix.Flow.Designer.Scripting;
 using ElbeRix.Flow.Engine.Runtime;
 using ElbeRix.Flow.Designer.Search;
 using Engine.Scripting2;
 using ElbeRix.Flow.Designer.Model;
 using ElbeRix.Framework.Json;
-using ElbeRix.Flow.Utilities;
 
 namespace ElbeRix.Flow.Designer.StepConfiguration.User
 {

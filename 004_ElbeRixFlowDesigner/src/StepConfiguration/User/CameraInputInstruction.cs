@@ -5,7 +5,6 @@ using System.ComponentModel.Design;
 using System.Xml.Serialization;
 using ElbeRix.Controls.PropertyGrid;
 using ElbeRix.Flow.Designer.Cloud;
-using ElbeRix.Flow.Designer.PropertyGrid;
 using ElbeRix.Flow.Designer.Util;
 using ElbeRix.Flow.Engine.Model.Variables;
 using System.ServiceModel;

@@ -92,11 +92,11 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.User
 		{
 			// Source is matched by its variable usage text; a missing Source or usage gives a null
 			// string.
-			if (WorkflowSearch.TryMatchString(Source?.VariableUsage?.ToString(), searchTerm, acceptNumbers: false, acceptBooleans: true, out matchingText))
+			if (WorkflowSearch.TryMatchString(Source?.VariableUsage?.ToString(), searchTerm, false, true, out matchingText))
 			{
 				return true;
 			}
-			if (WorkflowSearch.TryMatchString(CurrentRowName, searchTerm, allowVariablePattern: true, out matchingText))
+			if (WorkflowSearch.TryMatchString(CurrentRowName, searchTerm, true, out matchingText))
 			{
 				return true;
 			}

@@ -6,10 +6,8 @@ using System.Xml.Serialization;
 using ElbeRix.Controls.PropertyGrid;
 using ElbeRix.Flow.Designer.CanvasItems;
 using ElbeRix.Flow.Designer.Analysis;
-using ElbeRix.Flow.Designer.PropertyGrid;
 using ElbeRix.Flow.Designer.Util;
 using ElbeRix.Flow.Engine.Model.Variables;
-using ElbeRix.Flow.Designer.Model.Messages;
 using ElbeRix.Flow.Designer.Scripting;
 using Engine.Scripting2;
 using Engine.Scripting2.Typing;
@@ -60,9 +58,9 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.User
         public override IEnumerable<WorkflowProblem> FindProblems(IVariableSpace variableSpace, ImageItem parent, IEnvironment<IModule<Symbol>> modules)
         {
             foreach (WorkflowProblem b in base.FindProblems(variableSpace, parent, modules))
-                yield return b.ToInstructionProblem((object)this, "ConditionToHideTemplate");
+                yield return b.ToInstructionProblem(this, "ConditionToHideTemplate");
             foreach (WorkflowProblem c in TemplateStringAnalysis.FindProblems(Prompt, variableSpace, modules, parent, true))
-                yield return c.ToInstructionProblem((object)this, "Prompt");
+                yield return c.ToInstructionProblem(this, "Prompt");
             // A null default is parsed as an empty template, so an unset value is still checked
             // rather than passed to Parse as null.
             foreach (WorkflowProblem d in FlowTextTemplate.Parse(DefaultValue ?? "").FindProblems(variableSpace, modules, parent))

@@ -1,6 +1,5 @@
 using ElbeRix.Controls.PropertyGrid;
 using ElbeRix.Flow.Designer.CanvasItems;
-using ElbeRix.Flow.Designer.Misc;
 using ElbeRix.Flow.Designer.Properties;
 using ElbeRix.Flow.Designer.Scripting;
 using ElbeRix.Flow.Designer.Search;
@@ -17,8 +16,6 @@ using System.ComponentModel.Design;
 using System.Linq;
 using System.Xml.Serialization;
 using ElbeRix.Flow.Designer.Analysis;
-using ElbeRix.Flow.Engine.Model.Instructions;
-using ElbeRix.Flow.Designer.Localization;
 using ElbeRix.Flow.Designer.Model;
 using ElbeRix.Flow.Engine.Text;
 

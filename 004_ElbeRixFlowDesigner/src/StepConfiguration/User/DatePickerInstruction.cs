@@ -1,9 +1,7 @@
 using ElbeRix.Controls.PropertyGrid;
-using ElbeRix.Flow.Designer.Misc;
 using ElbeRix.Flow.Designer.Scripting;
 using ElbeRix.Flow.Designer.Search;
 using ElbeRix.Flow.Designer.Util;
-using ElbeRix.Flow.Engine.Model.Instructions.Templates;
 using ElbeRix.Flow.Engine.Model.Variables;
 using ElbeRix.Framework;
 using ElbeRix.Framework.Search;
@@ -16,9 +14,6 @@ using Engine.Scripting2;
 using Engine.Scripting2.Typing;
 using ElbeRix.Flow.Designer.Analysis;
 using ElbeRix.Flow.Designer.CanvasItems;
-using ElbeRix.Flow.Engine.Model.Instructions;
-using ElbeRix.Flow.Engine.Model.Variables.Constraints;
-using ElbeRix.Flow.Designer.Localization;
 
 namespace ElbeRix.Flow.Designer.StepConfiguration.User
 {

@@ -6,15 +6,10 @@ using System.Drawing;
 using System.Xml.Serialization;
 using ElbeRix.Controls.PropertyGrid;
 using ElbeRix.Flow.Designer.CanvasItems;
-using ElbeRix.Flow.Designer.Misc;
 using ElbeRix.Flow.Designer.Model;
-using ElbeRix.Flow.Designer.Model.Packages;
 using ElbeRix.Flow.Designer.Properties;
 using ElbeRix.Flow.Designer.Search;
-using ElbeRix.Flow.Designer.Serialization;
 using ElbeRix.Flow.Designer.Util;
-using ElbeRix.Flow.Engine.Model.Instructions;
-using ElbeRix.Flow.Engine.Model.Instructions.Templates;
 using ElbeRix.Flow.Engine.Model.Variables;
 using ElbeRix.Framework;
 using ElbeRix.Framework.Json;
@@ -22,8 +17,6 @@ using ElbeRix.Framework.Search;
 using Engine.Scripting2;
 using ElbeRix.Flow.Designer.Analysis;
 using Engine.Scripting2.Typing;
-using ElbeRix.Flow.Engine.Model.Variables.Constraints;
-using ElbeRix.Flow.Designer.Localization;
 
 namespace ElbeRix.Flow.Designer.StepConfiguration.User
 {

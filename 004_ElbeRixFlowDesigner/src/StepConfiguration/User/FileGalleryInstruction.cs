@@ -1,13 +1,11 @@
 using Engine.Scripting2;
 using Engine.Scripting2.Typing;
 using ElbeRix.Controls.PropertyGrid;
-using ElbeRix.Flow.Client.Shared;
 using ElbeRix.Flow.Designer.Analysis;
 using ElbeRix.Flow.Designer.CanvasItems;
 using ElbeRix.Flow.Designer.Scripting;
 using ElbeRix.Flow.Designer.Search;
 using ElbeRix.Flow.Designer.Util;
-using ElbeRix.Flow.Engine.Model.UI;
 using ElbeRix.Flow.Engine.Model.Variables;
 using ElbeRix.Framework;
 using ElbeRix.Framework.Search;

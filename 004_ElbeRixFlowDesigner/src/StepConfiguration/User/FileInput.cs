@@ -6,6 +6,7 @@ using System;
 using ElbeRix.Flow.Designer.Analysis;
 using ElbeRix.Flow.Designer.CanvasItems;
 using Engine.Scripting2;
+using ElbeRix.Framework;
 
 namespace ElbeRix.Flow.Designer.StepConfiguration.User
 {
@@ -80,7 +81,7 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.User
             get { return MultipleFiles ? WorkflowVariable.VariableType.Rows : WorkflowVariable.VariableType.Row; }
         }
 
-        public override IEnumerable<WorkflowProblem> FindProblems(IVariableSpace variableSpace, ImageItem parent, IEnvironment<IModule<Engine.Scripting2.Typing.Symbol>> modules)
+        public override IEnumerable<WorkflowProblem> FindProblems(IVariableSpace variableSpace, ImageItem parent, IEnvironment<IModule<global::Engine.Scripting2.Typing.Symbol>> modules)
         {
             // This is the only problem ever reported, and it is always a blocker. It replaces the
             // base and Target checks, so such a workflow cannot pass until the control is

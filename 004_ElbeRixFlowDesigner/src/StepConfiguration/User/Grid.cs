@@ -6,7 +6,6 @@ using ElbeRix.Controls.PropertyGrid;
 using ElbeRix.Flow.Designer.Analysis;
 using ElbeRix.Flow.Designer.CanvasItems;
 using ElbeRix.Flow.Designer.Util;
-using ElbeRix.Flow.Designer.Util.Extensions;
 using ElbeRix.Flow.Engine.Model.Variables;
 using ElbeRix.Framework;
 using ElbeRix.Framework.Search;

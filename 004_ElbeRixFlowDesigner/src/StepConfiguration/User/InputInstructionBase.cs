@@ -56,7 +56,7 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.User
             get { return false; }
         }
 
-        public override IEnumerable<WorkflowProblem> FindProblems(IVariableSpace variableSpace, ImageItem parent, IEnvironment<IModule<Engine.Scripting2.Typing.Symbol>> modules)
+        public override IEnumerable<WorkflowProblem> FindProblems(IVariableSpace variableSpace, ImageItem parent, IEnvironment<IModule<global::Engine.Scripting2.Typing.Symbol>> modules)
         {
             foreach (var problem in base.FindProblems(variableSpace, parent, modules))
             {

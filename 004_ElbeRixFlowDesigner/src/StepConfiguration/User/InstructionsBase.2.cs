@@ -33,7 +33,7 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.User
             return GetInstructionTypeName(GetType());
         }
 
-        public virtual IEnumerable<WorkflowProblem> FindProblems(IVariableSpace variableSpace, ImageItem parent, IEnvironment<IModule<Engine.Scripting2.Typing.Symbol>> modules)
+        public virtual IEnumerable<WorkflowProblem> FindProblems(IVariableSpace variableSpace, ImageItem parent, IEnvironment<IModule<global::Engine.Scripting2.Typing.Symbol>> modules)
         {
             foreach (var problem in FlowTextTemplate.Parse(ConditionToHideTemplate).FindProblems(variableSpace, modules, parent))
             {
@@ -86,7 +86,7 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.User
         /// Copies the text, item and severity, and attaches the instruction and the property. Any
         /// other data on the source problem is not carried over.
         /// </summary>
-        public static InstructionProblem ToInstructionProblem(this WorkflowProblem problem, InstructionBase instruction, string propertyNameOrNull)
+        public static InstructionProblem ToInstructionProblem(this WorkflowProblem problem, InstructionBase instruction, string propertyNameOrNull = null)
         {
             return new InstructionProblem(problem.Text, instruction, propertyNameOrNull, problem.ImageItemOrNull, problem.Severity);
         }

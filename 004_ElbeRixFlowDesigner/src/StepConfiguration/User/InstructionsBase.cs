@@ -157,7 +157,7 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.User
         private IMaybe<TableVariable> GetTableFromExpr(IVariableSpace variableSpace, string expr)
         {
             var val = FlowTextTemplate.Parse(expr ?? "");
-            TableVariable tableVariable = val.TryGetReturnVariableOrNull(variableSpace, EmptyEnvironment<IModule<Engine.Scripting2.Typing.Symbol>>.Instance) as TableVariable;
+            TableVariable tableVariable = val.TryGetReturnVariableOrNull(variableSpace, EmptyEnvironment<IModule<global::Engine.Scripting2.Typing.Symbol>>.Instance) as TableVariable;
             if (tableVariable == null)
             {
                 return Actually.No<TableVariable>();
@@ -183,7 +183,7 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.User
         /// item text or image source. The image source is checked only once a table has been
         /// resolved.
         /// </summary>
-        public override IEnumerable<WorkflowProblem> FindProblems(IVariableSpace variableSpace, ImageItem parent, IEnvironment<IModule<Engine.Scripting2.Typing.Symbol>> modules)
+        public override IEnumerable<WorkflowProblem> FindProblems(IVariableSpace variableSpace, ImageItem parent, IEnvironment<IModule<global::Engine.Scripting2.Typing.Symbol>> modules)
         {
             foreach (var problem in TemplateStringAnalysis.FindProblems(Prompt, variableSpace, modules, parent, true))
             {
@@ -235,13 +235,13 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.User
                     {
                         // We don't really know the name here
                         foreach (var problem in FlowTextTemplate.Parse(sourceExpression ?? "")
-                            .FindProblems(variableSpace, EmptyEnvironment<IModule<Engine.Scripting2.Typing.Symbol>>.Instance, null, parent, false))
+                            .FindProblems(variableSpace, EmptyEnvironment<IModule<global::Engine.Scripting2.Typing.Symbol>>.Instance, null, parent, false))
                         {
                             yield return problem.ToInstructionProblem(this, nameof(SourceReference));
                         }
 
                         TableVariable table = FlowTextTemplate.Parse(sourceExpression ?? "").TryGetReturnVariableOrNull(
-                            variableSpace, EmptyEnvironment<IModule<Engine.Scripting2.Typing.Symbol>>.Instance) as TableVariable;
+                            variableSpace, EmptyEnvironment<IModule<global::Engine.Scripting2.Typing.Symbol>>.Instance) as TableVariable;
                         if (table == null)
                         {
                             yield return WorkflowProblem.Blocker("Image Selection input requires a sequence of records to be selected", parent)
@@ -305,13 +305,13 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.User
             // The table's data members are mapped as a row scope, so that ImageSource can refer to
             // columns of the current record.
             var rowVariableSpace = source.ToVariableSubspace(variableSpace);
-            return FindTemplateStringProblems(rowVariableSpace, null, parent);
+            return FindTemplateStringProblems(rowVariableSpace, (VariableUsage)null, parent);
         }
         private IEnumerable<IEnumerable<WorkflowProblem>> FindTemplateStringProblems(IVariableSpace variableSpace, VariableUsage source, ImageItem parent)
         {
             var imageTemplate = FlowTextTemplate.Parse(ImageSource ?? "");
             yield return imageTemplate
-                .FindProblems(variableSpace, EmptyEnvironment<IModule<Engine.Scripting2.Typing.Symbol>>.Instance, source, parent, false)
+                .FindProblems(variableSpace, EmptyEnvironment<IModule<global::Engine.Scripting2.Typing.Symbol>>.Instance, source, parent, false)
                 .Select(p => p.ToInstructionProblem(this, nameof(ImageSource)));
 
             // The format check runs only on a non-empty template. An unset ImageSource produces no
@@ -377,7 +377,7 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.User
         }
 
         public override IEnumerable<WorkflowProblem> FindProblems(IVariableSpace variableSpace, ImageItem parent,
-            IEnvironment<IModule<Engine.Scripting2.Typing.Symbol>> modules)
+            IEnvironment<IModule<global::Engine.Scripting2.Typing.Symbol>> modules)
         {
             foreach (var problem in base.FindProblems(variableSpace, parent, modules))
             {

@@ -33,7 +33,7 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.User
         /// </summary>
         [UnlocalizedCategory("\tConfiguration")]
         [ElbeRix.Framework.FriendlyName("Sub Task Text")]
-        [UseSubTaskVariableScope]
+        [UseSubTaskVariableScope(true)]
         public DesignerLocalizedString SubTaskText { get; set; } = new DesignerLocalizedString();
 
         [UnlocalizedCategory("Reloading")]
@@ -59,7 +59,7 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.User
             NewText.ToLocalizedTemplateString(),
             SubTaskText.ToLocalizedTemplateString(),
             PostBlurbs.ToBlurbTemplateList(),
-            ReloadStrategy.ToEngineMergeStrategy());
+            UserInstructionConverter.ToEngineMergeStrategy(ReloadStrategy));
 
         /// <summary>
         /// Falls back to the first stored language when the default language has no text, and
@@ -108,7 +108,7 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.User
                                                                                      curState,
                                                                                      modules,
                                                                                      parent,
-                                                                                     performInclusivenessAnalysis: true))
+                                                                                     true))
             {
                 yield return analysis;
             }
@@ -121,7 +121,7 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.User
                          curState,
                          modules,
                          parent,
-                         performInclusivenessAnalysis: true))
+                         true))
             {
                 yield return analysis;
             }

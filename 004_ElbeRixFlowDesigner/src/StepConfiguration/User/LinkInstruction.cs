@@ -55,17 +55,17 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.User
 
             // Each template must produce a string; the three checks run in display order, and all
             // of them are reported rather than stopping at the first.
-            foreach (WorkflowProblem problem in TemplateStringAnalysis.FindProblems(LargeText, variableSpace, modules, parent, requireString: true))
+            foreach (WorkflowProblem problem in TemplateStringAnalysis.FindProblems(LargeText, variableSpace, modules, parent, true))
             {
                 yield return problem.ToInstructionProblem(this, "LargeText");
             }
 
-            foreach (WorkflowProblem problem in TemplateStringAnalysis.FindProblems(SmallText, variableSpace, modules, parent, requireString: true))
+            foreach (WorkflowProblem problem in TemplateStringAnalysis.FindProblems(SmallText, variableSpace, modules, parent, true))
             {
                 yield return problem.ToInstructionProblem(this, "SmallText");
             }
 
-            foreach (WorkflowProblem problem in TemplateStringAnalysis.FindProblems(URI, variableSpace, modules, parent, requireString: true))
+            foreach (WorkflowProblem problem in TemplateStringAnalysis.FindProblems(URI, variableSpace, modules, parent, true))
             {
                 yield return problem.ToInstructionProblem(this, "URI");
             }

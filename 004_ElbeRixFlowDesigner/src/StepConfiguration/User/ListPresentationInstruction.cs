@@ -9,7 +9,6 @@ using ElbeRix.Flow.Designer.CanvasItems;
 using ElbeRix.Flow.Designer.Scripting;
 using ElbeRix.Flow.Designer.Search;
 using ElbeRix.Flow.Designer.Util;
-using ElbeRix.Flow.Designer.Util.Extensions;
 using ElbeRix.Flow.Engine.Model.Variables;
 using ElbeRix.Framework;
 using ElbeRix.Framework.Search;
@@ -179,13 +178,13 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.User
         /// </summary>
         private IEnumerable<IEnumerable<WorkflowProblem>> FindTemplateStringProblems(IVariableSpace variableSpace, TableVariable variable, ImageItem parent, IEnvironment<IModule<global::Engine.Scripting2.Typing.Symbol>> modules)
         {
-            yield return TemplateStringAnalysis.FindProblems(Prompt, variableSpace, modules, parent, requireString: true).Select(p => p.ToInstructionProblem(this, "Prompt"));
+            yield return TemplateStringAnalysis.FindProblems(Prompt, variableSpace, modules, parent, true).Select(p => p.ToInstructionProblem(this, "Prompt"));
             IVariableSpace space = variable.ToVariableSubspace(variableSpace);
 
-            yield return TemplateStringAnalysis.FindProblems(LargeText, space, modules, null, parent, requireString: true).Select(p => p.ToInstructionProblem(this, "LargeText"));
-            yield return TemplateStringAnalysis.FindProblems(SmallText, space, modules, null, parent, requireString: true).Select(p => p.ToInstructionProblem(this, "SmallText"));
+            yield return TemplateStringAnalysis.FindProblems(LargeText, space, modules, null, parent, true).Select(p => p.ToInstructionProblem(this, "LargeText"));
+            yield return TemplateStringAnalysis.FindProblems(SmallText, space, modules, null, parent, true).Select(p => p.ToInstructionProblem(this, "SmallText"));
 
-            yield return TemplateStringAnalysis.FindProblems(HyperlinkTemplate, space, modules, null, parent, requireString: true).Select(p => p.ToInstructionProblem(this, "HyperlinkTemplate"));
+            yield return TemplateStringAnalysis.FindProblems(HyperlinkTemplate, space, modules, null, parent, true).Select(p => p.ToInstructionProblem(this, "HyperlinkTemplate"));
 
             // A null ImageSource is parsed as empty text, so an unset image yields no format
             // problem.

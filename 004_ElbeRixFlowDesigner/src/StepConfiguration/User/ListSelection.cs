@@ -6,11 +6,9 @@ using System.Linq;
 using ElbeRix.Framework;
 using ElbeRix.Controls.PropertyGrid;
 using ElbeRix.Flow.Designer.Util;
-using ElbeRix.Flow.Designer.IntegratedDesignView;
 using ElbeRix.Flow.Engine.Model.Variables;
 using ElbeRix.Flow.Designer.CanvasItems;
 using ElbeRix.Flow.Designer.Analysis;
-using ElbeRix.Flow.WorkingData;
 using ElbeRix.Flow.Designer.Scripting;
 using Engine.Scripting2;
 using Engine.Scripting2.Typing;
@@ -343,21 +341,21 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.User
                     variableSpace,
                     modules,
                     parent,
-                    required: true).Select(p => p.ToInstructionProblem(this, "Prompt"));
+                    true).Select(p => p.ToInstructionProblem(this, "Prompt"));
             yield return TemplateStringAnalysis.FindProblems(
                 LargeText,
                 variableSpace,
                 modules,
                 source,
                 parent,
-                required: true).Select(p => p.ToInstructionProblem(this, "LargeText"));
+                true).Select(p => p.ToInstructionProblem(this, "LargeText"));
             yield return TemplateStringAnalysis.FindProblems(
                 SmallText,
                 variableSpace,
                 modules,
                 source,
                 parent,
-                required: true).Select(p => p.ToInstructionProblem(this, "SmallText"));
+                true).Select(p => p.ToInstructionProblem(this, "SmallText"));
             // Problems from DefaultSelectionExpression and ItemStyle are not tagged with a
             // property name, unlike the other fields.
             yield return FlowTextTemplate.Parse(DefaultSelectionExpression ?? "").FindProblems(variableSpace, modules, source, parent, true);

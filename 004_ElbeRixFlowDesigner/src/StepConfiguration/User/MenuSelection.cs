@@ -1,17 +1,12 @@
 using Engine.Scripting2;
 using ElbeRix.Controls.PropertyGrid;
 using ElbeRix.Flow.Designer.Analysis;
-using ElbeRix.Flow.Designer.Constants;
 using ElbeRix.Flow.Designer.Scripting;
 using ElbeRix.Flow.Designer.Search;
-using ElbeRix.Flow.Designer.Search.Conditions;
 using ElbeRix.Flow.Designer.Util;
-using ElbeRix.Flow.Designer.Util.UrlHelp;
 using ElbeRix.Flow.Engine.Model.Variables;
-using ElbeRix.Flow.ModelHasher;
 using ElbeRix.Framework;
 using ElbeRix.Framework.Search;
-using ElbeRix.Framework.TypeInformation;
 using ElbeRix.Framework.Util;
 using System;
 using System.Collections.Generic;
@@ -106,7 +101,7 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.User {
 		public ReloadMergeStrategy ReloadMergeStrategy { get; set; }
 
 		public override IEnumerable<WorkflowProblem>
-			FindProblems(IVariableSpace variableSpace, ElbeRix.Flow.Designer.CanvasItems.ImageItem parent, IEnvironment<IModule<Engine.Scripting2.Typing.Symbol>> modules) {
+			FindProblems(IVariableSpace variableSpace, ElbeRix.Flow.Designer.CanvasItems.ImageItem parent, IEnvironment<IModule<global::Engine.Scripting2.Typing.Symbol>> modules) {
 			// Base problems are attached to ConditionToHideTemplate.
 			foreach (var problem in base.FindProblems(variableSpace, parent, modules)) {
 				yield return problem.ToInstructionProblem(this, "ConditionToHideTemplate");
@@ -131,7 +126,7 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.User {
 		/// field is set. Later checks need a resolved table.
 		/// </summary>
 		private IEnumerable<WorkflowProblem> GetSourceProblems(IVariableSpace variableSpace, ElbeRix.Flow.Designer.CanvasItems.ImageItem parent,
-			IEnvironment<IModule<Engine.Scripting2.Typing.Symbol>> modules) {
+			IEnvironment<IModule<global::Engine.Scripting2.Typing.Symbol>> modules) {
 			TableVariable variable = null;
 			// An empty SourceReference counts as absent only when there is also no legacy Source.
 			if ((this.SourceReference == null || this.SourceReference.IsEmpty())
@@ -144,7 +139,7 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.User {
 			if (this.SourceReference != null
 				&& this.SourceReference.TryGetExpression(out var expression)) {
 				var template = FlowTextTemplate.Parse(expression);
-				foreach (var problem in template.FindProblems(variableSpace, modules, parent: parent)) {
+				foreach (var problem in template.FindProblems(variableSpace, modules, parent)) {
 					yield return problem;
 				}
 				// Only a template whose return variable is a table can act as the source. Anything

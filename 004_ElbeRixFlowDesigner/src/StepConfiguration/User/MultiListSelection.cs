@@ -11,8 +11,6 @@ using System.Drawing.Design;
 using ElbeRix.Flow.Designer.CanvasItems;
 using ElbeRix.Flow.Designer.Scripting;
 using ElbeRix.Flow.Engine.Model.Variables;
-using ElbeRix.Flow.Engine.Client.User;
-using ElbeRix.Flow.Designer.PropertyGrid;
 using Engine.Scripting2;
 using Engine.Scripting2.Typing;
 using ElbeRix.Framework.Util;

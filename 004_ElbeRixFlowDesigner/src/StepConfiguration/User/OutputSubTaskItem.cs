@@ -11,7 +11,6 @@ using ElbeRix.Flow.Engine.Model.Variables;
 using ElbeRix.Framework;
 using ElbeRix.Framework.Search;
 using System.Linq;
-using ElbeRix.Flow.Designer.Shared;
 using Engine.Scripting2;
 using Engine.Scripting2.Typing;
 using ElbeRix.Flow.Designer.Search;

@@ -10,9 +10,8 @@ using System.ComponentModel.Design;
 using ElbeRix.Framework.Search;
 using Engine.Scripting2.Typing;
 using Engine.Scripting2;
-using Engine.Scripting2.Literals;
-using ElbeRix.Flow.Designer.Exceptions;
 using System;
+using ElbeRix.Framework;
 
 namespace ElbeRix.Flow.Designer.StepConfiguration.User
 {

@@ -10,6 +10,7 @@ using ElbeRix.Framework.Search;
 using Engine.Scripting2.Typing;
 using Engine.Scripting2;
 using System;
+using ElbeRix.Framework;
 
 namespace ElbeRix.Flow.Designer.StepConfiguration.User
 {

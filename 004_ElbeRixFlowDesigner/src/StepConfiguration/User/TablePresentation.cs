@@ -5,7 +5,6 @@ using ElbeRix.Flow.Designer.CanvasItems;
 using ElbeRix.Flow.Designer.Scripting;
 using ElbeRix.Flow.Designer.Search;
 using ElbeRix.Flow.Designer.Util;
-using ElbeRix.Flow.Engine.Model.UI;
 using ElbeRix.Flow.Engine.Model.Variables;
 using Engine.Scripting2;
 using Engine.Scripting2.Typing;

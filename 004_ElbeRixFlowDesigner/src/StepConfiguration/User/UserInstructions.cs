@@ -104,7 +104,7 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.User
             // of other items in the step.
             if (AllowDependentControls)
             {
-                var outputSpaceOrCyclicalDependency = variableSpace.GetOutputSpaceOrCyclicalDependency(Instructions);
+                var outputSpaceOrCyclicalDependency = InteractionDependencyHelper.GetOutputSpaceOrCyclicalDependency(variableSpace, Instructions);
                 if (outputSpaceOrCyclicalDependency.Left().TryGetValue(out var variableSpaceWithDependencies))
                 {
                     foreach (var problem in Instructions.SelectMany(i => i.FindProblems(variableSpaceWithDependencies, step, modules)))

@@ -29,7 +29,7 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.User
         internal IEnumerable<WorkflowProblem> FindProblems(IVariableSpace variableSpace, UserTaskItem parent, IEnvironment<IModule<Symbol>> modules)
         {
             // Text is always expected to be a template, not a single expression.
-            var problems = TemplateStringAnalysis.FindProblems(Text, variableSpace, modules, parent, isReturnTemplate: true);
+            var problems = TemplateStringAnalysis.FindProblems(Text, variableSpace, modules, parent, true);
 
             if (Condition != null)
             {

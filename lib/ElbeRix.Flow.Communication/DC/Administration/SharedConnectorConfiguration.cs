@@ -26,6 +26,11 @@ namespace ElbeRix.Flow.Communication.DC.Administration
 
         public Guid? ConnectorService { get; set; }
 
+        /// <summary>
+        /// True for a connector that runs as a connector service rather than in the designer.
+        /// </summary>
+        public bool IsConnectorService => ConnectorService.HasValue;
+
         public bool RequiresAuthentication { get; set; }
 
         public Dictionary<string, string> Configuration { get; set; }

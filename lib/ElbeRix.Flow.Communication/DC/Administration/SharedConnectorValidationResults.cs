@@ -13,5 +13,10 @@ namespace ElbeRix.Flow.Communication.DC.Administration
         public bool IsValid => this.Errors.Count == 0;
 
         public List<string> Errors { get; set; } = new List<string>();
+
+        /// <summary>
+        /// Issues that do not stop the configuration from being saved.
+        /// </summary>
+        public List<string> Warnings { get; set; } = new List<string>();
     }
 }

@@ -62,6 +62,41 @@ namespace ElbeRix.Flow.Communication.DC.Administration
         /// <summary>
         /// True when the role with path nodePath is the role with path subTreeRootPath or lies below it.
         /// </summary>
+        /// <summary>
+        /// The given roles together with the roles they pass their access on to: in a tree that
+        /// inherits to children, every role below a given one.
+        /// </summary>
+        public IEnumerable<SharedRole> GetInheritedRoles(IEnumerable<SharedRole> roles)
+        {
+            return this.GetInheritedRoles((roles ?? Enumerable.Empty<SharedRole>()).Where(r => r?.Path != null).Select(r => r.Path));
+        }
+
+        /// <summary>
+        /// The roles of the given paths together with the roles they pass their access on to.
+        /// </summary>
+        public IEnumerable<SharedRole> GetInheritedRoles(IEnumerable<string> rolePaths)
+        {
+            var paths = new HashSet<string>((rolePaths ?? Enumerable.Empty<string>()).Where(p => p != null));
+            return this.GetInheritedRoles(this.Roles, paths, false).ToList();
+        }
+
+        private IEnumerable<SharedRole> GetInheritedRoles(IEnumerable<SharedRole> level, HashSet<string> paths, bool inherited)
+        {
+            foreach (var role in level ?? Enumerable.Empty<SharedRole>())
+            {
+                var chosen = inherited || (role.Path != null && paths.Contains(role.Path));
+                if (chosen)
+                {
+                    yield return role;
+                }
+
+                foreach (var child in this.GetInheritedRoles(role.Children, paths, chosen && this.InheritChildren))
+                {
+                    yield return child;
+                }
+            }
+        }
+
         public bool IncludesNodeInSubTree(string subTreeRootPath, string nodePath)
         {
             var root = Find(this.Roles, subTreeRootPath);

@@ -11,7 +11,7 @@ namespace ElbeRix.Flow.Communication.DC.ApplicationPackageConfiguration
     [Serializable]
     public class SharedApplicationPackageRoleTrees
     {
-        public Guid ApplicationPackageIdentifier { get; set; }
+        public Guid ApplicationPackageId { get; set; }
 
         public string ApplicationPackageName { get; set; }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace ElbeRix.Flow.Communication.DC.ApplicationPackageConfiguration
 {
@@ -10,5 +11,10 @@ namespace ElbeRix.Flow.Communication.DC.ApplicationPackageConfiguration
     public class SharedApplicationPackageUserDetails
     {
         public string Login { get; set; }
+
+        /// <summary>
+        /// The role groups the user has in each application package.
+        /// </summary>
+        public List<SharedApplicationPackageRoleTrees> ApplicationPackagesRoleGroups { get; set; } = new List<SharedApplicationPackageRoleTrees>();
     }
 }

@@ -24,6 +24,11 @@ namespace ElbeRix.Flow.Engine.Model.Variables
             this.excluded = new HashSet<string>(excluded ?? Enumerable.Empty<string>());
         }
 
+        /// <summary>
+        /// The space searched first.
+        /// </summary>
+        protected IVariableSpace Inner => first;
+
         public WorkflowVariable GetVariable(string variableName)
         {
             return GetVariableOrNull(variableName) ?? throw new KeyNotFoundException("Unknown variable '" + variableName + "'.");

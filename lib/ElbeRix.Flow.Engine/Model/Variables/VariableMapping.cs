@@ -13,6 +13,17 @@ namespace ElbeRix.Flow.Engine.Model.Variables
     {
         public string VariableName { get; set; }
 
+        /// <summary>
+        /// The name shown for the mapping; the variable's name unless one is set.
+        /// </summary>
+        public string DisplayName
+        {
+            get => displayName ?? VariableName;
+            set => displayName = value;
+        }
+
+        private string displayName;
+
         public WorkflowVariable.VariableType VariableType { get; set; }
 
         public string MappingExpression { get; set; }

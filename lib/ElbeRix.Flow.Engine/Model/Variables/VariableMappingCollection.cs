@@ -27,6 +27,14 @@ namespace ElbeRix.Flow.Engine.Model.Variables
 
         public IReadOnlyList<VariableMapping> Mappings => mappings;
 
+        public void Add(IEnumerable<VariableMapping> mappings) => this.mappings.AddRange(mappings.ToList());
+
+        public void Remove(IEnumerable<VariableMapping> mappings)
+        {
+            foreach (var mapping in mappings.ToList())
+                this.mappings.Remove(mapping);
+        }
+
         public IEnumerator<VariableMapping> GetEnumerator() => mappings.GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

@@ -53,11 +53,23 @@ namespace ElbeRix.Flow.Engine.Model.Variables
             Name = name;
         }
 
-        public string Name { get; }
+        public string Name { get; set; }
 
         public abstract VariableType Type { get; }
 
         public virtual bool IsSimple() => false;
+
+        public bool IsTable() => this is TableVariable;
+
+        /// <summary>
+        /// This variable as a table; it must be one.
+        /// </summary>
+        public TableVariable AsTable() => (TableVariable)this;
+
+        /// <summary>
+        /// True when both have the same members of the same kinds, recursively.
+        /// </summary>
+        public static bool AreComplexContentsEqual(ComplexVariable first, ComplexVariable second) => first.QuacksLike(second) && second.QuacksLike(first);
 
         /// <summary>
         /// The same variable under another name.

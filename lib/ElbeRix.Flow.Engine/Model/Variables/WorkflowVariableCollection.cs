@@ -23,6 +23,17 @@ namespace ElbeRix.Flow.Engine.Model.Variables
         {
         }
 
+        /// <summary>
+        /// Variables given by name only are text.
+        /// </summary>
+        public WorkflowVariableCollection(string variableName) : this(new[] { variableName })
+        {
+        }
+
+        public WorkflowVariableCollection(IEnumerable<string> variableNames) : this(variableNames.Select(n => (WorkflowVariable)SimpleVariable.Text(n)))
+        {
+        }
+
         public static WorkflowVariableCollection Empty() => new WorkflowVariableCollection(Enumerable.Empty<WorkflowVariable>());
 
         public WorkflowVariable GetVariable(string variableName)
@@ -39,6 +50,13 @@ namespace ElbeRix.Flow.Engine.Model.Variables
         }
 
         public bool ContainsVariable(string variableName) => GetVariableOrNull(variableName) != null;
+
+        /// <summary>
+        /// Adds the variable at the end, so it hides an earlier one of the same name.
+        /// </summary>
+        public void Add(WorkflowVariable variable) => variables.Add(variable);
+
+        public void AddRange(IEnumerable<WorkflowVariable> variables) => this.variables.AddRange(variables);
 
         public IEnumerator<WorkflowVariable> GetEnumerator() => variables.GetEnumerator();
 

@@ -18,15 +18,15 @@ namespace ElbeRix.Flow.Engine.Runtime.Data
                 writer(stream);
                 var data = stream.ToArray();
                 var treasure = new Treasure(Guid.NewGuid(), data.LongLength);
-                treasures[treasure.Identifier] = data;
+                treasures[treasure.Identity] = data;
                 return treasure;
             }
         }
 
         public Stream OpenTreasure(Treasure treasure)
         {
-            if (!treasures.TryGetValue(treasure.Identifier, out var data))
-                throw new InvalidOperationException("Unknown treasure " + treasure.Identifier);
+            if (!treasures.TryGetValue(treasure.Identity, out var data))
+                throw new InvalidOperationException("Unknown treasure " + treasure.Identity);
             return new MemoryStream(data, false);
         }
     }

@@ -8,18 +8,18 @@ namespace ElbeRix.Flow.Engine.Runtime.Data
     [Serializable]
     public class Treasure
     {
-        public Treasure(Guid identifier, long length)
+        public Treasure(Guid identity, long length)
         {
-            Identifier = identifier;
+            Identity = identity;
             Length = length;
         }
 
-        public Guid Identifier { get; }
+        public Guid Identity { get; }
 
         public long Length { get; }
 
-        public override bool Equals(object obj) => obj is Treasure other && other.Identifier == Identifier;
+        public override bool Equals(object obj) => obj is Treasure other && other.Identity == Identity;
 
-        public override int GetHashCode() => Identifier.GetHashCode();
+        public override int GetHashCode() => Identity.GetHashCode();
     }
 }

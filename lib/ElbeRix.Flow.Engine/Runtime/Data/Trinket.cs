@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace ElbeRix.Flow.Engine.Runtime.Data
 {
@@ -24,6 +26,22 @@ namespace ElbeRix.Flow.Engine.Runtime.Data
             if (typeof(T) == typeof(StringTrinket) && this is SimpleTrinket)
                 return (T)(Trinket)new StringTrinket(ToString());
             throw new InvalidCastException(string.Format("Cannot convert a {0} to a {1}.", GetType().Name, typeof(T).Name));
+        }
+
+        /// <summary>
+        /// The stored binaries (treasures) this value holds, also those inside records.
+        /// </summary>
+        public IEnumerable<Treasure> FindTreasures()
+        {
+            switch (this)
+            {
+                case BinaryStreamTrinket binary when binary.Treasure != null:
+                    return new[] { binary.Treasure };
+                case RecordTrinket record:
+                    return record.Members.Where(m => m.Value != null).SelectMany(m => m.Value.FindTreasures()).ToList();
+                default:
+                    return Enumerable.Empty<Treasure>();
+            }
         }
     }
 }

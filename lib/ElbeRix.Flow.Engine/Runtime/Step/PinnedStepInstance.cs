@@ -1,3 +1,5 @@
+using ElbeRix.Flow.Engine.Model;
+
 namespace ElbeRix.Flow.Engine.Runtime.Step
 {
     /// <summary>
@@ -5,5 +7,9 @@ namespace ElbeRix.Flow.Engine.Runtime.Step
     /// </summary>
     public class PinnedStepInstance : WorkflowStepInstance
     {
+        public PinnedStepInstance(PinnedStep step)
+            : base(step)
+        {
+        }
     }
 }

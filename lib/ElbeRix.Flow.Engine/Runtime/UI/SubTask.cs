@@ -1,4 +1,5 @@
 using System;
+using ElbeRix.Flow.Engine.Context;
 
 namespace ElbeRix.Flow.Engine.Runtime.UI
 {
@@ -17,5 +18,13 @@ namespace ElbeRix.Flow.Engine.Runtime.UI
         public bool IsComplete { get; set; }
 
         public EventHandler OnFinishedSubworkflow;
+
+        /// <summary>
+        /// A new run of the sub-task's workflow, starting with the values the user step sees.
+        /// </summary>
+        public UserWorkflowExecution StartNew(IWorkflowSupplier workflowSupplier, ICanCreateExecutionContexts contextCreator, ITrinketSpace trinkets)
+        {
+            return new UserWorkflowExecution(WorkflowVersion, contextCreator, workflowSupplier, trinkets);
+        }
     }
 }

@@ -5,7 +5,6 @@ using ElbeRix.Flow.Communication.DC.Administration;
 using ElbeRix.Flow.Communication.DC.Extensions;
 using ElbeRix.Flow.Designer.Canvas;
 using ElbeRix.Flow.Designer.Forms;
-using ElbeRix.Flow.Designer.Presenter.AdminSession;
 using ElbeRix.Flow.Engine.Model.Variables;
 using ElbeRix.Flow.Icons;
 using System;

@@ -11,8 +11,6 @@ using ElbeRix.Flow.Designer.Presenter;
 using ElbeRix.Framework;
 using ElbeRix.Framework.Json;
 using ElbeRix.Framework.Localization;
-using ElbeRix.Framework.WinForms.Utilities;
-using ElbeRix.Framework.WinForms.Utilities.attributes;
 
 namespace ElbeRix.Flow.Designer.Controls.Admin.Details
 {

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using ElbeRix.Controls.Designable;
 using System.Threading.Tasks;
 using ElbeRix.Flow.Designer.Presenter;
-using ElbeRix.Flow.Designer.Resources;
 using ElbeRix.Flow.Designer.Services;
 using ElbeRix.Framework;
 using ElbeRix.Framework.DotNet;

@@ -5,6 +5,7 @@ using ElbeRix.Flow.Designer.Controls.Admin;
 using ElbeRix.Flow.Designer.Model;
 using ElbeRix.Flow.Designer.Presenter;
 using ElbeRix.Framework.Util;
+using ElbeRix.Framework.Util.Collections;
 using SourceGrid;
 using SourceGrid.Conditions;
 using System;

@@ -8,9 +8,6 @@ using Engine.Scripting2.Typing;
 using ElbeRix.Flow.Designer;
 using ElbeRix.Flow.Designer.Scripting;
 using ElbeRix.Flow.Engine.Model.Variables;
-using ElbeRix.Flow.Engine.Model.Variables.Complex;
-using ElbeRix.Flow.Engine.Model.Variables.Dto;
-using ElbeRix.Flow.Engine.Model.Workflows;
 using ElbeRix.Framework.Util;
 
 namespace ElbeRix.Controls.Assignment

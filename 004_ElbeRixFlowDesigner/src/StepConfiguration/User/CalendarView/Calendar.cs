@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel.Design;
 using System.Linq;
 using ElbeRix.Controls.PropertyGrid;
-using ElbeRix.Flow.Engine.Model.Instructions;
 using ElbeRix.Flow.Engine.Model.Variables;
 using ElbeRix.Flow.Designer.Analysis;
 using ElbeRix.Flow.Designer.CanvasItems;
@@ -105,9 +104,9 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.User.CalendarView
 			// The item texts use the source row's columns, with the outer variables behind them as
 			// a fallback.
 			var rowVariableSpace = new ChainedVariableSpace(CreateSourceRowSpace(variableSpace), variableSpace);
-			foreach (var problem in TemplateStringAnalysis.FindProblems(LargeText, rowVariableSpace, modules, parent, handleDesignerLocalizedString: true))
+			foreach (var problem in TemplateStringAnalysis.FindProblems(LargeText, rowVariableSpace, modules, parent, true))
 				yield return problem.ToInstructionProblem(this, "LargeText");
-			foreach (var problem in TemplateStringAnalysis.FindProblems(SmallText, rowVariableSpace, modules, parent, handleDesignerLocalizedString: true))
+			foreach (var problem in TemplateStringAnalysis.FindProblems(SmallText, rowVariableSpace, modules, parent, true))
 				yield return problem.ToInstructionProblem(this, "SmallText");
 			var selectedDay = new SimpleVariable(SELECTED_DAY_VARIABLE, SimpleType.Date);
 			var gridVariable = GetGridVariable();
@@ -145,7 +144,7 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.User.CalendarView
 			// Only the blurb values are checked here; their titles are not.
 			foreach(var blurb in Blurbs)
 			{
-				foreach(var problem in TemplateStringAnalysis.FindProblems(blurb.Value, specialVariableSpace, modules, parent, handleDesignerLocalizedString: true))
+				foreach(var problem in TemplateStringAnalysis.FindProblems(blurb.Value, specialVariableSpace, modules, parent, true))
 					yield return problem.ToInstructionProblem(this, "Blurbs");
 			}
 

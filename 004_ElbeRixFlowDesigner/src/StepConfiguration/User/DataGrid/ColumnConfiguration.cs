@@ -46,7 +46,7 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.User.DataGrid
         {
             // The title is checked against the outer space, not the row space, so it cannot refer
             // to row values.
-            foreach (var problem in TemplateStringAnalysis.FindProblems(Title, outerSpace, modules, parent, isReturnTemplate: true))
+            foreach (var problem in TemplateStringAnalysis.FindProblems(Title, outerSpace, modules, parent, true))
             {
                 yield return problem;
             }

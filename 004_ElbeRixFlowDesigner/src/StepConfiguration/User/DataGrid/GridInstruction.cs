@@ -9,8 +9,6 @@ using ElbeRix.Flow.Designer.Analysis;
 using ElbeRix.Flow.Designer.CanvasItems;
 using ElbeRix.Flow.Designer.Scripting;
 using ElbeRix.Flow.Designer.Search;
-using ElbeRix.Flow.Designer.StepConfiguration.User.Input;
-using ElbeRix.Flow.Designer.TypeConversionEditor;
 using ElbeRix.Flow.Designer.Util;
 using ElbeRix.Flow.Engine.
 Model.Variables;

@@ -16,6 +16,6 @@ namespace ElbeRix.Flow.Communication.DC.Administration.Branding
         /// <summary>
         /// The image itself, sent along when the logo is saved.
         /// </summary>
-        public byte[] Content { get; set; }
+        public byte[] Data { get; set; }
     }
 }

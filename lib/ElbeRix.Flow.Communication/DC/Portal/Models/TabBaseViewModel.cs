@@ -10,5 +10,12 @@ namespace ElbeRix.Flow.Communication.DC.Portal.Models
     public class TabBaseViewModel
     {
         public Guid Code { get; set; }
+
+        public Guid Id { get; set; }
+
+        /// <summary>
+        /// The tab's name as the portal knows it.
+        /// </summary>
+        public string InternalName { get; set; }
     }
 }

@@ -1,0 +1,59 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Aga.Controls.Tree;
+using ElbeRix.Flow.Communication.DC.WorkflowSubscription;
+using ElbeRix.Flow.Designer.MessagePassing;
+using ElbeRix.Flow.Designer.Model;
+using ElbeRix.Flow.Designer.Model.Nodes;
+using ElbeRix.Flow.Designer.Presenter;
+using ElbeRix.Flow.Designer.Presenter.Interfaces;
+using Xunit;
+
+namespace ElbeRix.Flow.Designer.Tests
+{
+    public class SharedVersionTests
+    {
+        [Fact]
+        public async Task SharingAVersionMarksItInTheOpenVersionList()
+        {
+            var server = new TestServer();
+            var workflow = server.Workflow("wf");
+            var version = workflow.Versions[0];
+            var messages = new MessageHandler<SharedDistributedVersion>();
+            var view = new FakeVersionView();
+            var versions = new VersionPresenter(view, server.Session, messages);
+            var document = new WorkflowDocumentPresenter(server.Session, Path.GetTempPath(), messages);
+            await versions.OnLoadAsync();
+            await versions.LoadVersionsAsync(workflow.Identifier);
+            var node = view.Model.GetChildren(TreePath.Empty).OfType<FlowVersionNode>().Single();
+            Assert.False(node.IsShared);
+
+            Assert.True(await document.ShareVersionAsync(workflow.Identifier, version.VersionIdentifier, "first", new byte[] { 1 }));
+
+            Assert.True(node.IsShared);
+            Assert.True(node.IsLatestShared);
+            Assert.Equal("first", Assert.Single(await document.GetSharedVersionsAsync(workflow.Identifier)).Comment);
+        }
+
+        private sealed class FakeVersionView : IVersionView
+        {
+            public FlowObjectVersionModel Model { get; private set; }
+
+            public void BindTree(FlowObjectVersionModel model) => this.Model = model;
+
+            public void ShowNoActiveMessage()
+            {
+            }
+
+            public void ClearMessage()
+            {
+            }
+
+            public void Redraw()
+            {
+            }
+        }
+    }
+}
