@@ -18,7 +18,7 @@ namespace ElbeRix.Flow.Designer
     {
         private readonly IReadOnlyCollection<SharedDesignerConnector> _connectors;
         private readonly IConnectorUiApiClient _connectorUiApiClient;
-        private readonly List<Communication.DC.Administration.SharedCustomProperty> _customProperties = new List<Communication.DC.Administration.SharedCustomProperty>();
+        private readonly List<ElbeRix.Flow.Communication.DC.Administration.SharedCustomProperty> _customProperties = new List<ElbeRix.Flow.Communication.DC.Administration.SharedCustomProperty>();
 
         /// <summary>
         /// Maps a DTO type string to connector and UI type names; unknown types keep the generic
@@ -130,7 +130,7 @@ namespace ElbeRix.Flow.Designer
         /// Names may repeat; lookups by name below use the first match.
         /// </summary>
         public IEnumerable<string> InstanceNames => _connectors.Select(c => c.Name);
-        public IReadOnlyList<Communication.DC.Administration.SharedCustomProperty> CustomProperties => _customProperties;
+        public IReadOnlyList<ElbeRix.Flow.Communication.DC.Administration.SharedCustomProperty> CustomProperties => _customProperties;
 
         /// <summary>
         /// Builds a new, initialized connector on every call. Only email, REST, OData and the three

@@ -1,6 +1,5 @@
 using ElbeRix.Flow.Designer.Dockables;
 using ElbeRix.Flow.Designer.Interfaces;
-using ElbeRix.Flow.Designer.Model.EditResults;
 using System;
 using System.Windows.Forms;
 

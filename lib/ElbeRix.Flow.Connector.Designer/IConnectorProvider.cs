@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using ElbeRix.Flow.Communication.DC;
+using ElbeRix.Flow.Connector;
 
 namespace ElbeRix.Flow.Connector.Designer
 {
@@ -20,5 +21,15 @@ namespace ElbeRix.Flow.Connector.Designer
         /// Reads the environment's custom properties from the server again.
         /// </summary>
         void ReloadCustomProperties(bool silent);
+
+        /// <summary>
+        /// The connector configured under the instance name, initialized; null when there is none.
+        /// </summary>
+        IFlowConnector GetConnectorByInstanceNameOrNull(string connectorInstanceName);
+
+        /// <summary>
+        /// The connector configured under the instance name; throws KeyNotFoundException when there is none.
+        /// </summary>
+        IFlowConnector GetConnectorByInstanceName(string connectorInstanceName);
     }
 }

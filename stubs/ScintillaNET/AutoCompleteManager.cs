@@ -1,5 +1,6 @@
 // Replacement for ScintillaNET.AutoComplete: a list shown under the caret; Return or Tab puts the
 // chosen entry in place of the word typed so far, Escape or a stop character closes it.
+using System.Drawing;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -41,6 +42,14 @@ namespace ScintillaNET
                 owner.Controls.Add(listBox);
             }
             Filter();
+        }
+
+        /// <summary>The images the list can show beside its entries.</summary>
+        public IList<Bitmap> Images { get; private set; } = new List<Bitmap>();
+
+        public void RegisterImages(IList<Bitmap> images)
+        {
+            Images = images ?? new List<Bitmap>();
         }
 
         public void Cancel()
@@ -87,6 +96,7 @@ namespace ScintillaNET
             Cancel();
             owner.Select(wordStart, owner.SelectionStart - wordStart);
             owner.SelectedText = chosen;
+            owner.OnAutoCompleteAccepted(chosen);
         }
 
         internal bool HandleKey(Keys key)

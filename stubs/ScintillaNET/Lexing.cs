@@ -33,6 +33,33 @@ namespace ScintillaNET
 
         public string Lexer { get; set; }
 
+        /// <summary>The style numbers of the lexer's kinds of text, by name (those of Scintilla's C++ lexer).</summary>
+        public Dictionary<string, int> StyleNameMap { get; } = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase)
+        {
+            { "DEFAULT", 0 }, { "COMMENT", 1 }, { "COMMENTLINE", 2 }, { "COMMENTDOC", 3 }, { "NUMBER", 4 }, { "WORD", 5 },
+            { "STRING", 6 }, { "CHARACTER", 7 }, { "UUID", 8 }, { "PREPROCESSOR", 9 }, { "OPERATOR", 10 },
+            { "IDENTIFIER", 11 }, { "STRINGEOL", 12 }, { "VERBATIM", 13 }, { "REGEX", 14 }, { "COMMENTLINEDOC", 15 },
+            { "WORD2", 16 }, { "BRACELIGHT", StylesCommon.BraceLight }, { "BRACEBAD", StylesCommon.BraceBad }
+        };
+
+        private readonly Dictionary<int, string[]> keywordSets = new Dictionary<int, string[]>();
+        private readonly Dictionary<string, string> properties = new Dictionary<string, string>();
+
+        /// <summary>Sets keyword list number <paramref name="set"/> (space separated).</summary>
+        public void SetKeywords(int set, string keywords)
+        {
+            keywordSets[set] = (keywords ?? string.Empty).Split(new[] { ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+        }
+
+        public string[] GetKeywords(int set) => keywordSets.TryGetValue(set, out var words) ? words : new string[0];
+
+        public void SetProperty(string name, string value)
+        {
+            properties[name] = value;
+        }
+
+        public string GetProperty(string name) => properties.TryGetValue(name, out var value) ? value : string.Empty;
+
         public Color KeywordColor { get; set; } = Color.Blue;
 
         public void Colorize()

@@ -25,6 +25,9 @@ namespace ScintillaNET
             }
         }
 
+        /// <summary>Shows the marker beside this line.</summary>
+        public void AddMarker(int marker) => owner.Markers.Add(Number, marker);
+
         public string Text
         {
             get
@@ -35,7 +38,7 @@ namespace ScintillaNET
         }
     }
 
-    public class LineCollection
+    public class LineCollection : System.Collections.Generic.IEnumerable<Line>
     {
         private readonly Scintilla owner;
 
@@ -49,5 +52,13 @@ namespace ScintillaNET
         public Line this[int number] => new Line(owner, number);
 
         public Line FromPosition(int position) => new Line(owner, owner.GetLineFromCharIndex(position));
+
+        public System.Collections.Generic.IEnumerator<Line> GetEnumerator()
+        {
+            for (int i = 0; i < Count; i++)
+                yield return this[i];
+        }
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
     }
 }

@@ -7,6 +7,9 @@ namespace ScintillaNET
     {
         public MarginType Type { get; set; } = MarginType.Symbol;
         public int Width { get; set; }
+        /// <summary>Which markers the margin shows, one bit per marker number.</summary>
+        public int Mask { get; set; }
+        public bool IsMarkerMargin { get; set; }
     }
 
     public class MarginCollection

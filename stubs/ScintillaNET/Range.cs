@@ -1,7 +1,7 @@
 // Replacement for ScintillaNET.Range: a span of the editor text that can carry an indicator.
 namespace ScintillaNET
 {
-    public class Range
+    public class Range : System.IDisposable
     {
         private readonly Scintilla owner;
 
@@ -33,6 +33,13 @@ namespace ScintillaNET
                 if (value != 0 && owner.Indicators[indicator].Style != IndicatorStyle.Hidden) owner.SelectionColor = color;
                 else owner.SelectionColor = owner.ForeColor;
             });
+        }
+    
+        /// <summary>Takes the indicator off the range.</summary>
+        public void ClearIndicator(int indicator) => SetIndicator(indicator, 0);
+
+        public void Dispose()
+        {
         }
     }
 }

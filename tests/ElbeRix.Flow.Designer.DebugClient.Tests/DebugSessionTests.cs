@@ -32,6 +32,10 @@ namespace ElbeRix.Flow.Designer.DebugClient.Tests
             public void ReloadCustomProperties(bool silent)
             {
             }
+
+            public ElbeRix.Flow.Connector.IFlowConnector GetConnectorByInstanceNameOrNull(string connectorInstanceName) => null;
+
+            public ElbeRix.Flow.Connector.IFlowConnector GetConnectorByInstanceName(string connectorInstanceName) => throw new KeyNotFoundException(connectorInstanceName);
         }
 
         private readonly FlowServerRepository server = new FlowServerRepository();

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using ElbeRix.Flow.Engine.Model;
-using ElbeRix.Flow.Engine.Model.Branching;
 using ElbeRix.Flow.Engine.Runtime.Step;
 using ElbeRix.Flow.Engine.Runtime;
 using ElbeRix.Flow.Engine.Context;

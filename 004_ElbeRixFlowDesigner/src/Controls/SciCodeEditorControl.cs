@@ -1,4 +1,5 @@
 using ElbeRix.Flow.Designer.CodeEditor;
+using ElbeRix.Flow.Icons;
 using ElbeRix.Flow.Designer.Scripting;
 using Engine.Scripting2;
 using Engine.Scripting2.Parsing;

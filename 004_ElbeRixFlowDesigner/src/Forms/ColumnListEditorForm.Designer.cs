@@ -22,7 +22,7 @@ namespace ElbeRix.Flow.Designer.Forms
       this.cancelButton = new System.Windows.Forms.Button();
       this.addColumnButton = new System.Windows.Forms.Button();
       this.removeColumnButton = new System.Windows.Forms.Button();
-      this.flowHelpProvider1 = new ElbeRix.Flow.Designer.Controls.FlowHelpProvider();
+      this.flowHelpProvider1 = new ElbeRix.Flow.Designer.FlowHelpProvider();
       this.mapAllColumnsButton = new System.Windows.Forms.Button();
       ((System.ComponentModel.ISupportInitialize)(this.splitContainer1)).BeginInit();
       this.splitContainer1.Panel1.SuspendLayout();
@@ -181,7 +181,7 @@ namespace ElbeRix.Flow.Designer.Forms
     private System.Windows.Forms.Button cancelButton;
     private System.Windows.Forms.Button addColumnButton;
     private System.Windows.Forms.Button removeColumnButton;
-    private ElbeRix.Flow.Designer.Controls.FlowHelpProvider flowHelpProvider1;
+    private ElbeRix.Flow.Designer.FlowHelpProvider flowHelpProvider1;
     private System.Windows.Forms.Button mapAllColumnsButton;
   }
 }

@@ -6,7 +6,7 @@ namespace ElbeRix.Flow.Designer.Forms
     using System.Linq;
     using System.Windows.Forms;
     using CodeEditor;
-    using Communication.DC.Extensions;
+    using ElbeRix.Flow.Communication.DC.Extensions;
     using Dockables;
     using Engine.Model.Variables;
     using global::Engine.Scripting2;

@@ -36,7 +36,7 @@ namespace ElbeRix.Flow.Designer.Forms
          this.RequiredCol = new System.Windows.Forms.DataGridViewCheckBoxColumn();
          this.NameCol = new System.Windows.Forms.DataGridViewTextBoxColumn();
          this.propertyGrid = new ElbeRix.Controls.PropertyGrid.AmazingPropertyGrid();
-         this.flowHelpProvider1 = new ElbeRix.Flow.Designer.Controls.FlowHelpProvider();
+         this.flowHelpProvider1 = new ElbeRix.Flow.Designer.FlowHelpProvider();
          this.SuspendLayout();
          // 
          // cancelButton
@@ -138,7 +138,7 @@ namespace ElbeRix.Flow.Designer.Forms
       private System.Windows.Forms.DataGridViewCheckBoxColumn RequiredCol;
       private System.Windows.Forms.DataGridViewTextBoxColumn NameCol;
       private ElbeRix.Controls.PropertyGrid.AmazingPropertyGrid propertyGrid;
-      private ElbeRix.Flow.Designer.Controls.FlowHelpProvider flowHelpProvider1;
+      private ElbeRix.Flow.Designer.FlowHelpProvider flowHelpProvider1;
 
       int IRealignableForm.Width {
          get => this.Width;

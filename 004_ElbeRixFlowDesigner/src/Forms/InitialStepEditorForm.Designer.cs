@@ -38,7 +38,7 @@ namespace ElbeRix.Flow.Designer.Forms
             okButton = new System.Windows.Forms.Button();
             RequiredCol = new System.Windows.Forms.DataGridViewCheckBoxColumn();
             NameCol = new System.Windows.Forms.DataGridViewTextBoxColumn();
-            flowHelpProvider1 = new Controls.FlowHelpProvider();
+            flowHelpProvider1 = new FlowHelpProvider();
             editorPanel.SuspendLayout();
             SuspendLayout();
             // 
@@ -166,7 +166,7 @@ namespace ElbeRix.Flow.Designer.Forms
         private System.Windows.Forms.Button okButton;
         private System.Windows.Forms.DataGridViewCheckBoxColumn RequiredCol;
         private System.Windows.Forms.DataGridViewTextBoxColumn NameCol;
-        private Controls.FlowHelpProvider flowHelpProvider1;
+        private FlowHelpProvider flowHelpProvider1;
         private System.Windows.Forms.Label label3;
         private System.Windows.Forms.ComboBox startMethodCombo;
         private System.Windows.Forms.Panel codeEditorPanel;

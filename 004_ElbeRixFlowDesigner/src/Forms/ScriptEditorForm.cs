@@ -103,7 +103,7 @@ namespace ElbeRix.Flow.Designer.Forms
         private void ScriptEditorForm_OnLoad(object sender, EventArgs e)
         {
             NcDependencyResolver.Instance.Resolve<IMessageHandler<IRealignableForm>>()
-                .Publish(new Message<IRealignableForm>(this, MessageChangeType.AddNewForm));
+                .Publish(new Message<IRealignableForm>(this, MessageChangeType.Create));
 
             ClientSize = Settings.Default.ScriptEditorWindowSize;
             if (Settings.Default.ScriptEditorMaximized)
@@ -238,7 +238,7 @@ namespace ElbeRix.Flow.Designer.Forms
         }
 
         private RuntimeCapabilities RuntimeCapabilities =>
-            AllowFileSystem ? RuntimeCapabilities.CanUseFileSystem : RuntimeCapabilities.None;
+            AllowFileSystem ? RuntimeCapabilities.Files : RuntimeCapabilities.None;
 
         public bool AllowFileSystem
         {

@@ -31,7 +31,7 @@ namespace ElbeRix.Flow.Designer.Forms
             // Only nodes whose model is a SharedRole get a checkbox. The other nodes only group
             // them.
             this.treeSelectorControl.IsCheckBoxVisibleValueNeeded +=
-                (s, e) => e.Value = (e.Node.Tag as Model.TreeNode).Model is Communication.DC.Administration.SharedRole;
+                (s, e) => e.Value = (e.Node.Tag as Model.TreeNode).Model is ElbeRix.Flow.Communication.DC.Administration.SharedRole;
 
             treeSelectorControl.Init(model, checkedFunc, inheritFunc, showAccessIconFunc, isEditable);
             foreach (var n in treeSelectorControl.Nodes)

@@ -1,8 +1,6 @@
 using System;
 using System.Windows.Forms;
 using Engine.Scripting2;
-using Engine.Scripting2.Ast;
-using Engine.Scripting2.Ast.Nodes;
 using Engine.Scripting2.Typing;
 using ElbeRix.Coding.FeatureFlags;
 using ElbeRix.Flow.Designer.CodeEditor;

@@ -12,6 +12,7 @@ namespace ElbeRix.Flow.Client.Admin
             this.WorkflowAdminSession = new WorkflowAdminSession(flowSession);
             this.MenuConfigurationSession = new MenuConfigurationSession(repository);
             this.ApplicationPackageConfigurationSession = new ApplicationPackageConfigurationSession(repository);
+            this.ApplicationPackageConfigurationSession.EnvironmentConnectorProvider = () => this.WorkflowAdminSession.ConnectorProvider;
             this.LocalSubscriptionSession = new WorkflowSubscriptionSession(repository);
             this.BasicAdminSession = new BasicAdminSession(repository);
             this.BrandingSession = new BrandingSession(repository);

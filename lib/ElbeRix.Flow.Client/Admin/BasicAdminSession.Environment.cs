@@ -341,7 +341,7 @@ namespace ElbeRix.Flow.Client.Admin
         }
 
         /// <summary>
-        /// Adds the event's configuration, or replaces the one with the same identifier.
+        /// Adds the event's configuration, or replaces the one for the same event.
         /// </summary>
         public bool? SetEventConfiguration(SharedEventConfiguration configuration)
         {
@@ -353,7 +353,7 @@ namespace ElbeRix.Flow.Client.Admin
             var list = this.repository.ServerInfo.EventConfigurations;
             lock (list)
             {
-                list.RemoveAll(c => c.Identifier == configuration.Identifier);
+                list.RemoveAll(c => c.EventName == configuration.EventName);
                 list.Add(configuration);
             }
 

@@ -148,7 +148,7 @@ namespace ElbeRix.Flow.Client.Admin
             {
                 foreach (var setting in settings)
                 {
-                    this.repository.ConnectorUserSettings.RemoveAll(s => SameLogin(s.Login, setting.Login) && s.ConnectorId == setting.ConnectorId);
+                    this.repository.ConnectorUserSettings.RemoveAll(s => SameLogin(s.Login, setting.Login) && s.ConnectorId == setting.ConnectorId && s.ConnectorInstance == setting.ConnectorInstance);
                     this.repository.ConnectorUserSettings.Add(setting);
                 }
             }
@@ -165,7 +165,11 @@ namespace ElbeRix.Flow.Client.Admin
             {
                 return this.repository.ConnectorUserSettings
                     .GroupBy(s => s.Login ?? string.Empty, StringComparer.OrdinalIgnoreCase)
-                    .ToDictionary(g => g.Key, g => new SharedProfileConnectorsUserSettings { ConnectorUserSettings = g.ToList() }, StringComparer.OrdinalIgnoreCase);
+                    .ToDictionary(g => g.Key, g => new SharedProfileConnectorsUserSettings
+                    {
+                        Profile = this.GetUserProfiles().FirstOrDefault(u => SameLogin(u.Login, g.Key)),
+                        Connectors = g.ToList()
+                    }, StringComparer.OrdinalIgnoreCase);
             }
         }
 

@@ -54,7 +54,7 @@ namespace ElbeRix.Flow.Designer.Controls.ApplicationPackage
         public void ReloadRoles(SharedApplicationPackageConfiguration configuration)
         {
             ApplicationPackageLocked(configuration != null && configuration.Locked);
-            RoleGroups = configuration?.RoleGroups ?? new List<SharedRoleTree>();
+            RoleGroups = configuration?.RoleTrees ?? new List<SharedRoleTree>();
             ApplicationPackageId = configuration?.Identifier ?? Guid.Empty;
             GridView.Reload(RoleGroups);
         }

@@ -6,8 +6,8 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
     using System.Linq;
     using System.Threading.Tasks;
     using System.Windows.Forms;
-    using Engine.Scripting2;
-    using Engine.Scripting2.Typing;
+    using global::Engine.Scripting2;
+    using global::Engine.Scripting2.Typing;
     using Elberix.Flow.Studio.Common;
     using Elberix.Flow.Studio.Common.Forms;
     using ElbeRix.Coding.FeatureFlags;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ElbeRix.Flow.Communication.DC;
+using ElbeRix.Flow.Connector;
 using ElbeRix.Flow.Connector.Designer;
 
 namespace ElbeRix.Flow.Client.Admin.Providers
@@ -26,6 +27,21 @@ namespace ElbeRix.Flow.Client.Admin.Providers
              ?? Enumerable.Empty<Communication.DC.ApplicationPackageConfiguration.SharedApplicationPackageConnector>())
             .Select(c => new SharedApplicationPackageDesignerConnector { Name = c.MappedConnectorName, NewConnectorName = c.NewConnectorName })
             .ToList();
+
+        /// <summary>
+        /// The environment connector the package's connector of that name stands for; a name the
+        /// package does not configure is looked up among the environment's connectors as it is.
+        /// </summary>
+        public IFlowConnector GetConnectorByInstanceNameOrNull(string connectorInstanceName)
+        {
+            var mapped = ApplicationPackageConnectorConfigurations.FirstOrDefault(c => c.NewConnectorName == connectorInstanceName);
+            return this.session.EnvironmentConnectorProvider?.Invoke()?.GetConnectorByInstanceNameOrNull(mapped?.Name ?? connectorInstanceName);
+        }
+
+        public IFlowConnector GetConnectorByInstanceName(string connectorInstanceName)
+        {
+            return GetConnectorByInstanceNameOrNull(connectorInstanceName) ?? throw new KeyNotFoundException(connectorInstanceName);
+        }
 
         /// <summary>
         /// Reads the packages' configurations again; the connectors are read from them on each use.

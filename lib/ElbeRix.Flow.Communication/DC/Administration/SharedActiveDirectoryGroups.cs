@@ -9,6 +9,6 @@ namespace ElbeRix.Flow.Communication.DC.Administration
     [Serializable]
     public class SharedActiveDirectoryGroups
     {
-        public string Name { get; set; }
+        public string DistinguishedName { get; set; }
     }
 }

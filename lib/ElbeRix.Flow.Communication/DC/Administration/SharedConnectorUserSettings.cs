@@ -14,6 +14,15 @@ namespace ElbeRix.Flow.Communication.DC.Administration
 
         public Guid ConnectorId { get; set; }
 
+        /// <summary>
+        /// Name of the connector instance the settings are for.
+        /// </summary>
+        public string ConnectorInstance { get; set; }
+
+        public string Username { get; set; }
+
+        public string PasswordEncrypted { get; set; }
+
         public Dictionary<string, string> Settings { get; set; } = new Dictionary<string, string>();
     }
 }

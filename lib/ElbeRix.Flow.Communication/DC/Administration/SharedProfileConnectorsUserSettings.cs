@@ -10,6 +10,11 @@ namespace ElbeRix.Flow.Communication.DC.Administration
     [Serializable]
     public class SharedProfileConnectorsUserSettings
     {
-        public List<SharedConnectorUserSettings> ConnectorUserSettings { get; set; } = new List<SharedConnectorUserSettings>();
+        /// <summary>
+        /// The user the settings belong to.
+        /// </summary>
+        public SharedUserProfile Profile { get; set; }
+
+        public List<SharedConnectorUserSettings> Connectors { get; set; } = new List<SharedConnectorUserSettings>();
     }
 }

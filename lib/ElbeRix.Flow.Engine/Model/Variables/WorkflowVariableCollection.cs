@@ -36,6 +36,21 @@ namespace ElbeRix.Flow.Engine.Model.Variables
 
         public static WorkflowVariableCollection Empty() => new WorkflowVariableCollection(Enumerable.Empty<WorkflowVariable>());
 
+        /// <summary>
+        /// The variables (by name) that every space holds, taken from the first; none when there
+        /// are no spaces.
+        /// </summary>
+        public static WorkflowVariableCollection Intersect(IEnumerable<IVariableSpace> spaces)
+        {
+            var all = (spaces ?? Enumerable.Empty<IVariableSpace>()).ToList();
+            if (all.Count == 0)
+            {
+                return Empty();
+            }
+
+            return new WorkflowVariableCollection(all[0].Where(v => all.Skip(1).All(s => s.ContainsVariable(v.Name))).ToList());
+        }
+
         public WorkflowVariable GetVariable(string variableName)
         {
             return GetVariableOrNull(variableName) ?? throw new KeyNotFoundException("Unknown variable '" + variableName + "'.");
