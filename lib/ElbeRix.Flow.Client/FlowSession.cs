@@ -31,5 +31,26 @@ namespace ElbeRix.Flow.Client
         IEnumerable<string> IFlowSession.AllUserRoles => AllUserRoles;
 
         public FlowClient FlowClient { get; set; } = new FlowClient(FlowClientContext.ForDesigner());
+
+        /// <summary>
+        /// What the signed-in user may do: the access level of the server's profile with this
+        /// login; User when the server has no such profile.
+        /// </summary>
+        public ElbeRix.Flow.Communication.DC.Administration.SharedAccessLevel AccessLevel
+        {
+            get
+            {
+                var profiles = this.FlowServerContact?.Repository?.UserProfiles;
+                if (profiles == null)
+                    return ElbeRix.Flow.Communication.DC.Administration.SharedAccessLevel.User;
+                lock (profiles)
+                {
+                    foreach (var profile in profiles)
+                        if (string.Equals(profile.Login, this.Login, System.StringComparison.OrdinalIgnoreCase))
+                            return profile.AccessLevel;
+                }
+                return ElbeRix.Flow.Communication.DC.Administration.SharedAccessLevel.User;
+            }
+        }
     }
 }

@@ -10,7 +10,6 @@ namespace ElbeRix.Flow.Designer.Services
     using ElbeRix.Flow.Communication.DC.Administration;
     using ElbeRix.Flow.Communication.DC.MenuConfiguration;
     using ElbeRix.Flow.Communication.DC.WorkflowAdministration;
-    using DataContainers.Abstraction;
     using Canvas;
     using Canvas.CanvasProviders;
     using Canvas.Items;

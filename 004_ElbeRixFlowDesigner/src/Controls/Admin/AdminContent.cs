@@ -7,6 +7,7 @@ using ElbeRix.Flow.Communication.DC;
 using ElbeRix.Flow.Communication.DC.Administration;
 using ElbeRix.Flow.Communication.DC.Administration.Branding;
 using ElbeRix.Flow.Designer.Controls.Branding;
+using ElbeRix.Flow.Designer.Controls.Editors;
 using ElbeRix.Flow.Designer.JsonHelpers;
 using ElbeRix.Flow.Designer.Model;
 using ElbeRix.Flow.Designer.Presenter;
@@ -30,6 +31,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using ContentAlignment = System.Drawing.ContentAlignment;
 
 namespace ElbeRix.Flow.Designer.Controls.Admin
 {

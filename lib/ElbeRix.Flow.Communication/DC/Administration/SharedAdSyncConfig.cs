@@ -28,5 +28,20 @@ namespace ElbeRix.Flow.Communication.DC.Administration
         public int SyncMinute { get; set; }
 
         public string LastSynchronization { get; set; }
+
+        /// <summary>
+        /// Distinguished name of the directory group whose members get the role.
+        /// </summary>
+        public string Group { get; set; }
+
+        /// <summary>
+        /// Path of the role the group's members get.
+        /// </summary>
+        public string RolePath { get; set; }
+
+        /// <summary>
+        /// The directory the group is read from.
+        /// </summary>
+        public SharedSyncSource SharedSyncSource { get; set; }
     }
 }

@@ -1,9 +1,8 @@
 using System;
 using System.Linq;
-using ElbeRix.Flow.Communication.DC.Administration;
 using Newtonsoft.Json;
 
-namespace ElbeRix.Flow.Communication.DC.Extensions
+namespace ElbeRix.Flow.Communication.DC.Administration
 {
 
     public static partial class SharedCustomPropertyExtensions
