@@ -15,6 +15,7 @@ using ElbeRix.Flow.Engine.Model.Variables;
 using ElbeRix.Framework.Util;
 using ScintillaNET;
 using Environment = System.Environment;
+using Range = ScintillaNET.Range;
 
 #endregion
 

@@ -378,7 +378,7 @@ namespace ElbeRix.Flow.Designer
             var dp = new Dictionary<ArrowAttachmentItem.AttachmentPositioning, ArrowAttachment.AttachmentPositioning>
             {
                 { ArrowAttachmentItem.AttachmentPositioning.Default, ArrowAttachment.AttachmentPositioning.Default },
-                { ArrowAttachmentItem.AttachmentPositioning.Absorbent, ArrowAttachment.AttachmentPositioning.Absolute },
+                { ArrowAttachmentItem.AttachmentPositioning.Absolute, ArrowAttachment.AttachmentPositioning.Absolute },
             };
 
             foreach (var attachment in attachments)
@@ -399,7 +399,7 @@ namespace ElbeRix.Flow.Designer
         {
             if (item is TextLabelItem label)
             {
-                var element = new Label
+                var labelElement = new Label
                 {
                     Id = label.Identity,
                     Location = label.Location,
@@ -408,12 +408,12 @@ namespace ElbeRix.Flow.Designer
                     ParentItemId = label.ParentItem.Identity
                 };
 
-                return element;
+                return labelElement;
             }
 
             if (item is AnnotationItem annotation)
             {
-                var element = new Annotation
+                var annotationElement = new Annotation
                 {
                     Id = annotation.Identity,
                     Location = annotation.Location,
@@ -421,7 +421,7 @@ namespace ElbeRix.Flow.Designer
                     Text = annotation.Text
                 };
 
-                return element;
+                return annotationElement;
             }
 
             // The lookup uses the exact runtime type. An unlisted BoundedItem subtype throws
@@ -466,7 +466,7 @@ namespace ElbeRix.Flow.Designer
             {
                 // A default colour is left unset, so the nullable field stays absent from the XML.
                 // On load, the HasValue check then keeps the item's own default.
-                if (imageItem.ItemColor != ImageItem.ImageItemColor.Default)
+                if (imageItem.ItemColor != ImageItem.ImageItemColor.None)
                 {
                     element.ItemColor = imageItem.ItemColor;
                 }
@@ -937,7 +937,7 @@ namespace ElbeRix.Flow.Designer
             var dp = new Dictionary<ArrowAttachment.AttachmentPositioning, ArrowAttachmentItem.AttachmentPositioning>
             {
                 { ArrowAttachment.AttachmentPositioning.Default, ArrowAttachmentItem.AttachmentPositioning.Default },
-                { ArrowAttachment.AttachmentPositioning.Absolute, ArrowAttachmentItem.AttachmentPositioning.Absorbent },
+                { ArrowAttachment.AttachmentPositioning.Absolute, ArrowAttachmentItem.AttachmentPositioning.Absolute },
             };
 
             foreach (var attachment in attachments)

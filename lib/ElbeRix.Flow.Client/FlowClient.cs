@@ -13,6 +13,11 @@ namespace ElbeRix.Flow.Client
         public FlowClientContext ClientContext { get; }
 
         /// <summary>
+        /// The serializer the client's local stores and server calls use.
+        /// </summary>
+        public ElbeRix.Framework.Serialization.ISerializer Serializer { get; } = new ElbeRix.Framework.Json.JsonDotNetSerializer();
+
+        /// <summary>
         /// The address of the server the client talks to; null before one is set.
         /// </summary>
         public string ServerAddress { get; set; }

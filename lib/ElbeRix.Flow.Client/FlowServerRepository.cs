@@ -159,6 +159,18 @@ namespace ElbeRix.Flow.Client
 
         public Dictionary<Guid, byte[]> DistributionPackages { get; } = new Dictionary<Guid, byte[]>();
 
+        /// <summary>
+        /// The binary data (treasures) runs uploaded, by treasure identity.
+        /// </summary>
+        public Dictionary<Guid, byte[]> Treasures { get; } = new Dictionary<Guid, byte[]>();
+
+        /// <summary>
+        /// The compiled workflows the runtime runs, by version identifier, and their headers.
+        /// </summary>
+        public Dictionary<Guid, ElbeRix.Flow.Engine.Model.Workflow> RuntimeWorkflows { get; } = new Dictionary<Guid, ElbeRix.Flow.Engine.Model.Workflow>();
+
+        public List<SharedWorkflowHeader> RuntimeWorkflowHeaders { get; } = new List<SharedWorkflowHeader>();
+
         public List<ElbeRix.Flow.Communication.DC.Administration.SharedUserProfile> PublicUsers { get; } = new List<ElbeRix.Flow.Communication.DC.Administration.SharedUserProfile>();
 
         public List<ElbeRix.Flow.Communication.DC.Administration.SharedUserProfile> MachineUsers { get; } = new List<ElbeRix.Flow.Communication.DC.Administration.SharedUserProfile>();

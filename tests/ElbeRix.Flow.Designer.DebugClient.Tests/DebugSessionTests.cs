@@ -25,6 +25,12 @@ namespace ElbeRix.Flow.Designer.DebugClient.Tests
             public IEnumerable<SharedApplicationPackageDesignerConnector> ApplicationPackageConnectorConfigurations { get; set; }
                 = Enumerable.Empty<SharedApplicationPackageDesignerConnector>();
 
+            public IEnumerable<SharedDesignerConnector> Configurations => Enumerable.Empty<SharedDesignerConnector>();
+
+            public IEnumerable<string> InstanceNames => Enumerable.Empty<string>();
+
+            public System.Threading.Tasks.Task<string[]> GetMissingConnectorsAsync() => System.Threading.Tasks.Task.FromResult(new string[0]);
+
             public void ReloadConnectors(bool silent, bool checkLicense)
             {
             }
@@ -36,6 +42,12 @@ namespace ElbeRix.Flow.Designer.DebugClient.Tests
             public ElbeRix.Flow.Connector.IFlowConnector GetConnectorByInstanceNameOrNull(string connectorInstanceName) => null;
 
             public ElbeRix.Flow.Connector.IFlowConnector GetConnectorByInstanceName(string connectorInstanceName) => throw new KeyNotFoundException(connectorInstanceName);
+
+            public string GetConnectorSpeciesByInstanceName(string connectorInstanceName) => throw new KeyNotFoundException(connectorInstanceName);
+
+            public ElbeRix.Flow.Connector.UI.IFlowConnectorUI GetConnectorUIByInstanceNameOrNull(string connectorInstanceName) => null;
+
+            public ElbeRix.Flow.Connector.IFlowConnector GetConnectorByIdOrNull(Guid connectorId) => null;
         }
 
         private readonly FlowServerRepository server = new FlowServerRepository();

@@ -11,11 +11,11 @@ using ElbeRix.Flow.Designer.Compilation;
 using ElbeRix.Flow.Designer.Controls.WorkflowModel;
 using ElbeRix.Flow.Designer.Data;
 using ElbeRix.Flow.Designer.StepConfiguration;
-using ElbeRix.Flow.Designer.StepConfiguration.Modules;
 using ElbeRix.Flow.Designer.StepConfiguration.User;
 using ElbeRix.Flow.Designer.WorkflowConfiguration;
 using ElbeRix.Flow.Engine;
 using ElbeRix.Flow.Engine.Model;
+using ElbeRix.Flow.Engine.Extensions;
 using ElbeRix.Flow.Engine.Model.Analysis;
 using ElbeRix.Flow.Engine.Model.Variables;
 using ElbeRix.Framework;
@@ -181,7 +181,7 @@ namespace ElbeRix.Flow.Designer.Analysis
                 initialStepItem, 
                 itemsProvider, 
                 outputVariables,
-                isSubworkflow: isSubworkflow);
+                compilingSubWorkflow: isSubworkflow);
             var scopeAnalysis = new Dictionary<WorkflowCompilationResult, VariableScopeAnalysis>();
 
             var workflowAnalys = VariableScopeAnalysis.Make(
@@ -837,7 +837,7 @@ namespace ElbeRix.Flow.Designer.Analysis
             // Find included workflows in offline swimlanes that contains machine steps
             foreach (var invalidWorkflow in workflowCompilationResult.IncludedMappings
                 .Where(kvp => kvp.Key is IncludedWorkflowItem && kvp.Key.ParentSwimlane != null)
-                .Where(kvp => kvp.Key.ParentSwimlane.SwimlaneMode == Canvas.Swimlanes.SwimlaneMode.Offline || kvp.Key.ParentSwimlane.SwimlaneMode == Canvas.Swimlanes.SwimlaneMode.Main)
+                .Where(kvp => kvp.Key.ParentSwimlane.SwimlaneMode == Canvas.Swimlanes.SwimlaneMode.Offline || kvp.Key.ParentSwimlane.SwimlaneMode == Canvas.Swimlanes.SwimlaneMode.Mixed)
                 .Where(kvp => kvp.Value.CompiledImageItems.OfType<MachineTaskItem>().Any()))
             {
                 yield return WorkflowProblem.Blocker("Included workflows in offline swimlanes can't have machine steps.", invalidWorkflow.Key);
@@ -906,7 +906,7 @@ namespace ElbeRix.Flow.Designer.Analysis
                 return false;
             }
 
-            return arrow.SinkItem.ParentSwimlane.SwimlaneMode == Canvas.Swimlanes.SwimlaneMode.Queue &&
+            return arrow.SinkItem.ParentSwimlane.SwimlaneMode == Canvas.Swimlanes.SwimlaneMode.Machine &&
                    arrow.SinkItem.ParentSwimlane != arrow.TargetItem.ParentSwimlane;
         }
 

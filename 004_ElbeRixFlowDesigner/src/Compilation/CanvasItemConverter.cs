@@ -20,7 +20,6 @@ using ElbeRix.Flow.Engine.Model.UI;
 using ElbeRix.Flow.Engine.Rule;
 using ElbeRix.Flow.Engine.Runtime;
 using ElbeRix.Flow.Engine.Scripting;
-using ElbeRix.Flow.Engine.Validation;
 using ElbeRix.Framework;
 using ElbeRix.Framework.Util;
 using ElbeRix.Flow.Designer.StepConfiguration;
@@ -203,7 +202,7 @@ namespace ElbeRix.Flow.Designer.Compilation
             // subtask merge below, which adjusts these rows.
             var convertedInstructions = instructions.Select((instruction, i) => UserInstructionConverter.ConvertAndSetLayoutRow(instruction,
                                                                                                                                 layoutRows.FirstIndexWhere(r => r.Contains(i)),
-                                                                                                                                instruction.ConditionToHideTemplate))
+                                                                                                                                TemplateString.Parse(instruction.ConditionToHideTemplate)))
                                                     .ToArray();
 
             //Compile subworkflow
@@ -293,7 +292,7 @@ namespace ElbeRix.Flow.Designer.Compilation
         {
             return new(workflow,
                        item.Key,
-                       item.Configuration.Return(c => c.Assignments.Select(a => new Assignment(a.TargetVariable, new TemplateString(a.Expression, FlowScriptContext.LatestVersion))), Enumerable.Empty<Assignment>()),
+                       Monads.Return(item.Configuration, c => c.Assignments.Select(a => new Assignment(a.TargetVariable, new TemplateString(a.Expression, FlowScriptContext.LatestVersion))), Enumerable.Empty<Assignment>()),
                        dataSources);
         }
 
@@ -387,7 +386,7 @@ namespace ElbeRix.Flow.Designer.Compilation
 
         private static WorkflowStep ConvertLogPointItem(LogPointItem item, Workflow workflow, IEnumerable<DataNode> dataSources)
         {
-            return new LogPointStep(workflow, item.Key, item.Configuration?.Name, item.Configuration.Return(c => c.Variables.Select(v => v.VariableUsage), Enumerable.Empty<VariableUsage>()), dataSources);
+            return new LogPointStep(workflow, item.Key, item.Configuration?.Name, Monads.Return(item.Configuration, c => c.Variables.Select(v => v.VariableUsage), Enumerable.Empty<VariableUsage>()), dataSources);
         }
 
         private static WorkflowStep ConvertEventItem(EventItem item, Workflow workflow)

@@ -8,6 +8,7 @@ using ElbeRix.Flow.Engine.Model.UI;
 using ElbeRix.Flow.Engine.Model.UI.Grid;
 using ElbeRix.Flow.Engine.Model.Variables;
 using ElbeRix.Flow.Engine.Text;
+using ElbeRix.Flow.Engine.Extensions;
 using ElbeRix.Framework;
 using static ElbeRix.Framework.ProgrammerSanityException;
 using static ElbeRix.Framework.Util.Monads;

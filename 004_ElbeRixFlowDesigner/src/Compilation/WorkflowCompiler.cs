@@ -16,6 +16,7 @@ using ElbeRix.Flow.Designer.WorkflowConfiguration;
 using ElbeRix.Flow.Engine.Extensions;
 using ElbeRix.Flow.Engine.Model;
 using ElbeRix.Flow.Engine.Model.Variables;
+using ElbeRix.Flow.Engine.Model.UI;
 using ElbeRix.Flow.Engine.Rule;
 using ElbeRix.Flow.Engine.Runtime;
 using ElbeRix.Flow.Engine.Text;
@@ -253,16 +254,16 @@ namespace ElbeRix.Flow.Designer.Compilation
 		{
 			switch(mode)
 			{
-				case SwimlaneMode.Server:
+				case SwimlaneMode.Machine:
 					return LaneMode.Cloud;
 
-				case SwimlaneMode.Client:
+				case SwimlaneMode.Offline:
 					return LaneMode.Device;
 
-				case SwimlaneMode.Any:
+				case SwimlaneMode.Online:
 					return LaneMode.Any;
 
-				case SwimlaneMode.Disconnectable:
+				case SwimlaneMode.Mixed:
 					return LaneMode.Hybrid;
 
 				default:
@@ -378,7 +379,7 @@ namespace ElbeRix.Flow.Designer.Compilation
 				// This needs to happen for creating an offline subworkflow
 				if (subworkflowItem.Configuration.Items.Any(c => c.Canvas == null))
 				{
-					var subworkflowCanvasProvider = new OffscreenCanvasProvider(new List<Swimlane>(), subworkflowItem.Configuration.Items, subworkflowItem.SwimlaneMode);
+					var subworkflowCanvasProvider = new OffscreenCanvasProvider(new List<Swimlane>(), subworkflowItem.Configuration.Items, subworkflowItem.SwimlaneMode, null);
 					subworkflowItem.Configuration.Items.ForEach(i => i.SetCanvasProvider(subworkflowCanvasProvider));
 				}
 				ISubTaskItem subtaskItem = subworkflowItem.GetSubTaskItem(userTaskItem);

@@ -37,7 +37,7 @@ namespace ElbeRix.Flow.Designer.Compilation
         /// Steps of any type not listed here are left unconnected without error. Parallelity is
         /// used only by analysis steps, and inclusion only by single-connection steps.
         /// </summary>
-        public static void ConnectSingleTarget(this WorkflowStep step, WorkflowStep target, ConnectableItemConnection connection, int parallelity, bool isIncluded)
+        public static void ConnectSingleTarget(this WorkflowStep step, WorkflowStep target, ConnectableItemConnection connection, int parallelity, bool isIncluded = false)
         {
             if (step is SingleConnectionStep singleNext)
             {

@@ -25,7 +25,6 @@ using ElbeRix.Flow.Engine.Runtime;
 using ElbeRix.Flow.Engine.Runtime.Data;
 using ElbeRix.Flow.Engine.Runtime.Step;
 using ElbeRix.Flow.Engine.Runtime.UI;
-using ElbeRix.Flow.Engine.Selector;
 using static ElbeRix.Framework.Util.Monads;
 using PublishSubscribe.Extension;
 
@@ -272,7 +271,7 @@ namespace ElbeRix.Flow.Designer.Debugging
                      
                     // item is dereferenced before the null-conditional on the next line, so item
                     // must be non-null here.
-                    var image = (Bitmap) item.Image.GetImageWithSpecifiedSize(this.DebuggerControl.WantedIconSize);
+                    var image = (Bitmap) item.Image.GetImageWithSpecifiedSize(this.DebuggerControl.WantedIconSize.Width);
                     this.DebuggerControl.SetStep(control, image, item?.TextLabelItemText);
                 }));
             }
@@ -307,7 +306,7 @@ namespace ElbeRix.Flow.Designer.Debugging
                 {
                     var control = new UserStepTesterControl(executionHandlers).Bind(stepInstance);
                     control.Done += OnMoveForwardRequest;
-                    var image = (Bitmap)item?.Image.GetImageWithSpecifiedSize(DebuggerControl.WantedIconSize);
+                    var image = (Bitmap)item?.Image.GetImageWithSpecifiedSize(DebuggerControl.WantedIconSize.Width);
                     DebuggerControl.SetStep(control, image, item?.TextLabelItemText);
                     DebuggerControl.SetTrinkets(trinketSpace, this.CommonTrinkets);
                     // DebugState is reset to Forward so a pending Next doesn't carry over past a
@@ -617,7 +616,7 @@ namespace ElbeRix.Flow.Designer.Debugging
             
             this.currentEditor.Invoke(new Action(() =>
             {
-                var image = (Bitmap) item.Image.GetImageWithSpecifiedSize(this.DebuggerControl.WantedIconSize);
+                var image = (Bitmap) item.Image.GetImageWithSpecifiedSize(this.DebuggerControl.WantedIconSize.Width);
                 this.DebuggerControl.SetStepNoUserAction(image, item.TextLabelItemText);
                 this.DebuggerControl.SetTrinkets(trinketSpace, this.CommonTrinkets);
                 StopProgress();

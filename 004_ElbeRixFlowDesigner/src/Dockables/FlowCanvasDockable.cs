@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using ElbeRix.Flow.Client;
 using ElbeRix.Flow.Designer.Analysis;
 using ElbeRix.Flow.Designer.CanvasItems;
 using ElbeRix.Flow.Designer.Cloud;

@@ -12,6 +12,7 @@ using ElbeRix.Flow.Communication.DC.ApplicationPackageConfiguration;
 using ElbeRix.Flow.Designer.Attributes;
 using ElbeRix.Flow.Designer.MessagePassing;
 using ElbeRix.Flow.Designer.Model;
+using ApplicationMetaDataListValues = ElbeRix.Flow.Designer.Model.ApplicationMetaDataListValues;
 using ElbeRix.Flow.Designer.Presenter;
 using ElbeRix.Flow.Designer.Presenter.ApplicationPackage;
 using ElbeRix.Flow.Designer.Services;

@@ -136,7 +136,7 @@ namespace ElbeRix.Flow.Designer.Forms
         public void SetEditable(bool isEditable)
         {
             // Edit is offered only while read-only and only when the read-only task feature is on.
-            editButton.Visible = !isEditable && FeatureFlags.FeatureSet.Local.HasFeature(FlowFeature.Task_ReadOnly);
+            editButton.Visible = !isEditable && FeatureSet.Local.HasFeature(FlowFeature.Task_ReadOnly);
             eventTypeCombo.Enabled = confPropertyGrid.Enabled = targetTextBox.Enabled = isEditable;
             okButton.Enabled = isEditable;
             filterEditor.Enabled = isEditable;

@@ -8,10 +8,8 @@ using ElbeRix.Controls.PropertyGrid;
 using ElbeRix.Controls.Variable;
 using ElbeRix.Coding.FeatureFlags;
 using ElbeRix.Flow.Communication.DC.WorkflowAdministration;
-using ElbeRix.Flow.Designer.Communication.CommunicationClientFactories;
 using ElbeRix.Flow.Designer.Controls;
 using ElbeRix.Flow.Designer.Dockables;
-using ElbeRix.Flow.Designer.Events;
 using ElbeRix.Flow.Designer.Interfaces;
 using ElbeRix.Flow.Designer.MessagePassing;
 using ElbeRix.Flow.Designer.Presenter.Helpers;
@@ -89,8 +87,8 @@ namespace ElbeRix.Flow.Designer.Forms
             if (Owner is not FlowCanvasDockable ownerDockable) return;
             e.Cancel = true;
             var editStatus = await FormStartEditService.PerformStartEditFromTaskEditor(this, ownerDockable);
-            e.Cancel = editStatus != StartEditResult.Ok;
-            if (editStatus != StartEditResult.Ok) return;
+            e.Cancel = editStatus != StartEditResult.Success;
+            if (editStatus != StartEditResult.Success) return;
          }
          
          // Settings are only written when size or position changed, which avoids a disk write on

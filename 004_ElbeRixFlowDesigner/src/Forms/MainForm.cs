@@ -15,17 +15,10 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using ElbeRix.Coding;
-using ElbeRix.Connector;
 using ElbeRix.Flow.Client.Admin;
 using ElbeRix.Flow.Communication.DC.Administration;
-using ElbeRix.Flow.Communication.DC.Application;
-using ElbeRix.Flow.Communication.Messages.Administration;
-using ElbeRix.Flow.Communication.Messages.Runtime;
 using ElbeRix.Flow.Connector.Designer;
-using ElbeRix.Flow.Connector.Designer.Interfaces;
 using ElbeRix.Flow.Designer.Cloud;
-using ElbeRix.Flow.Designer.Cloud.Logging;
-using ElbeRix.Flow.Designer.Cloud.Models;
 using ElbeRix.Flow.Designer.Canvas;
 using ElbeRix.Flow.Designer.Canvas.Items;
 using ElbeRix.Flow.Designer.Controls;
@@ -34,21 +27,13 @@ using ElbeRix.Flow.Designer.Dockables;
 using ElbeRix.Flow.Designer.Extensions;
 using ElbeRix.Flow.Designer.Helpers;
 using ElbeRix.Flow.Designer.Hub;
-using ElbeRix.Flow.Designer.Models;
-using ElbeRix.Flow.Designer.Presenter.ApplicationEditing;
 using ElbeRix.Flow.Designer.Presenter.Helpers;
-using ElbeRix.Flow.Designer.Presenter.ModuleEditing.Canvas;
 using ElbeRix.Flow.Designer.Properties;
 using ElbeRix.Flow.Designer.Services;
 using ElbeRix.Flow.Designer.Util;
-using ElbeRix.Flow.Designer.Util.PublicVariable;
 using ElbeRix.Flow.Designer.Util.PublishSubscribeData;
 using Elberix.Flow.Studio.Common;
 using Elberix.Flow.Studio.Common.Forms;
-using Elberix.Flow.Studio.Common.Models;
-using Elberix.Flow.Studio.Common.Rendering;
-using Elberix.Flow.Studio.Common.Services;
-using Elberix.Flow.Studio.Common.Util;
 using Elberix.Framework.Common.Extensions;
 using Elberix.Framework.Common.Util;
 using ElbeRix.Framework.Json;
@@ -231,7 +216,7 @@ namespace ElbeRix.Flow.Designer.Forms
             var metadataResource = await sourceRepository.GetResourceAsync<MetadataResource>();
             using (var cacheContext = new SourceCacheContext() { NoCache = true })
             {
-                var latest = await metadataResource.GetLatestVersion(DesignerPackageId, includePrerelease: false, includeUnlisted: false, cacheContext, NullLogger.Instance, CancellationToken.None);
+                var latest = await metadataResource.GetLatestVersion(DesignerPackageId, includePrerelease: false, includeUnlisted: false, cacheContext, NuGet.Common.NullLogger.Instance, CancellationToken.None);
                 if (latest == null || latest.Version <= AssemblyUtil.GetAssemblyVersion(typeof(Program)).ToVersion())
                 {
                     return;
@@ -248,7 +233,7 @@ namespace ElbeRix.Flow.Designer.Forms
                 {
                     try
                     {
-                        var downloadPath = Path.Combine(Path.GetTempPath(), GuidExtensions.ToShortGuid(Guid.NewGuid()));
+                        var downloadPath = Path.Combine(Path.GetTempPath(), ElbeRix.Framework.Util.GuidExtensions.ToShortGuid(Guid.NewGuid()));
                         if (Directory.Exists(downloadPath))
                         {
                             Directory.Delete(downloadPath, recursive: true);
@@ -265,7 +250,7 @@ namespace ElbeRix.Flow.Designer.Forms
                                     latest,
                                     packageStream,
                                     sourceCacheContext,
-                                    NullLogger.Instance,
+                                    NuGet.Common.NullLogger.Instance,
                                     CancellationToken.None);
 
                                 if (!downloaded || packageStream.Length == 0)

@@ -65,7 +65,7 @@ namespace ElbeRix.Flow.Designer.Forms
             panel.Controls.Add(splitContainer);
 
             var editor = new SciCodeEditorControl();
-            editor.RuntimeCapabilities = RuntimeCapabilities.Playground;
+            editor.RuntimeCapabilities = RuntimeCapabilities.All;
             editor.Bind(
                 "",
                 SciCodeEditorControl.CodeTypes.Program,
@@ -214,7 +214,7 @@ namespace ElbeRix.Flow.Designer.Forms
             // The type is inferred by parsing the printed result text again, not from the Value
             // itself. It therefore reflects what the printer produced.
             var program = ExpressionParser.Instance.ParseExpression(_resultsView.Text);
-            var checkResult = TypeChecker.Check(program, EmptyEnvironment<Symbol>.Instance, null);
+            var checkResult = TypeChecker.Check(program, EmptyEnvironment<Symbol>.Instance, expectedType: null);
             // ToVariable("_") is used only to get the variable form of the type; the name is
             // discarded.
             var type = checkResult.Type.ToVariable("_").Type;
@@ -331,11 +331,11 @@ namespace ElbeRix.Flow.Designer.Forms
                 // reused from runtimeModules on later runs.
                 var playgroundModule = runtimeModules.Get("FileSystem");
                 if (playgroundModule.IsNone)
-                    runtimeModules.Write("FileSystem", await fileSystemModule.ToRuntimeModule(FileSystemModuleProvider.Provide));
+                    runtimeModules.Write("FileSystem", fileSystemModule.ToRuntimeModule(FileSystemModuleProvider.Provide));
 
                 playgroundModule = runtimeModules.Get("SFTP");
                 if (playgroundModule.IsNone)
-                    runtimeModules.Write("SFTP", await sftpModule.ToRuntimeModule(new SftpModuleProvider(new PlaygroundSftp()).Provide));
+                    runtimeModules.Write("SFTP", sftpModule.ToRuntimeModule(new SftpModuleProvider(new PlaygroundSftp()).Provide));
 
                 var program = ExpressionParser.Instance.ParseProgram(_editor.Text);
 
@@ -409,7 +409,7 @@ namespace ElbeRix.Flow.Designer.Forms
             // As in SaveCurrent, the type comes from checking the printed text with no
             // environment.
             var program = ExpressionParser.Instance.ParseExpression(_resultsView.Text);
-            var checkResult = TypeChecker.Check(program, EmptyEnvironment<Symbol>.Instance, null);
+            var checkResult = TypeChecker.Check(program, EmptyEnvironment<Symbol>.Instance, expectedType: null);
             Clipboard.SetText(checkResult.Type.Name);
         }
 

@@ -24,7 +24,7 @@ namespace ElbeRix.Flow.Designer.Scripting
         {
             var analysis = TypeChecker.Check(program,
                 env => env.Extend(new VariableSpaceEnvironment(variables, modules(EmptyEnvironment<IModule<Symbol>>.Instance))),
-                cons => cons, modules, allowFileSystem ? RuntimeCapabilities.FileSystem : RuntimeCapabilities.None, false, false);
+                cons => cons, modules, allowFileSystem ? RuntimeCapabilities.Files : RuntimeCapabilities.None, false, false);
             // Errors are yielded lazily, so the check runs only when the caller enumerates the
             // result.
             foreach (var err in analysis.Errors) yield return err.Item.ToWorkflowProblem(step);
@@ -37,9 +37,9 @@ namespace ElbeRix.Flow.Designer.Scripting
         public static WorkflowVariable TryGetReturnValueOrNull(this FlowProgram program,
             IVariableSpace variables, IEnvironment<IModule<Symbol>> modules, bool allowFileSystem)
         {
-            var analysis = TypeChecker.Check(program, new VariableSpaceEnvironment(variables, modules), modules, allowFileSystem ? RuntimeCapabilities.FileSystem : RuntimeCapabilities.None, false);
+            var analysis = TypeChecker.Check(program, new VariableSpaceEnvironment(variables, modules), modules, allowFileSystem ? RuntimeCapabilities.Files : RuntimeCapabilities.None, false);
             var maybeType = analysis.ReturnType;
-            var o = maybeType.Select(t => t.Accept(TypeToVariableVisitor.Instance, Unit.Instance));
+            var o = maybeType.Select(t => t.ToVariable(string.Empty));
             return o.Otherwise(() => null);
         }
     }

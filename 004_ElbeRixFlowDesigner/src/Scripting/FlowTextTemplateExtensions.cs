@@ -129,7 +129,7 @@ namespace ElbeRix.Flow.Designer.Scripting
 
 			return template.AllExpressions.Select(e => TypeChecker.Check(e, variablesAsSimpleEnvironment, EmptyEnvironment<IModule<Symbol>>.Instance))
 					.ToList()
-					.All(res => res.Type.IsShowable() && res.Errors.All(error => error.Item.Level != global::Engine.Scripting2.Typing.ErrorLevel.Fatal));
+					.All(res => res.Type.IsShowable() && res.Errors.All(error => error.Item.Level != global::Engine.Scripting2.Typing.ErrorLevel.Error));
 		}
 
 		/// <summary>

@@ -8,11 +8,11 @@ namespace ElbeRix.Flow.Designer.Scripting
 	internal static class TypeErrorExtensions
 	{
 		/// <summary>
-		/// Fatal errors become blockers and every other level becomes a warning.
+		/// Errors become blockers and every other level becomes a warning.
 		/// </summary>
 		public static WorkflowProblem ToWorkflowProblem(this TypeError error, ImageItem step)
 		{
-			if (error.Level == ErrorLevel.Fatal)
+			if (error.Level == ErrorLevel.Error)
 			{
 				return WorkflowProblem.Blocker(error.Message, step);
 			}
@@ -25,7 +25,7 @@ namespace ElbeRix.Flow.Designer.Scripting
 		/// </summary>
 		public static CodeProblem ToCodeProblem(this Located<TypeError> error)
 		{
-			if (error.Item.Level == ErrorLevel.Fatal)
+			if (error.Item.Level == ErrorLevel.Error)
 			{
 				return new CodeProblem(
 					error.Item.Message, WorkflowProblemSeverity.Blocker, error.Start, error.Length);

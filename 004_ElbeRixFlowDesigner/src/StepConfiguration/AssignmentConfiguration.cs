@@ -19,7 +19,6 @@ using System.Xml.Serialization;
 using ElbeRix.Flow.Connector.Designer;
 using ElbeRix.Flow.Designer.Properties;
 using ElbeRix.Flow.Designer.Scripting;
-using ElbeRix.Framework.Util;
 using Newtonsoft.Json;
 using Engine.Scripting2;
 using Engine.Scripting2.Typing;

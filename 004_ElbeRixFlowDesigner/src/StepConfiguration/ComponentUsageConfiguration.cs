@@ -14,7 +14,6 @@ using Newtonsoft.Json;
 using System.Linq;
 using ElbeRix.Framework;
 using ElbeRix.Framework.Search;
-using ElbeRix.Framework.Util;
 using Engine.Scripting2;
 using Engine.Scripting2.Parsing;
 using Engine.Scripting2.Typing;

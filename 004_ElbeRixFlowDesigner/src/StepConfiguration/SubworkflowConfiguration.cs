@@ -75,7 +75,8 @@ namespace ElbeRix.Flow.Designer.StepConfiguration
                     Enumerable.Empty<PublicVariableDefinition>(),
                     null,
                     Enumerable.Empty<Swimlane>(),
-                    new WorkflowHeader());
+                    new WorkflowHeader(),
+                    false);
 
             // Sub workflow need to have it's own problems(which also includes problems from sub-sub workflows recursively)
             return workflowAnalysis.FindProblems(Enumerable.Empty<ModuleItem>());

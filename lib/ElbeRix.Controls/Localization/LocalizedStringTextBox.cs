@@ -48,11 +48,10 @@ namespace ElbeRix.Controls.Localization
         /// </summary>
         public event EventHandler Closed;
 
-        public new event EventHandler TextChanged
-        {
-            add => base.TextChanged += value;
-            remove => base.TextChanged -= value;
-        }
+        /// <summary>
+        /// Raised with the language whose text changed and its new text.
+        /// </summary>
+        public new event EventHandler<LocalizedTextChangedEventArgs> TextChanged;
 
         public DesignerLocalizedString Value { get; private set; }
 
@@ -128,6 +127,7 @@ namespace ElbeRix.Controls.Localization
             if (Value != null && defaultLanguage != null)
                 Value[defaultLanguage] = textBox.Text;
             OnTextChanged(EventArgs.Empty);
+            TextChanged?.Invoke(this, new LocalizedTextChangedEventArgs(defaultLanguage, textBox.Text));
         }
 
         private void ShowTranslations()
@@ -148,6 +148,7 @@ namespace ElbeRix.Controls.Localization
                     }
                     Value[languageCode] = box.Text;
                     OnTextChanged(EventArgs.Empty);
+                    TextChanged?.Invoke(this, new LocalizedTextChangedEventArgs(languageCode, box.Text));
                 };
                 panel.Controls.Add(new Label { Text = languageCode, AutoSize = true, Anchor = AnchorStyles.Left });
                 panel.Controls.Add(box);

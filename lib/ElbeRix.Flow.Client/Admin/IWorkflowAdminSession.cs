@@ -49,6 +49,12 @@ namespace ElbeRix.Flow.Client.Admin
 
         SharedFlowServerObject GetServerObjectFromVersionIdentifier(Guid versionIdentifier, bool silent = true);
 
+        /// <summary>
+        /// The application package holding the workflow of the version; Guid.Empty when the version
+        /// is unknown.
+        /// </summary>
+        Guid GetApplicationPackageId(Guid versionIdentifier);
+
         SharedFlowServerObjectVersion GetLatestVersionOrNull(Guid serverObjectIdentifier);
 
         SharedFlowServerObjectVersion GetServerLoadedVersion(Guid versionIdentifier);

@@ -124,6 +124,11 @@ namespace ElbeRix.Flow.Client.Admin
                 ?? this.FromRepository(objects => objects.FirstOrDefault(o => o.Versions.Any(v => v.VersionIdentifier == versionIdentifier)));
         }
 
+        public Guid GetApplicationPackageId(Guid versionIdentifier)
+        {
+            return this.GetServerObjectFromVersionIdentifier(versionIdentifier)?.ApplicationPackageId ?? Guid.Empty;
+        }
+
         /// <summary>
         /// The version with the highest number, or null when the object is unknown or has none.
         /// </summary>

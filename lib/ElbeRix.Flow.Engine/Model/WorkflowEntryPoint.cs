@@ -15,6 +15,11 @@ namespace ElbeRix.Flow.Engine.Model
         {
         }
 
+        protected WorkflowEntryPoint(Workflow workflow, System.Guid identity)
+            : base(workflow, identity, Enumerable.Empty<DataNode>())
+        {
+        }
+
         public override bool ClearsVariableHistory => true;
 
         protected override WorkflowStepInstance CreateInstance(ITrinketSpace trinkets, IExecutionContext runtimeContext)

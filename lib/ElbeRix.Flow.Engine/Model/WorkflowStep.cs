@@ -38,6 +38,33 @@ namespace ElbeRix.Flow.Engine.Model
 
         public string DesignerLabel { get; set; }
 
+        /// <summary>
+        /// The lane the step runs in; null for steps drawn outside any swimlane.
+        /// </summary>
+        public Lane Lane { get; set; }
+
+        /// <summary>
+        /// Sets the lane and gives back the step.
+        /// </summary>
+        public WorkflowStep InLane(Lane lane)
+        {
+            Lane = lane;
+            return this;
+        }
+
+        /// <summary>
+        /// Puts the replacement in this step's place: every connection of the workflow that led
+        /// here leads to the replacement, and this step leaves the workflow.
+        /// </summary>
+        public void Replace(WorkflowStep replacement)
+        {
+            if (Workflow == null) return;
+            foreach (var connection in Workflow.AllSteps.ToList().SelectMany(s => s.AllConnections).Where(c => c.Target == this))
+                connection.ReplaceTarget(replacement);
+            if (replacement.Lane == null) replacement.Lane = Lane;
+            Workflow.Unregister(this);
+        }
+
         public virtual bool ClearsVariableHistory => false;
 
         public virtual bool ScopeChange => false;

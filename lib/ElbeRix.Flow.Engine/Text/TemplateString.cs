@@ -48,6 +48,18 @@ namespace ElbeRix.Flow.Engine.Text
             Segments = ParseSegments(Text);
         }
 
+        /// <summary>
+        /// A template whose expressions are in the given version of the script language (see
+        /// FlowScriptContext).
+        /// </summary>
+        public TemplateString(string text, int scriptVersion)
+            : this(text)
+        {
+            ScriptVersion = scriptVersion;
+        }
+
+        public int ScriptVersion { get; } = FlowScriptContext.LatestVersion;
+
         public static TemplateString Parse(string text) => new TemplateString(text);
 
         public string Text { get; }

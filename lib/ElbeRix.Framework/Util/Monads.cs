@@ -26,6 +26,14 @@ namespace ElbeRix.Framework.Util
         }
 
         /// <summary>
+        /// A sequence of the one item.
+        /// </summary>
+        public static System.Collections.Generic.IEnumerable<T> Yield<T>(T item)
+        {
+            yield return item;
+        }
+
+        /// <summary>
         /// The evaluator's result for the value, or the default when the value is null or the
         /// evaluator throws.
         /// </summary>

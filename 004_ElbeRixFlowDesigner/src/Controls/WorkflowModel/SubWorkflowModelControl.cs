@@ -99,7 +99,7 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
             WorkflowHeader.OutputVariableNames = subTaskItem.WorkflowOutputVariables;
 
             ObjectCanvas.ParentSwimlaneMode = subworkflowItem.ParentSwimlane?.SwimlaneMode ??
-                                              (IsWorkflowType(ServerObjectType.ScheduledWorkflow) ? SwimlaneMode.Timer : SwimlaneMode.NoLanes);
+                                              (IsWorkflowType(ServerObjectType.ScheduledWorkflow) ? SwimlaneMode.Machine : SwimlaneMode.Online);
             // This overwrites the value set just above, so the parent's swimlane mode is the one
             // kept.
             ObjectCanvas.ParentSwimlaneMode = ParentModelControl.ObjectCanvas.ParentSwimlaneMode;
@@ -125,7 +125,7 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
             }
             else
             {
-                ObjectCanvas.Add(items, undoable: false);
+                ObjectCanvas.Add(items, makeDirty: false);
             }
 
             subworkflowItem.UpdateInputAndOutput(WorkflowAnalysis.MakeAnalysis(ParentModelControl));

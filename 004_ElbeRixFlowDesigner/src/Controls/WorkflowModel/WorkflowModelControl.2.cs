@@ -15,6 +15,7 @@ using ElbeRix.Flow.Designer.CanvasItems;
 using ElbeRix.Flow.Designer.Cloud;
 using ElbeRix.Flow.Designer.Connectors;
 using ElbeRix.Flow.Designer.Data;
+using ElbeRix.Flow.Designer.Extensions;
 using ElbeRix.Flow.Designer.DebugClient;
 using ElbeRix.Flow.Designer.Properties;
 using ElbeRix.Flow.Designer.StepConfiguration;
@@ -425,6 +426,29 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
             }
         }
 
+        /// <summary>
+        /// Adds to the selection every sub-workflow that hangs on a selected user step, with the
+        /// arrows that link it to that step, when they are not selected yet.
+        /// </summary>
+        private static void AddMissingDependentSubWorkflowItems(List<CanvasItem> selectedItems, ObjectCanvas objectCanvas)
+        {
+            foreach (var subworkflow in objectCanvas.Items.OfType<SubworkflowItem>().ToList())
+            {
+                var userStep = subworkflow.GetUserStepItem();
+                if (userStep == null || !selectedItems.Contains(userStep))
+                    continue;
+
+                if (!selectedItems.Contains(subworkflow))
+                    selectedItems.Add(subworkflow);
+
+                foreach (var arrow in subworkflow.Connections.Where(c => c.TargetItem == userStep).Select(c => c.Arrow))
+                {
+                    if (!selectedItems.Contains(arrow))
+                        selectedItems.Add(arrow);
+                }
+            }
+        }
+
         public static void CopyItemsToClipBoard(ObjectCanvas objectCanvas)
         {
             var selectedItems = objectCanvas.GetSelectedItemsAndArrows().ToList();
@@ -500,7 +524,7 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
             if (!(connector.SinkItem is DecisionTaskItem) && !(connector.SinkItem is UserTaskItem))
                 return;
 
-            BoundedItem item = connector.SinkItem;
+            ConnectableItem item = connector.SinkItem;
 
             if (string.IsNullOrEmpty(connector.Text))
             {
@@ -520,11 +544,11 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
                 // Picks the smallest exit priority from 1 upward that no existing user exit on
                 // this step already uses. With priorities 1 and 2 taken, the new route gets 3.
                 // First throws if every value in the range is taken.
-                int priority = Enumerable.Range(1, 129873).First(i => !item.OutboundConnections.OfType<UserConnection>().Any(c => c.Arrow.Tag is UserStepExitConfiguration && (c.Arrow.Tag as UserStepExitConfiguration).Priority == i));
+                int priority = Enumerable.Range(1, 129873).First(i => !item.OutboundConnections.OfType<ConnectableItem.Connection>().Any(c => c.Arrow.Tag is UserStepExitConfiguration && (c.Arrow.Tag as UserStepExitConfiguration).Priority == i));
                 connector.Tag = new UserStepExitConfiguration
                 {
                     Priority = priority,
-                    Text = new Util.DesignerLocalizedString(Languages.Select(l => l.TwoLetterISOLanguageName))
+                    Text = new Util.DesignerLocalizedString(Languages.Select(l => l.Code))
                 };
             }
         }

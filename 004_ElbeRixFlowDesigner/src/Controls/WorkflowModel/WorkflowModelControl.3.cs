@@ -75,8 +75,8 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
             foreach (var connection in item.Connections)
             {
                 // An arrow is followed forward only when its validation directions include
-                // Outgoing and it has a target.
-                if (connection.IsOutgoing && (connection.Arrow.ValidationDirections & ArrowValidationDirections.Outgoing) == ArrowValidationDirections.Outgoing && connection.Arrow.TargetItem != null)
+                // Downstream and it has a target.
+                if (connection.IsOutgoing && (connection.Arrow.ValidationDirections & ArrowItem.ValidationDirectionValues.Downstream) == ArrowItem.ValidationDirectionValues.Downstream && connection.Arrow.TargetItem != null)
                 {
                     // Sequence arrows should only be walked over to sequence items.
                     if (!(connection.Arrow is SequenceArrow) ||
@@ -97,9 +97,9 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
                     }
                 }
 
-                // The backward walk uses the same rule with Incoming and SinkItem. It lets items
+                // The backward walk uses the same rule with Upstream and SinkItem. It lets items
                 // that feed an enabled item, through a non-sequence arrow, become enabled too.
-                if (connection.IsIncoming && (connection.Arrow.ValidationDirections & ArrowValidationDirections.Incoming) == ArrowValidationDirections.Incoming && connection.Arrow.SinkItem != null)
+                if (connection.IsIncoming && (connection.Arrow.ValidationDirections & ArrowItem.ValidationDirectionValues.Upstream) == ArrowItem.ValidationDirectionValues.Upstream && connection.Arrow.SinkItem != null)
                 {
                     // Sequence arrows should only be walked backwards from sequence items.
                     if (!(connection.Arrow is SequenceArrow) ||
@@ -569,7 +569,7 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
                     // so they can be analysed. This must happen before the recursion below reaches
                     // them.
                     var helper = new OffscreenCanvasProvider(new List<Swimlane>(),
-                        subworkflow.Configuration.Items, subworkflow.SwimlaneMode);
+                        subworkflow.Configuration.Items, subworkflow.SwimlaneMode, null);
                     subworkflow.Configuration.Items.ForEach(i => i.SetCanvasProvider(helper));
                 }
 

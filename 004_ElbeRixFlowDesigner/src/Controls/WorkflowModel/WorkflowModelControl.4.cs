@@ -39,10 +39,10 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel {
       using (editorWindow) {
         // start the undo/redo managing for the scriptform
         PublishNewRealignableFormMesssage(editorWindow,
-                                          MessageChangeType.NoMessage);
+                                          MessageChangeType.Create);
         editorWindow.SetEditable(this.IsEditable);
         editorWindow.Icon = Icon.FromHandle(
-          item.Image.GetImageWithSpecifiedSize(16).GetHicon());
+          ((Bitmap)item.Image.GetImageWithSpecifiedSize(16)).GetHicon());
         editorWindow.Text = item.TextLabelItemText;
         editorWindow.Bind(item.Configuration, additionalVariables, this.Modules, ConnectorProvider);
         if (this.GetDialogResultAndUnSub(editorWindow) != DialogResult.OK) {
@@ -107,9 +107,9 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel {
       using (editorWindow) {
         // start the undo/redo managing for the visual editor
         PublishNewRealignableFormMesssage(editorWindow,
-                                          MessageChangeType.NoMessage);
+                                          MessageChangeType.Create);
         editorWindow.Icon = Icon.FromHandle(
-          item.Image.GetImageWithSpecifiedSize(16).GetHicon());
+          ((Bitmap)item.Image.GetImageWithSpecifiedSize(16)).GetHicon());
 
         // Deep clone to protect agains simple list binding
         // sometime can corrupt the original extended properties
@@ -400,9 +400,9 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel {
 
     private void objectCanvas_CanvasContextMenu(object sender, ObjectCanvas.CanvasContextMenuEventArgs e) {
       bool showCreateItems =
-        e.EventState == ObjectCanvas.StatefulEventArgs.EventStates.MouseRight;
+        e.EventState == ObjectCanvas.StatefulEventArgs.EventStates.None;
       bool showCreateItemsForConnection =
-        e.EventState == ObjectCanvas.StatefulEventArgs.EventStates.ObjectConnecting;
+        e.EventState == ObjectCanvas.StatefulEventArgs.EventStates.AddArrow;
 
       // Create entries are enabled on a plain right click. While connecting, each is enabled only
       // if the pending arrow can end at that step type.

@@ -191,7 +191,7 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
             if (!(e.Attachment.Arrow is SequenceArrow arrow))
                 return;
 
-            bool sourceIsHorizontalSwimlane = arrow.TargetItem.SwimlaneMode == SwimlaneMode.Horizontal;
+            bool sourceIsHorizontalSwimlane = arrow.TargetItem.SwimlaneMode == SwimlaneMode.Machine;
             ImageItem step = arrow.SinkItem as ImageItem;
             WorkflowAnalysis analysis = WorkflowAnalysis.MakeAnalysis(this);
             IVariableSpace variableSpace = analysis.GetVariableSpace(step);
@@ -208,7 +208,7 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
                 if (Parent is FlowCanvasDockable flowCanvasDockable)
                     dialog.Owner = flowCanvasDockable;
 
-                PublishNewRealignableFormMesssage(dialog, MessageChangeType.FormCreated);
+                PublishNewRealignableFormMesssage(dialog, MessageChangeType.Create);
 
                 dialog.SetEditable(IsEditable);
                 dialog.Bind(arrow.SwimlaneSwitchConfigOrNull, variableSpace, Modules, TranslationContainer, Languages.Select(l => l.Code), UserSettings.Instance.PrimaryLanguageCode, sourceIsHorizontalSwimlane);
@@ -217,7 +217,7 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
                     return;
                 // The revision is opened only after OK, so a cancelled dialog leaves no empty
                 // entry in the undo history. The early return also skips the error list refresh
-                // and the FormDestroyed message.
+                // and the Delete message.
                 ObjectCanvas.RevisionManager.StartRevision("Edit Swimlane Crossing");
                 arrow.SwimlaneSwitchConfigOrNull = dialog.Configuration;
                 ObjectCanvas.RevisionManager.FinishRevision(true);
@@ -225,8 +225,8 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
             }
             await UpdateErrorList();
             // The dialog is already disposed here, because the using block has ended. Only its
-            // reference is published, pairing the FormCreated message sent before binding.
-            PublishNewRealignableFormMesssage(dialog, MessageChangeType.FormDestroyed);
+            // reference is published, pairing the Create message sent before binding.
+            PublishNewRealignableFormMesssage(dialog, MessageChangeType.Delete);
         }
 
         private void objectCanvas_BeforeItemDelete(object sender, ObjectCanvas.BeforeItemDeleteEventArgs e)
@@ -300,7 +300,7 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
         {
             // Dragging is always allowed. The connection checks below apply only to arrow endpoint
             // states.
-            if (e.EventState == ObjectCanvas.StatefulEventArgs.EventStates.BeforeDragAccept)
+            if (e.EventState == ObjectCanvas.StatefulEventArgs.EventStates.None)
                 e.CanMove = true;
 
             if (!(e.Item is ConnectableItem connectableItem))
@@ -317,9 +317,9 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
                 // Hovering over the item the dragged end is already attached to is accepted
                 // without re-checking the limits. Otherwise the arrow's own existing connection
                 // would count against it.
-                if ((e.EventState == ObjectCanvas.StatefulEventArgs.EventStates.ArrowMoveTargetEndPoint
+                if ((e.EventState == ObjectCanvas.StatefulEventArgs.EventStates.DragTarget
                     && e.Item == e.Arrow.TargetItem)
-                    || e.EventState != ObjectCanvas.StatefulEventArgs.EventStates.ArrowMoveTargetEndPoint
+                    || e.EventState != ObjectCanvas.StatefulEventArgs.EventStates.DragTarget
                     && e.Item == e.Arrow.SinkItem)
                 {
                     // Same item, accept!
@@ -329,12 +329,12 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
 
             switch (e.EventState)
             {
-                case ObjectCanvas.StatefulEventArgs.EventStates.BeforeDragAccept:
+                case ObjectCanvas.StatefulEventArgs.EventStates.None:
                     return;
-                case ObjectCanvas.StatefulEventArgs.EventStates.ArrowMoveSinkEndPoint:
-                case ObjectCanvas.StatefulEventArgs.EventStates.ArrowNewLine:
+                case ObjectCanvas.StatefulEventArgs.EventStates.DragSink:
+                case ObjectCanvas.StatefulEventArgs.EventStates.AddArrow:
                     break;
-                case ObjectCanvas.StatefulEventArgs.EventStates.ArrowMoveTargetEndPoint:
+                case ObjectCanvas.StatefulEventArgs.EventStates.DragTarget:
                     // The target end is the arrow's start, so moving it needs outgoing capacity.
                     // Moving the sink end or drawing a new line falls through to the incoming
                     // check.
@@ -382,11 +382,11 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
             }
             switch (e.EventState)
             {
-                case ObjectCanvas.StatefulEventArgs.EventStates.ArrowMoveSinkEndPoint:
-                case ObjectCanvas.StatefulEventArgs.EventStates.ArrowNewLine:
+                case ObjectCanvas.StatefulEventArgs.EventStates.DragSink:
+                case ObjectCanvas.StatefulEventArgs.EventStates.AddArrow:
                     e.CanConnectArrow = e.Item.CanAddIncomingConnection<ArrowItem>(e.Arrow);
                     return;
-                case ObjectCanvas.StatefulEventArgs.EventStates.ArrowMoveTargetEndPoint:
+                case ObjectCanvas.StatefulEventArgs.EventStates.DragTarget:
                     e.CanConnectArrow = e.Item.CanAddOutgoingConnection<ArrowItem>(e.Arrow);
                     return;
                 default:
@@ -481,7 +481,7 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
         {
             // Delete acts only in the base canvas state, so it does not interrupt an arrow drag or
             // another operation in progress.
-            if (e.KeyCode == Keys.Delete && ObjectCanvas.State == StateInformation.States.Base && IsEditable)
+            if (e.KeyCode == Keys.Delete && ObjectCanvas.State == StateInformation.States.None && IsEditable)
             {
                 DeleteSelectedItems();
             }
@@ -505,7 +505,7 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
         {
             foreach (ToolStripMenuItem item in arrowItemContextMenu.Items.OfType<ToolStripMenuItem>())
             {
-                item.Enabled = ObjectCanvas.State.In(StateInformation.States.Base, StateInformation.States.HandCursor) && ObjectCanvas.IsEditable;
+                item.Enabled = ObjectCanvas.State.In(StateInformation.States.None, StateInformation.States.DragCoordinateSystem) && ObjectCanvas.IsEditable;
             }
 
             addToolStripMenuItem.Enabled = ObjectCanvas.IsEditable && ObjectCanvas.InEditMode;

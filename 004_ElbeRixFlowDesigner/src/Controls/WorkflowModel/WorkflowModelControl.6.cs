@@ -121,13 +121,13 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
             {
                 // Create entries are enabled in the Default state or in the enum's zero value, and
                 // only while the canvas is editable.
-                item.Enabled = ObjectCanvas.State.In(StateInformation.States.Default, default(StateInformation.States)) && ObjectCanvas.IsEditable;
+                item.Enabled = ObjectCanvas.State.In(StateInformation.States.None, default(StateInformation.States)) && ObjectCanvas.IsEditable;
             }
 
             // The annotation entry is set on its own after the loop and accepts only the Default
             // state, which overrides whatever the loop gave it if its caption also starts with
             // "Create".
-            createAnnotationItemToolStripMenuItem.Enabled = ObjectCanvas.State == StateInformation.States.Default && ObjectCanvas.IsEditable;
+            createAnnotationItemToolStripMenuItem.Enabled = ObjectCanvas.State == StateInformation.States.None && ObjectCanvas.IsEditable;
 
             // The &= keeps the result of the loop and can only turn these entries off, never on,
             // so for a reusable workflow user tasks and checkpoints are never offered.
@@ -145,7 +145,7 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
                 showDebugInformationToolStripMenuItem.Enabled =
                 checkForErrorsToolStripMenuItem.Enabled =
                 workflowsToolStripMenuItem.Enabled =
-                    ObjectCanvas.State == StateInformation.States.Default && ObjectCanvas.IsEditable;
+                    ObjectCanvas.State == StateInformation.States.None && ObjectCanvas.IsEditable;
 
             // Removing a swimlane needs a swimlane under the cursor, so this check must come after
             // the chained assignment above or it would be overwritten.
@@ -158,7 +158,7 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
 
             // Zoom only depends on the Default state, not on editability, so a read-only workflow
             // can still be zoomed.
-            ZoomInMenuItem.Enabled = ZoomOutMenuItem.Enabled = (ObjectCanvas.State == StateInformation.States.Default);
+            ZoomInMenuItem.Enabled = ZoomOutMenuItem.Enabled = (ObjectCanvas.State == StateInformation.States.None);
         }
 
         private void CreateMachineTaskMenuItem_Click(object sender, EventArgs e)

@@ -140,7 +140,7 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
             this.annotationItemContextMenu = new System.Windows.Forms.ContextMenuStrip(this.components);
             this.deleteAnnotationToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.ObjectCanvas = new ElbeRix.Flow.Designer.Canvas.ObjectCanvas();
-            this.flowHelpProvider1 = new ElbeRix.Flow.Designer.Controls.WorkflowModel.FlowHelpProvider();
+            this.flowHelpProvider1 = new ElbeRix.Flow.Designer.FlowHelpProvider();
             toolStripSeparator1 = new System.Windows.Forms.ToolStripSeparator();
             toolStripSeparator9 = new System.Windows.Forms.ToolStripSeparator();
             toolStripSeparator5 = new System.Windows.Forms.ToolStripSeparator();
@@ -1182,7 +1182,7 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
             this.ObjectCanvas.BackColor = System.Drawing.Color.Gainsboro;
             this.ObjectCanvas.BoundedItemAdornmentSelector = null;
             this.ObjectCanvas.ContextMenuStrip = this.canvasContextMenu;
-            this.ObjectCanvas.DefaultSwimlaneMode = ElbeRix.Flow.Designer.Canvas.Swimlanes.SwimlaneMode.Both;
+            this.ObjectCanvas.DefaultSwimlaneMode = ElbeRix.Flow.Designer.Canvas.Swimlanes.SwimlaneMode.Mixed;
             this.ObjectCanvas.Dock = System.Windows.Forms.DockStyle.Fill;
             this.ObjectCanvas.EnableCloseButton = false;
             this.ObjectCanvas.EnableSwimlanes = false;

@@ -57,7 +57,8 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
         private ArrowItem _currentArrow;
 
         private string originalSourceCode;
-        private int currentEndStep;
+        // currentEndStep is built in WorkflowModelControl.4.cs, beside the End key handler that uses it.
+        // private int currentEndStep;
         private bool isReadOnlyPanelVisible;
         private readonly WorkflowEditorTag workflowEditorTag;
         private readonly bool _isComponent;
@@ -208,7 +209,8 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
 
         #region Properties
 
-        public bool IsEditable { get; set; }
+        // IsEditable is built in WorkflowModelControl.6.cs, where it drives the canvas and the subworkflow editor.
+        // public bool IsEditable { get; set; }
 
         public bool InRepairMode { get; set; }
 
@@ -412,7 +414,7 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
                 this.ObjectCanvas.BackColor = "#f4f8ff".GetFromHex();
             }
 
-            this.ObjectCanvas.DefaultSwimlaneMode = isMachineWorkflow ? SwimlaneMode.Machine : SwimlaneMode.User;
+            this.ObjectCanvas.DefaultSwimlaneMode = isMachineWorkflow ? SwimlaneMode.Machine : SwimlaneMode.Online;
             // This runs inside the chained constructor before the internal constructor assigns
             // _isComponent, so the flag is still false here and only the subworkflow argument has
             // effect when the control is built through that constructor.
@@ -471,7 +473,7 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
             this.Controls.OfType<SubWorkflowModelControl>()
                 .FirstOrDefault()?.CloseChildSubWorkflowModelControl();
 
-            this.CloseSubworkflowEditor(immediately: true);
+            this.CloseSubworkflowEditor(force: true);
         }
 
         private void WorkflowModelControlDisposed(object sender, EventArgs e)

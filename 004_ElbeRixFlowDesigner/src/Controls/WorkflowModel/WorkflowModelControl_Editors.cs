@@ -5,6 +5,7 @@ using ElbeRix.Flow.Connector;
 using ElbeRix.Flow.Connector.Designer;
 using ElbeRix.Flow.Designer.Analysis;
 using ElbeRix.Flow.Designer.Canvas.Items;
+using ElbeRix.Flow.Designer.Canvas.Swimlanes;
 using ElbeRix.Flow.Designer.CanvasItems;
 using ElbeRix.Flow.Designer.Cloud;
 using ElbeRix.Flow.Designer.Data;
@@ -43,7 +44,7 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
 			// creation, so reopening does not attach duplicate handlers.
 			if (_subworkflowControl == null)
 			{
-				_subworkflowControl = new SubWorkflowModelControl(superiorToModels: false, MainDockPanel, realignableFormMessageHandler, this);
+				_subworkflowControl = new SubWorkflowModelControl(isMachineWorkflow: false, MainDockPanel, realignableFormMessageHandler, this);
 				_subworkflowControl.ActiveCanvasChanged += delegate (object sender, EventArgs args)
 				{
 					// Events from the nested editor are re-raised with this control as sender,
@@ -132,7 +133,7 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
 			{
 				SetFormOwner(form);
 				form.Icon = Icon.FromHandle(((Bitmap) item.Image.GetImageWithSpecifiedSize(16)).GetHicon());
-				PublishNewRealignableFormMesssage(form, MessageChangeType.Add);
+				PublishNewRealignableFormMesssage(form, MessageChangeType.Create);
 				form.Text = item.TextLabelItemText;
 				// The form edits a deep clone, so cancelling the dialog leaves the item's
 				// configuration untouched and the old value stays available for the comparison
@@ -203,7 +204,7 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
 			using (var form = new SuitcaseItemEditorForm())
 			{
 				SetFormOwner(form);
-				PublishNewRealignableFormMesssage(form, MessageChangeType.Add);
+				PublishNewRealignableFormMesssage(form, MessageChangeType.Create);
 				form.OpenVersion += (s, v) => TryOpenVersion?.Invoke(this, new OpenObjectEventArgs(v));
 				form.Icon = Icon.FromHandle(((Bitmap)item.Image.GetImageWithSpecifiedSize(16)).GetHicon());
 				if (Tag is WorkflowEditorTag t)
@@ -231,7 +232,7 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
 			using (var form = new TableEditorForm())
 			{
 				SetFormOwner(form);
-				PublishNewRealignableFormMesssage(form, MessageChangeType.Add);
+				PublishNewRealignableFormMesssage(form, MessageChangeType.Create);
 				form.SetEditable(IsEditable);
 				form.Icon = Icon.FromHandle(((Bitmap)item.Image.GetImageWithSpecifiedSize(16)).GetHicon());
 				form.Text = item.TextLabelItemText;
@@ -281,7 +282,7 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
 			using (var form = new AssignmentEditorForm())
 			{
 				SetFormOwner(form);
-				PublishNewRealignableFormMesssage(form, MessageChangeType.Add);
+				PublishNewRealignableFormMesssage(form, MessageChangeType.Create);
 				form.SetEditable(IsEditable);
 				var variables = WorkflowAnalysis.MakeAnalysis(this).GetVariableSpace(item);
 				form.Icon = Icon.FromHandle(((Bitmap) item.Image.GetImageWithSpecifiedSize(16)).GetHicon());
@@ -307,7 +308,7 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
 			using (var form = new CheckPointEditorForm())
 			{
 				SetFormOwner(form);
-				PublishNewRealignableFormMesssage(form, MessageChangeType.Add);
+				PublishNewRealignableFormMesssage(form, MessageChangeType.Create);
 				form.SetEditable(IsEditable);
 
 				var variables = WorkflowAnalysis.MakeAnalysis(this).GetVariableSpace(item);
@@ -338,7 +339,7 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
 		private DialogResult GetDialogResultAndUnSub(IRealignableForm form)
 		{
 			DialogResult dialogResult = form.ShowDialog();
-			PublishNewRealignableFormMesssage(form, MessageChangeType.Remove);
+			PublishNewRealignableFormMesssage(form, MessageChangeType.Delete);
 			return dialogResult;
 		}
 
@@ -416,7 +417,7 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
 			using (var form = new MachineStepEditorForm())
 			{
 				SetFormOwner(form);
-				PublishNewRealignableFormMesssage(form, MessageChangeType.Add);
+				PublishNewRealignableFormMesssage(form, MessageChangeType.Create);
 				var variables = WorkflowAnalysis.MakeAnalysis(this).GetVariableSpace(item);
 
 				form.SetItem(item);
@@ -443,12 +444,48 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
 			}
 		}
 
+		/// <summary>
+		/// The start step chooses how the workflow is started: without parameters, with a parameter
+		/// type, or from an inbox seed table (only on a lane that runs online, and never for a
+		/// component, whose start always takes parameters).
+		/// </summary>
+		private async Task EditInitialStepItem(InitialStepItem item)
+		{
+			using (var form = new InitialStepEditorForm())
+			{
+				SetFormOwner(form);
+				// This form is no realignable form: it is shown directly, with no messages.
+				form.Text = item.TextLabelItemText;
+				form.Icon = Icon.FromHandle(((Bitmap)item.Image.GetImageWithSpecifiedSize(16)).GetHicon());
+				var variables = WorkflowAnalysis.MakeAnalysis(this).GetVariableSpace(item);
+				var mode = item.SwimlaneMode;
+				form.Bind(item.Configuration ?? new InitialStepConfiguration(), UserSettings.Instance.PrimaryLanguageCode, Languages.Select(l => l.Code), variables, Modules, _isComponent,
+					allowSeedTable: !_isComponent && (mode == SwimlaneMode.Online || mode == SwimlaneMode.Mixed),
+					isOfflineCapableLane: mode == SwimlaneMode.Offline || mode == SwimlaneMode.Mixed,
+					TranslationContainer);
+				form.SetEditable(IsEditable);
+
+				if (form.ShowDialog() != DialogResult.OK)
+				{
+					return;
+				}
+
+				var newConfig = form.GetConfiguration();
+				if (HasConfigChanged(item.Configuration, newConfig))
+				{
+					item.Tag = newConfig;
+					IsDirty = true;
+					await UpdateErrorList();
+				}
+			}
+		}
+
 		private void EditEventItem(EventItem item)
 		{
 			using (var form = new EventEditorForm())
 			{
 				SetFormOwner(form);
-				PublishNewRealignableFormMesssage(form, MessageChangeType.Add);
+				PublishNewRealignableFormMesssage(form, MessageChangeType.Create);
 				form.Text = item.TextLabelItemText;
 				form.Icon = Icon.FromHandle(((Bitmap) item.Image.GetImageWithSpecifiedSize(16)).GetHicon());
 				form.Bind(item.Configuration ?? new EventConfiguration());
@@ -473,7 +510,7 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
 			using (var form = new LogPointEditorForm())
 			{
 				SetFormOwner(form);
-				PublishNewRealignableFormMesssage(form, MessageChangeType.Add);
+				PublishNewRealignableFormMesssage(form, MessageChangeType.Create);
 				form.Text = item.TextLabelItemText;
 				form.Icon = Icon.FromHandle(((Bitmap)item.Image.GetImageWithSpecifiedSize(16)).GetHicon());
 				form.SetEditable(IsEditable);
@@ -516,7 +553,7 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
 				Icon = Icon.FromHandle(((Bitmap)item.Image.GetImageWithSpecifiedSize(16)).GetHicon())
 			};
 			SetFormOwner(form);
-			interfaceHandler.Publish(new Message<IRealignableForm>(form, MessageChangeType.Add));
+			interfaceHandler.Publish(new Message<IRealignableForm>(form, MessageChangeType.Create));
 			form.SetEditable(IsEditable);
 
 			form.Bind(variableSpace, Modules, item.Configuration, TranslationContainer);

@@ -7,7 +7,6 @@ using ElbeRix.Flow.Designer.CanvasItems;
 using ElbeRix.Flow.Designer.Controls;
 using ElbeRix.Flow.Designer.Controls.WorkflowModel;
 using ElbeRix.Flow.Designer.Forms.ConnectorsMapping;
-using ElbeRix.Flow.Designer.Util.Services;
 using ElbeRix.Controls.Forms;
 
 namespace ElbeRix.Flow.Designer.Forms.ConnectorsMapping

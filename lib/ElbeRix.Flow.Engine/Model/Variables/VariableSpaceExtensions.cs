@@ -78,6 +78,7 @@ namespace ElbeRix.Flow.Engine.Model.Variables
                     return false;
                 }
             }
+            if (variable != null) variable.ReferenceCount++;
             return variable != null;
         }
     }

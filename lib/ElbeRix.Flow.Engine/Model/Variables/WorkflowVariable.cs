@@ -55,6 +55,18 @@ namespace ElbeRix.Flow.Engine.Model.Variables
 
         public string Name { get; set; }
 
+        /// <summary>
+        /// How many usages an analysis resolved to this variable; the analysis builds its
+        /// variables afresh, so this counts the references of one analysis.
+        /// </summary>
+        public int ReferenceCount { get; set; }
+
+        /// <summary>
+        /// True for the variables the system gives every run (user, environment, ...), not the
+        /// workflow's own.
+        /// </summary>
+        public bool IsSystemVariable { get; set; }
+
         public abstract VariableType Type { get; }
 
         public virtual bool IsSimple() => false;

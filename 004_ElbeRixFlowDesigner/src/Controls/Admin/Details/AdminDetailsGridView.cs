@@ -9,10 +9,8 @@ using ElbeRix.Controls.Designable;
 using ElbeRix.Controls.PropertyGrid;
 using ElbeRix.Controls.TypeControls;
 using ElbeRix.Flow.Communication.DC.Administration;
-using ElbeRix.Flow.Designer.DC;
 using ElbeRix.Flow.Designer.Presenter;
 using ElbeRix.Framework;
-using ElbeRix.Framework.DotNet.Collections;
 using ElbeRix.Framework.Localization;
 
 namespace ElbeRix.Flow.Designer.Controls.Admin.Details
