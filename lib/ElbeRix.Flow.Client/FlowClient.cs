@@ -21,5 +21,18 @@ namespace ElbeRix.Flow.Client
         /// The address of the server the client talks to; null before one is set.
         /// </summary>
         public string ServerAddress { get; set; }
+
+        /// <summary>
+        /// The server the client is linked to (the in-memory stand-in); null before one is set.
+        /// </summary>
+        public FlowServerRepository Server { get; set; }
+
+        /// <summary>
+        /// A new line to the linked server.
+        /// </summary>
+        public Runtime.Remote.RemoteChannel CreateRemoteChannel()
+        {
+            return new Runtime.Remote.RemoteChannel(Server ?? throw new System.InvalidOperationException("The client is linked to no server."));
+        }
     }
 }

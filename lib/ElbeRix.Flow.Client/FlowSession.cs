@@ -12,6 +12,7 @@ namespace ElbeRix.Flow.Client
             this.FlowServerContact = flowServerContact;
             this.Login = login;
             this.UserFullName = login;
+            this.FlowClient.Server = flowServerContact?.Repository;
         }
 
         public FlowServerContact FlowServerContact { get; }
@@ -31,6 +32,15 @@ namespace ElbeRix.Flow.Client
         IEnumerable<string> IFlowSession.AllUserRoles => AllUserRoles;
 
         public FlowClient FlowClient { get; set; } = new FlowClient(FlowClientContext.ForDesigner());
+
+        public System.Guid SittingKey { get; } = System.Guid.NewGuid();
+
+        /// <summary>
+        /// The texts shown for server errors, by the server's error message; none until set.
+        /// </summary>
+        public Dictionary<string, string> Translations { get; } = new Dictionary<string, string>();
+
+        IReadOnlyDictionary<string, string> IFlowSession.Translations => Translations;
 
         /// <summary>
         /// What the signed-in user may do: the access level of the server's profile with this

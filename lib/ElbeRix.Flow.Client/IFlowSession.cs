@@ -14,6 +14,16 @@ namespace ElbeRix.Flow.Client
 
         FlowClient FlowClient { get; }
 
+        /// <summary>
+        /// The key of this sitting (the client's stay with the server), sent with runtime calls.
+        /// </summary>
+        System.Guid SittingKey { get; }
+
+        /// <summary>
+        /// The texts shown for server errors, by the server's error message.
+        /// </summary>
+        IReadOnlyDictionary<string, string> Translations { get; }
+
         FlowServerContact FlowServerContact { get; }
 
         /// <summary>

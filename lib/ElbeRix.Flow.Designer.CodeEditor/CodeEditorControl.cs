@@ -24,6 +24,7 @@ namespace ElbeRix.Flow.Designer.CodeEditor
         private ITokenizer tokenizer;
         private bool highlighting;
         private string lastText = string.Empty;
+        private readonly Timer typingTimer = new Timer { Interval = 500 };
 
         public CodeEditorControl()
         {
@@ -38,7 +39,19 @@ namespace ElbeRix.Flow.Designer.CodeEditor
             };
             box.TextChanged += Box_TextChanged;
             Controls.Add(box);
+            typingTimer.Tick += (s, e) =>
+            {
+                typingTimer.Stop();
+                TypingStopped?.Invoke(this, EventArgs.Empty);
+            };
         }
+
+        /// <summary>
+        /// Raised once the text has stopped changing for half a second.
+        /// </summary>
+        public event EventHandler TypingStopped;
+
+        public int TextLength => box.TextLength;
 
         public new event EventHandler TextChanged;
 
@@ -157,6 +170,14 @@ namespace ElbeRix.Flow.Designer.CodeEditor
             set { box.SelectionLength = Math.Max(0, value - box.SelectionStart); }
         }
 
+        /// <summary>
+        /// Selects the whole text.
+        /// </summary>
+        public void SelectAll()
+        {
+            box.SelectAll();
+        }
+
         private void Box_TextChanged(object sender, EventArgs e)
         {
             if (highlighting)
@@ -165,6 +186,8 @@ namespace ElbeRix.Flow.Designer.CodeEditor
             string before = lastText, after = box.Text;
             lastText = after;
             TextChanged?.Invoke(this, e);
+            typingTimer.Stop();
+            typingTimer.Start();
             if (after.Length > before.Length)
             {
                 int start = 0;
@@ -176,6 +199,13 @@ namespace ElbeRix.Flow.Designer.CodeEditor
                 if (start + tail == before.Length)
                     TextInserted?.Invoke(this, new TextInsertedEventArgs(start, after.Substring(start, after.Length - before.Length)));
             }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                typingTimer.Dispose();
+            base.Dispose(disposing);
         }
 
         private void Highlight()

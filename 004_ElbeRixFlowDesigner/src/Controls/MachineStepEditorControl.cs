@@ -1,9 +1,12 @@
 using Engine.Scripting2;
 using Engine.Scripting2.Typing;
+using ElbeRix.Flow.Connector;
 using ElbeRix.Flow.Connector.Designer;
 using ElbeRix.Flow.Connector.UI;
 using ElbeRix.Flow.Designer.CanvasItems;
 using ElbeRix.Flow.Designer.CodeEditor;
+using ElbeRix.Flow.Designer.Forms;
+using ElbeRix.Flow.Designer.Scripting;
 using ElbeRix.Flow.Designer.StepConfiguration;
 using ElbeRix.Flow.Designer.Translations;
 using ElbeRix.Flow.Designer.Util;
@@ -125,7 +128,7 @@ namespace ElbeRix.Flow.Designer.Controls
                 {
                     result.CommandElement = new XElement("command",
                         new XAttribute("connector", this.SelectedConnectorInstanceName),
-                        new XAttribute("connectorId", (connectorTypeComboBox.SelectedItem as Communication.DC.SharedDesignerConnector)?.ConnectorId.ToString() ?? ""),
+                        new XAttribute("connectorId", (connectorTypeComboBox.SelectedItem as ElbeRix.Flow.Communication.DC.SharedDesignerConnector)?.ConnectorId.ToString() ?? ""),
                         new XAttribute("connectorVersion", _connectorServiceVersion ?? string.Empty),
                         new XAttribute("isReversible", this._taskEditor.IsReversible),
                         new XAttribute("isTrigger", this._taskEditor.IsTrigger),
@@ -237,7 +240,7 @@ namespace ElbeRix.Flow.Designer.Controls
                 var connectorInstanceName = configuration.ConnectorInstanceName;
                 // The saved connector is matched by ConnectorId. If no item matches, selectedItem
                 // is null, and the call that reads NewConnectorName further down would throw.
-                var selectedItem = this.connectorTypeComboBox.Items.OfType<Communication.DC.SharedDesignerConnector>().FirstOrDefault(c => c.ConnectorId == configuration.ConnectorId);
+                var selectedItem = this.connectorTypeComboBox.Items.OfType<ElbeRix.Flow.Communication.DC.SharedDesignerConnector>().FirstOrDefault(c => c.ConnectorId == configuration.ConnectorId);
                 // Selection events are suppressed so that
                 // ConnectorTypeComboBox_SelectedIndexChanged does not create an empty task editor
                 // and clear the target variable. The editor is built below from the saved command

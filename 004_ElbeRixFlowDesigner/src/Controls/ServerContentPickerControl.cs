@@ -121,7 +121,7 @@ namespace ElbeRix.Flow.Designer.Controls
 		}
 
 		readonly ContextMenuStrip rightClickItemContextMenu = new ContextMenuStrip();
-		readonly IServerObjectViewModelFactory _serverObjectViewModelFactory = new ServerObjectViewModelFactory();
+		readonly ServerObjectViewModelFactory _serverObjectViewModelFactory = new ServerObjectViewModelFactory();
 		private ExportImportHelper exportImportService;
 		private IContainer components;
 		private ActiveNodeTextBox textBox;

@@ -144,10 +144,10 @@ namespace ElbeRix.Flow.Designer.Controls
 
 
             _resultTypeEditor.Bind(
-                expr: conf.ResultTypeExpression,
-                codeType: SciCodeEditorControl.CodeTypes.TypeExpression,
+                code: conf.ResultTypeExpression,
+                type: SciCodeEditorControl.CodeTypes.TypeExpression,
                 variableSpace: _variableSpace,
-                preprocessEnvironment: mod => mod,
+                modules: mod => mod,
                 expectedType: Tau.Unknown
             );
             _resultTypeEditor.ParsedTypeAvailable += ResultTypeEditor_ParsedTypeAvailable;
@@ -160,10 +160,10 @@ namespace ElbeRix.Flow.Designer.Controls
             bodyTypeCombo.SelectedItem = conf.BodyType;
 
             _bodyEditor.Bind(
-                expr: conf.BodyExpression,
-                codeType: SciCodeEditorControl.CodeTypes.Expression,
+                code: conf.BodyExpression,
+                type: SciCodeEditorControl.CodeTypes.Expression,
                 variableSpace: variableSpace,
-                preprocessEnvironment: mod => mod,
+                modules: mod => mod,
                 expectedType: null
             );
 

@@ -271,7 +271,7 @@ namespace ElbeRix.Flow.Designer.Controls
             var form = new NewWorkflowForm();
             using (form)
             {
-                _realignableFormMessageHandler.Publish(new Message<IRealignableForm>(form, MessageChangeType.Added));
+                _realignableFormMessageHandler.Publish(new Message<IRealignableForm>(form, MessageChangeType.Create));
 
                 form.SetValidTypes(ValidNewTypes);
                 if (form.ShowDialog() == DialogResult.OK)
@@ -283,7 +283,7 @@ namespace ElbeRix.Flow.Designer.Controls
                             Guid.Empty,
                             form.BackgroundColorIndex,
                             form.SelectedIconString,
-                            _presenter.AdminSession.FlowSession.UserOptions.LanguageCode,
+                            UserSettings.Instance.PrimaryLanguageCode,
                             ItemFlags == ServerContentPickerControl.ItemFlags.OfflineResources);
 
                     // A new object is saved with a single initial step at the origin, so it holds
@@ -320,7 +320,7 @@ namespace ElbeRix.Flow.Designer.Controls
                 }
             }
 
-            _realignableFormMessageHandler.Publish(new Message<IRealignableForm>(form, MessageChangeType.Removed));
+            _realignableFormMessageHandler.Publish(new Message<IRealignableForm>(form, MessageChangeType.Delete));
         }
 
         private async void openFlowButton_Click(object sender, EventArgs e)

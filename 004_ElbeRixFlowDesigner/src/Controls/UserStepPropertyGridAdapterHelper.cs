@@ -4,12 +4,10 @@ using ElbeRix.Flow.Designer.CodeEditor;
 using ElbeRix.Flow.Designer.Controls.UserStepProperties;
 using ElbeRix.Flow.Designer.Scripting;
 using ElbeRix.Flow.Designer.StepConfiguration.User.CalendarView;
-using ElbeRix.Flow.Designer.StepConfiguration.User.CalendarView.Editor;
 using ElbeRix.Flow.Designer.StepConfiguration.User.DataGrid;
 using ElbeRix.Flow.Designer.Translations;
 using ElbeRix.Flow.Designer.Util;
 using ElbeRix.Flow.Engine.Model.Variables;
-using ElbeRix.Flow.Engine.Model.Workflow;
 using ElbeRix.Flow.Engine.Text;
 using ElbeRix.Flow.Icons;
 using ElbeRix.Framework.Util;
@@ -104,7 +102,7 @@ namespace ElbeRix.Flow.Designer.Controls
 			DesignerVariableUsage designerVariableUsage = o as DesignerVariableUsage;
 			if (designerVariableUsage != null && space.CanResolve(designerVariableUsage))
 			{
-				return ((ComplexVariable)space.Resolve<TableVariable>(designerVariableUsage)).ToVariableSubspace(space);
+				return space.Resolve<TableVariable>(designerVariableUsage).ToVariableSubspace(space);
 			}
 			string text = o as string;
 			if (text != null)

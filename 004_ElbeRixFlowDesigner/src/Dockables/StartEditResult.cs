@@ -8,6 +8,10 @@ namespace ElbeRix.Flow.Designer.Dockables
         Failure,
         Unexpected,
         Success,
-        InProgress
+        InProgress,
+        /// <summary>
+        /// The user turned down starting to edit; the asking editor closes.
+        /// </summary>
+        Cancel
     }
 }

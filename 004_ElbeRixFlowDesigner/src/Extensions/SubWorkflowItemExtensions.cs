@@ -75,7 +75,7 @@ namespace ElbeRix.Flow.Designer.Extensions
                 if (
                     WorkflowVariable.IsValidVariableName(
                         checkListSubTask.CurrentRowName,
-                        caseSensitive: false
+                        false
                     )
                     && vs.CanResolve(checkListSubTask.Source)
                 )
@@ -109,7 +109,7 @@ namespace ElbeRix.Flow.Designer.Extensions
             if (tau.Type.IsRecord(out var rec))
                 return Tau.Record(
                     new EnvironmentComplexContents(
-                        rec.ToEnvironment()
+                        rec.ToEnvironment(Maybe.None, false)
                             .Extend(new SingletonEnvironment<Tau>(row.Name, row.ToType()))
                     )
                 ).Name;

@@ -238,7 +238,7 @@ namespace ElbeRix.Flow.Designer.Forms
 				SharedApplicationPackageBasic.Name = applicationPackageNameLabel.Text;
 
 				// notify everyone that is subscribed to the Workflow that the name has changed
-				var message = new Message<SharedApplicationPackageBasic>(SharedApplicationPackageBasic, MessageChangeType.Updated);
+				var message = new Message<SharedApplicationPackageBasic>(SharedApplicationPackageBasic, MessageChangeType.Change);
 				messageHandler.Publish(message);
 			};
 
@@ -280,7 +280,7 @@ namespace ElbeRix.Flow.Designer.Forms
 			await ApplicationPackagePresenter.SaveApplicationPackageBasicConfiguration(SharedApplicationPackageBasic);
 
 			// notify everyone that is subscribed to the Workflow that the name has changed
-			var message = new Message<SharedApplicationPackageBasic>(SharedApplicationPackageBasic, MessageChangeType.Updated);
+			var message = new Message<SharedApplicationPackageBasic>(SharedApplicationPackageBasic, MessageChangeType.Change);
 			messageHandler.Publish(message);
 			Close();
 		}

@@ -315,8 +315,8 @@ namespace ElbeRix.Flow.Designer.Forms
       var space = CreateRowVariableSpace();
       // DefaultValue is tokenized against the outer variable space, not the row space, so other
       // columns of the row are not offered.
-      var defaultValueEditor = new CodeEditorControl().ConfigureStandardBehaviour().ConfigureTokenizer(outerVariableSpace, EmptyEnvironment<IModule<Symbol>>.Instance).ConfigureTwoWayBinding(configuration, nameof(ColumnConfiguration.DefaultValue));
-      adapter.Override(nameof(ColumnConfiguration.DefaultValue), defaultValueEditor);
+      var defaultValueEditor = new CodeEditorControl().ConfigureStandardBehaviour().ConfigureTokenizer(outerVariableSpace, EmptyEnvironment<IModule<Symbol>>.Instance).ConfigureTwoWayBinding(configuration, nameof(InputColumnConfiguration.DefaultValue));
+      adapter.Override(nameof(InputColumnConfiguration.DefaultValue), defaultValueEditor);
 
       return adapter;
     }
@@ -325,10 +325,10 @@ namespace ElbeRix.Flow.Designer.Forms
     {
       var adapter = new ReflectingPropertyGridAdapter(configuration);
       var space = CreateRowVariableSpace();
-      var defaultValueEditor = new CodeEditorControl().ConfigureStandardBehaviour().ConfigureTokenizer(outerVariableSpace, EmptyEnvironment<IModule<Symbol>>.Instance).ConfigureTwoWayBinding(configuration, nameof(ColumnConfiguration.DefaultValue));
+      var defaultValueEditor = new CodeEditorControl().ConfigureStandardBehaviour().ConfigureTokenizer(outerVariableSpace, EmptyEnvironment<IModule<Symbol>>.Instance).ConfigureTwoWayBinding(configuration, nameof(InputColumnConfiguration.DefaultValue));
       // CellColor is tokenized against the row space, so it can refer to this row's columns.
       var cellColorEditor = new CodeEditorControl().ConfigureStandardBehaviour().ConfigureTokenizer(space, EmptyEnvironment<IModule<Symbol>>.Instance).ConfigureTwoWayBinding(configuration, nameof(ColumnConfiguration.CellColor));
-      adapter.Override(nameof(ColumnConfiguration.DefaultValue), defaultValueEditor);
+      adapter.Override(nameof(InputColumnConfiguration.DefaultValue), defaultValueEditor);
       adapter.Override(nameof(ColumnConfiguration.CellColor), cellColorEditor);
 
       return adapter;

@@ -33,7 +33,7 @@ namespace ElbeRix.Flow.Designer.Forms
         {
             // Works on a clone so that Cancel leaves the caller's configuration untouched; changes
             // reach the caller only through the Configuration getter.
-            _configuration = eventConfiguration != null ? eventConfiguration.Clone() : null;
+            _configuration = DeepClone.Clone(eventConfiguration);
 
             if (_configuration == null)
             {
@@ -166,7 +166,7 @@ namespace ElbeRix.Flow.Designer.Forms
         {
             NcDependencyResolver.Instance
                 .Resolve<IMessageHandler<IRealignableForm>>()
-                .Publish(new Message<IRealignableForm>(this, MessageChangeType.ObjectOpened));
+                .Publish(new Message<IRealignableForm>(this, MessageChangeType.Create));
 
             // Edit-state tracking applies only when the owner is a flow canvas; the handler added
             // here is removed in OnClosed.

@@ -44,7 +44,7 @@ namespace ElbeRix.Flow.Designer.Forms
       private void IncludedWorkflowStepEditorForm_OnLoad(object sender, EventArgs e)
       {
          var handler = NcDependencyResolver.Instance.Resolve<IMessageHandler<IRealignableForm>>();
-         handler.Publish(new Message<IRealignableForm>(this, MessageChangeType.Add));
+         handler.Publish(new Message<IRealignableForm>(this, MessageChangeType.Create));
 
          // The saved size is restored on load; the saved location is handed out through
          // FormLocationPoint.

@@ -80,7 +80,7 @@ namespace ElbeRix.Flow.Designer.Forms
 				// Components always start with parameters, so the choice is locked.
 				startMethodCombo.SelectedIndex = 1;
 				startMethodCombo.Enabled = false;
-				contractEditor.Bind(config.ParameterTypeExpression, SciCodeEditorControl.CodeTypes.TypeExpression, EmptyVariableSpace.Instance, (mod) => mod);
+				contractEditor.Bind(config.ParameterTypeExpression, SciCodeEditorControl.CodeTypes.TypeExpression, EmptyVariableSpace.Instance, (mod) => mod, Tau.Unknown);
 			}
 			else
 			{
@@ -99,7 +99,7 @@ namespace ElbeRix.Flow.Designer.Forms
 				}
 
 				// With no expression, the editor opens on an empty braces template.
-				contractEditor.Bind(config.ParameterTypeExpression ?? "{\r\n    \r\n}", SciCodeEditorControl.CodeTypes.TypeExpression, EmptyVariableSpace.Instance, (mod) => mod);
+				contractEditor.Bind(config.ParameterTypeExpression ?? "{\r\n    \r\n}", SciCodeEditorControl.CodeTypes.TypeExpression, EmptyVariableSpace.Instance, (mod) => mod, Tau.Unknown);
 			}
 		}
 
@@ -171,7 +171,7 @@ namespace ElbeRix.Flow.Designer.Forms
 				// yields.
 				e.Cancel = true;
 				StartEditResult result = await FormStartEditService.PerformStartEditFromTaskEditor(this, flowCanvasDockable);
-				e.Cancel = result != StartEditResult.Ok;
+				e.Cancel = result != StartEditResult.Success;
 			}
 			else if (DialogResult == DialogResult.None)
 			{

@@ -218,7 +218,8 @@ namespace ElbeRix.Flow.Designer.Forms
                 configOrNull?.Script ?? "",
                 SciCodeEditorControl.CodeTypes.Program,
                 variableSpace,
-                GetModules);
+                GetModules,
+                null);
 
             // This subscribes after the designer's handler on the same event.
             // runAtCombo_SelectedIndexChanged therefore refreshes selectedConnectorType before the

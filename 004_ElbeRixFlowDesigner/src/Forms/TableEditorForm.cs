@@ -16,7 +16,6 @@ using ElbeRix.Flow.Designer.Interfaces;
 using ElbeRix.Flow.Designer.MessagePassing;
 using ElbeRix.Flow.Designer.Properties;
 using ElbeRix.Flow.Designer.StepConfiguration;
-using ElbeRix.Flow.Designer.TaskList;
 using ElbeRix.Flow.Engine.Model.Variables;
 using Engine.Scripting2.Runtime.Util;
 using ElbeRix.Framework.DependencyInjection;
@@ -50,7 +49,7 @@ namespace ElbeRix.Flow.Designer.Forms {
 
         private void TableEditorForm_OnLoad(object sender, EventArgs e) {
             var com = NcDependencyResolver.Instance.Resolve<IMessageHandler<IRealignableForm>>();
-            com.Publish(new Message<IRealignableForm>(this, MessageChangeType.Add));
+            com.Publish(new Message<IRealignableForm>(this, MessageChangeType.Create));
             // Only the size is restored here. The stored location is handed out through
             // FormLocationPoint.
             ClientSize = Settings.Default.TableEditorWindowSize;
@@ -261,7 +260,7 @@ namespace ElbeRix.Flow.Designer.Forms {
                         grid.Columns.Add(name, name);
                     }
 
-                    foreach(var row in dataSet.Rows) {
+                    foreach(var row in Enumerable.Range(0, dataSet.RowCount).Select(r => Enumerable.Range(0, dataSet.Columns.Count()).Select(c => dataSet[r, c]))) {
                         grid.Rows.Add(row.ToArray());
                     }
                 } catch(IOException ex) {

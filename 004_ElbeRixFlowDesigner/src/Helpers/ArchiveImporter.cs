@@ -2,6 +2,7 @@ using Engine.Scripting2;
 using ElbeRix.Flow.Designer.Cloud;
 using ElbeRix.Flow.Designer.Cloud.Dto;
 using ElbeRix.Flow.Designer.Presenter;
+using ElbeRix.Flow.Designer.Scripting;
 using ElbeRix.Flow.Designer.StepConfiguration;
 using ElbeRix.Flow.Engine.Model.Variables;
 using ElbeRix.Flow.Engine.Runtime;
@@ -102,11 +103,11 @@ namespace ElbeRix.Flow.Designer.Helpers
             var appReference = new FlowAppReference(
                 true,
                 orgId,
-                packageId.Yes(),
+                Actually.Yes(packageId),
                 application.id,
                 application.mainBranch.headVersionId,
                 application.mainBranch.Id,
-                isComponent? FlowAppReference.ItemType.Component : FlowAppReference.ItemType.Application
+                isComponent? FlowAppReference.ItemType.Component : FlowAppReference.ItemType.App
             );
             // The item is first saved with empty content and version 1, then the converted
             // document is attached as design data.
@@ -114,13 +115,13 @@ namespace ElbeRix.Flow.Designer.Helpers
             await client.PutDesignData(
                 new FlowAppReference(true,
                                      orgId,
-                                     packageId.Yes(),
+                                     Actually.Yes(packageId),
                                      application.id,
                                      application.mainBranch.headVersionId,
                                      application.mainBranch.Id,
                                      isComponent
                                          ? FlowAppReference.ItemType.Component
-                                         : FlowAppReference.ItemType.Application),
+                                         : FlowAppReference.ItemType.App),
                 doc.ToString(),
                 string.Empty
             );

@@ -208,7 +208,7 @@ namespace ElbeRix.Flow.Designer.Helpers
             }
             catch (Exception ex)
             {
-                NcResolver.Logger.LogError("Import failed", ex);
+                Logger.Log("Import failed: {0}", ex);
                 MessageBox.Show("Import failed: " + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }

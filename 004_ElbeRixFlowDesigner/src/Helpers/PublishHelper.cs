@@ -6,13 +6,9 @@ using ElbeRix.Flow.Designer.Presenter;
 using ElbeRix.Flow.Communication.DC;
 using ElbeRix.Flow.Communication.DC.WorkflowAdministration;
 using ElbeRix.Flow.Engine.Scripting;
-using ElbeRix.Flow.Client.Connector;
 using ElbeRix.Framework.Serialization;
 using Elberix.Flow.Studio.Common;
-using ElbeRix.Flow.Engine.Validation;
 using ElbeRix.Flow.Client;
-using ElbeRix.Flow.Data;
-using ElbeRix.Flow.Client.Connector.Applications;
 using ElbeRix.Flow.Designer.CodeEditor;
 using ElbeRix.Flow.Designer;
 using ElbeRix.Flow.Designer.Canvas.CanvasProviders;
@@ -118,7 +114,7 @@ public class PublishHelper : BaseHelper, IPublishService
 
             // The items get an offscreen canvas, as in the editor; machine workflows keep their
             // lanes hidden.
-            var canvasProvider = new OffscreenCanvasProvider(swimlanes, items, null, workflowHeader.Properties.Type == ServerObjectType.MachineWorkflowType ? SwimlaneMode.Hidden : SwimlaneMode.Visible);
+            var canvasProvider = new OffscreenCanvasProvider(swimlanes, items, null, workflowHeader.Properties.Type == ServerObjectType.MachineWorkflowType ? SwimlaneMode.Machine : SwimlaneMode.Online);
             items.ForEach(i => i.SetCanvasProvider(canvasProvider));
 
             var initialStep = items.OfType<InitialStepItem>().FirstOrDefault();

@@ -80,9 +80,9 @@ internal class UpdateHelper : BaseHelper
 
         List<CanvasItem> items = ModelSerializer.DeserializeItems(container).ToList();
 
-        // Items need a canvas provider before dependency work; machine workflows keep their lanes
-        // hidden, matching how the editor shows them.
-        OffscreenCanvasProvider canvasProvider = new OffscreenCanvasProvider(swimlanes, items, null, container.Header.Properties.Type == ServerObjectType.MachineWorkflowType ? SwimlaneMode.Hidden : SwimlaneMode.Visible);
+        // Items need a canvas provider before dependency work; machine workflows use machine lanes,
+        // matching how the editor shows them.
+        OffscreenCanvasProvider canvasProvider = new OffscreenCanvasProvider(swimlanes, items, null, container.Header.Properties.Type == ServerObjectType.MachineWorkflowType ? SwimlaneMode.Machine : SwimlaneMode.Online);
         foreach (CanvasItem item in items)
         {
             item.SetCanvasProvider(canvasProvider);

@@ -156,9 +156,9 @@ namespace ElbeRix.Flow.Designer.Services
             var swimlanes = ModelSerializer.DeserializeSwimlanes(container);
             var phases = ModelSerializer.DeserializeSwimLanePhases(container);
 
-            // Process objects get horizontal pools; every other type is laid out with swimlanes
-            // off.
-            var canvasProvider = new OffscreenCanvasProvider(swimlanes, items, null, header.Properties.Type == ServerObjectType.Process ? SwimlaneMode.HorizontalPools : SwimlaneMode.Off);
+            // Items outside a swimlane take the canvas default: machine workflows machine, every
+            // other type online.
+            var canvasProvider = new OffscreenCanvasProvider(swimlanes, items, null, header.Properties.Type == ServerObjectType.MachineWorkflow ? SwimlaneMode.Machine : SwimlaneMode.Online);
             this.RemapItems(mappings, items, canvasProvider);
 
             // Dependencies without a mapping are dropped rather than kept with their old version,

@@ -322,7 +322,7 @@ namespace ElbeRix.Flow.Designer.Upgrading
 				//
 				// Gammal subtask configuration kan ha default target name kvar från data, rensa ut det.
 				//
-				var outputCandidateName = EnumerableExtensions.UniqueName(
+				var outputCandidateName = ElbeRix.Framework.Util.EnumerableExtensions.UniqueName(
 					variableSpace.Select(v => v.Name).Concat(instructionCollection.Instructions.OfType<InputInstructionBase>().Select(i => i.Target)),
 					"value",
 					v => v,

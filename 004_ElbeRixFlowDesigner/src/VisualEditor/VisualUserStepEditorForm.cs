@@ -95,7 +95,7 @@ namespace ElbeRix.Flow.Designer.VisualEditor
             base.OnLoad(e);
             // Size is assigned below, after this publish, so the saved size overrides any size the
             // handler sets synchronously.
-            NcDependencyResolver.Instance.Resolve<IMessageHandler<IRealignableForm>>().Publish(new Message<IRealignableForm>(this, MessageChangeType.ChangeAll));
+            NcDependencyResolver.Instance.Resolve<IMessageHandler<IRealignableForm>>().Publish(new Message<IRealignableForm>(this, MessageChangeType.Change));
 
             // The saved location is not applied here. CenterParent places the dialog, and
             // FormLocationPoint exposes the saved point.

@@ -37,6 +37,7 @@ namespace ElbeRix.Flow.Client.Admin
                 RoleTrees = settings.RoleTrees.ToList(),
                 Properties = settings.Properties.ToList(),
                 PortalTabs = settings.PortalTabs.ToList(),
+                PortaleState = this.HasPortal() ? SharedApplicationPackagePortalState.None : SharedApplicationPackagePortalState.PortalIsMissing,
             };
         }
 
@@ -52,7 +53,24 @@ namespace ElbeRix.Flow.Client.Admin
 
         public bool? SaveApplicationPackagePortalTabs(Guid applicationPackageIdentifier, List<Guid> portalTabsCodes)
         {
-            return this.UpdateSettings(applicationPackageIdentifier, s => s.PortalTabs = portalTabsCodes.ToList());
+            List<TabBaseViewModel> tabs;
+            lock (this.repository.PortalTabs)
+            {
+                tabs = portalTabsCodes.Select(code => this.repository.PortalTabs.FirstOrDefault(t => t.Code == code)).Where(t => t != null).ToList();
+            }
+
+            return this.UpdateSettings(applicationPackageIdentifier, s => s.PortalTabs = tabs);
+        }
+
+        /// <summary>
+        /// The server has a portal when it offers portal tabs.
+        /// </summary>
+        private bool HasPortal()
+        {
+            lock (this.repository.PortalTabs)
+            {
+                return this.repository.PortalTabs.Count > 0;
+            }
         }
 
         public bool? SaveApplicationPackageConnectors(Guid applicationPackageIdentifier, List<SharedApplicationPackageConnector> connectors)
@@ -216,7 +234,7 @@ namespace ElbeRix.Flow.Client.Admin
                 s.ConnectorConfigurations = configuration.ConnectorConfigurations ?? new List<SharedApplicationPackageConnector>();
                 s.RoleTrees = configuration.RoleTrees ?? new List<SharedRoleTree>();
                 s.Properties = configuration.Properties ?? new List<SharedCustomProperty>();
-                s.PortalTabs = configuration.PortalTabs ?? new List<Guid>();
+                s.PortalTabs = configuration.PortalTabs ?? new List<TabBaseViewModel>();
             }, false);
             return this.SaveConfiguration(basic);
         }

@@ -204,13 +204,14 @@ namespace ElbeRix.Flow.Client.Admin
 
             if (connector == null)
             {
-                return new SharedConnectorTestCredentialsResult { Success = false, Message = "The connector is unknown." };
+                return new SharedConnectorTestCredentialsResult { Success = false, ResultType = SharedConnectorTestResultType.Failed, Message = "The connector is unknown." };
             }
 
             var service = connector.ConnectorService == null ? null : this.GetConnectorService(connector.ConnectorService.Value);
             return new SharedConnectorTestCredentialsResult
             {
                 Success = false,
+                ResultType = service == null || !service.CanTestCredentials ? SharedConnectorTestResultType.Unsupported : SharedConnectorTestResultType.Failed,
                 Message = service == null || !service.CanTestCredentials
                     ? "The connector's service cannot test credentials."
                     : "The connector service " + service.DisplayName + " is not reachable.",

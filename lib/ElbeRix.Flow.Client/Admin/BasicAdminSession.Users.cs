@@ -100,10 +100,22 @@ namespace ElbeRix.Flow.Client.Admin
 
         public List<SharedCustomUserProperty> GetCustomUserProperties(string login)
         {
+            List<SharedCustomUserProperty> properties;
             lock (this.repository.CustomUserProperties)
             {
-                return this.repository.CustomUserProperties.Where(p => SameLogin(p.Login, login)).ToList();
+                properties = this.repository.CustomUserProperties.Where(p => SameLogin(p.Login, login)).ToList();
             }
+
+            // Each value carries the definition of its property.
+            lock (this.repository.CustomProperties)
+            {
+                foreach (var property in properties)
+                {
+                    property.CustomProperty = this.repository.CustomProperties.FirstOrDefault(c => c.Name == property.Name);
+                }
+            }
+
+            return properties;
         }
 
         /// <summary>
@@ -186,10 +198,22 @@ namespace ElbeRix.Flow.Client.Admin
         /// </summary>
         public IEnumerable<SharedDeviceSitting> GetDevices(string login)
         {
+            List<SharedDeviceSitting> sittings;
             lock (this.repository.DeviceSittings)
             {
-                return this.repository.DeviceSittings.Where(s => SameLogin(s.Login, login)).ToList();
+                sittings = this.repository.DeviceSittings.Where(s => SameLogin(s.Login, login)).ToList();
             }
+
+            // Each sitting carries its device; sittings on devices no longer registered are left out.
+            lock (this.repository.Devices)
+            {
+                foreach (var sitting in sittings)
+                {
+                    sitting.Device = this.repository.Devices.FirstOrDefault(d => d.Identifier == sitting.DeviceIdentifier);
+                }
+            }
+
+            return sittings.Where(s => s.Device != null).ToList();
         }
 
         public bool? SaveDevice(SharedDevice device)

@@ -43,6 +43,8 @@ namespace ElbeRix.Flow.Client.Admin
 
         string GetWorkflowDefaultTitle(Guid serverObjectIdentifier, string languageCode);
 
+        string GetWorkflowDefaultDescriptionOrEmpty(Guid serverObjectIdentifier, string languageCode, string descriptionKey);
+
         string GetWorkflowImageString(Guid serverObjectIdentifier);
 
         SharedFlowServerObject GetServerObjectOrNull(Guid serverObjectIdentifier);

@@ -21,7 +21,38 @@ namespace ElbeRix.Flow.Client.Admin
 
         public SharedExtendedQueryResponse<SharedMonitoringTask> GetPagedTasks(SharedMonitoringTasksRequest request)
         {
-            return Page(this.Tasks(), request.PageNumber, request.PageSize);
+            var tasks = this.Tasks();
+            var filter = request.StringFieldsFilter;
+            if (!string.IsNullOrEmpty(filter))
+            {
+                tasks = tasks.Where(t => TaskFields(t).Any(v => v != null && (request.StrictFilter
+                    ? string.Equals(v, filter, StringComparison.OrdinalIgnoreCase)
+                    : v.IndexOf(filter, StringComparison.OrdinalIgnoreCase) >= 0))).ToList();
+            }
+
+            IOrderedEnumerable<SharedMonitoringTask> ordered = null;
+            foreach (var order in request.OrderByFields ?? new List<SharedOrderByField>())
+            {
+                Func<SharedMonitoringTask, string> key = t => TaskField(t, order.Name);
+                ordered = ordered == null
+                    ? (order.Asc ? tasks.OrderBy(key, StringComparer.Ordinal) : tasks.OrderByDescending(key, StringComparer.Ordinal))
+                    : (order.Asc ? ordered.ThenBy(key, StringComparer.Ordinal) : ordered.ThenByDescending(key, StringComparer.Ordinal));
+            }
+
+            return Page(ordered?.ToList() ?? tasks, request.PageNumber, request.PageSize);
+        }
+
+        private static IEnumerable<string> TaskFields(SharedMonitoringTask task)
+        {
+            return new[] { task.PeggedName, task.ProcessIdentity.ToString(), task.HandoverIdentity.ToString(), task.Status.ToString() };
+        }
+
+        /// <summary>
+        /// The task's value of the field a sort names, by property name; null for an unknown name.
+        /// </summary>
+        private static string TaskField(SharedMonitoringTask task, string name)
+        {
+            return typeof(SharedMonitoringTask).GetProperty(name ?? string.Empty)?.GetValue(task)?.ToString();
         }
 
         /// <summary>
@@ -92,17 +123,37 @@ namespace ElbeRix.Flow.Client.Admin
 
             if (!string.IsNullOrEmpty(request.StringFieldsFilter))
             {
-                instances = instances.Where(i => i.Fields.Values.Any(v => v != null && v.IndexOf(request.StringFieldsFilter, StringComparison.OrdinalIgnoreCase) >= 0)).ToList();
+                instances = instances.Where(i => i.PublicProperties.Values.Concat(new[] { i.InstanceIdenfier }).Any(v => v != null && v.IndexOf(request.StringFieldsFilter, StringComparison.OrdinalIgnoreCase) >= 0)).ToList();
             }
 
             var order = request.OrderByFields?.FirstOrDefault();
             if (order != null)
             {
-                Func<SharedMonitoringApplicationInstance, string> key = i => { string v; return i.Fields.TryGetValue(order.Name, out v) ? v : null; };
+                Func<SharedMonitoringApplicationInstance, string> key = i => InstanceField(i, order.Name);
                 instances = (order.Asc ? instances.OrderBy(key, StringComparer.Ordinal) : instances.OrderByDescending(key, StringComparer.Ordinal)).ToList();
             }
 
             return Page(instances, request.PageNumber, request.PageSize);
+        }
+
+        /// <summary>
+        /// The run's value of a sort field: "__id", "__startTime" and "__endTime" name the process
+        /// id and the times (sortable text), any other name a public property.
+        /// </summary>
+        private static string InstanceField(SharedMonitoringApplicationInstance instance, string name)
+        {
+            switch (name)
+            {
+                case "__id":
+                    return instance.InstanceIdenfier;
+                case "__startTime":
+                    return instance.StartTime.ToString("o");
+                case "__endTime":
+                    return instance.EndTimeOrNull?.ToString("o");
+                default:
+                    string v;
+                    return name != null && instance.PublicProperties.TryGetValue(name, out v) ? v : null;
+            }
         }
 
         private List<SharedMonitoringTask> Tasks()
@@ -119,7 +170,13 @@ namespace ElbeRix.Flow.Client.Admin
         private static SharedExtendedQueryResponse<T> Page<T>(List<T> items, int pageNumber, int pageSize)
         {
             var page = pageSize < 1 ? items : items.Skip(Math.Max(0, pageNumber - 1) * pageSize).Take(pageSize).ToList();
-            return new SharedExtendedQueryResponse<T> { Items = page.ToList(), TotalCount = items.Count };
+            return new SharedExtendedQueryResponse<T>
+            {
+                QueryResult = page.ToList(),
+                TotalCount = items.Count,
+                PageNumber = pageSize < 1 ? 1 : Math.Max(1, pageNumber),
+                PageCount = pageSize < 1 ? 1 : (items.Count + pageSize - 1) / pageSize,
+            };
         }
     }
 }

@@ -14,5 +14,14 @@ namespace ElbeRix.Flow.Communication.DC
         public SharedMultilanguageString DisplayName { get; set; }
 
         public SharedValueType ValueType { get; set; }
+
+        /// <summary>
+        /// The shown name in the language, else in the first language it has, else the variable name.
+        /// </summary>
+        public string GetDisplayName(string languageCode)
+        {
+            var name = Extensions.SharedMultilanguageStringExtensions.LanguageOrFirstOrEmptyValue(this.DisplayName, languageCode);
+            return string.IsNullOrEmpty(name) ? this.VariableName : name;
+        }
     }
 }

@@ -21,6 +21,19 @@ namespace Elberix.Flow.Studio.Common.Forms
         public Point AnchorPoint { get; set; }
 
         /// <summary>
+        /// Closes the form when it loses activation (another window gets the focus).
+        /// </summary>
+        public bool CloseOnDeactivate { get; set; } = true;
+
+        /// <summary>
+        /// Closes the form once the mouse, having been over it, leaves it.
+        /// </summary>
+        public bool CloseOnMouseOutsideOfForm { get; set; } = true;
+
+        private Timer mouseWatch;
+        private bool mouseWasInside;
+
+        /// <summary>
         /// The arrow is drawn on the side of the form the direction names: Up puts it on top,
         /// pointing up at the anchor.
         /// </summary>
@@ -44,6 +57,34 @@ namespace Elberix.Flow.Studio.Common.Forms
             base.OnLoad(e);
             Location = PlaceAtAnchor();
             Region = new Region(CreateOutline());
+            mouseWatch = new Timer { Interval = 200 };
+            mouseWatch.Tick += MouseWatch_Tick;
+            mouseWatch.Start();
+        }
+
+        private void MouseWatch_Tick(object sender, EventArgs e)
+        {
+            if (!CloseOnMouseOutsideOfForm || IsDisposed)
+                return;
+            bool inside = Bounds.Contains(MousePosition);
+            if (inside)
+                mouseWasInside = true;
+            else if (mouseWasInside)
+                Close();
+        }
+
+        protected override void OnDeactivate(EventArgs e)
+        {
+            base.OnDeactivate(e);
+            if (CloseOnDeactivate && Visible)
+                Close();
+        }
+
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            mouseWatch?.Dispose();
+            mouseWatch = null;
+            base.OnFormClosed(e);
         }
 
         protected override void OnSizeChanged(EventArgs e)

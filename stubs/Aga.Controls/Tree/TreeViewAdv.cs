@@ -558,6 +558,32 @@ namespace Aga.Controls.Tree
             }
         }
 
+        /// <summary>
+        /// The cell of the given node control in the node's row, in client coordinates; empty when
+        /// the node is not shown or the control has no cell there.
+        /// </summary>
+        internal Rectangle GetNodeControlBounds(TreeNodeAdv node, NodeControl control)
+        {
+            if (node == null || !this.rows.Contains(node))
+            {
+                return Rectangle.Empty;
+            }
+
+            var width = this.ClientSize.Width - (this.scrollBar.Visible ? this.scrollBar.Width : 0);
+            var x = (node.Level - 1) * Indent + (this.ShowPlusMinus ? Indent : 0);
+            var y = this.ColumnHeaderHeight + (node.Row - this.scrollBar.Value) * this.RowHeight;
+            var context = new DrawContext { Font = this.Font, Enabled = this.Enabled };
+            foreach (var cell in this.GetCells(node, x, y, width, context))
+            {
+                if (cell.Item1 == control)
+                {
+                    return cell.Item2;
+                }
+            }
+
+            return Rectangle.Empty;
+        }
+
         private TreeNodeAdvMouseEventArgs CreateMouseArgs(MouseEventArgs e, out bool onPlusMinus)
         {
             onPlusMinus = false;

@@ -360,7 +360,7 @@ namespace ElbeRix.Flow.Designer.Controls.Branding
         {
             switch (messageChangeType)
             {
-                case MessageChangeType.AppsActivated:
+                case MessageChangeType.Change:
 
                     // Activation messages for other themes are ignored.
                     if (messageObject.Identifier != CurrentSharedTheme.Identifier) return;
@@ -372,11 +372,11 @@ namespace ElbeRix.Flow.Designer.Controls.Branding
                     break;
 
                 // Clears unconditionally, whichever theme the message carries.
-                case MessageChangeType.AppsCleared:
+                case MessageChangeType.Create:
                     ClearDetailsGrid();
                     break;
 
-                case MessageChangeType.AppsRemoved:
+                case MessageChangeType.Delete:
                     {
                         // Only the removal of the theme being shown clears the panel.
                         if (messageObject.Identifier != CurrentSharedTheme.Identifier) break;

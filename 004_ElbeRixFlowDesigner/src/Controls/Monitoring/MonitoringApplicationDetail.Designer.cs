@@ -42,7 +42,7 @@ namespace ElbeRix.Flow.Designer.Controls.Monitoring
             this.bottomLine = new ElbeRix.Controls.SolidLineControl();
             this.filterTextBox = new ElbeRix.Controls.TextBoxControls.CueTextBox();
             this.applicationDetailDataGrid = new System.Windows.Forms.DataGridView();
-            this.flowHelpProvider1 = new ElbeRix.Flow.Designer.Controls.FlowHelpProvider();
+            this.flowHelpProvider1 = new ElbeRix.Flow.Designer.FlowHelpProvider();
             this.bannerPanel.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.workflowIcon)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.loadingGif)).BeginInit();
@@ -244,7 +244,7 @@ namespace ElbeRix.Flow.Designer.Controls.Monitoring
         private System.Windows.Forms.Button openWorkflowButton;
         private System.Windows.Forms.Button refreshButton;
         private ElbeRix.Controls.SolidLineControl bottomLine;
-        private Controls.FlowHelpProvider flowHelpProvider1;
+        private ElbeRix.Flow.Designer.FlowHelpProvider flowHelpProvider1;
         private ElbeRix.Controls.Paging.PagingControl3 pagingControl;
         private System.Windows.Forms.DataGridView applicationDetailDataGrid;
     }

@@ -173,11 +173,11 @@ namespace ElbeRix.Flow.Designer.Controls.Monitoring {
         private async Task<ContentAdapter> GetRolesAdapter(SharedMonitoringTaskDetails taskDetails) {
             List<SharedRole> taskRoles = taskDetails.Roles;
 
-            var cloudControl = new TagCloudControl(new List<TagControl>());
+            var cloudControl = new TagCloudControl(new List<TagControl>(), null);
             // Role trees are fetched only when the task has roles; otherwise an empty tag cloud is
             // shown.
             if (taskRoles.Any()) {
-                List<SharedRoleTree> roleTrees = await this.Presenter.GetRoleTreesAsync();
+                List<SharedRoleTree> roleTrees = (await this.Presenter.GetRoleTreesAsync()).ToList();
                 // Each tree contributes the roles inherited from the task roles, so one role can
                 // appear once per tree that yields it.
                 cloudControl = new TagCloudControl(
@@ -192,7 +192,7 @@ namespace ElbeRix.Flow.Designer.Controls.Monitoring {
                             ? Color.FromArgb(0, 170, 229)
                             : Color.FromArgb(150, 0, 170, 229),
                         ForeColor = Color.White
-                    });
+                    }, null);
             }
 
             var rolesControl = new ContentAdapter(cloudControl) {

@@ -9,7 +9,6 @@ using Engine.Scripting2.Typing;
 using ElbeRix.Controls.Localization;
 using ElbeRix.Controls.PropertyGrid;
 using ElbeRix.Controls.Variable;
-using ElbeRix.Controls.Variable.ColumnSelection;
 using ElbeRix.Flow.Designer.Extensions;
 using ElbeRix.Flow.Designer.Forms;
 using ElbeRix.Flow.Designer.IconPicker;
@@ -21,7 +20,6 @@ using ElbeRix.Flow.Designer.StepConfiguration.User.DataGrid;
 using ElbeRix.Flow.Designer.Translations;
 using ElbeRix.Flow.Designer.Util;
 using ElbeRix.Flow.Engine.Model.Variables;
-using ElbeRix.Flow.Engine.Model.Variables.SelectionList;
 using ElbeRix.Flow.Engine.Runtime;
 using ElbeRix.Framework.Localization;
 using ElbeRix.Framework.Util;
@@ -347,7 +345,7 @@ namespace ElbeRix.Flow.Designer.Controls.UserStepProperties
             adapter.RegisterForPropertyChangeNotification("SourceReference", (s) =>
             {
                 var source = GetSourceOrNull(selectedItem, isDependent);
-                var columns = source is null ? Enumerable.Empty<SimpleVariable>() : source.Values.OfType<SimpleVariable>();
+                var columns = source is null ? Enumerable.Empty<SimpleVariable>() : source.Members.Values.OfType<SimpleVariable>();
 
                 // This runs in place on the property's own list, so it changes the model without a
                 // SetValue call. When the value is null a fresh list is used and never stored.
@@ -361,7 +359,7 @@ namespace ElbeRix.Flow.Designer.Controls.UserStepProperties
                 using (var form = new ScanningColumnListEditorForm())
                 {
                     var source = GetSourceOrNull(selectedItem, isDependent);
-                    var columns = source is null ? Enumerable.Empty<SimpleVariable>() : source.Values.OfType<SimpleVariable>();
+                    var columns = source is null ? Enumerable.Empty<SimpleVariable>() : source.Members.Values.OfType<SimpleVariable>();
 
                     var chosenColums = e.PropertyInfo.GetValue(selectedItem) as List<string> ?? new List<string>();
                     form.Bind(columns, chosenColums);
@@ -487,7 +485,7 @@ namespace ElbeRix.Flow.Designer.Controls.UserStepProperties
             var arrowRef = e.PropertyInfo.GetValue(e.Owner) as ArrowReference;
             var control = new ConnectedStepPickerControl();
             control.Bind(connectedSteps,
-                connectedSteps.FirstOrNone(cs => cs.ArrowId == arrowRef?.ArrowId),
+                Actually.IfNotNull(connectedSteps.FirstOrDefault(cs => cs.ArrowId == arrowRef?.ArrowId)),
                 selection => e.PropertyInfo.SetValue(e.Owner, selection.Select(s => new ArrowReference { ArrowId = s.ArrowId }).Otherwise(() => null)));
 
             e.Control = control;

@@ -12,5 +12,7 @@ namespace ElbeRix.Flow.Communication.DC.Administration
         public bool Success { get; set; }
 
         public string Message { get; set; }
+
+        public SharedConnectorTestResultType ResultType { get; set; }
     }
 }

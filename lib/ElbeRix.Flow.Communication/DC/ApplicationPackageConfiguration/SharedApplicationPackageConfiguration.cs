@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using ElbeRix.Flow.Communication.DC.Administration;
+using ElbeRix.Flow.Communication.DC.Portal.Models;
 
 namespace ElbeRix.Flow.Communication.DC.ApplicationPackageConfiguration
 {
@@ -18,8 +19,13 @@ namespace ElbeRix.Flow.Communication.DC.ApplicationPackageConfiguration
         public List<SharedCustomProperty> Properties { get; set; } = new List<SharedCustomProperty>();
 
         /// <summary>
-        /// The codes of the portal tabs the package shows.
+        /// The portal tabs the package shows.
         /// </summary>
-        public List<Guid> PortalTabs { get; set; } = new List<Guid>();
+        public List<TabBaseViewModel> PortalTabs { get; set; } = new List<TabBaseViewModel>();
+
+        /// <summary>
+        /// Whether the portal tabs can be edited.
+        /// </summary>
+        public SharedApplicationPackagePortalState PortaleState { get; set; }
     }
 }

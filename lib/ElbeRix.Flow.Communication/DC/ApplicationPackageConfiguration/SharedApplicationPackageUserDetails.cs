@@ -16,5 +16,10 @@ namespace ElbeRix.Flow.Communication.DC.ApplicationPackageConfiguration
         /// The role groups the user has in each application package.
         /// </summary>
         public List<SharedApplicationPackageRoleTrees> ApplicationPackagesRoleGroups { get; set; } = new List<SharedApplicationPackageRoleTrees>();
+
+        /// <summary>
+        /// The user's values of each application package's custom properties.
+        /// </summary>
+        public List<SharedApplicationPackageUserProperties> ApplicationPackagesWithUserProperties { get; set; } = new List<SharedApplicationPackageUserProperties>();
     }
 }

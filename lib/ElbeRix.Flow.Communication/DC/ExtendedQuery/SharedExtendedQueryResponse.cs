@@ -10,8 +10,18 @@ namespace ElbeRix.Flow.Communication.DC.ExtendedQuery
     [Serializable]
     public class SharedExtendedQueryResponse<T>
     {
-        public List<T> Items { get; set; } = new List<T>();
+        public List<T> QueryResult { get; set; } = new List<T>();
 
         public int TotalCount { get; set; }
+
+        /// <summary>
+        /// The page this is, counting from 1.
+        /// </summary>
+        public int PageNumber { get; set; }
+
+        /// <summary>
+        /// How many pages the whole result has.
+        /// </summary>
+        public int PageCount { get; set; }
     }
 }

@@ -14,5 +14,7 @@ namespace ElbeRix.Flow.Communication.DC.Monitoring
         public Guid ProcessIdentity { get; set; }
 
         public string PeggedName { get; set; }
+
+        public SharedExecutionStatus Status { get; set; }
     }
 }

@@ -29,6 +29,11 @@ namespace ElbeRix.Flow.Engine.Model.Variables
         /// </summary>
         protected IVariableSpace Inner => first;
 
+        /// <summary>
+        /// The space searched second, which the first one hides.
+        /// </summary>
+        public IVariableSpace Outer => second;
+
         public WorkflowVariable GetVariable(string variableName)
         {
             return GetVariableOrNull(variableName) ?? throw new KeyNotFoundException("Unknown variable '" + variableName + "'.");

@@ -22,6 +22,16 @@ namespace Aga.Controls.Tree.NodeControls
 
         public bool UseCompatibleTextRendering { get; set; }
 
+        /// <summary>
+        /// Raised after an edit changed the node's label.
+        /// </summary>
+        public event System.EventHandler LabelChanged;
+
+        protected virtual void OnLabelChanged()
+        {
+            this.LabelChanged?.Invoke(this, System.EventArgs.Empty);
+        }
+
         public bool IncrementalSearchEnabled { get; set; }
 
         public StringTrimming Trimming { get; set; }

@@ -13,6 +13,16 @@ namespace Aga.Controls.Tree.NodeControls
         private Control editor;
         private TreeNodeAdv editNode;
 
+        /// <summary>
+        /// Raised when the editor is about to be shown.
+        /// </summary>
+        public event System.ComponentModel.CancelEventHandler EditorShowing;
+
+        /// <summary>
+        /// Raised after the editor was closed, whether or not the change was applied.
+        /// </summary>
+        public event System.EventHandler EditorHided;
+
         protected abstract Control CreateEditor(TreeNodeAdv node);
 
         protected abstract void DoApplyChanges(TreeNodeAdv node, Control editor);
@@ -36,9 +46,33 @@ namespace Aga.Controls.Tree.NodeControls
             }
         }
 
+        /// <summary>
+        /// Edits the tree's selected node in this control's cell.
+        /// </summary>
+        public void BeginEdit()
+        {
+            var node = this.Parent?.SelectedNode;
+            if (node != null && this.IsEditEnabled(node))
+            {
+                this.Parent.EnsureVisible(node);
+                var bounds = this.Parent.GetNodeControlBounds(node, this);
+                if (!bounds.IsEmpty)
+                {
+                    this.BeginEdit(node, bounds);
+                }
+            }
+        }
+
         public void BeginEdit(TreeNodeAdv node, Rectangle bounds)
         {
             if (this.Parent == null)
+            {
+                return;
+            }
+
+            var showing = new System.ComponentModel.CancelEventArgs();
+            this.EditorShowing?.Invoke(this, showing);
+            if (showing.Cancel)
             {
                 return;
             }
@@ -81,6 +115,7 @@ namespace Aga.Controls.Tree.NodeControls
             this.Parent?.Controls.Remove(current);
             this.DisposeEditor(current);
             this.Parent?.Invalidate();
+            this.EditorHided?.Invoke(this, System.EventArgs.Empty);
         }
     }
 }

@@ -23,7 +23,12 @@ namespace Aga.Controls.Tree.NodeControls
 
         protected override void DoApplyChanges(TreeNodeAdv node, Control editor)
         {
-            this.SetValue(node, (editor as TextBox)?.Text);
+            var text = (editor as TextBox)?.Text;
+            if (this.GetLabel(node) != (text ?? string.Empty))
+            {
+                this.SetValue(node, text);
+                this.OnLabelChanged();
+            }
         }
     }
 }

@@ -18,7 +18,7 @@ namespace ElbeRix.Flow.Designer.Controls.Admin.Details
         /// </summary>
         public void Reload(DesignerAdConfiguration adConfiguration)
         {
-            this.AdConfiguration = adConfiguration ?? new DesignerAdConfiguration();
+            this.AdConfiguration = adConfiguration ?? new DesignerAdConfiguration(0, 0, null, false);
             var amazingPropertyGridAdapter = new ReflectingPropertyGridAdapter(this.AdConfiguration);
             amazingPropertyGridAdapter.BeforeDisplayProperty += (s, e) =>
                                                               {

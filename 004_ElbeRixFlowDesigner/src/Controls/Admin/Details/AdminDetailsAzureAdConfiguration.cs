@@ -16,7 +16,7 @@ namespace ElbeRix.Flow.Designer.Controls.Admin.Details
         {
             // A null configuration is replaced by an empty one so the grid and Save always have an
             // object to work on.
-            this.AzureAdConfiguration = azureAdConfiguration ?? new DesignerAzureAdConfiguration();
+            this.AzureAdConfiguration = azureAdConfiguration ?? new DesignerAzureAdConfiguration(0, 0, null, false);
             var amazingPropertyGridAdapter = new ReflectingPropertyGridAdapter(this.AzureAdConfiguration);
             amazingPropertyGridAdapter.BeforeDisplayProperty += (s, e) =>
             {

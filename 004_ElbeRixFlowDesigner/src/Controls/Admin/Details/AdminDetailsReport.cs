@@ -347,14 +347,14 @@ namespace ElbeRix.Flow.Designer.Controls.Admin.Details
             {
                 switch (filter.FilterType)
                 {
-                    case ReportFilterEnum.GetOnlyActive:
+                    case ReportFilterEnum.ACTIVE:
                         // The cast assumes the filter value is a bool and never null.
                         if((bool)filter.Filter)
                         {
                             usersProfiles = usersProfiles.Where(x => x.Active);
                         }
                         break;
-                    case ReportFilterEnum.FilterType:
+                    case ReportFilterEnum.TYPE:
                         // The "Not specified" key is a plain object, so this type check is what
                         // skips the filter.
                         if (filter.Filter.GetType() == typeof(SharedUserType))
@@ -362,19 +362,19 @@ namespace ElbeRix.Flow.Designer.Controls.Admin.Details
                             usersProfiles = usersProfiles.Where(x => x.Type == (SharedUserType)filter.Filter);
                         }
                         break;
-                    case ReportFilterEnum.FilterAccessLevel:
+                    case ReportFilterEnum.ACCESS_LEVEL:
                         if (filter.Filter.GetType() == typeof(SharedAccessLevel))
                         {
                             usersProfiles = usersProfiles.Where(x => x.AccessLevel == (SharedAccessLevel)filter.Filter);
                         }
                         break;
-                    case ReportFilterEnum.FilterSync:
+                    case ReportFilterEnum.SYNC_SOURCE:
                         if (filter.Filter.GetType() == typeof(SharedSyncSource))
                         {
                             usersProfiles = usersProfiles.Where(x => x.SyncSource == (SharedSyncSource)filter.Filter);
                         }
                         break;
-                    case ReportFilterEnum.FilterCreationDate:
+                    case ReportFilterEnum.CREATION_DATE:
 
                         if (((DateTimePicker)filter.CurrentControl).Checked)
                         {
@@ -383,7 +383,7 @@ namespace ElbeRix.Flow.Designer.Controls.Admin.Details
                             usersProfiles = usersProfiles.Where(x => x.CreationDate.Date >= ((DateTime)filter.Filter).Date);
                         }
                         break;
-                    case ReportFilterEnum.FilterLastLogin:
+                    case ReportFilterEnum.LOGIN_DATE:
                         if (((DateTimePicker)filter.CurrentControl).Checked)
                         {
                             usersProfiles = usersProfiles.Where(x => x.LastLogin.Date >= ((DateTime)filter.Filter).Date);
@@ -421,13 +421,13 @@ namespace ElbeRix.Flow.Designer.Controls.Admin.Details
             {
                 switch (filter.FilterType)
                 {
-                    case ReportFilterEnum.GetOnlyActive:
+                    case ReportFilterEnum.ACTIVE:
                         if ((bool)filter.Filter)
                         {
                             rolesPerUserMappings = rolesPerUserMappings.Where(x => x.Active);
                         }
                         break;
-                    case ReportFilterEnum.FilterRoles:
+                    case ReportFilterEnum.ROLE:
                         if (filter.Filter.GetType() == typeof(SharedRole))
                         {
                             // Roles are matched by Path, not by instance.
@@ -471,13 +471,13 @@ namespace ElbeRix.Flow.Designer.Controls.Admin.Details
             {
                 switch (filter.FilterType)
                 {
-                    case ReportFilterEnum.GetOnlyActive:
+                    case ReportFilterEnum.ACTIVE:
                         if ((bool)filter.Filter)
                         {
                             connectorPerUserMappings = connectorPerUserMappings.Where(x => x.Profile.Active);
                         }
                         break;
-                    case ReportFilterEnum.FilterConnectorInstance:
+                    case ReportFilterEnum.NAME:
                         // An empty string means no filter. The match is a case-insensitive
                         // substring.
                         if (((string)filter.Filter).Length > 0)
@@ -506,14 +506,14 @@ namespace ElbeRix.Flow.Designer.Controls.Admin.Details
             {
                 switch (filter.FilterType)
                 {
-                    case ReportFilterEnum.FilterCreationFromDate:
+                    case ReportFilterEnum.FILTER_FROM_DATE:
                         if (((DateTimePicker)filter.CurrentControl).Checked)
                         {
                             // The from-date bound is inclusive at day level.
                             enumerableReportfilter = enumerableReportfilter.Where(x => x.Versions.Any() && x.Versions.FirstOrDefault().CheckInTime.Date >= ((DateTime)filter.Filter).Date);
                         }
                         break;
-                    case ReportFilterEnum.FilterCreationToDate:
+                    case ReportFilterEnum.FILTER_TO_DATE:
                         if (((DateTimePicker)filter.CurrentControl).Checked)
                         {
                             // The to-date bound is inclusive at day level. For example, picking 10
@@ -566,13 +566,13 @@ namespace ElbeRix.Flow.Designer.Controls.Admin.Details
             {
                 switch (filter.FilterType)
                 {
-                    case ReportFilterEnum.FilterWorkflowIdentifier:
+                    case ReportFilterEnum.ID:
                         if (((string)filter.Filter).Length > 0)
                         {
                             reportsfilter = reportsfilter.Where(x => x.Identifier.ToString().ToLower().Contains(((string)filter.Filter).ToString().ToLower()));
                         }
                         break;
-                    case ReportFilterEnum.FilterWorkflowName:
+                    case ReportFilterEnum.NAME:
                         if (((string)filter.Filter).Length > 0)
                         {
                             // The name is looked up again each time the deferred query is
@@ -580,13 +580,13 @@ namespace ElbeRix.Flow.Designer.Controls.Admin.Details
                             reportsfilter = reportsfilter.Where(row => Presenter.AdminSession.WorkflowAdminSession.GetWorkflowName(row.Identifier).ToLower().Contains(((string)filter.Filter).ToString().ToLower()));
                         }
                         break;
-                    case ReportFilterEnum.FilterCreationFromDate:
+                    case ReportFilterEnum.FILTER_FROM_DATE:
                         if (((DateTimePicker)filter.CurrentControl).Checked)
                         {
                             reportsfilter = reportsfilter.Where(x => x.Versions.Any() && x.Versions.FirstOrDefault().CheckInTime.Date >= ((DateTime)filter.Filter).Date);
                         }
                         break;
-                    case ReportFilterEnum.FilterCreationToDate:
+                    case ReportFilterEnum.FILTER_TO_DATE:
                         if (((DateTimePicker)filter.CurrentControl).Checked)
                         {
                             reportsfilter = reportsfilter.Where(x => x.Versions.Any() && ((DateTime)filter.Filter).Date >= x.Versions.FirstOrDefault().CheckInTime.Date);

@@ -137,7 +137,7 @@ namespace ElbeRix.Flow.Designer.Controls.Admin.Details {
         /// The session is captured by the converters below and used while rows are written, not
         /// while the map is built, so it has to stay usable until the CSV is complete.
         /// </summary>
-        public WorkflowVersionMap(DesignerWorkflowVersionReport report, WorkflowAdminSession adminSession) {
+        public WorkflowVersionMap(DesignerWorkflowVersionReport report, IWorkflowAdminSession adminSession) {
             if (report.WorkflowID) {
                 Map(x => x.Identifier).Index(Index++, -1).Name("Workflow ID");
             }
@@ -197,7 +197,7 @@ namespace ElbeRix.Flow.Designer.Controls.Admin.Details {
         /// Column layout for the workflow report; most values come from the application metadata
         /// dictionary, and missing keys give empty cells.
         /// </summary>
-        public WorkflowMap(DesignerWorkflowReport report, WorkflowAdminSession adminSession) {
+        public WorkflowMap(DesignerWorkflowReport report, IWorkflowAdminSession adminSession) {
             if (report.WorkflowID) {
                 Map(x => x.Identifier).Index(Index++, -1).Name("Workflow ID");
             }

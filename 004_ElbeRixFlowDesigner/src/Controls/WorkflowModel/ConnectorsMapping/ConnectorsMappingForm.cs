@@ -41,6 +41,8 @@ namespace ElbeRix.Flow.Designer.Forms.ConnectorsMapping
         /// </summary>
         protected bool AllMappingsOk => mappingLayoutPanel.Controls.OfType<ConnectorMappingControl>().All(c => c.IsMappingOk);
 
+        public void SetCancelText(string text) => cancelButton.Text = text;
+
         protected void UpdateButtonEnabledness()
         {
             okButton.Enabled = AllMappingsOk;
