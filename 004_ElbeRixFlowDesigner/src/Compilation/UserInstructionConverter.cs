@@ -330,7 +330,7 @@ namespace ElbeRix.Flow.Designer.Compilation
             return new LocationInputItemTemplate(
                 instruction.Target,
                 instruction.Text.ToLocalizedTemplateString(),
-                new TemplateString(),
+                TemplateString.Empty,
                 instruction.FailureText.ToLocalizedTemplateString(),
                 instruction.AllowFailure,
                 ToEngineMergeStrategy(ReloadStrategy.KeepChanges));

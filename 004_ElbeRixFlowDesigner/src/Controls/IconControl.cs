@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using ElbeRix.Flow.Designer.Forms;
+using ElbeRix.Flow.Designer.IconPicker;
 using ElbeRix.Flow.Designer.Util;
 using ElbeRix.Flow.Icons;
 

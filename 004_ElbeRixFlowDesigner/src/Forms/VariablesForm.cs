@@ -11,6 +11,7 @@ using ElbeRix.Flow.Designer.Controls.WorkflowModel;
 using System.Linq;
 using Engine.Scripting2;
 using ElbeRix.Flow.Designer.CodeEditor;
+using ElbeRix.Flow.Designer.Scripting;
 using ElbeRix.Flow.Icons;
 using Engine.Scripting2.Typing.Types;
 

@@ -52,6 +52,9 @@ namespace Aga.Controls.Tree
 
         public int Row { get; internal set; }
 
+        /// <summary>The node's row from its indent on, relative to the view's client area.</summary>
+        public System.Drawing.Rectangle RelativeBounds => this.Tree?.GetNodeRelativeBounds(this) ?? System.Drawing.Rectangle.Empty;
+
         public TreeNodeAdv NextNode => this.Parent != null && this.Index < this.Parent.children.Count - 1 ? this.Parent.children[this.Index + 1] : null;
 
         public TreeNodeAdv PreviousNode => this.Parent != null && this.Index > 0 ? this.Parent.children[this.Index - 1] : null;

@@ -23,5 +23,8 @@ namespace Aga.Controls.Tree
         public bool Handled { get; set; }
 
         public Rectangle ControlBounds { get; internal set; }
+
+        /// <summary>The cell under the mouse; on empty space a zero-size cell at the mouse.</summary>
+        public TreeColumnInfo ViewColumn => new TreeColumnInfo(this.Control, this.Control != null ? this.ControlBounds : new Rectangle(this.Location, Size.Empty));
     }
 }

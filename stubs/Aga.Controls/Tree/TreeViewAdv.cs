@@ -584,6 +584,23 @@ namespace Aga.Controls.Tree
             return Rectangle.Empty;
         }
 
+        /// <summary>
+        /// The node's row from its indent to the row end, relative to the client area; empty when
+        /// the node is not shown.
+        /// </summary>
+        internal Rectangle GetNodeRelativeBounds(TreeNodeAdv node)
+        {
+            if (node == null || !this.rows.Contains(node))
+            {
+                return Rectangle.Empty;
+            }
+
+            var width = this.ClientSize.Width - (this.scrollBar.Visible ? this.scrollBar.Width : 0);
+            var x = (node.Level - 1) * Indent + (this.ShowPlusMinus ? Indent : 0);
+            var y = this.ColumnHeaderHeight + (node.Row - this.scrollBar.Value) * this.RowHeight;
+            return new Rectangle(x, y, Math.Max(0, width - x), this.RowHeight);
+        }
+
         private TreeNodeAdvMouseEventArgs CreateMouseArgs(MouseEventArgs e, out bool onPlusMinus)
         {
             onPlusMinus = false;

@@ -69,6 +69,17 @@ namespace ElbeRix.Flow.Engine.Model.Variables
 
         public abstract VariableType Type { get; }
 
+        /// <summary>
+        /// The name of the declared script type of this variable, or null when it has none.
+        /// </summary>
+        public string TypeName { get; set; }
+
+        /// <summary>
+        /// The module that declares TypeName; none for a type of no module.
+        /// </summary>
+        [field: NonSerialized]
+        public global::Engine.Scripting2.Maybe<global::Engine.Scripting2.Typing.Types.TypeNamespace> Module { get; set; }
+
         public virtual bool IsSimple() => false;
 
         public bool IsTable() => this is TableVariable;

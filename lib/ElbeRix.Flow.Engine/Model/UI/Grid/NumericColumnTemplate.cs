@@ -1,0 +1,48 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ElbeRix.Flow.Engine.Context;
+using ElbeRix.Flow.Engine.Extensions;
+using ElbeRix.Flow.Engine.Model.Variables;
+using ElbeRix.Flow.Engine.Runtime;
+using ElbeRix.Flow.Engine.Runtime.Data;
+using ElbeRix.Flow.Engine.Runtime.UI;
+using ElbeRix.Flow.Engine.Text;
+using ElbeRix.Flow.Engine.Runtime.UI.Grid;
+
+namespace ElbeRix.Flow.Engine.Model.UI.Grid
+{
+    /// <summary>
+    /// A grid column of numbers shown by FormatString, read from SourceColumn (null for a variable collection) or starting at DefaultValue.
+    /// </summary>
+    public class NumericColumnTemplate : GridColumnTemplate
+    {
+        public NumericColumnTemplate(Guid identity, string outputName, LocalizedTemplateString title, bool isEditable, object sourceColumn, string defaultValue, Enum size, string formatString, bool isVisible, bool editableForNew, Enum sizeMode, string cellColor, bool matchWhenScanningBarcode, ReloadMergeStrategy reloadMergeStrategy)
+            : base(identity, outputName, title, size, isVisible, sizeMode, cellColor)
+        {
+            IsEditable = isEditable;
+            SourceColumn = sourceColumn;
+            DefaultValue = defaultValue;
+            FormatString = formatString;
+            EditableForNew = editableForNew;
+            MatchWhenScanningBarcode = matchWhenScanningBarcode;
+            ReloadMergeStrategy = reloadMergeStrategy;
+        }
+
+        public bool IsEditable { get; }
+        public object SourceColumn { get; }
+        public string DefaultValue { get; }
+        public string FormatString { get; }
+        public bool EditableForNew { get; }
+        public bool MatchWhenScanningBarcode { get; }
+        public ReloadMergeStrategy ReloadMergeStrategy { get; }
+
+        public override GridCell CreateCell(ITrinketSpace trinkets)
+        {
+            var cell = new NumericCell { IsEditable = IsEditable };
+            if (decimal.TryParse(DefaultValue, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out var number))
+                cell.Value = number;
+            return cell;
+        }
+    }
+}
