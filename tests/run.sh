@@ -1,0 +1,21 @@
+#!/usr/bin/env bash
+# Builds the solution, then runs each test project under Mono and Xvfb, one after another.
+# Mono's test host now and then crashes by itself with no test failing ("Test host process
+# crashed"); only such a run is tried again, up to three times. Any failing test fails the run.
+set -uo pipefail
+cd "$(dirname "$0")/.."
+dotnet build ElbeRix.Flow.sln || exit 1
+rc=0
+for project in tests/*/*.csproj; do
+    for try in 1 2 3; do
+        out=$(xvfb-run -a dotnet test "$project" --no-build 2>&1); status=$?
+        echo "$out"
+        [ $status -eq 0 ] && break
+        if ! grep -q "Test host process crashed" <<< "$out" || [ $try -eq 3 ]; then
+            rc=1
+            break
+        fi
+        echo "(the test host crashed; running $project again)"
+    done
+done
+exit $rc
