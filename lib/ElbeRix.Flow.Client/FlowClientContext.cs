@@ -7,7 +7,7 @@ namespace ElbeRix.Flow.Client
     /// <summary>
     /// What kind of client this is, and the formatting and packing services its runs use.
     /// </summary>
-    public class FlowClientContext
+    public class FlowClientContext : IPackingKit
     {
         public FlowClientContext(ClientType clientType, Formatter formatter, Writer writer, IUnpackingTypeResolver typeResolver)
         {
@@ -33,5 +33,13 @@ namespace ElbeRix.Flow.Client
         public Writer Writer { get; }
 
         public IUnpackingTypeResolver TypeResolver { get; }
+
+        /// <summary>
+        /// A new packing context that packs with type names and unpacks through the type resolver.
+        /// </summary>
+        public PackingContext CreatePackingContext()
+        {
+            return new PackingContext(new PackingSerializer(TypeResolver));
+        }
     }
 }

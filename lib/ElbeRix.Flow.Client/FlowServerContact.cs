@@ -12,7 +12,7 @@ namespace ElbeRix.Flow.Client
     /// The link to one Flow server: its name and the repository behind it. Here the server is the
     /// in-memory stand-in FlowServerRepository.
     /// </summary>
-    public class FlowServerContact
+    public partial class FlowServerContact
     {
         public FlowServerContact(string installationName, FlowServerRepository repository)
         {

@@ -4,11 +4,11 @@ namespace ElbeRix.Flow.Communication
 {
 
     /// <summary>
-    /// Content sent packed (compressed bytes) between client and server.
+    /// Content sent packed (as the text a packing context writes) between client and server.
     /// </summary>
     [Serializable]
     public class PackedContent
     {
-        public byte[] Data { get; set; }
+        public string Data { get; set; }
     }
 }

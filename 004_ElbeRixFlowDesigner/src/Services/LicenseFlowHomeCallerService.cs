@@ -1,3 +1,7 @@
+using System.Threading.Tasks;
+using ElbeRix.Flow.Client;
+using ElbeRix.Flow.Client.Admin;
+
 namespace ElbeRix.Flow.Designer.Services
 {
     /// <summary>
@@ -5,5 +9,15 @@ namespace ElbeRix.Flow.Designer.Services
     /// </summary>
     public class LicenseFlowHomeCallerService
     {
+        /// <summary>
+        /// Asks the license server for the customer license of the given key and installs it on the
+        /// environment. No license server is reachable from this build, so the request is always
+        /// refused: the returned task fails and no license is installed.
+        /// </summary>
+        public static Task DownloadCustomerLicense(AdminSession adminSession, string customerLicenseKey)
+        {
+            return Task.FromException(new FlowClientUserMessageException(
+                "The license server refused the customer license key; no license was downloaded."));
+        }
     }
 }

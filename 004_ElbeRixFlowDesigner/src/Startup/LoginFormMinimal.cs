@@ -3,7 +3,6 @@ using Newtonsoft.Json;
 using Elberix.Flow.Studio.Common;
 using Elberix.Flow.Studio.Common.Presenter;
 using Elberix.Framework.Common.Util;
-using Elberix.Framework.WinForms;
 using ElbeRix.Flow.Client;
 using ElbeRix.Flow.Client.Admin;
 using ElbeRix.Flow.Communication.DC.Authentication;
@@ -89,7 +88,7 @@ namespace ElbeRix.Flow.Designer.Startup
 
                 // The server's reported assembly version is checked against this assembly's
                 // version before any credentials are sent.
-                if (!AssemblyUtil.AssemblyVersionsCompatible(contact.NcAssemblyVersion.ToNc(), AssemblyUtil.GetAssemblyVersion(this.GetType())))
+                if (!AssemblyUtil.AssemblyVersionsCompatible(contact.NcAssemblyVersion, AssemblyUtil.GetAssemblyVersion(this.GetType())))
                     throw new FlowClientUserMessageException(
                         $"This Flow Studio version is not compatible with Flow Server {contact.NcAssemblyVersion.Major}.{contact.NcAssemblyVersion.Minor}");
 

@@ -23,7 +23,8 @@ namespace ElbeRix.Flow.Client.Admin
         }
 
         /// <summary>
-        /// Stores the schedule and marks the object as scheduled; false for an unknown object.
+        /// Stores the schedule and marks the object as scheduled while the schedule is enabled; false
+        /// for an unknown object.
         /// </summary>
         public bool SaveScheduleConfiguration(SharedFlowServerObjectScheduleConfiguration configuration)
         {
@@ -38,7 +39,7 @@ namespace ElbeRix.Flow.Client.Admin
                 this.repository.ScheduleConfigurations[configuration.ServerObjectIdentifier] = configuration;
             }
 
-            serverObject.Scheduled = true;
+            serverObject.Scheduled = configuration.Enabled;
             return true;
         }
 

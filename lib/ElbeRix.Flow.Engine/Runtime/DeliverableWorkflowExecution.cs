@@ -24,7 +24,7 @@ namespace ElbeRix.Flow.Engine.Runtime
 
         public Guid WorkflowVersion { get; }
         public Guid? ProcessIdentity { get; }
-        public TrinketDictionary Trinkets { get; }
+        public TrinketDictionary Trinkets { get; set; }
         public HandoverStepInstance HandoverStepInstance { get; }
         public Guid? ExecutionGroupKey { get; }
         public IReadOnlyList<Guid> ParallelExecutions { get; }

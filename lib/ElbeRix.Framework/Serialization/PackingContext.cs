@@ -1,14 +1,38 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 
 namespace ElbeRix.Framework.Serialization
 {
     /// <summary>
     /// A stack of services by type for one packing run; the last pushed service of a type wins.
+    /// Values are packed to text and unpacked from it with the kit's serializer.
     /// </summary>
     public class PackingContext
     {
         private readonly Dictionary<Type, Stack<object>> services = new Dictionary<Type, Stack<object>>();
+        private readonly ISerializer serializer;
+
+        public PackingContext(ISerializer serializer)
+        {
+            this.serializer = serializer;
+        }
+
+        /// <summary>
+        /// Packs the value and writes it as text.
+        /// </summary>
+        public string PackAndWrite(object value)
+        {
+            return serializer.Serialize(value);
+        }
+
+        /// <summary>
+        /// Reads packed text and unpacks it into a T.
+        /// </summary>
+        public T ReadAndUnpack<T>(TextReader reader)
+        {
+            return serializer.Deserialize<T>(reader);
+        }
 
         public void Push<T>(T service)
         {

@@ -12,6 +12,26 @@ namespace ElbeRix.Flow.Communication.DC.WorkflowAdministration
         public Guid ServerObjectIdentifier { get; set; }
 
         /// <summary>
+        /// False keeps the settings but stops the server from starting the workflow.
+        /// </summary>
+        public bool Enabled { get; set; }
+
+        /// <summary>
+        /// The login of the machine user the workflow runs as.
+        /// </summary>
+        public string MachineUser { get; set; }
+
+        /// <summary>
+        /// The first start (local time).
+        /// </summary>
+        public DateTime StartTime { get; set; }
+
+        /// <summary>
+        /// Minutes between two starts; 0 starts the workflow once, at StartTime.
+        /// </summary>
+        public int IntervalMinutes { get; set; }
+
+        /// <summary>
         /// The server's account of the schedule (last run and its outcome); kept by the server.
         /// </summary>
         public string Status { get; set; }

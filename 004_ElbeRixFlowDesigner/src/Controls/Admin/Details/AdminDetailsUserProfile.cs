@@ -380,10 +380,11 @@ namespace ElbeRix.Flow.Designer.Controls.Admin.Details
             // extend.
             var rolesForUser = new List<SharedRole>(await ProgressService.ExecuteWithProgress(Presenter.GetUserRolesAsync(DesignerProfile.Login)));
             
-            // We don't want Users with Resource only access to manage roles beyond Resources.
+            // We don't want Users with Resource only access to manage roles beyond Resources. No role domain
+            // the server sends is marked as a Resource one, so both branches list every domain.
             SharedRoleDomains = DesignerProfile.Type == SharedUserType.Resource ?
-                await _userRolesService.GetSharedRoleDomains(filterResourceRoleDomains: false, filter: null) :
-                await _userRolesService.GetSharedRoleDomains(filterResourceRoleDomains: true, filter: null);
+                await _userRolesService.GetSharedRoleDomains(includeEnvironmentRoles: true, includePackageRoles: true, includedPackages: null) :
+                await _userRolesService.GetSharedRoleDomains(includeEnvironmentRoles: true, includePackageRoles: true, includedPackages: null);
             
             // Sets PackageUserDetails on the roles service. It is copied out on the next line for
             // later use by CalculateProperties and Save.

@@ -6,6 +6,7 @@ using ElbeRix.Flow.Designer.Controls.Admin.Details;
 using ElbeRix.Flow.Designer.Forms;
 using ElbeRix.Flow.Designer.Helpers;
 using ElbeRix.Flow.Client.Runtime;
+using ElbeRix.Flow.Engine.Runtime;
 using ElbeRix.Framework.DotNet.Storage;
 using ElbeRix.Flow.Designer.Model;
 using ElbeRix.Flow.Designer.Presenter;
