@@ -45,6 +45,8 @@ namespace ElbeRix.Flow.Designer.Tests
 
             var shown = RunDesigner(new[] { link }, "FlowCanvasDockable:Test App");
 
+            // The app has no design data yet, so the designer opens it as a new workflow: its start step.
+            Assert.Contains("canvas item: InitialStepItem", shown);
             Assert.DoesNotContain("WelcomeDockable:Welcome", shown);
         }
 
@@ -59,8 +61,8 @@ namespace ElbeRix.Flow.Designer.Tests
         /// <summary>
         /// Runs Program.Main in an application domain of its own (Mono's Windows Forms keeps its
         /// synchronization context per domain, bound to the first UI thread), the designer pointed at a
-        /// fresh stand-in, until the main form's documents (type:tab text) or a message box
-        /// (caption: text, answered and closed) show the awaited entry. Gives all that was shown.
+        /// fresh stand-in, until the main form's documents (type:tab text, and a canvas tab's items) or a
+        /// message box (caption: text, closed) show the awaited entry. Gives all that was shown.
         /// </summary>
         private static List<string> RunDesigner(string[] arguments, string awaited)
         {
@@ -124,7 +126,7 @@ namespace ElbeRix.Flow.Designer.Tests
                 }
 
                 mainForm = forms.OfType<MainForm>().FirstOrDefault(f => f.Visible);
-                mainForm?.Invoke((Action)(() => shown.AddRange(DockPanelOf(mainForm).Contents.Select(c => c.GetType().Name + ":" + c.DockHandler.TabText).Except(shown).ToList())));
+                mainForm?.Invoke((Action)(() => shown.AddRange(DockPanelOf(mainForm).Contents.SelectMany(Describe).Except(shown).ToList())));
             }
 
             mainForm?.Invoke((Action)mainForm.Close);
@@ -133,6 +135,14 @@ namespace ElbeRix.Flow.Designer.Tests
             if (failure != null)
                 shown.Add("failed: " + failure);
             return shown;
+        }
+
+        private static IEnumerable<string> Describe(IDockContent content)
+        {
+            yield return content.GetType().Name + ":" + content.DockHandler.TabText;
+            if (content is FlowCanvasDockable canvas && canvas.WorkflowEditor != null)
+                foreach (var item in canvas.WorkflowEditor.ObjectCanvas.Items)
+                    yield return "canvas item: " + item.GetType().Name;
         }
 
         private static List<Form> OpenForms()
