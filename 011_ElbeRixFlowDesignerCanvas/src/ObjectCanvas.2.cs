@@ -390,9 +390,8 @@ namespace ElbeRix.Flow.Designer.Canvas
         public void AddInContext(CanvasItem item)
         {
             this.Add(item);
-            // A box added while nothing else is going on ends any pending outgoing arrow at the
-            // new box.
-            if (item is ConnectableItem && this.State == States.StateInformation.States.None)
+            // A box added while an outgoing arrow is being drawn ends that arrow at the new box.
+            if (item is ConnectableItem && this.State == States.StateInformation.States.AddArrow)
             {
                 this.StopAddingOutgoingArrow(item as ConnectableItem, false);
                 if (!this.AutoAlign)

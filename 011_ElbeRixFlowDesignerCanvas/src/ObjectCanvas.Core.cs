@@ -331,8 +331,9 @@ namespace ElbeRix.Flow.Designer.Canvas
         }
 
         /// <summary>
-        /// Adds a new item where it was created: dropped on an arrow that it can split, it goes
-        /// into that arrow; elsewhere it is added as AddInContext adds it.
+        /// Places a new item where it was created: dropped on an arrow that it can split, it goes
+        /// into that arrow; elsewhere it is added as AddInContext adds it. The insert menu's
+        /// factories have added their item already; it is not added twice.
         /// </summary>
         public void InsertConnectable(ConnectableItem item)
         {
@@ -341,10 +342,11 @@ namespace ElbeRix.Flow.Designer.Canvas
             var arrow = ItemsInHitTestOrder.OfType<ArrowItem>().FirstOrDefault(a => a.HitTest(item.Center));
             if (arrow != null && item.CanSplitArrow(arrow))
             {
-                Add(item);
+                if (!items.Contains(item))
+                    Add(item);
                 InsertConnectable(arrow, item);
             }
-            else
+            else if (!items.Contains(item))
             {
                 AddInContext(item);
             }

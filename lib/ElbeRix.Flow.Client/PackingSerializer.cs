@@ -8,7 +8,8 @@ namespace ElbeRix.Flow.Client
 {
     /// <summary>
     /// The JSON a packing context packs values into: every object carries its full type name, and
-    /// the names are resolved again through the client's unpacking type resolver.
+    /// the names are resolved again through the client's unpacking type resolver. An object met
+    /// again (a compiled step's workflow) is packed as a reference to its first packing.
     /// </summary>
     public class PackingSerializer : JsonDotNetSerializerWithObjectTypeNameHandling
     {
@@ -22,6 +23,7 @@ namespace ElbeRix.Flow.Client
         protected override JsonSerializerSettings Settings => new JsonSerializerSettings
         {
             TypeNameHandling = TypeNameHandling.Objects,
+            PreserveReferencesHandling = PreserveReferencesHandling.Objects,
             SerializationBinder = new ResolverBinder(typeResolver)
         };
 

@@ -393,7 +393,7 @@ namespace ElbeRix.Flow.Designer.Analysis
             }
             // A subworkflow is allowed to end without a terminate step at its top level. Nested
             // results are still checked.
-            foreach (var problem in FindSubProblems(FindMissingEndProblems, compiled, workflowType != ServerObjectType.SubWorkflow))
+            foreach (var problem in FindSubProblems(FindMissingEndProblems, compiled, workflowType == ServerObjectType.SubWorkflow))
             {
                 yield return problem;
             }

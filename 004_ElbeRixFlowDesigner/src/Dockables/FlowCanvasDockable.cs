@@ -275,7 +275,9 @@ namespace ElbeRix.Flow.Designer.Dockables
         private async Task SaveWorkflow(WorkflowModelControl workflowEditor)
         {
             var data = ModelSerializer.SerializeCanvas(workflowEditor);
-            var problems = (await workflowEditor.FindProblems()).ToList();
+            // The analysis supplies the provider with the suitcases and the phrasebook that the compiler reads too.
+            var itemsProvider = new WorkflowItemsProvider();
+            var problems = (await workflowEditor.FindProblems(itemsProvider)).ToList();
             var numberOfErrors = problems.Count(p => p.Severity == WorkflowProblemSeverity.Blocker);
 
             // Only a workflow without blockers compiles; the design is saved either way.
@@ -283,9 +285,12 @@ namespace ElbeRix.Flow.Designer.Dockables
             string tasksData = null;
             if (numberOfErrors == 0)
             {
-                var result = WorkflowCompiler.CompileForRuntime(AppReference.AppId, AppReference.AppVersion, workflowEditor, new WorkflowItemsProvider());
-                executionData = presenter.ClientContext.PackAndWrite(result.Workflow);
-                tasksData = presenter.ClientContext.PackAndWrite(result.ConnectorTasks);
+                var result = WorkflowCompiler.CompileForRuntime(AppReference.AppId, AppReference.AppVersion, workflowEditor, itemsProvider);
+                // A tab opened from the cloud has no server session, and so no session presenter: the
+                // designer's own client context packs then, as a session's client would.
+                var clientContext = presenter?.ClientContext ?? FlowClientContext.ForDesigner();
+                executionData = clientContext.PackAndWrite(result.Workflow);
+                tasksData = clientContext.PackAndWrite(result.ConnectorTasks);
             }
 
             var initialStep = workflowEditor.InitialStepItem.Configuration;

@@ -455,7 +455,18 @@ namespace ElbeRix.Flow.Designer.Helpers
             // rather than the stored version.
             string data = ModelSerializer.SerializeCanvas(editor);
 
-            Func<string, Task> exportAction = s => progressService.ExecuteWithProgress(
+            // An app opened from the cloud has no admin session (no presenter): its file is the
+            // same ExportInformation, written from the editor's tag and header.
+            Func<string, Task> exportAction = presenter == null
+                ? s => progressService.ExecuteWithProgress(Task.Run(() =>
+                {
+                    using (var fs = File.Open(s, FileMode.Create, FileAccess.Write, FileShare.None))
+                        ElbeRix.Framework.DotNet.XmlSerializerFactory<ExportInformation>.Serialize(fs, new ExportInformation
+                        {
+                            Name = tag.Name, Type = editor.WorkflowHeader.Properties.Type, VersionIdentifier = tag.VersionIdentifier, WorkflowData = data
+                        });
+                }))
+                : s => progressService.ExecuteWithProgress(
                 presenter.ExportServerObjectVersionToFileAsync(s, tag.Identifier, tag.VersionIdentifier, data)
             );
 

@@ -10,9 +10,9 @@ namespace ElbeRix.Flow.Designer.Services
     public class LicenseFlowHomeCallerService
     {
         /// <summary>
-        /// Asks the license server for the customer license of the given key and installs it on the
-        /// environment. No license server is reachable from this build, so the request is always
-        /// refused: the returned task fails and no license is installed.
+        /// Stand-in for the license server call that downloads the customer license of the given key and
+        /// installs it on the environment: no license server is reachable from this build, so the request
+        /// is always refused, the returned task fails and no license is installed.
         /// </summary>
         public static Task DownloadCustomerLicense(AdminSession adminSession, string customerLicenseKey)
         {

@@ -84,11 +84,11 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
             var newItem = coreCreateFunc(ObjectCanvas.CurrentWorkspaceMousePosition);
             ObjectCanvas.InsertConnectable(newItem);
             ObjectCanvas.RevisionManager.FinishRevision(true);
-            // Included workflows, split steps and join steps skip inline text editing after
-            // insertion; every other inserted item opens its text label for editing straight away.
-            // The revision is already finished here, so the text edit is not part of the insert
-            // undo step.
-            if (!(newItem is IncludedWorkflowItem) && !(newItem is SplitTaskItem) && !(newItem is JoinTaskItem))
+            // Included workflows, split, join and end steps skip inline text editing after
+            // insertion (end steps have no label); every other inserted item opens its text label for
+            // editing straight away. The revision is already finished here, so the text edit is not
+            // part of the insert undo step.
+            if (!(newItem is IncludedWorkflowItem) && !(newItem is SplitTaskItem) && !(newItem is JoinTaskItem) && !(newItem is TerminateTaskItem))
             {
                 ObjectCanvas.StartEditingText(ObjectCanvas.GetTextLabelOrNull(newItem));
             }
