@@ -1,0 +1,112 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using ElbeRix.Flow.Designer.Analysis;
+using ElbeRix.Flow.Designer.CanvasItems;
+using ElbeRix.Flow.Designer.Forms;
+using ElbeRix.Flow.Designer.StepConfiguration;
+using Xunit;
+
+namespace ElbeRix.Flow.Designer.Tests
+{
+    /// <summary>
+    /// Workflow > Check for errors on the canvas of an app opened by its link: the analysis and its
+    /// problems list.
+    /// </summary>
+    public class AnalysisTests
+    {
+        [Fact]
+        public void CheckForErrorsListsAMissingEndAndAScriptTypeErrorAndNothingOnceMended()
+        {
+            var seen = Run();
+
+            Assert.Equal(new[]
+            {
+                // A new app: its start step leads nowhere.
+                "blocker Missing end step @ InitialStepItem",
+                // start -> script -> end, the script adding text to a number.
+                "blocker Expected a 'number', but the term has type 'text'. @ ScriptTaskItem",
+                // The script mended: nothing to list.
+                "",
+            }, seen);
+        }
+
+        private static List<string> Run() =>
+            DesignerHarness.Run<AnalysisRunner>((runner, host) => runner.Run(host));
+    }
+
+    public class AnalysisRunner : DesignerRunner
+    {
+        public List<string> Run(string cloudHost)
+        {
+            Start(cloudHost, DesignerHarness.Link);
+            if (WaitForMainForm(() =>
+                {
+                    // The canvas tab is made the active document, as a click on it would.
+                    (DockPanelOf(mainForm).Contents.FirstOrDefault(c => c is ElbeRix.Flow.Designer.Dockables.FlowCanvasDockable) as WeifenLuo.WinFormsUI.Docking.DockContent)?.Activate();
+                    // ... and the problems list is bound to its editor.
+                    var list = ErrorList();
+                    return mainForm.FrontmostWorkflowEditor != null && list?.GetType().GetProperty("WorkflowEditor").GetValue(list) == mainForm.FrontmostWorkflowEditor;
+                }))
+            {
+                try
+                {
+                    shown.Add(Check(""));
+                    var canvas = mainForm.FrontmostWorkflowEditor.ObjectCanvas;
+                    var script = (ImageItem)Activator.CreateInstance(typeof(InitialStepItem).Assembly.GetType("ElbeRix.Flow.Designer.CanvasItems.ScriptTaskItem"));
+                    var configuration = new ScriptTaskConfiguration { Script = "return 1 + 'a'", TargetVariableName = "total" };
+                    Ui(() =>
+                    {
+                        var start = canvas.Items.OfType<InitialStepItem>().Single();
+                        script.Tag = configuration;
+                        script.Center = new PointF(start.Center.X + 150, start.Center.Y);
+                        var end = new TerminateTaskItem { Center = new PointF(start.Center.X + 300, start.Center.Y) };
+                        canvas.Add(script);
+                        canvas.Add(end);
+                        canvas.Add(Arrow(start, script));
+                        canvas.Add(Arrow(script, end));
+                    });
+                    shown.Add(Check(shown.Last()));
+                    configuration.Script = "return 1 + 2";
+                    shown.Add(Check(shown.Last()));
+                }
+                catch (Exception e) { shown.Add("failed: " + e); }
+            }
+            return Close();
+        }
+
+        private static SequenceArrow Arrow(ImageItem from, ImageItem to)
+        {
+            var arrow = new SequenceArrow();
+            arrow.Points.Add(from.Center);
+            arrow.Points.Add(to.Center);
+            arrow.SinkItem = from;
+            arrow.TargetItem = to;
+            return arrow;
+        }
+
+        /// <summary>Clicks Workflow > Check for errors and gives the problems list (text @ item) once it differs from the last one.</summary>
+        private string Check(string last)
+        {
+            Ui(() => Field<ToolStripMenuItem>(mainForm, "checkForErrorsToolStripMenuItem").PerformClick());
+            var listed = last;
+            for (var i = 0; i < 20 && listed == last; i++)
+            {
+                Thread.Sleep(500);
+                listed = Ui(() =>
+                {
+                    var problems = (IEnumerable<Problem>)ErrorList()?.GetType().GetProperty("Problems").GetValue(ErrorList());
+                    return string.Join("; ", (problems ?? Enumerable.Empty<Problem>()).Select(p =>
+                        (p.IsBlocker ? "blocker " : "warning ") + p.Text + " @ " + ((p as WorkflowProblem)?.ImageItemOrNull?.GetType().Name ?? "-")));
+                });
+            }
+            return listed;
+        }
+
+        private object ErrorList() =>
+            DockPanelOf(mainForm).Contents.FirstOrDefault(c => c.GetType().Name == "FlowErrorListDockable");
+    }
+}

@@ -1,0 +1,192 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using CloudService;
+using ElbeRix.Flow.Designer.Dockables;
+using ElbeRix.Flow.Designer.Forms;
+using WeifenLuo.WinFormsUI.Docking;
+using Xunit;
+
+// The designer is a single-instance application: a second one started while another runs (in
+// another test class's domain) hands its link over to the first and ends, so no two may run at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace ElbeRix.Flow.Designer.Tests
+{
+    /// <summary>
+    /// Starts the real designer through its own Program.Main (as its exe does) against the cloud
+    /// service stand-in, each run in an application domain of its own: Mono's Windows Forms keeps its
+    /// synchronization context per domain, bound to the first UI thread.
+    /// </summary>
+    public static class DesignerHarness
+    {
+        public const string Org = "5e0a1b2c-3d4e-4f50-8a61-b7c8d9e0f102";
+        public const string Package = "7a1b2c3d-4e5f-4a6b-8c7d-9e0f1a2b3c04";
+        public const string App = "9b8a7c6d-5e4f-4321-a0b9-c8d7e6f5a405";
+        public const string Branch = "1f2e3d4c-5b6a-4978-8695-a4b3c2d1e006";
+        public const string Version = "2a3b4c5d-6e7f-4081-92a3-b4c5d6e7f807";
+
+        public const string Link = "flowapp://edit?org=" + Org + "&pkgid=" + Package + "&appid=" + App + "&appv=" + Version + "&branch=" + Branch;
+
+        private const string Seed = "{ 'users': [ { 'id': '0d5c2a34-6c1e-4b8e-9a51-7f1d2c3b4a01', 'name': 'Test User', 'email': 'test.user@example.invalid' } ]," +
+            " 'organisations': [ { 'id': '" + Org + "', 'name': 'Test Organisation', 'packages': [ { 'id': '" + Package + "', 'name': 'Test Package'," +
+            " 'items': [ { 'id': '" + App + "', 'kind': 'application', 'name': 'Test App', 'branch': '" + Branch + "', 'version': '" + Version + "' } ] } ] } ] }";
+
+        /// <summary>A store holding one user and the app "Test App" (no design data yet) in its organisation and package.</summary>
+        public static CloudStore NewStore()
+        {
+            var store = new CloudStore();
+            store.Seed(Seed);
+            return store;
+        }
+
+        /// <summary>Starts the stand-in on a free port.</summary>
+        public static CloudServer StartServer(CloudStore store)
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var server = new CloudServer(store, port);
+            server.Start();
+            return server;
+        }
+
+        /// <summary>Runs the designer once against a fresh stand-in.</summary>
+        public static List<string> Run<TRunner>(Func<TRunner, string, List<string>> run) where TRunner : DesignerRunner
+        {
+            using (var server = StartServer(NewStore()))
+                return Run(server, run);
+        }
+
+        /// <summary>
+        /// Gives a runner made in a new domain, and the stand-in's address, to run; checks that nothing
+        /// failed and gives what the runner saw.
+        /// </summary>
+        public static List<string> Run<TRunner>(CloudServer server, Func<TRunner, string, List<string>> run) where TRunner : DesignerRunner
+        {
+            // An autosave left by an earlier run would be offered first, in a "Restore Unsaved" box.
+            var autosaves = Path.Combine(Path.GetTempPath(), "FlowConnectAutoSave");
+            if (Directory.Exists(autosaves))
+                Directory.Delete(autosaves, true);
+            var domain = AppDomain.CreateDomain("designer", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                var runner = (TRunner)domain.CreateInstanceAndUnwrap(typeof(TRunner).Assembly.FullName, typeof(TRunner).FullName);
+                var shown = run(runner, server.BaseUrl);
+                Assert.False(shown.Any(s => s.StartsWith("failed: ")), string.Join(" | ", shown));
+                return shown;
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Runs the designer's Program.Main on a UI thread of its own in the designer's domain, and tells
+    /// what was shown: message boxes (caption: text, closed while waiting) and what each runner adds.
+    /// </summary>
+    public abstract class DesignerRunner : MarshalByRefObject
+    {
+        protected readonly List<string> shown = new List<string>();
+        protected MainForm mainForm;
+        private Thread ui;
+        private Exception failure;
+
+        /// <summary>Whether Program.Main threw or ended.</summary>
+        protected bool Ended => failure != null || !ui.IsAlive;
+
+        protected void Start(string cloudHost, params string[] arguments)
+        {
+            Environment.SetEnvironmentVariable("ELBERIX_CLOUD_HOST", cloudHost);
+            ui = new Thread(() =>
+            {
+                try { typeof(MainForm).Assembly.EntryPoint.Invoke(null, new object[] { arguments }); }
+                catch (Exception e) { failure = e; }
+            });
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.Start();
+        }
+
+        /// <summary>Waits up to 90 seconds for the main form to show and ready (run on its UI thread) to hold.</summary>
+        protected bool WaitForMainForm(Func<bool> ready) =>
+            WaitFor(() => Ended || (mainForm = Forms().OfType<MainForm>().FirstOrDefault(f => f.Visible)) != null && Ui(ready), 90) && !Ended;
+
+        /// <summary>Closes the main form, waits for Program.Main to end, and gives what was shown.</summary>
+        protected List<string> Close()
+        {
+            mainForm?.BeginInvoke((Action)mainForm.Close);
+            if (!WaitFor(() => !ui.IsAlive, 30))
+                shown.Add("failed: the designer did not end when its main form closed");
+            if (failure != null)
+                shown.Add("failed: " + failure);
+            return shown;
+        }
+
+        /// <summary>Waits (60 seconds unless told otherwise), answering dialogs meanwhile.</summary>
+        protected bool WaitFor(Func<bool> done, int seconds = 60)
+        {
+            var deadline = DateTime.Now.AddSeconds(seconds);
+            while (DateTime.Now < deadline)
+            {
+                AnswerDialogs();
+                if (done())
+                    return true;
+                Thread.Sleep(300);
+            }
+            return false;
+        }
+
+        /// <summary>Notes each message box shown (caption: text) and closes it.</summary>
+        protected virtual void AnswerDialogs()
+        {
+            foreach (var box in Forms().Where(f => f.GetType().Name == "MessageBoxForm"))
+                box.Invoke((Action)(() =>
+                {
+                    shown.Add(box.Text + ": " + MessageText(box));
+                    box.Close();
+                }));
+        }
+
+        /// <summary>Mono's message box keeps its text in this field.</summary>
+        protected static string MessageText(Form box) => Field<string>(box, "msgbox_text");
+
+        protected T Ui<T>(Func<T> func) => (T)mainForm.Invoke(func);
+
+        protected void Ui(Action action) => mainForm.Invoke(action);
+
+        /// <summary>Like Ui, but answers dialogs meanwhile: a message box shown by the call holds it up until it is closed.</summary>
+        protected T UiAnswering<T>(Func<T> func)
+        {
+            AnswerDialogs();
+            var call = mainForm.BeginInvoke(func);
+            if (!WaitFor(() => call.IsCompleted))
+                throw new TimeoutException("The designer's UI thread did not answer.");
+            return (T)mainForm.EndInvoke(call);
+        }
+
+        /// <summary>The main form's canvas tab, once its editor shows the app's items.</summary>
+        protected FlowCanvasDockable CanvasTab() =>
+            DockPanelOf(mainForm).Contents.OfType<FlowCanvasDockable>().FirstOrDefault(t => t.WorkflowEditor != null && t.WorkflowEditor.ObjectCanvas.Items.Any());
+
+        protected static DockPanel DockPanelOf(Control control) =>
+            control as DockPanel ?? control.Controls.Cast<Control>().Select(DockPanelOf).FirstOrDefault(p => p != null);
+
+        protected static T Field<T>(object owner, string name) =>
+            (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+
+        protected static List<Form> Forms()
+        {
+            try { return Application.OpenForms.Cast<Form>().ToList(); }
+            catch (InvalidOperationException) { return new List<Form>(); }
+        }
+    }
+}
