@@ -80,11 +80,14 @@ namespace ElbeRix.Flow.Designer.Canvas {
     /// </summary>
     public static char GetAsciiCharacter(int uVirtKey, int uScanCode) {
       byte[] keyboardState = new byte[256];
-      GetKeyboardState(keyboardState);
-
       byte[] lpChar = new byte[2];
-      if (ToAscii(uVirtKey, uScanCode, keyboardState, lpChar, 0) == 1) {
-        return (char)lpChar[0];
+      try {
+        GetKeyboardState(keyboardState);
+        if (ToAscii(uVirtKey, uScanCode, keyboardState, lpChar, 0) == 1) {
+          return (char)lpChar[0];
+        }
+      } catch (EntryPointNotFoundException) {
+        // Mono has no User32 keyboard calls: no character is known before the key lands.
       }
       return (char)0;
     }

@@ -1,0 +1,188 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Windows.Forms;
+using Engine.Scripting2.I18N;
+using ElbeRix.Flow.Designer.Dockables;
+using ElbeRix.Flow.Designer.Translations;
+using Xunit;
+
+namespace ElbeRix.Flow.Designer.Tests
+{
+    /// <summary>
+    /// Server > Phrasebook... on an app opened by its link in the designer (started by DesignerHarness):
+    /// phrases and languages edited in the PhrasebookForm, kept in the workflow header when saved.
+    /// </summary>
+    public class PhrasebookTests
+    {
+        [Fact]
+        public void AddedLanguageAndTranslationAreSavedWithTheDesignAndReadBackOnReopening()
+        {
+            var store = DesignerHarness.NewStore();
+            using (var server = DesignerHarness.StartServer(store))
+            {
+                var shown = Run(server, nameof(PhrasebookRunner.AddAndSave));
+                Assert.Equal(new[] { "dirty True", "saved" }, shown.ToArray());
+
+                string xml;
+                lock (store.Sync)
+                    xml = Encoding.UTF8.GetString(store.Items[Guid.Parse(DesignerHarness.App)].Head.Blobs["designerXml"].Content);
+                Assert.Contains("greeting", xml);
+                Assert.Contains("Hallo", xml);
+
+                var reopened = Run(server, nameof(PhrasebookRunner.Read));
+                Assert.Equal(new[] { "languages: de", "phrase greeting: *=Hello, de=Hallo" }, reopened.ToArray());
+            }
+        }
+
+        [Fact]
+        public void OkRefusesADuplicateAndThenAnInvalidPhraseNameAndKeepsTheFormOpen()
+        {
+            var shown = DesignerHarness.Run<PhrasebookRunner>((runner, host) => runner.Run(host, nameof(PhrasebookRunner.BadNames)));
+            Assert.Equal(new[]
+            {
+                "Error: Duplicate phrase name found: 'greeting'. Please fix it before saving.", "form open True", "phrases: ",
+                "Error: Invalid phrase name found: '2nd'. Please fix it before saving.", "form open True", "phrases: ",
+                "form open False", "phrases: greeting, farewell",
+            }, shown.ToArray());
+        }
+
+        [Fact]
+        public void SearchMatchesPercentAndQuoteLiterallyAndAnEmptySearchShowsAllRows()
+        {
+            var shown = DesignerHarness.Run<PhrasebookRunner>((runner, host) => runner.Run(host, nameof(PhrasebookRunner.Search)));
+            // Unescaped, "50%" would match "500 units" as well, and "it's" would not parse.
+            Assert.Equal(new[] { "50%: discount", "it's: quote", ": discount, price, quote" }, shown.ToArray());
+        }
+
+        private static List<string> Run(CloudService.CloudServer server, string scenario) =>
+            DesignerHarness.Run<PhrasebookRunner>(server, (runner, host) => runner.Run(host, scenario));
+    }
+
+    public class PhrasebookRunner : DesignerRunner
+    {
+        private FlowCanvasDockable tab;
+
+        /// <summary>Opens the link in the designer, plays the scenario on its UI thread, and gives what it saw.</summary>
+        public List<string> Run(string cloudHost, string scenario)
+        {
+            Start(cloudHost, DesignerHarness.Link);
+            if (WaitForMainForm(() => (tab = CanvasTab()) != null))
+            {
+                try { GetType().GetMethod(scenario).Invoke(this, null); }
+                catch (TargetInvocationException e) { shown.Add("failed: " + e.InnerException); }
+            }
+            else
+                shown.Add("failed: no canvas tab opened");
+            return Close();
+        }
+
+        public void AddAndSave()
+        {
+            UiAnswering(() => { _ = tab.StartEdit(false); return 0; });
+            var form = OpenPhrasebook();
+            Ui(() => Table(form).Rows.Add("greeting", "Hello"));
+
+            // Languages... > tick German > OK: the grid is built again with a "de" column, keeping the row.
+            form.BeginInvoke((Action)Field<Button>(form, "langButton").PerformClick);
+            LanguageListForm languages = null;
+            WaitFor(() => (languages = Forms().OfType<LanguageListForm>().FirstOrDefault(f => f.Visible)) != null);
+            Ui(() =>
+            {
+                var list = Field<CheckedListBox>(languages, "languageList");
+                list.SetItemChecked(list.Items.Cast<object>().ToList().FindIndex(i => i.ToString() == "German (de)"), true);
+                Field<Button>(languages, "okButton").PerformClick();
+            });
+            WaitFor(() => !Forms().OfType<LanguageListForm>().Any());
+            Ui(() => Table(form).Rows[0]["de"] = "Hallo");
+            PressOk(form);
+            shown.Add("dirty " + UiAnswering(() => tab.IsDirty));
+
+            Ui(() =>
+            {
+                var file = Field<ToolStripMenuItem>(mainForm, "fileToolStripMenuItem");
+                file.ShowDropDown();
+                Field<ToolStripMenuItem>(mainForm, "saveToolStripMenuItem").PerformClick();
+                file.HideDropDown();
+            });
+            if (WaitFor(() => !UiAnswering(() => tab.IsDirty)))
+                shown.Add("saved");
+        }
+
+        public void Read()
+        {
+            var container = Ui(() => mainForm.FrontmostWorkflowEditor.TranslationContainer);
+            Ui(() =>
+            {
+                shown.Add("languages: " + string.Join(", ", container.Languages));
+                foreach (var phrase in container.Phrasebook.Phrases.Values)
+                    shown.Add("phrase " + phrase.Name + ": " + string.Join(", ", phrase.Message.Select(m => m.Key + "=" + m.Value)));
+            });
+        }
+
+        public void BadNames()
+        {
+            var container = Ui(() => mainForm.FrontmostWorkflowEditor.TranslationContainer);
+            var form = OpenPhrasebook();
+            Ui(() =>
+            {
+                Table(form).Rows.Add("greeting", "Hello");
+                Table(form).Rows.Add("greeting", "Bye");
+            });
+            foreach (var name in new[] { "2nd", "farewell", null })
+            {
+                PressOk(form);
+                shown.Add("form open " + Forms().Contains(form));
+                shown.Add("phrases: " + Ui(() => string.Join(", ", container.Phrasebook.Phrases.Keys)));
+                if (name != null)
+                    Ui(() => Table(form).Rows[1]["name"] = name);
+            }
+        }
+
+        public void Search()
+        {
+            Ui(() => mainForm.FrontmostWorkflowEditor.TranslationContainer.SetPhrasebook(new Phrasebook(new[] { ("discount", "50% off"), ("price", "500 units"), ("quote", "it's") }
+                .ToDictionary(p => p.Item1, p => new Phrase(p.Item1, "", new Dictionary<string, string> { ["*"] = p.Item2 })))));
+            var form = OpenPhrasebook();
+            Ui(() =>
+            {
+                var search = Field<TextBox>(form, "searchTextBox");
+                var rows = Field<BindingSource>(form, "_bindingSource");
+                var grid = Field<DataGridView>(form, "grid");
+                foreach (var text in new[] { "50%", "it's", "" })
+                {
+                    // Typed into the search box: no cell is in edit (Mono's grid writes a cell in edit into
+                    // the row that takes its place when the filter changes).
+                    grid.EndEdit();
+                    grid.CurrentCell = null;
+                    search.Text = text;
+                    // The grid's row for a new phrase stays in the list.
+                    shown.Add(text + ": " + string.Join(", ", rows.Cast<DataRowView>().Where(r => !r.IsNew).Select(r => r["name"])));
+                }
+                form.Close();
+            });
+        }
+
+        /// <summary>Server > Phrasebook..., shown modally, so not waited for.</summary>
+        private PhrasebookForm OpenPhrasebook()
+        {
+            mainForm.BeginInvoke((Action)(() => Field<ToolStripMenuItem>(mainForm, "phrasebookToolStripMenuItem").PerformClick()));
+            PhrasebookForm form = null;
+            WaitFor(() => (form = Forms().OfType<PhrasebookForm>().FirstOrDefault(f => f.Visible)) != null);
+            return form ?? throw new InvalidOperationException("The phrasebook did not open.");
+        }
+
+        /// <summary>Presses OK and waits until the form closed or a message box it showed was answered.</summary>
+        private void PressOk(PhrasebookForm form)
+        {
+            var count = shown.Count;
+            form.BeginInvoke((Action)Field<Button>(form, "okButton").PerformClick);
+            WaitFor(() => shown.Count > count || !Forms().Contains(form), 30);
+        }
+
+        private static DataTable Table(PhrasebookForm form) => Field<DataTable>(form, "_table");
+    }
+}

@@ -1,0 +1,149 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using ElbeRix.Controls.TypeControls;
+using ElbeRix.Flow.Designer.Canvas.Items;
+using ElbeRix.Flow.Designer.CanvasItems;
+using ElbeRix.Flow.Designer.StepConfiguration;
+using ElbeRix.Flow.Engine.Model.Variables;
+using ElbeRix.Flow.Designer.Controls;
+using ElbeRix.Flow.Designer.Dockables;
+using ElbeRix.Flow.Designer.Forms;
+using Xunit;
+
+namespace ElbeRix.Flow.Designer.Tests
+{
+    /// <summary>
+    /// Edits a step's configuration in the real designer: the canvas's context menu entry "Edit"
+    /// opens the step's editor form, which is changed and closed as a user would.
+    /// </summary>
+    public class StepEditorTests
+    {
+        [Fact]
+        public void ScriptStepEditorOkStoresTheScriptAndMakesTheCanvasDirtyWhileCancelKeepsIt()
+        {
+            Assert.Equal(new[]
+            {
+                "Cancel: none, dirty False",
+                "OK: 'return 1 + 2' -> 'result', dirty True",
+            }, Run("ScriptTaskItem"));
+        }
+
+        [Fact]
+        public void EndStepEditorOkStoresTheChangedMappingAndMakesTheCanvasDirtyWhileCancelOrNoChangeKeepsIt()
+        {
+            Assert.Equal(new[]
+            {
+                "Cancel: mappings result = , dirty False",
+                "OK unchanged: mappings result = , dirty False",
+                "OK: mappings result = 42, dirty True",
+            }, Run("TerminateTaskItem"));
+        }
+
+        private static IEnumerable<string> Run(string step) =>
+            DesignerHarness.Run<StepEditorRunner>((runner, host) => runner.Run(host, step)).Where(s => s.StartsWith("Cancel") || s.StartsWith("OK"));
+    }
+
+    /// <summary>
+    /// Opens the app, starts editing, adds a script or end step and saves, then edits the step through its
+    /// editor in rounds (Cancel, OK) and tells the step's configuration and the tab's dirtiness after each.
+    /// </summary>
+    public class StepEditorRunner : DesignerRunner
+    {
+        private FlowCanvasDockable tab;
+
+        public List<string> Run(string cloudHost, string stepType)
+        {
+            Start(cloudHost, DesignerHarness.Link);
+            if (!WaitForMainForm(() => (tab = CanvasTab()) != null))
+            {
+                shown.Add("failed: no canvas tab opened");
+                return Close();
+            }
+            UiAnswering(() => { _ = tab.StartEdit(false); return 0; });
+            WaitFor(() => UiAnswering(() => tab.WorkflowEditor.IsEditable));
+            var script = stepType == "ScriptTaskItem";
+            // The canvas's context menu entry "Script Step" or "End"; the focus ends the new label's editing.
+            var step = UiAnswering(() =>
+            {
+                Field<ToolStripMenuItem>(tab.WorkflowEditor, script ? "scriptStepToolStripMenuItem" : "terminateStripMenuItem").PerformClick();
+                tab.WorkflowEditor.ObjectCanvas.Focus();
+                var item = tab.WorkflowEditor.ObjectCanvas.Items.OfType<BoundedItem>().Single(i => i.GetType().Name == stepType);
+                // An end step linking a workflow that starts with the variable "result", as a stored design gives it.
+                if (item is TerminateTaskItem end)
+                    end.Configuration = new TerminateConfiguration
+                    {
+                        LinkedVersionIdentifier = Guid.NewGuid(),
+                        LinkedStartVariableMappings = new SerializableVariableMappingCollection(
+                            new VariableMappingCollection(new[] { VariableMapping.FromWorkflowVariable(SimpleVariable.Text("result")) })),
+                    };
+                return item;
+            });
+            Save();
+
+            // "OK unchanged" presses OK without changing anything.
+            foreach (var round in script ? new[] { "Cancel", "OK" } : new[] { "Cancel", "OK unchanged", "OK" })
+            {
+                Form form = script ? OpenEditor<ScriptEditorForm>(step) : OpenEditor<TerminatorEditorForm>(step);
+                if (form == null)
+                    break;
+                // The end step's grid shows the mapping's row once the form has loaded.
+                WaitFor(() => script || UiAnswering(() => Controls(form).OfType<ScriptControl>().Any()), 10);
+                UiAnswering(() =>
+                {
+                    if (script)
+                    {
+                        Field<SciCodeEditorControl>(form, "editor").Text = "return 1 + 2";
+                        Field<Control>(form, "variableNameTextBox").Text = "result";
+                    }
+                    else if (round != "OK unchanged")
+                        Controls(form).OfType<ScriptControl>().Single().Controls[0].Text = "42";
+                    Field<Button>(form, round == "Cancel" ? "cancelButton" : "okButton").PerformClick();
+                    return 0;
+                });
+                WaitFor(() => UiAnswering(() => tab.WorkflowEditor.ObjectCanvas.Enabled));
+                shown.Add(UiAnswering(() => round + ": " + Configuration(step) + ", dirty " + tab.IsDirty));
+            }
+            return Close();
+        }
+
+        private static string Configuration(BoundedItem step) =>
+            step.Tag is ScriptTaskConfiguration script ? "'" + script.Script + "' -> '" + script.TargetVariableName + "'"
+            : step.Tag is TerminateConfiguration end ? "mappings " + string.Join(", ", end.LinkedStartVariableMappings.VariableMappingCollection.Mappings.Select(m => m.VariableName + " = " + m.MappingExpression))
+            : "none";
+
+        private static IEnumerable<Control> Controls(Control control) =>
+            control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Controls(c)));
+
+        private void Save()
+        {
+            UiAnswering(() =>
+            {
+                var file = Field<ToolStripMenuItem>(mainForm, "fileToolStripMenuItem");
+                file.ShowDropDown();
+                Field<ToolStripMenuItem>(mainForm, "saveToolStripMenuItem").PerformClick();
+                file.HideDropDown();
+                return 0;
+            });
+            if (!WaitFor(() => !UiAnswering(() => tab.IsDirty)))
+                shown.Add("failed: the save did not go through");
+        }
+
+        /// <summary>Selects the step and clicks the context menu's "Edit" (not waited for: the editor is modal).</summary>
+        private TForm OpenEditor<TForm>(BoundedItem step) where TForm : Form
+        {
+            UiAnswering(() =>
+            {
+                tab.WorkflowEditor.ObjectCanvas.SelectItem(step, false);
+                tab.WorkflowEditor.BeginInvoke((Action)Field<ToolStripMenuItem>(tab.WorkflowEditor, "editConfigurationToolStripMenuItem").PerformClick);
+                return 0;
+            });
+            TForm form = null;
+            if (!WaitFor(() => (form = Forms().OfType<TForm>().FirstOrDefault(f => f.Visible)) != null))
+                shown.Add("failed: " + typeof(TForm).Name + " did not open");
+            return form;
+        }
+    }
+}
