@@ -86,10 +86,11 @@ namespace ElbeRix.Flow.Engine.Text
         }
 
         /// <summary>
-        /// Fills in each expression from the values: an expression is a variable name, or a
-        /// path of record members ("order.customer.id"). With throwOnMissing false, an expression
-        /// whose variable is not there stays in the text as written, braces and all; with true
-        /// it throws KeyNotFoundException.
+        /// Fills in each expression from the values: a variable name, or a path of record members
+        /// ("order.customer.id"), is read from them; any other expression is run by the script
+        /// interpreter. With throwOnMissing false, an expression whose variable is not there, or
+        /// that fails, stays in the text as written, braces and all; with true a missing variable
+        /// throws KeyNotFoundException and a failing expression its error.
         /// </summary>
         public string ResolveToString(ITrinketSpace trinkets, bool throwOnMissing)
         {
@@ -102,8 +103,9 @@ namespace ElbeRix.Flow.Engine.Text
                     continue;
                 }
 
-                var code = ((ExpressionSegment)segment).Expression.Code;
-                if (TryResolvePath(trinkets, code, out var value))
+                var expression = ((ExpressionSegment)segment).Expression;
+                var code = expression.Code;
+                if (TryResolvePath(trinkets, code, out var value) || !expression.IsSingleVariable && TryEvaluate(trinkets, code, throwOnMissing, out value))
                     builder.Append(value.ToString());
                 else if (throwOnMissing)
                     throw new KeyNotFoundException("Cannot resolve {" + code + "}.");
@@ -111,6 +113,19 @@ namespace ElbeRix.Flow.Engine.Text
                     builder.Append('{').Append(code).Append('}');
             }
             return builder.ToString();
+        }
+
+        private static bool TryEvaluate(ITrinketSpace trinkets, string code, bool throwOnMissing, out Trinket value)
+        {
+            try
+            {
+                value = FlowScriptRunner.Evaluate(code, trinkets);
+            }
+            catch (Exception) when (!throwOnMissing)
+            {
+                value = null;
+            }
+            return value != null;
         }
 
         private static bool TryResolvePath(ITrinketSpace trinkets, string code, out Trinket value)
