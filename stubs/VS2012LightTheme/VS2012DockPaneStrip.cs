@@ -1,7 +1,8 @@
 // Replacement for DockPanelSuite's VS2012 light theme (not served for net48): the tab strip of a pane.
 // Document panes get flat tabs on top, with a close glyph on the selected and the hovered tab and a
 // window list when tabs overflow; tool window panes get small tabs at the bottom once they hold two
-// or more windows. The library's base activates and drags tabs through HitTest.
+// or more windows. The library's base activates and drags tabs through HitTest. The panel's active
+// document follows the tab made active here (see FollowActiveContent).
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
@@ -71,6 +72,23 @@ namespace WeifenLuo.WinFormsUI.Docking
         {
             CalculateTabs();
             Invalidate();
+            FollowActiveContent();
+        }
+
+        /// <summary>
+        /// Under Mono the library tracks no focus: a tab click or DockContent.Activate only sets the
+        /// pane's active content, and DockPanel.ActiveDocument (with ActiveDocumentChanged) is worked
+        /// out again only when the panel's layout resumes. So it is resumed whenever this document
+        /// pane's active content is not the panel's active document.
+        /// </summary>
+        private void FollowActiveContent()
+        {
+            var panel = DockPane.DockPanel;
+            if (DockPane.DockState != DockState.Document || DockPane.ActiveContent == panel.ActiveDocument
+                || (panel.ActiveDocumentPane != null && panel.ActiveDocumentPane != DockPane))
+                return;
+            panel.SuspendLayout(true);
+            panel.ResumeLayout(true, true);
         }
 
         protected override void OnResize(EventArgs e)
@@ -230,6 +248,7 @@ namespace WeifenLuo.WinFormsUI.Docking
             }
 
             base.OnMouseDown(e);
+            FollowActiveContent();
         }
 
         protected override void OnMouseUp(MouseEventArgs e)
