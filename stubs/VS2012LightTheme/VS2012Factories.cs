@@ -23,7 +23,7 @@ namespace WeifenLuo.WinFormsUI.Docking
 
         public sealed class AutoHideWindowFactory : DockPanelExtender.IAutoHideWindowFactory
         {
-            public DockPanel.AutoHideWindowControl CreateAutoHideWindow(DockPanel panel) => new DockPanel.AutoHideWindowControl(panel);
+            public DockPanel.AutoHideWindowControl CreateAutoHideWindow(DockPanel panel) => new VS2012AutoHideWindow(panel);
         }
 
         public sealed class DockWindowFactory : DockPanelExtender.IDockWindowFactory
