@@ -68,10 +68,11 @@ namespace ElbeRix.Controls
             LayoutSections();
         }
 
-        protected override void OnResize(System.EventArgs eventargs)
+        /// <summary>The sections are placed before the base works out the scroll bars from them.</summary>
+        protected override void OnLayout(LayoutEventArgs levent)
         {
-            base.OnResize(eventargs);
             LayoutSections();
+            base.OnLayout(levent);
         }
 
         private void Toggle(Section section)
@@ -92,8 +93,9 @@ namespace ElbeRix.Controls
         }
 
         /// <summary>
-        /// Places headers and visible contents one below the other across the full width; a
-        /// single section without header fills the view.
+        /// Places headers and visible contents one below the other across the full width, each
+        /// content at its own height (a drag fount sizes itself to its rows); the view scrolls past
+        /// the bottom.
         /// </summary>
         private void LayoutSections()
         {
@@ -109,9 +111,7 @@ namespace ElbeRix.Controls
 
                 if (section.Content.Visible)
                 {
-                    var height = sections.Count == 1 && section.Header == null
-                        ? ClientSize.Height
-                        : section.Content.PreferredSize.Height;
+                    var height = section.Content.PreferredSize.Height;
                     section.Content.SetBounds(0, y, width, height);
                     y += height;
                 }

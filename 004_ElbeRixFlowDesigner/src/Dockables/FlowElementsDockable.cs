@@ -562,7 +562,7 @@ namespace ElbeRix.Flow.Designer.Dockables
 
         public string Data { get; set; }
 
-        public bool Enabled { get; set; }
+        public bool Enabled { get; set; } = true;
 
         public IReadOnlyDictionary<string, Action> Actions { get; set; }
 

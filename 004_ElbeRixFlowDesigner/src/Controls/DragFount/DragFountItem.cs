@@ -12,6 +12,6 @@ namespace ElbeRix.Flow.Designer.Controls.DragFount
         /// Menu captions mapped to the actions run from the right-click menu.
         /// </summary>
         public IReadOnlyDictionary<string, Action> Actions{get; set;}
-        public bool Enabled { get; set; }
+        public bool Enabled { get; set; } = true;
     }
 }
