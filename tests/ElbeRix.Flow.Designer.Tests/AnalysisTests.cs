@@ -6,15 +6,17 @@ using System.Threading;
 using System.Windows.Forms;
 using ElbeRix.Flow.Designer.Analysis;
 using ElbeRix.Flow.Designer.CanvasItems;
+using ElbeRix.Flow.Designer.Dockables;
 using ElbeRix.Flow.Designer.Forms;
 using ElbeRix.Flow.Designer.StepConfiguration;
+using WeifenLuo.WinFormsUI.Docking;
 using Xunit;
 
 namespace ElbeRix.Flow.Designer.Tests
 {
     /// <summary>
-    /// Workflow > Check for errors on the canvas of an app opened by its link: the analysis and its
-    /// problems list.
+    /// Workflow > Check for errors on the canvas of an app whose link is opened while the Welcome tab
+    /// is open, once its tab is clicked: the analysis and its problems list in the Problems panel.
     /// </summary>
     public class AnalysisTests
     {
@@ -25,12 +27,17 @@ namespace ElbeRix.Flow.Designer.Tests
 
             Assert.Equal(new[]
             {
+                // The menus follow the tab clicked.
+                "Welcome: Edit off",
+                "Test App: Edit on",
                 // A new app: its start step leads nowhere.
                 "blocker Missing end step @ InitialStepItem",
                 // start -> script -> end, the script adding text to a number.
                 "blocker Expected a 'number', but the term has type 'text'. @ ScriptTaskItem",
                 // The script mended: nothing to list.
                 "",
+                // The Problems panel slides up with its list.
+                "Problems panel shown",
             }, seen);
         }
 
@@ -42,18 +49,17 @@ namespace ElbeRix.Flow.Designer.Tests
     {
         public List<string> Run(string cloudHost)
         {
-            Start(cloudHost, DesignerHarness.Link);
-            if (WaitForMainForm(() =>
-                {
-                    // The canvas tab is made the active document, as a click on it would.
-                    (DockPanelOf(mainForm).Contents.FirstOrDefault(c => c is ElbeRix.Flow.Designer.Dockables.FlowCanvasDockable) as WeifenLuo.WinFormsUI.Docking.DockContent)?.Activate();
-                    // ... and the problems list is bound to its editor.
-                    var list = ErrorList();
-                    return mainForm.FrontmostWorkflowEditor != null && list?.GetType().GetProperty("WorkflowEditor").GetValue(list) == mainForm.FrontmostWorkflowEditor;
-                }))
+            if (StartThenOpenLink(cloudHost))
             {
                 try
                 {
+                    foreach (var tab in new IDockContent[] { Ui(() => DockPanelOf(mainForm).Contents.OfType<WelcomeDockable>().Single()), Ui(CanvasTab) })
+                    {
+                        ClickTab(tab);
+                        shown.Add(Ui(() => tab.DockHandler.TabText + ": Edit " + (Field<ToolStripMenuItem>(mainForm, "editToolStripMenuItem").Enabled ? "on" : "off")));
+                    }
+                    // The problems list is bound to the canvas tab's editor.
+                    WaitFor(() => Ui(() => mainForm.FrontmostWorkflowEditor != null && ErrorList().GetType().GetProperty("WorkflowEditor").GetValue(ErrorList()) == mainForm.FrontmostWorkflowEditor));
                     shown.Add(Check(""));
                     var canvas = mainForm.FrontmostWorkflowEditor.ObjectCanvas;
                     var script = (ImageItem)Activator.CreateInstance(typeof(InitialStepItem).Assembly.GetType("ElbeRix.Flow.Designer.CanvasItems.ScriptTaskItem"));
@@ -72,6 +78,8 @@ namespace ElbeRix.Flow.Designer.Tests
                     shown.Add(Check(shown.Last()));
                     configuration.Script = "return 1 + 2";
                     shown.Add(Check(shown.Last()));
+                    ClickWhere(Ui(() => DockPanelOf(mainForm).Controls.OfType<AutoHideStripBase>().Single()), content => content == ErrorList());
+                    shown.Add(Ui(() => ShownArea(Field<ListView>(ErrorList(), "listView")).Height > 0) ? "Problems panel shown" : "Problems panel blank");
                 }
                 catch (Exception e) { shown.Add("failed: " + e); }
             }
@@ -108,5 +116,14 @@ namespace ElbeRix.Flow.Designer.Tests
 
         private object ErrorList() =>
             DockPanelOf(mainForm).Contents.FirstOrDefault(c => c.GetType().Name == "FlowErrorListDockable");
+
+        /// <summary>The part of a control's area on the screen that no parent cuts off.</summary>
+        private static Rectangle ShownArea(Control control)
+        {
+            var area = control.Visible ? control.RectangleToScreen(control.ClientRectangle) : Rectangle.Empty;
+            for (var parent = control.Parent; parent != null; parent = parent.Parent)
+                area.Intersect(parent.RectangleToScreen(parent.ClientRectangle));
+            return area;
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -114,6 +115,53 @@ namespace ElbeRix.Flow.Designer.Tests
             });
             ui.SetApartmentState(ApartmentState.STA);
             ui.Start();
+        }
+
+        /// <summary>
+        /// Starts the designer again in a domain of its own, as a second launch (a link clicked while it
+        /// runs) does: it hands its arguments over to the running designer and ends.
+        /// </summary>
+        protected static void StartAgain(params string[] arguments)
+        {
+            var domain = AppDomain.CreateDomain("second start", null, AppDomain.CurrentDomain.SetupInformation);
+            try { domain.ExecuteAssembly(typeof(MainForm).Assembly.Location, arguments); }
+            finally { AppDomain.Unload(domain); }
+        }
+
+        /// <summary>
+        /// Starts the designer as a user does, with its Welcome tab, then opens the app's link as a click
+        /// on it does (a second start); false unless the app's tab opened.
+        /// </summary>
+        protected bool StartThenOpenLink(string cloudHost)
+        {
+            Start(cloudHost);
+            if (!WaitForMainForm(() => DockPanelOf(mainForm).Contents.OfType<WelcomeDockable>().Any()))
+                return false;
+            StartAgain(DesignerHarness.Link);
+            return WaitFor(() => Ui(CanvasTab) != null);
+        }
+
+        /// <summary>
+        /// Clicks a control through its own mouse handlers where its own hit test finds what is wanted
+        /// (as a user clicks what is drawn there), the pointer moved there first: the dock panel's
+        /// handlers ask where it is.
+        /// </summary>
+        protected void ClickWhere(Control control, Func<object, bool> wanted) => Ui(() =>
+        {
+            var hitTest = control.GetType().GetMethod("HitTest", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(Point) }, null);
+            var at = Enumerable.Range(0, control.Height).SelectMany(y => Enumerable.Range(0, control.Width).Select(x => new Point(x, y)))
+                .First(point => wanted(hitTest.Invoke(control, new object[] { point })));
+            Cursor.Position = control.PointToScreen(at);
+            var click = new MouseEventArgs(MouseButtons.Left, 1, at.X, at.Y, 0);
+            foreach (var handler in new[] { "OnMouseDown", "OnMouseUp" })
+                typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { click });
+        });
+
+        /// <summary>Clicks a document's tab in its pane's tab strip.</summary>
+        protected void ClickTab(IDockContent content)
+        {
+            var pane = Ui(() => content.DockHandler.Pane);
+            ClickWhere(pane.TabStripControl, index => (int)index == pane.DisplayingContents.IndexOf(content));
         }
 
         /// <summary>Waits up to 90 seconds for the main form to show and ready (run on its UI thread) to hold.</summary>
