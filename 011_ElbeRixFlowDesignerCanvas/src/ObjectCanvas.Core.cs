@@ -179,6 +179,9 @@ namespace ElbeRix.Flow.Designer.Canvas
         public TextLabelItem CreateTextLabel(BoundedItem parentItem, string text)
         {
             var label = new TextLabelItem { ParentItem = parentItem, Text = text };
+            // Starts on the bottom spot of RecalculateLabelPositions (11 below the item), so that it
+            // counts as placed there and not by hand.
+            label.Center = new PointF(parentItem.Center.X, parentItem.Bounds.Bottom + label.Height / 2 + 11);
             Add(label);
             if (parentItem is ConnectableItem connectable)
                 RecalculateLabelPositions(connectable);
