@@ -354,7 +354,7 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel {
         }
         // Undo any merge left from an earlier opening before merging again, so the shared items
         // are not added twice.
-        ToolStripManager.RevertMerge(connectableItemContextMenu);
+        ToolStripManager.RevertMerge(connectableItemContextMenu, itemContextMenu);
         var imgItem = e.Item as ImageItem;
         addSequenceArrowToolStripMenuItem.Enabled = imgItem.CanAddOutgoingConnection<SequenceArrow>() &&
                                                     ObjectCanvas.IsEditable;
