@@ -83,6 +83,7 @@ namespace CloudService
                 reply = Reply.Text(500, e.ToString());
             }
 
+            Console.WriteLine($"{request.HttpMethod} {request.Url.AbsolutePath} {reply.Status}");
             var response = context.Response;
             try
             {
