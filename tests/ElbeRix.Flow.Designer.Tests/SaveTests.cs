@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
@@ -63,6 +64,14 @@ namespace ElbeRix.Flow.Designer.Tests
             }
         }
 
+        [Fact]
+        public void TheTabsToolbarShowsItsButtons()
+        {
+            var shown = DesignerHarness.Run<SaveRunner>((runner, host) => runner.Run(host, new[] { "look at the toolbar" }));
+            Assert.Contains("drawn: Commit", shown);
+            Assert.Contains("drawn: Refresh components", shown);
+        }
+
         private static int EndSteps(ItemVersion version) =>
             Encoding.UTF8.GetString(version.Blobs["designerXml"].Content).Split(new[] { "EndItem" }, StringSplitOptions.None).Length - 1;
 
@@ -112,10 +121,22 @@ namespace ElbeRix.Flow.Designer.Tests
             return Close();
         }
 
-        private static int Do(string action, MainForm mainForm, FlowCanvasDockable tab)
+        private int Do(string action, MainForm mainForm, FlowCanvasDockable tab)
         {
             switch (action)
             {
+                case "look at the toolbar":
+                    // Each shown button of the tab's toolbar whose text is drawn dark on the light strip.
+                    var strip = Field<ToolStrip>(tab, "toolStrip");
+                    using (var picture = new Bitmap(strip.Width, strip.Height))
+                    {
+                        strip.DrawToBitmap(picture, new Rectangle(Point.Empty, strip.Size));
+                        foreach (var item in strip.Items.Cast<ToolStripItem>().Where(i => i.Visible))
+                            if (Enumerable.Range(item.Bounds.Left, item.Bounds.Width).Any(x =>
+                                    Enumerable.Range(item.Bounds.Top, item.Bounds.Height).Any(y => picture.GetPixel(x, y).GetBrightness() < 0.5f)))
+                                shown.Add("drawn: " + item.Text);
+                    }
+                    break;
                 case "edit":
                     _ = tab.StartEdit(false);
                     break;

@@ -81,11 +81,13 @@ namespace ElbeRix.Flow.Designer.Dockables
             commitButton = new ToolStripButton("Commit", null, (s, e) => StartCommit());
             refreshComponentsButton = new ToolStripButton("Refresh components", null, async (s, e) => await RefreshComponents());
             stopButton = new ToolStripButton("Stop", null, (s, e) => StopRunningWorkflow?.Invoke(this, EventArgs.Empty)) { Visible = false };
-            toolStrip = new ToolStrip(editButton, saveButton, commitButton, refreshComponentsButton, stopButton)
+            toolStrip = new ToolStrip
             {
                 Dock = DockStyle.Top,
                 GripStyle = ToolStripGripStyle.Hidden
             };
+            // Mono draws none of the items handed to ToolStrip's constructor; added ones show.
+            toolStrip.Items.AddRange(new ToolStripItem[] { editButton, saveButton, commitButton, refreshComponentsButton, stopButton });
 
             var editorControl = editor.Match<Control>(w => w, m => m);
             editorControl.Dock = DockStyle.Fill;
