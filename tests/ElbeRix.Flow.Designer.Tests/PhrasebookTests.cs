@@ -39,6 +39,13 @@ namespace ElbeRix.Flow.Designer.Tests
         }
 
         [Fact]
+        public void APhraseTypedIntoTheLastRowIsKeptByOk()
+        {
+            var shown = DesignerHarness.Run<PhrasebookRunner>((runner, host) => runner.Run(host, nameof(PhrasebookRunner.TypeAndOk)));
+            Assert.Equal(new[] { "phrases: farewell" }, shown.ToArray());
+        }
+
+        [Fact]
         public void OkRefusesADuplicateAndThenAnInvalidPhraseNameAndKeepsTheFormOpen()
         {
             var shown = DesignerHarness.Run<PhrasebookRunner>((runner, host) => runner.Run(host, nameof(PhrasebookRunner.BadNames)));
@@ -96,7 +103,8 @@ namespace ElbeRix.Flow.Designer.Tests
                 list.SetItemChecked(list.Items.Cast<object>().ToList().FindIndex(i => i.ToString() == "German (de)"), true);
                 Field<Button>(languages, "okButton").PerformClick();
             });
-            WaitFor(() => !Forms().OfType<LanguageListForm>().Any());
+            // The grid is built again once the languages dialog has returned, not yet when it closes.
+            WaitFor(() => Ui(() => Table(form).Columns.Contains("de")));
             Ui(() => Table(form).Rows[0]["de"] = "Hallo");
             PressOk(form);
             shown.Add("dirty " + UiAnswering(() => tab.IsDirty));
@@ -121,6 +129,26 @@ namespace ElbeRix.Flow.Designer.Tests
                 foreach (var phrase in container.Phrasebook.Phrases.Values)
                     shown.Add("phrase " + phrase.Name + ": " + string.Join(", ", phrase.Message.Select(m => m.Key + "=" + m.Value)));
             });
+        }
+
+        /// <summary>A name typed into the grid's empty last row, and OK clicked at once.</summary>
+        public void TypeAndOk()
+        {
+            var container = Ui(() => mainForm.FrontmostWorkflowEditor.TranslationContainer);
+            var form = OpenPhrasebook();
+            Ui(() =>
+            {
+                var grid = Field<DataGridView>(form, "grid");
+                grid.Focus();
+                grid.CurrentCell = grid.Rows[grid.NewRowIndex].Cells[0];
+                grid.BeginEdit(true);
+                grid.EditingControl.Text = "farewell";
+                grid.NotifyCurrentCellDirty(true);
+                // The click on OK takes the focus from the grid first.
+                Field<Button>(form, "okButton").Focus();
+            });
+            PressOk(form);
+            shown.Add("phrases: " + Ui(() => string.Join(", ", container.Phrasebook.Phrases.Keys)));
         }
 
         public void BadNames()

@@ -299,6 +299,8 @@ namespace ElbeRix.Flow.Designer.Translations
 		/// </summary>
 		private void okButton_Click(object sender, EventArgs e)
 		{
+			// A row still being typed in joins the table only when its edit ends.
+			_bindingSource.EndEdit();
 			var duplicateRowIndex = FindFirstDuplicateKeyIndex();
 			if (duplicateRowIndex is not null)
 			{
@@ -333,6 +335,7 @@ namespace ElbeRix.Flow.Designer.Translations
 
 		private void langButton_Click(object sender, EventArgs e)
 		{
+			_bindingSource.EndEdit();
 			using var form = new LanguageListForm();
 			form.Bind(_languages);
 			if (form.ShowDialog() == DialogResult.OK)
