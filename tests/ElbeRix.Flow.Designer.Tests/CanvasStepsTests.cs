@@ -29,6 +29,46 @@ namespace ElbeRix.Flow.Designer.Tests
                 "ScriptTaskItem -> TerminateTaskItem",
             }, DesignerHarness.Run<CanvasStepsRunner>((runner, host) => runner.Run(host)));
         }
+
+        [Fact]
+        public void TheLastUnsavedChangeIsOfferedAndRestoredOnTheNextStart()
+        {
+            using (var server = DesignerHarness.StartServer(DesignerHarness.NewStore()))
+            {
+                DesignerHarness.Run<CanvasStepsRunner>(server, (runner, host) => runner.Run(host));
+                Assert.Equal(new[] { "Restore Unsaved answered Yes", "InitialStepItem, ScriptTaskItem, TerminateTaskItem, 2 arrows" },
+                    DesignerHarness.Run<RestoreRunner>(server, (runner, host) => runner.Run(host), keepAutosaves: true));
+            }
+        }
+    }
+
+    /// <summary>Opens the app again after a run that left changes unsaved, and answers Yes to restoring them.</summary>
+    public class RestoreRunner : DesignerRunner
+    {
+        public List<string> Run(string cloudHost)
+        {
+            Start(cloudHost, DesignerHarness.Link);
+            if (WaitForMainForm(() => mainForm.FrontmostWorkflowEditor?.ObjectCanvas.Items.OfType<InitialStepItem>().Any() == true))
+                shown.Add(Ui(() =>
+                {
+                    var items = mainForm.FrontmostWorkflowEditor.ObjectCanvas.Items;
+                    return string.Join(", ", items.OfType<ImageItem>().Select(i => i.GetType().Name).OrderBy(n => n)) + ", " + items.OfType<SequenceArrow>().Count() + " arrows";
+                }));
+            return Close();
+        }
+
+        protected override void AnswerDialogs()
+        {
+            var box = Forms().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm" && f.Text == "Restore Unsaved");
+            var yes = box == null ? null : Field<Button[]>(box, "buttons").FirstOrDefault(b => b != null && b.Text.Replace("&", "") == "Yes");
+            if (yes != null)
+            {
+                box.Invoke((Action)yes.PerformClick);
+                shown.Add("Restore Unsaved answered Yes");
+            }
+            else
+                base.AnswerDialogs();
+        }
     }
 
     public class CanvasStepsRunner : DesignerRunner

@@ -70,11 +70,11 @@ namespace ElbeRix.Flow.Designer.Tests
         /// Gives a runner made in a new domain, and the stand-in's address, to run; checks that nothing
         /// failed and gives what the runner saw.
         /// </summary>
-        public static List<string> Run<TRunner>(CloudServer server, Func<TRunner, string, List<string>> run) where TRunner : DesignerRunner
+        public static List<string> Run<TRunner>(CloudServer server, Func<TRunner, string, List<string>> run, bool keepAutosaves = false) where TRunner : DesignerRunner
         {
             // An autosave left by an earlier run would be offered first, in a "Restore Unsaved" box.
             var autosaves = Path.Combine(Path.GetTempPath(), "FlowConnectAutoSave");
-            if (Directory.Exists(autosaves))
+            if (!keepAutosaves && Directory.Exists(autosaves))
                 Directory.Delete(autosaves, true);
             var domain = AppDomain.CreateDomain("designer", null, AppDomain.CurrentDomain.SetupInformation);
             try

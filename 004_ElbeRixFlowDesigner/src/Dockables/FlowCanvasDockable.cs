@@ -96,7 +96,11 @@ namespace ElbeRix.Flow.Designer.Dockables
             Controls.Add(toolStrip);
 
             editor.Switch(
-                w => w.BecameDirty += async (s, e) => await OnBecameDirty(),
+                w =>
+                {
+                    w.BecameDirty += async (s, e) => await UpdateMenuButtonState();
+                    w.Changed += (s, e) => OnChanged();
+                },
                 m => { });
 
             DockAreas = WeifenLuo.WinFormsUI.Docking.DockAreas.Document;
@@ -264,14 +268,15 @@ namespace ElbeRix.Flow.Designer.Dockables
             ComponentsRefreshed?.Invoke(this, EventArgs.Empty);
         }
 
-        private async Task OnBecameDirty()
+        /// <summary>
+        /// Each change is autosaved, so the copy offered after a crash holds the last change whole.
+        /// </summary>
+        private void OnChanged()
         {
             if (autosaver != null && WorkflowEditor != null)
             {
                 autosaver.Save(AppReference, new ETagged<string>(ModelSerializer.SerializeCanvas(WorkflowEditor), EditorPresenter.CurrentEtag));
             }
-
-            await UpdateMenuButtonState();
         }
 
         private async Task SaveWorkflow(WorkflowModelControl workflowEditor)
