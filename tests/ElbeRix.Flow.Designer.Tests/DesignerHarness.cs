@@ -76,6 +76,10 @@ namespace ElbeRix.Flow.Designer.Tests
             var autosaves = Path.Combine(Path.GetTempPath(), "FlowConnectAutoSave");
             if (!keepAutosaves && Directory.Exists(autosaves))
                 Directory.Delete(autosaves, true);
+            // Mono's file dialogs start in the folder last used; one deleted since (an earlier test's) makes them refuse a typed path.
+            var dialogSettings = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), ".mono", "mwf_config");
+            if (File.Exists(dialogSettings))
+                File.Delete(dialogSettings);
             var domain = AppDomain.CreateDomain("designer", null, AppDomain.CurrentDomain.SetupInformation);
             try
             {
