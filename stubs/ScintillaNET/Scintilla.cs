@@ -96,6 +96,10 @@ namespace ScintillaNET
 
         protected override void OnKeyDown(KeyEventArgs e)
         {
+            // As on the control, KeyDown handlers see every key first; a key they handle is not edited with.
+            base.OnKeyDown(e);
+            if (e.Handled)
+                return;
             if (AutoComplete.HandleKey(e.KeyCode))
             {
                 e.Handled = e.SuppressKeyPress = true;
@@ -115,9 +119,7 @@ namespace ScintillaNET
                 while (indent < lineText.Length && (lineText[indent] == ' ' || lineText[indent] == '\t')) indent++;
                 SelectedText = "\n" + lineText.Substring(0, indent);
                 e.Handled = e.SuppressKeyPress = true;
-                return;
             }
-            base.OnKeyDown(e);
         }
 
         protected override void OnKeyPress(KeyPressEventArgs e)
