@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
@@ -25,9 +26,16 @@ namespace ElbeRix.Flow.Designer.Tests
         }
 
         [Fact]
-        public void PlaygroundRunsAScriptAndShowsItsResultOrItsError()
+        public void PlaygroundRunsAScriptOnCtrlReturnAndShowsItsResultOrItsErrorWithItsPlace()
         {
-            Assert.Equal(new[] { "result: 9", "error: Unknown member 'b'" }, Run(nameof(EditingRunner.Playground)));
+            Assert.Equal(new[] { "result: 3", "error: Could not coerce value to number", "marked 'a': Expected a 'number', but the term has type 'text'." },
+                Run(nameof(EditingRunner.Playground)));
+        }
+
+        [Fact]
+        public void PlaygroundResultSavedWithCtrlSIsAVariableALaterScriptReads()
+        {
+            Assert.Equal(new[] { "result: 3", "saved: x", "result: 6" }, Run(nameof(EditingRunner.PlaygroundSavedVariable)));
         }
 
         [Fact]
@@ -104,41 +112,89 @@ namespace ElbeRix.Flow.Designer.Tests
 
         public List<string> Playground()
         {
-            var seen = new List<string>();
-            Click("flowScriptPlaygroundToolStripMenuItem");
-            var playground = Forms().OfType<PlaygroundForm>().Single();
-            foreach (var script in new[] { "let x = 1 + 2\nreturn x * 3", "let r = { a: 1 }\nreturn r.b" })
-            {
-                var results = Ui(() =>
-                {
-                    Field<SciCodeEditorControl>(playground, "_editor").Text = script;
-                    var view = Field<Control>(playground, "_resultsView");
-                    view.Text = "";
-                    return view;
-                });
-                // Not waited for: an error shows a modal message box.
-                playground.BeginInvoke((Action)Field<Button>(playground, "runButton").PerformClick);
-                var deadline = DateTime.Now.AddSeconds(30);
-                while (DateTime.Now < deadline)
-                {
-                    Thread.Sleep(200);
-                    var text = Ui(() => results.Text);
-                    var box = Forms().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm");
-                    if (text != "")
-                        seen.Add("result: " + text);
-                    else if (box != null)
-                        seen.Add("error: " + Ui(() =>
-                        {
-                            box.Close();
-                            return MessageText(box);
-                        }));
-                    else
-                        continue;
-                    break;
-                }
-            }
+            var playground = OpenPlayground();
+            var seen = new List<string> { RunScript(playground, "return 1 + 2"), RunScript(playground, "return 1 + 'a'") };
+            // The editor marks the error's place in red and tells its message when the mouse rests there.
+            var editor = Field<SciCodeEditorControl>(playground, "_editor");
+            WaitFor(() => Ui(() => editor.CurrentErrors.Any()));
+            seen.AddRange(Ui(() => editor.CurrentErrors.Select(e => "marked " + editor.Text.Substring(e.Start, e.Length) + ": " + e.Item.Message).ToList()));
             return seen;
         }
+
+        public List<string> PlaygroundSavedVariable()
+        {
+            var playground = OpenPlayground();
+            var seen = new List<string> { RunScript(playground, "return 1 + 2") };
+            Press(playground, "^s");
+            var dialog = WaitFor(() => Forms().OfType<VariableNameForm>().Any(f => f.Visible)) ? Forms().OfType<VariableNameForm>().Single() : null;
+            if (dialog != null)
+            {
+                // The name typed, then OK clicked (Cancel if the name did not go in, so that the dialog does not stay open).
+                Press(dialog, Field<TextBox>(dialog, "nameTextBox"), "x");
+                var typed = WaitFor(() => Ui(() => Field<Button>(dialog, "okButton").Enabled));
+                Ui(() => Field<Button>(dialog, typed ? "okButton" : "cancelButton").PerformClick());
+                WaitFor(() => Ui(() => Field<FlowLayoutPanel>(playground, "savedVarsLayout").Controls.Count > 0));
+                seen.Add("saved: " + Ui(() => string.Join(", ", Field<FlowLayoutPanel>(playground, "savedVarsLayout").Controls.OfType<PlaygroundVariableControl>().Select(c => c.VariableName))));
+            }
+            seen.Add(RunScript(playground, "return x * 2"));
+            return seen;
+        }
+
+        private PlaygroundForm OpenPlayground()
+        {
+            Click("flowScriptPlaygroundToolStripMenuItem");
+            return Forms().OfType<PlaygroundForm>().Single();
+        }
+
+        /// <summary>Puts the script in the playground's editor and presses Ctrl+Return there; gives the result shown or the message box's text.</summary>
+        private string RunScript(PlaygroundForm playground, string script)
+        {
+            var results = Ui(() =>
+            {
+                Field<SciCodeEditorControl>(playground, "_editor").Text = script;
+                var view = Field<Control>(playground, "_resultsView");
+                view.Text = "";
+                return view;
+            });
+            Press(playground, "^{ENTER}");
+            var deadline = DateTime.Now.AddSeconds(30);
+            while (DateTime.Now < deadline)
+            {
+                Thread.Sleep(200);
+                var text = Ui(() => results.Text);
+                var box = Forms().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm");
+                if (text != "")
+                    return "result: " + text;
+                if (box != null)
+                    return "error: " + Ui(() =>
+                    {
+                        box.Close();
+                        return MessageText(box);
+                    });
+            }
+            return "nothing shown for " + script;
+        }
+
+        private static void Press(PlaygroundForm playground, string keys) =>
+            Press(playground, Field<Control>(Field<SciCodeEditorControl>(playground, "_editor"), "scintilla"), keys);
+
+        /// <summary>
+        /// Types keys (written as for SendKeys) into a control of a window, clicked into first, as the user does. Not waited
+        /// for: a key may open a modal box.
+        /// </summary>
+        private static void Press(Form window, Control control, string keys) =>
+            window.BeginInvoke((Action)(() =>
+            {
+                window.Activate();
+                control.Focus();
+                // Mono's SendKeys.Send, but into this window: SendKeys types into the window a window manager marks active,
+                // and the test display has none. The keys go through Mono's keyboard input to the focused control.
+                typeof(SendKeys).GetMethod("Parse", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { keys });
+                var queue = (Queue)typeof(SendKeys).GetField("keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                typeof(Form).Assembly.GetType("System.Windows.Forms.XplatUI").GetMethod("SendInput", BindingFlags.NonPublic | BindingFlags.Static)
+                    .Invoke(null, new object[] { control.Handle, queue });
+                queue.Clear();
+            }));
 
         private void Click(string menuItem) =>
             Ui(() => Field<ToolStripMenuItem>(mainForm, menuItem).PerformClick());
