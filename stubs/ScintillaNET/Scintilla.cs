@@ -99,7 +99,10 @@ namespace ScintillaNET
             // As on the control, KeyDown handlers see every key first; a key they handle is not edited with.
             base.OnKeyDown(e);
             if (e.Handled)
+            {
+                e.SuppressKeyPress = true;
                 return;
+            }
             if (AutoComplete.HandleKey(e.KeyCode))
             {
                 e.Handled = e.SuppressKeyPress = true;
