@@ -24,20 +24,8 @@ namespace ElbeRix.Flow.Designer.DebugClient.Tests
     /// </summary>
     public class ScriptStepRunTests
     {
-        private class Recorder : IUserWorkflowExecutionListener
-        {
-            public List<WorkflowStepInstance> Entered { get; } = new List<WorkflowStepInstance>();
-            public bool Finished { get; private set; }
-
-            public void OnBacktrack(IEnumerable<WorkflowStepInstance> stepInstances) { }
-            public void OnEnteredStep(WorkflowStepInstance stepInstance, ITrinketSpace trinketSpace) => Entered.Add(stepInstance);
-            public void OnExitedStep(WorkflowStepInstance stepInstance) { }
-            public void OnSpawned(DeliverableWorkflowExecution execution, bool alreadyStarted) { }
-            public void OnFinished(RecordTrinket resultOrNull, LinkedWorkflowTransition nextWorkflowOrNull, HandoverStepInstance handoverIdentity) => Finished = true;
-        }
-
         private readonly Workflow workflow = new Workflow(Guid.NewGuid(), Guid.NewGuid());
-        private readonly Recorder listener = new Recorder();
+        private readonly WorkflowRunTests.Recorder listener = new WorkflowRunTests.Recorder();
         private readonly EndStep end;
 
         public ScriptStepRunTests()

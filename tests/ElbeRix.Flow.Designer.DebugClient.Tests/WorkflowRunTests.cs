@@ -20,7 +20,7 @@ namespace ElbeRix.Flow.Designer.DebugClient.Tests
 {
     public class WorkflowRunTests
     {
-        private class Recorder : IUserWorkflowExecutionListener
+        internal class Recorder : IUserWorkflowExecutionListener
         {
             public List<WorkflowStepInstance> Entered { get; } = new List<WorkflowStepInstance>();
             public RecordTrinket Result { get; private set; }
