@@ -119,11 +119,13 @@ namespace ElbeRix.Flow.Designer.Util
 
         /// <summary>
         /// Keeps the text of the languages still given, adds the new ones empty (in the given order)
-        /// and drops the others.
+        /// and drops the others; a default text ("*", which the editors start a new text with) is
+        /// kept, in front.
         /// </summary>
         public void SetLanguages(IEnumerable<string> languages)
         {
-            Strings = languages.Select(l => GetLanguageStringOrNull(l) ?? new LanguageString(l, string.Empty)).ToList();
+            var codes = Strings.Where(s => s.LanguageCode == "*").Select(s => s.LanguageCode).Concat(languages).Distinct();
+            Strings = codes.Select(l => GetLanguageStringOrNull(l) ?? new LanguageString(l, string.Empty)).ToList();
         }
 
         public DesignerLocalizedString Clone()

@@ -73,8 +73,8 @@ namespace ElbeRix.Flow.Designer.Tests
 
     public class CanvasStepsRunner : DesignerRunner
     {
-        private WorkflowModelControl editor;
-        private ObjectCanvas canvas;
+        protected WorkflowModelControl editor;
+        protected ObjectCanvas canvas;
 
         public List<string> Run(string cloudHost)
         {
@@ -129,7 +129,7 @@ namespace ElbeRix.Flow.Designer.Tests
         /// The canvas's mouse handlers for a move to the point, a press and a release there, at once (a
         /// press held half a second on empty canvas starts panning it).
         /// </summary>
-        private void Click(MouseButtons button, PointF workspacePoint) =>
+        protected void Click(MouseButtons button, PointF workspacePoint) =>
             Ui(() =>
             {
                 var at = canvas.ScreenPointAtWorkspacePoint(workspacePoint);
@@ -139,7 +139,7 @@ namespace ElbeRix.Flow.Designer.Tests
             });
 
         /// <summary>Clicks an entry of the context menu the canvas's handlers showed.</summary>
-        private void MenuItem(string name) =>
+        protected void MenuItem(string name) =>
             Ui(() =>
             {
                 var item = Field<ToolStripMenuItem>(editor, name);

@@ -10,7 +10,7 @@ namespace ElbeRix.Controls.Variable
     /// <summary>
     /// Picks a variable (or, when asked, a member of a record or table) from a variable space.
     /// The choice is read as a <see cref="VariableUsage"/>; VariableReferenceChanged tells of a new
-    /// choice made by the user.
+    /// choice, made by the user or by a Bind that selects another variable than before.
     /// </summary>
     public class VariableBrowserControl : UserControl
     {
@@ -114,6 +114,7 @@ namespace ElbeRix.Controls.Variable
         private void Fill(IVariableSpace variableSpace, string selectedPath)
         {
             VariableSpace = variableSpace;
+            var before = VariableUsage;
             binding = true;
             try
             {
@@ -136,6 +137,8 @@ namespace ElbeRix.Controls.Variable
             {
                 binding = false;
             }
+            if (!Equals(before, VariableUsage))
+                VariableReferenceChanged?.Invoke(this, EventArgs.Empty);
         }
 
         private void Add(WorkflowVariable variable, string[] parentPath)
