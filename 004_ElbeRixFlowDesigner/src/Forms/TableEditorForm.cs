@@ -146,6 +146,8 @@ namespace ElbeRix.Flow.Designer.Forms {
         };
 
         private DataTable CreateDataTable() {
+            // A value still being typed reaches its cell only when the edit ends, which OK does not do.
+            grid.EndEdit();
             var dt = new DataTable { TableName = targetTextBox.Text };
 
             foreach(DataGridViewColumn col in grid.Columns.Cast<DataGridViewColumn>()) {

@@ -11,10 +11,11 @@ using ElbeRix.Framework;
 namespace ElbeRix.Controls.PropertyGrid
 {
     /// <summary>
-    /// Shows the public properties of one object, one row each, in declaration order. Before a row
-    /// is made, <see cref="BeforeDisplayProperty"/> lets the owner put its own editor or nested
-    /// adapter in it, or leave the property out; otherwise a plain editor for the property type
-    /// writes straight into the object.
+    /// Shows the public properties of one object that have a setter (getter-only ones are
+    /// computed, nothing to set), one row each, in declaration order. Before a row is made,
+    /// <see cref="BeforeDisplayProperty"/> lets the owner put its own editor or nested adapter in
+    /// it, or leave the property out; otherwise a plain editor for the property type writes
+    /// straight into the object.
     /// </summary>
     public class ReflectingPropertyGridAdapter : PropertyGridAdapter
     {
@@ -95,7 +96,7 @@ namespace ElbeRix.Controls.PropertyGrid
 
             var properties = target.GetType()
                 .GetProperties(BindingFlags.Public | BindingFlags.Instance)
-                .Where(p => p.CanRead && p.GetIndexParameters().Length == 0)
+                .Where(p => p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0)
                 .Where(p => p.GetCustomAttribute<BrowsableAttribute>(true)?.Browsable != false)
                 .Where(p => IgnoreProperties.All(i => i == null || i.Name != p.Name))
                 .Where(IsShown)

@@ -675,6 +675,7 @@ namespace ElbeRix.Flow.Designer.Controls.UserStepProperties
             if (text == null)
             {
                 text = new DesignerLocalizedString(Languages);
+                e.PropertyInfo.SetValue(e.Owner, text);
             }
             else
             {

@@ -8,12 +8,11 @@ namespace ElbeRix.Flow.Designer.Forms
 {
     /// <summary>
     /// Dialog around the machine step editor. The swimlane the step sits in decides which modes
-    /// the editor offers; OK is available only while the editor is acceptable and editable.
+    /// the editor offers; OK is available while the form is editable, and the editor's check (which
+    /// shows its own message) runs when OK is clicked, keeping the dialog open when it fails.
     /// </summary>
     internal class MachineStepEditorForm : ConfigurationGridForm
     {
-        private bool isEditable = true;
-
         public MachineStepEditorForm()
         {
             Controls.Remove(propertyGrid);
@@ -21,7 +20,6 @@ namespace ElbeRix.Flow.Designer.Forms
             Editor = new MachineStepEditorControl { Dock = DockStyle.Fill };
             Controls.Add(Editor);
             Editor.BringToFront();
-            Editor.AcceptableChanged += (s, e) => UpdateOkButton();
         }
 
         public MachineStepEditorControl Editor { get; }
@@ -65,18 +63,14 @@ namespace ElbeRix.Flow.Designer.Forms
 
         public override void SetEditable(bool isEditable)
         {
-            this.isEditable = isEditable;
             Editor.IsEditable = isEditable;
-            UpdateOkButton();
-        }
-
-        private void UpdateOkButton()
-        {
-            okButton.Enabled = isEditable && Editor.IsAcceptable();
+            base.SetEditable(isEditable);
         }
 
         protected override void OnClosing(CancelEventArgs e)
         {
+            if (DialogResult == DialogResult.OK && !Editor.IsAcceptable())
+                e.Cancel = true;
             Editor.OnClosing();
             base.OnClosing(e);
         }
