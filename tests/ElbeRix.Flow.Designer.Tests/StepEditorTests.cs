@@ -52,7 +52,7 @@ namespace ElbeRix.Flow.Designer.Tests
     /// </summary>
     public class StepEditorRunner : DesignerRunner
     {
-        private FlowCanvasDockable tab;
+        protected FlowCanvasDockable tab;
 
         public List<string> Run(string cloudHost, string stepType)
         {
@@ -114,10 +114,10 @@ namespace ElbeRix.Flow.Designer.Tests
             : step.Tag is TerminateConfiguration end ? "mappings " + string.Join(", ", end.LinkedStartVariableMappings.VariableMappingCollection.Mappings.Select(m => m.VariableName + " = " + m.MappingExpression))
             : "none";
 
-        private static IEnumerable<Control> Controls(Control control) =>
+        protected static IEnumerable<Control> Controls(Control control) =>
             control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Controls(c)));
 
-        private void Save()
+        protected void Save()
         {
             UiAnswering(() =>
             {
@@ -131,8 +131,11 @@ namespace ElbeRix.Flow.Designer.Tests
                 shown.Add("failed: the save did not go through");
         }
 
-        /// <summary>Selects the step and clicks the context menu's "Edit" (not waited for: the editor is modal).</summary>
-        private TForm OpenEditor<TForm>(BoundedItem step) where TForm : Form
+        /// <summary>
+        /// Selects the step and clicks the context menu's "Edit" (not waited for: the editor is modal); a
+        /// form type the tests cannot name is found by its name.
+        /// </summary>
+        protected TForm OpenEditor<TForm>(BoundedItem step, string typeName = null) where TForm : Form
         {
             UiAnswering(() =>
             {
@@ -141,8 +144,8 @@ namespace ElbeRix.Flow.Designer.Tests
                 return 0;
             });
             TForm form = null;
-            if (!WaitFor(() => (form = Forms().OfType<TForm>().FirstOrDefault(f => f.Visible)) != null))
-                shown.Add("failed: " + typeof(TForm).Name + " did not open");
+            if (!WaitFor(() => (form = Forms().OfType<TForm>().FirstOrDefault(f => f.Visible && f.GetType().Name == (typeName ?? typeof(TForm).Name))) != null))
+                shown.Add("failed: " + (typeName ?? typeof(TForm).Name) + " did not open");
             return form;
         }
     }

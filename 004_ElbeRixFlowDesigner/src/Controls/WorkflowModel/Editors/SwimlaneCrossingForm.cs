@@ -1,4 +1,7 @@
 using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+using ElbeRix.Controls.Localization;
 using ElbeRix.Flow.Designer.StepConfiguration.User;
 using ElbeRix.Flow.Designer.Translations;
 using ElbeRix.Flow.Designer.Util;
@@ -10,11 +13,22 @@ namespace ElbeRix.Flow.Designer.Forms
 {
     /// <summary>
     /// Edits what happens where a sequence arrow crosses into another swimlane: the name of the
-    /// task handed over, one text per language. A crossing without configuration starts from an
-    /// empty one.
+    /// task handed over, one text per language, in the template text editor. A crossing without
+    /// configuration starts from an empty one.
     /// </summary>
     public class SwimlaneCrossingForm : ConfigurationGridForm
     {
+        private readonly LocalizedStringTextBox2 taskNameEditor = new LocalizedStringTextBox2 { Dock = DockStyle.Top, BorderStyle = BorderStyle.FixedSingle };
+
+        public SwimlaneCrossingForm()
+        {
+            Controls.Remove(propertyGrid);
+            ClientSize = new Size(400, 100);
+            Padding = new Padding(8);
+            Controls.Add(taskNameEditor);
+            Controls.Add(new Label { Text = "Task name", Dock = DockStyle.Top });
+        }
+
         public SwimlaneSwitchConfiguration Configuration { get; private set; }
 
         public void Bind(SwimlaneSwitchConfiguration configOrNull, IVariableSpace variableSpace, IEnvironment<IModule<Symbol>> modules, TranslationContainer translationContainer, IEnumerable<string> languageCodes, string defaultLanguageCode, bool sourceIsHorizontalSwimlane)
@@ -22,7 +36,14 @@ namespace ElbeRix.Flow.Designer.Forms
             Configuration = configOrNull == null ? new SwimlaneSwitchConfiguration() : DeepClone.Clone(configOrNull);
             if (Configuration.TaskName == null)
                 Configuration.TaskName = new DesignerLocalizedString(languageCodes);
-            ShowConfiguration(Configuration.TaskName);
+            taskNameEditor.WireEvents(translationContainer);
+            taskNameEditor.BindTwoWay(languageCodes, Configuration.TaskName, variableSpace, modules, defaultLanguageCode);
+        }
+
+        public override void SetEditable(bool isEditable)
+        {
+            taskNameEditor.Enabled = isEditable;
+            okButton.Enabled = isEditable;
         }
     }
 }
