@@ -89,6 +89,16 @@ namespace ElbeRix.Flow.Designer.Tests
             }, Run("AssignmentItem"));
         }
 
+        [Fact]
+        public void AssertionMessageIsShownAgainWhenTheAppIsOpenedAnew()
+        {
+            using (var server = DesignerHarness.StartServer(DesignerHarness.NewStore()))
+            {
+                DesignerHarness.Run<StepEditorInputRunner>(server, (runner, host) => runner.Run(host, "AssertTaskItem"));
+                Assert.Equal(new[] { "reopened: 'No user'" }, DesignerHarness.Run<StepEditorInputRunner>(server, (runner, host) => runner.Reopen(host, "AssertTaskItem")));
+            }
+        }
+
         private static IEnumerable<string> Run(string step) => DesignerHarness.Run<StepEditorInputRunner>((runner, host) => runner.Run(host, step));
     }
 
@@ -106,6 +116,7 @@ namespace ElbeRix.Flow.Designer.Tests
             ["TableItem"] = ("tableItemToolStripMenuItem", nameof(TableEditorForm)),
             ["RestCallItem"] = ("restCallToolStripMenuItem", nameof(SimpleHttpEditorForm)),
             ["AssignmentItem"] = ("assignmentToolStripMenuItem", nameof(AssignmentEditorForm)),
+            ["AssertTaskItem"] = ("assertionTaskToolStripMenuItem", nameof(AssertionEditorForm)),
         };
 
         public new List<string> Run(string cloudHost, string stepType)
@@ -134,7 +145,24 @@ namespace ElbeRix.Flow.Designer.Tests
             shown.Add(UiAnswering(() => "OK: " + Configuration(step.Tag) + ", dirty " + tab.IsDirty));
             Save();
 
-            form = OpenEditor<Form>(step, Kinds[stepType].Form);
+            return ShowAgain(step, stepType);
+        }
+
+        /// <summary>Opens the app saved by an earlier run and its step's editor, and tells what the editor shows.</summary>
+        public List<string> Reopen(string cloudHost, string stepType)
+        {
+            Start(cloudHost, DesignerHarness.Link);
+            if (!WaitForMainForm(() => (tab = CanvasTab()) != null && tab.WorkflowEditor.ObjectCanvas.Items.Any(i => i.GetType().Name == stepType)))
+            {
+                shown.Add("failed: the saved step did not open");
+                return Close();
+            }
+            return ShowAgain(UiAnswering(() => tab.WorkflowEditor.ObjectCanvas.Items.OfType<BoundedItem>().Single(i => i.GetType().Name == stepType)), stepType);
+        }
+
+        private List<string> ShowAgain(BoundedItem step, string stepType)
+        {
+            var form = OpenEditor<Form>(step, Kinds[stepType].Form);
             if (form == null)
                 return Close();
             WaitFor(() => UiAnswering(() => form.IsHandleCreated), 10);
@@ -214,6 +242,10 @@ namespace ElbeRix.Flow.Designer.Tests
                     });
                     Ok();
                     break;
+                case "AssertTaskItem":
+                    UiAnswering(() => Message(form).Text = "No user");
+                    Ok();
+                    break;
                 case "RestCallItem":
                     UiAnswering(() =>
                     {
@@ -249,10 +281,14 @@ namespace ElbeRix.Flow.Designer.Tests
                     return Field<DataGridView>(form, "grid").Rows[0].Cells[0].Value?.ToString();
                 case "AssignmentItem":
                     return string.Join("; ", Controls(form).OfType<ListEditorRowControl>().Select(r => Field<Control>(r.ContentControl, "nameBox").Text + " = " + Field<Control>(r.ContentControl, "rvalueBox").Text));
+                case "AssertTaskItem":
+                    return "'" + Message(form).Text + "'";
                 default:
                     return "'" + Field<Control>(Field<Control>(form, "editor"), "urlEditor").Text + "'";
             }
         }
+
+        private static Control Message(Form form) => Field<Control>(Field<Control>(form, "editor"), "errorMessageEditor");
 
         private static void SetRow(ListEditorRowControl row, string name, string expression)
         {
