@@ -78,17 +78,12 @@ namespace ElbeRix.Flow.Designer.Tests
 
         public List<string> Run(string cloudHost)
         {
-            Start(cloudHost, DesignerHarness.Link);
-            if (!WaitForMainForm(() => (editor = mainForm.FrontmostWorkflowEditor) != null && editor.ObjectCanvas.Items.OfType<InitialStepItem>().Any()))
+            if (!(OpenCanvas(cloudHost) is PointF start))
                 return Close();
-            canvas = editor.ObjectCanvas;
             // Workspace points, as the view may still move: steps to the upper left and right of the start.
-            var start = Ui(() => canvas.Items.OfType<InitialStepItem>().Single().Center);
             var scriptAt = new PointF(start.X - 150, start.Y - 100);
             var endAt = new PointF(start.X + 150, start.Y - 100);
             var empty = new PointF(start.X, start.Y + 150);
-            // The display's pointer off the canvas: its own moves would reach the canvas's handlers too.
-            Ui(() => Cursor.Position = mainForm.PointToScreen(Point.Empty));
             try
             {
                 // Right click on empty canvas, the menu's entry, the name typed, a click elsewhere.
@@ -123,6 +118,18 @@ namespace ElbeRix.Flow.Designer.Tests
                 shown.Add("failed: " + (e.InnerException?.ToString() ?? e.Message));
             }
             return Close();
+        }
+
+        /// <summary>Opens the app's canvas and gives its start step's centre (a workspace point); null when it did not open.</summary>
+        protected PointF? OpenCanvas(string cloudHost)
+        {
+            Start(cloudHost, DesignerHarness.Link);
+            if (!WaitForMainForm(() => (editor = mainForm.FrontmostWorkflowEditor) != null && editor.ObjectCanvas.Items.OfType<InitialStepItem>().Any()))
+                return null;
+            canvas = editor.ObjectCanvas;
+            // The display's pointer off the canvas: its own moves would reach the canvas's handlers too.
+            Ui(() => Cursor.Position = mainForm.PointToScreen(Point.Empty));
+            return Ui(() => canvas.Items.OfType<InitialStepItem>().Single().Center);
         }
 
         /// <summary>

@@ -172,6 +172,16 @@ namespace ElbeRix.Flow.Designer.Tests
         protected bool WaitForMainForm(Func<bool> ready) =>
             WaitFor(() => Ended || (mainForm = Forms().OfType<MainForm>().FirstOrDefault(f => f.Visible)) != null && Ui(ready), 90) && !Ended;
 
+        /// <summary>Clicks File, then Save, in the main form's menu.</summary>
+        protected void ClickFileSave() => UiAnswering(() =>
+        {
+            var file = Field<ToolStripMenuItem>(mainForm, "fileToolStripMenuItem");
+            file.ShowDropDown();
+            Field<ToolStripMenuItem>(mainForm, "saveToolStripMenuItem").PerformClick();
+            file.HideDropDown();
+            return 0;
+        });
+
         /// <summary>Closes the main form, waits for Program.Main to end, and gives what was shown.</summary>
         protected List<string> Close()
         {

@@ -34,15 +34,11 @@ namespace ElbeRix.Flow.Designer.Tests
     {
         public new List<string> Run(string cloudHost)
         {
-            Start(cloudHost, DesignerHarness.Link);
-            if (!WaitForMainForm(() => (editor = mainForm.FrontmostWorkflowEditor) != null && editor.ObjectCanvas.Items.OfType<InitialStepItem>().Any()))
+            if (!(OpenCanvas(cloudHost) is PointF start))
                 return Close();
-            canvas = editor.ObjectCanvas;
-            var start = Ui(() => canvas.Items.OfType<InitialStepItem>().Single().Center);
             var decisionAt = new PointF(start.X + 150, start.Y);
             var endAt = new PointF(start.X + 400, start.Y);
             var empty = new PointF(start.X, start.Y + 150);
-            Ui(() => Cursor.Position = mainForm.PointToScreen(Point.Empty));
             try
             {
                 foreach (var (at, entry) in new[] { (decisionAt, "createDecisionTaskToolStripMenuItem"), (endAt, "createTerminateItemToolStripMenuItem") })
@@ -84,14 +80,7 @@ namespace ElbeRix.Flow.Designer.Tests
                         return text;
                     }));
                     if (round == "OK")
-                        UiAnswering(() =>
-                        {
-                            var file = Field<ToolStripMenuItem>(mainForm, "fileToolStripMenuItem");
-                            file.ShowDropDown();
-                            Field<ToolStripMenuItem>(mainForm, "saveToolStripMenuItem").PerformClick();
-                            file.HideDropDown();
-                            return 0;
-                        });
+                        ClickFileSave();
                     WaitFor(() => UiAnswering(() => !form.Visible && !mainForm.FrontmostWorkflowEditor.IsDirty));
                 }
             }

@@ -121,20 +121,9 @@ namespace ElbeRix.Flow.Designer.Tests
 
         public new List<string> Run(string cloudHost, string stepType)
         {
-            Start(cloudHost, DesignerHarness.Link);
-            if (!WaitForMainForm(() => (tab = CanvasTab()) != null))
-            {
-                shown.Add("failed: no canvas tab opened");
+            var step = StartEditingAndAdd(cloudHost, Kinds[stepType].MenuItem, stepType);
+            if (step == null)
                 return Close();
-            }
-            UiAnswering(() => { _ = tab.StartEdit(false); return 0; });
-            WaitFor(() => UiAnswering(() => tab.WorkflowEditor.IsEditable));
-            var step = UiAnswering(() =>
-            {
-                Field<ToolStripMenuItem>(tab.WorkflowEditor, Kinds[stepType].MenuItem).PerformClick();
-                tab.WorkflowEditor.ObjectCanvas.Focus();
-                return tab.WorkflowEditor.ObjectCanvas.Items.OfType<BoundedItem>().Single(i => i.GetType().Name == stepType);
-            });
             Save();
 
             var form = OpenEditor<Form>(step, Kinds[stepType].Form);
@@ -179,10 +168,9 @@ namespace ElbeRix.Flow.Designer.Tests
             switch (stepType)
             {
                 case "MachineTaskItem":
-                    var editor = (Control)form.GetType().GetProperty("Editor").GetValue(form);
                     UiAnswering(() =>
                     {
-                        var connectors = Field<ComboBox>(editor, "connectorTypeComboBox");
+                        var connectors = Field<ComboBox>(MachineEditor(form), "connectorTypeComboBox");
                         return connectors.SelectedItem = connectors.Items.Cast<object>().Single(i => i.ToString() == "Orders database");
                     });
                     AnswerDialogs();
@@ -272,7 +260,7 @@ namespace ElbeRix.Flow.Designer.Tests
             switch (stepType)
             {
                 case "MachineTaskItem":
-                    return Field<ComboBox>((Control)form.GetType().GetProperty("Editor").GetValue(form), "connectorTypeComboBox").Text + ", '" + SqlEditor(form).Text + "'";
+                    return Field<ComboBox>(MachineEditor(form), "connectorTypeComboBox").Text + ", '" + SqlEditor(form).Text + "'";
                 case "UserTaskItem":
                     return "'" + Rows(form).Single(r => r.PropertyInfo.Name == "Prompt").Control.Text + "'";
                 case "CheckpointItem":
@@ -296,10 +284,13 @@ namespace ElbeRix.Flow.Designer.Tests
             Field<Control>(row.ContentControl, "rvalueBox").Text = expression;
         }
 
+        /// <summary>The external system's editor, on a form the tests cannot name.</summary>
+        private static Control MachineEditor(Form form) => (Control)form.GetType().GetProperty("Editor").GetValue(form);
+
         /// <summary>The database connector's command editor, inside the external system editor's panel.</summary>
         private static Control SqlEditor(Form form)
         {
-            var panel = Field<Control>((Control)form.GetType().GetProperty("Editor").GetValue(form), "commandEditorPanel");
+            var panel = Field<Control>(MachineEditor(form), "commandEditorPanel");
             return Field<Control>(panel.Controls[0], "scintilla");
         }
 

@@ -56,31 +56,19 @@ namespace ElbeRix.Flow.Designer.Tests
 
         public List<string> Run(string cloudHost, string stepType)
         {
-            Start(cloudHost, DesignerHarness.Link);
-            if (!WaitForMainForm(() => (tab = CanvasTab()) != null))
-            {
-                shown.Add("failed: no canvas tab opened");
-                return Close();
-            }
-            UiAnswering(() => { _ = tab.StartEdit(false); return 0; });
-            WaitFor(() => UiAnswering(() => tab.WorkflowEditor.IsEditable));
             var script = stepType == "ScriptTaskItem";
-            // The canvas's context menu entry "Script Step" or "End"; the focus ends the new label's editing.
-            var step = UiAnswering(() =>
-            {
-                Field<ToolStripMenuItem>(tab.WorkflowEditor, script ? "scriptStepToolStripMenuItem" : "terminateStripMenuItem").PerformClick();
-                tab.WorkflowEditor.ObjectCanvas.Focus();
-                var item = tab.WorkflowEditor.ObjectCanvas.Items.OfType<BoundedItem>().Single(i => i.GetType().Name == stepType);
-                // An end step linking a workflow that starts with the variable "result", as a stored design gives it.
-                if (item is TerminateTaskItem end)
-                    end.Configuration = new TerminateConfiguration
-                    {
-                        LinkedVersionIdentifier = Guid.NewGuid(),
-                        LinkedStartVariableMappings = new SerializableVariableMappingCollection(
-                            new VariableMappingCollection(new[] { VariableMapping.FromWorkflowVariable(SimpleVariable.Text("result")) })),
-                    };
-                return item;
-            });
+            // The canvas's context menu entry "Script Step" or "End".
+            var step = StartEditingAndAdd(cloudHost, script ? "scriptStepToolStripMenuItem" : "terminateStripMenuItem", stepType);
+            if (step == null)
+                return Close();
+            // An end step linking a workflow that starts with the variable "result", as a stored design gives it.
+            if (step is TerminateTaskItem end)
+                UiAnswering(() => end.Configuration = new TerminateConfiguration
+                {
+                    LinkedVersionIdentifier = Guid.NewGuid(),
+                    LinkedStartVariableMappings = new SerializableVariableMappingCollection(
+                        new VariableMappingCollection(new[] { VariableMapping.FromWorkflowVariable(SimpleVariable.Text("result")) })),
+                });
             Save();
 
             // "OK unchanged" presses OK without changing anything.
@@ -117,16 +105,31 @@ namespace ElbeRix.Flow.Designer.Tests
         protected static IEnumerable<Control> Controls(Control control) =>
             control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Controls(c)));
 
+        /// <summary>
+        /// Opens the app, starts editing and adds a step from the canvas's context menu entry (the focus
+        /// ends the new label's editing); null when no canvas tab opened.
+        /// </summary>
+        protected BoundedItem StartEditingAndAdd(string cloudHost, string menuItem, string stepType)
+        {
+            Start(cloudHost, DesignerHarness.Link);
+            if (!WaitForMainForm(() => (tab = CanvasTab()) != null))
+            {
+                shown.Add("failed: no canvas tab opened");
+                return null;
+            }
+            UiAnswering(() => { _ = tab.StartEdit(false); return 0; });
+            WaitFor(() => UiAnswering(() => tab.WorkflowEditor.IsEditable));
+            return UiAnswering(() =>
+            {
+                Field<ToolStripMenuItem>(tab.WorkflowEditor, menuItem).PerformClick();
+                tab.WorkflowEditor.ObjectCanvas.Focus();
+                return tab.WorkflowEditor.ObjectCanvas.Items.OfType<BoundedItem>().Single(i => i.GetType().Name == stepType);
+            });
+        }
+
         protected void Save()
         {
-            UiAnswering(() =>
-            {
-                var file = Field<ToolStripMenuItem>(mainForm, "fileToolStripMenuItem");
-                file.ShowDropDown();
-                Field<ToolStripMenuItem>(mainForm, "saveToolStripMenuItem").PerformClick();
-                file.HideDropDown();
-                return 0;
-            });
+            ClickFileSave();
             if (!WaitFor(() => !UiAnswering(() => tab.IsDirty)))
                 shown.Add("failed: the save did not go through");
         }

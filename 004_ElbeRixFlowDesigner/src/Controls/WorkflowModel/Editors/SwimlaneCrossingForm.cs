@@ -43,7 +43,7 @@ namespace ElbeRix.Flow.Designer.Forms
         public override void SetEditable(bool isEditable)
         {
             taskNameEditor.Enabled = isEditable;
-            okButton.Enabled = isEditable;
+            base.SetEditable(isEditable);
         }
     }
 }
