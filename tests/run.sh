@@ -13,7 +13,8 @@ for project in tests/*/*.csproj; do
         out=$(xvfb-run -a dotnet test "$project" --no-build --logger "console;verbosity=normal" ${filter:+--filter "$filter"} 2>&1); status=$?
         echo "$out"
         [ $status -eq 0 ] && break
-        if ! grep -q "Test host process crashed" <<< "$out" || [ $try -eq 5 ]; then
+        # A crash while a failure was being reported (TestFailed) is a failure too.
+        if ! grep -q "Test host process crashed" <<< "$out" || grep -qE '\[FAIL\]|TestFailed|^ +Failed ' <<< "$out" || [ $try -eq 5 ]; then
             rc=1
             break
         fi

@@ -80,18 +80,14 @@ namespace ElbeRix.Flow.Designer.Tests
             var dialogSettings = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), ".mono", "mwf_config");
             if (File.Exists(dialogSettings))
                 File.Delete(dialogSettings);
+            // The domain is not unloaded: Mono keeps generic types made in it in tables shared by all
+            // domains, and a later lookup in them (a Dictionary made, a failure reported) ends the test
+            // host with a SIGSEGV in mono_metadata_type_hash once they are freed.
             var domain = AppDomain.CreateDomain("designer", null, AppDomain.CurrentDomain.SetupInformation);
-            try
-            {
-                var runner = (TRunner)domain.CreateInstanceAndUnwrap(typeof(TRunner).Assembly.FullName, typeof(TRunner).FullName);
-                var shown = run(runner, server.BaseUrl);
-                Assert.False(shown.Any(s => s.StartsWith("failed: ")), string.Join(" | ", shown));
-                return shown;
-            }
-            finally
-            {
-                AppDomain.Unload(domain);
-            }
+            var runner = (TRunner)domain.CreateInstanceAndUnwrap(typeof(TRunner).Assembly.FullName, typeof(TRunner).FullName);
+            var shown = run(runner, server.BaseUrl);
+            Assert.False(shown.Any(s => s.StartsWith("failed: ")), string.Join(" | ", shown));
+            return shown;
         }
     }
 
@@ -127,9 +123,8 @@ namespace ElbeRix.Flow.Designer.Tests
         /// </summary>
         protected static void StartAgain(params string[] arguments)
         {
-            var domain = AppDomain.CreateDomain("second start", null, AppDomain.CurrentDomain.SetupInformation);
-            try { domain.ExecuteAssembly(typeof(MainForm).Assembly.Location, arguments); }
-            finally { AppDomain.Unload(domain); }
+            // Not unloaded either (see DesignerHarness.Run).
+            AppDomain.CreateDomain("second start", null, AppDomain.CurrentDomain.SetupInformation).ExecuteAssembly(typeof(MainForm).Assembly.Location, arguments);
         }
 
         /// <summary>
@@ -182,9 +177,17 @@ namespace ElbeRix.Flow.Designer.Tests
             return 0;
         });
 
-        /// <summary>Closes the main form, waits for Program.Main to end, and gives what was shown.</summary>
+        /// <summary>
+        /// Closes the main form once no dialog's modal loop runs (a dialog still open is closed first, as a
+        /// user would), waits for Program.Main to end, and gives what was shown. Closed from a modal loop,
+        /// the main form loses its handle before Mono's main loop looks at it again, and that loop then
+        /// never quits.
+        /// </summary>
         protected List<string> Close()
         {
+            foreach (var dialog in Forms().Where(f => f.Modal))
+                dialog.BeginInvoke((Action)dialog.Close);
+            WaitFor(() => !Forms().Any(f => f.Modal), 30);
             mainForm?.BeginInvoke((Action)mainForm.Close);
             if (!WaitFor(() => !ui.IsAlive, 30))
                 shown.Add("failed: the designer did not end when its main form closed");
