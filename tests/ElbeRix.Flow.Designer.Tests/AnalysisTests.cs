@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
-using ElbeRix.Flow.Designer.Analysis;
 using ElbeRix.Flow.Designer.CanvasItems;
 using ElbeRix.Flow.Designer.Dockables;
 using ElbeRix.Flow.Designer.Forms;
@@ -95,27 +93,6 @@ namespace ElbeRix.Flow.Designer.Tests
             arrow.TargetItem = to;
             return arrow;
         }
-
-        /// <summary>Clicks Workflow > Check for errors and gives the problems list (text @ item) once it differs from the last one.</summary>
-        private string Check(string last)
-        {
-            Ui(() => Field<ToolStripMenuItem>(mainForm, "checkForErrorsToolStripMenuItem").PerformClick());
-            var listed = last;
-            for (var i = 0; i < 20 && listed == last; i++)
-            {
-                Thread.Sleep(500);
-                listed = Ui(() =>
-                {
-                    var problems = (IEnumerable<Problem>)ErrorList()?.GetType().GetProperty("Problems").GetValue(ErrorList());
-                    return string.Join("; ", (problems ?? Enumerable.Empty<Problem>()).Select(p =>
-                        (p.IsBlocker ? "blocker " : "warning ") + p.Text + " @ " + ((p as WorkflowProblem)?.ImageItemOrNull?.GetType().Name ?? "-")));
-                });
-            }
-            return listed;
-        }
-
-        private object ErrorList() =>
-            DockPanelOf(mainForm).Contents.FirstOrDefault(c => c.GetType().Name == "FlowErrorListDockable");
 
         /// <summary>The part of a control's area on the screen that no parent cuts off.</summary>
         private static Rectangle ShownArea(Control control)

@@ -9,6 +9,7 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using CloudService;
+using ElbeRix.Flow.Designer.Analysis;
 using ElbeRix.Flow.Designer.Dockables;
 using ElbeRix.Flow.Designer.Forms;
 using WeifenLuo.WinFormsUI.Docking;
@@ -176,6 +177,27 @@ namespace ElbeRix.Flow.Designer.Tests
             file.HideDropDown();
             return 0;
         });
+
+        /// <summary>Clicks Workflow > Check for errors and gives the problems list (text @ item) once it differs from the last one.</summary>
+        protected string Check(string last)
+        {
+            Ui(() => Field<ToolStripMenuItem>(mainForm, "checkForErrorsToolStripMenuItem").PerformClick());
+            var listed = last;
+            for (var i = 0; i < 20 && listed == last; i++)
+            {
+                Thread.Sleep(500);
+                listed = Ui(() =>
+                {
+                    var problems = (IEnumerable<Problem>)ErrorList()?.GetType().GetProperty("Problems").GetValue(ErrorList());
+                    return string.Join("; ", (problems ?? Enumerable.Empty<Problem>()).Select(p =>
+                        (p.IsBlocker ? "blocker " : "warning ") + p.Text + " @ " + ((p as WorkflowProblem)?.ImageItemOrNull?.GetType().Name ?? "-")));
+                });
+            }
+            return listed;
+        }
+
+        protected object ErrorList() =>
+            DockPanelOf(mainForm).Contents.FirstOrDefault(c => c.GetType().Name == "FlowErrorListDockable");
 
         /// <summary>
         /// Closes the main form once no dialog's modal loop runs (a dialog still open is closed first, as a

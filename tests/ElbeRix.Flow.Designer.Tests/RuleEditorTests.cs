@@ -27,12 +27,22 @@ namespace ElbeRix.Flow.Designer.Tests
                 "reopened: userId is not Empty",
             }, DesignerHarness.Run<RouteRuleRunner>((runner, host) => runner.Run(host)));
         }
+
+        [Fact]
+        public void ATextVariableIsOfferedTheTextOperatorsAndItsRulePassesTheWorkflowCheck()
+        {
+            var shown = DesignerHarness.Run<RouteRuleRunner>((runner, host) => runner.Run(host, check: true));
+            Assert.Contains("offered: (Operator), =, !=, >, <, >=, <=, is True, is False, is Empty, is not Empty, is Null, is not Null", shown);
+            Assert.Contains("OK: userId is not Empty", shown);
+            Assert.Contains("problems at the decision: ", shown);
+        }
     }
 
     /// <summary>Makes a decision with a route to an end step through the canvas's menus, then edits the route from its label.</summary>
     public class RouteRuleRunner : CanvasStepsRunner
     {
-        public new List<string> Run(string cloudHost)
+        /// <summary>With check, the operators offered are told, and Workflow > Check for errors is clicked in place of reopening.</summary>
+        public List<string> Run(string cloudHost, bool check = false)
         {
             if (!(OpenCanvas(cloudHost) is PointF start))
                 return Close();
@@ -57,7 +67,7 @@ namespace ElbeRix.Flow.Designer.Tests
                 // The label's place: a point of the arrow's line that hits it.
                 var label = Ui(() => Enumerable.Range(0, 250).Select(x => new PointF(decisionAt.X + x, decisionAt.Y)).First(route.HitTest));
 
-                foreach (var round in new[] { "OK", "reopened" })
+                foreach (var round in check ? new[] { "OK" } : new[] { "OK", "reopened" })
                 {
                     var form = OpenRouteEditor(label);
                     if (form == null)
@@ -71,8 +81,10 @@ namespace ElbeRix.Flow.Designer.Tests
                             var variables = Field<ComboBox>(Field<Control>(rule, "variableBrowser"), "comboBox");
                             variables.SelectedItem = variables.Items.Cast<object>().Single(i => i.ToString() == "userId");
                             var operators = Field<ComboBox>(rule, "operatorCombo");
-                            operators.SelectedItem = operators.Items.Cast<KeyValuePair<SimplifiedRule.SimplifiedRuleOperator, string>>()
-                                .Single(p => p.Key == SimplifiedRule.SimplifiedRuleOperator.IsNotEmpty);
+                            var offered = operators.Items.Cast<KeyValuePair<SimplifiedRule.SimplifiedRuleOperator, string>>().ToList();
+                            if (check)
+                                shown.Add("offered: " + string.Join(", ", offered.Select(p => p.Value)));
+                            operators.SelectedItem = offered.Single(p => p.Key == SimplifiedRule.SimplifiedRuleOperator.IsNotNull);
                         }
                         var shownRule = RuleEditor(form);
                         var text = round + ": " + Field<Control>(shownRule, "variableBrowser").Controls[0].Text + " " + Field<ComboBox>(shownRule, "operatorCombo").Text;
@@ -83,6 +95,8 @@ namespace ElbeRix.Flow.Designer.Tests
                         ClickFileSave();
                     WaitFor(() => UiAnswering(() => !form.Visible && !mainForm.FrontmostWorkflowEditor.IsDirty));
                 }
+                if (check)
+                    shown.Add("problems at the decision: " + string.Join("; ", Check("").Split(new[] { "; " }, StringSplitOptions.None).Where(p => p.EndsWith("@ DecisionTaskItem"))));
             }
             catch (TargetInvocationException e)
             {

@@ -202,10 +202,10 @@ namespace ElbeRix.Flow.Designer.Rules
 			{
 				return Enumerable.Empty<SimplifiedRuleOperator>();
 			}
-			if(variableUsage.ExpectedType == WorkflowVariable.VariableType.Text 
+			if(variableUsage.ExpectedType == WorkflowVariable.VariableType.Table 
 				|| variableUsage.ExpectedType == WorkflowVariable.VariableType.Any)
 			{
-				// Text and Any operands get only the table operators from 1000 up, plus None.
+				// Table and Any operands get only the table operators from 1000 up, plus None.
 				// Every other type gets everything below 1000, which includes None. The numeric
 				// ranges of the enum values decide this grouping, so new operators must be
 				// numbered to fit it.
