@@ -200,18 +200,29 @@ namespace ElbeRix.Flow.Designer.Tests
             DockPanelOf(mainForm).Contents.FirstOrDefault(c => c.GetType().Name == "FlowErrorListDockable");
 
         /// <summary>
-        /// Closes the main form once no dialog's modal loop runs (a dialog still open is closed first, as a
-        /// user would), waits for Program.Main to end, and gives what was shown. Closed from a modal loop,
-        /// the main form loses its handle before Mono's main loop looks at it again, and that loop then
-        /// never quits.
+        /// Closes what is still open over the main form (as a user would) and then the main form, waits for
+        /// Program.Main to end, and gives what was shown. Mono drops a close sent to a disabled form, and the
+        /// main form is disabled while a dialog's modal loop runs (a dialog closed from code leaves its loop
+        /// only at the next window event), so the main form's close is sent again while it is still shown.
         /// </summary>
         protected List<string> Close()
         {
-            foreach (var dialog in Forms().Where(f => f.Modal))
-                dialog.BeginInvoke((Action)dialog.Close);
-            WaitFor(() => !Forms().Any(f => f.Modal), 30);
-            mainForm?.BeginInvoke((Action)mainForm.Close);
-            if (!WaitFor(() => !ui.IsAlive, 30))
+            if (!WaitFor(() =>
+            {
+                var dialogs = Forms().Where(f => f.Modal).ToList();
+                foreach (var dialog in dialogs)
+                    dialog.BeginInvoke((Action)dialog.Close);
+                try
+                {
+                    if (dialogs.Count == 0 && mainForm != null && mainForm.Visible)
+                        mainForm.BeginInvoke((Action)mainForm.Close);
+                }
+                catch (InvalidOperationException)
+                {
+                    // Its handle went away meanwhile: it is closing.
+                }
+                return !ui.IsAlive;
+            }, 30))
                 shown.Add("failed: the designer did not end when its main form closed");
             if (failure != null)
                 shown.Add("failed: " + failure);
