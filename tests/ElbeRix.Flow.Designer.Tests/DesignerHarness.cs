@@ -81,9 +81,9 @@ namespace ElbeRix.Flow.Designer.Tests
             var dialogSettings = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), ".mono", "mwf_config");
             if (File.Exists(dialogSettings))
                 File.Delete(dialogSettings);
-            // The domain is not unloaded: Mono keeps generic types made in it in tables shared by all
-            // domains, and a later lookup in them (a Dictionary made, a failure reported) ends the test
-            // host with a SIGSEGV in mono_metadata_type_hash once they are freed.
+            // The domain is not unloaded: after earlier designer domains were unloaded, Mono ended the
+            // test host with a SIGSEGV in mono_metadata_type_hash when a later one made a generic type
+            // (a Dictionary made, a failure reported).
             var domain = AppDomain.CreateDomain("designer", null, AppDomain.CurrentDomain.SetupInformation);
             var runner = (TRunner)domain.CreateInstanceAndUnwrap(typeof(TRunner).Assembly.FullName, typeof(TRunner).FullName);
             var shown = run(runner, server.BaseUrl);
