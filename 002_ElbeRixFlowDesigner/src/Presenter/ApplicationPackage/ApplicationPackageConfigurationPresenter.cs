@@ -214,8 +214,8 @@ namespace ElbeRix.Flow.Designer.Presenter.ApplicationPackage
         {
             return Task.Run(() =>
             {
-                // The folder id is passed to GetApplicationPackageBasicById as is.
-                return AdminSession.ApplicationPackageConfigurationSession.GetApplicationPackageBasicById(targetFolderId);
+                // The package is found by matching its folder identifier in the loaded basic configurations.
+                return AdminSession.ApplicationPackageConfigurationSession.ApplicationPackageBasicConfigurations.FirstOrDefault(x => x.FolderIdentifier == targetFolderId);
             });
         }
 
