@@ -287,11 +287,11 @@ namespace ElbeRix.Flow.Designer.Presenter
             });
         }
 
-        public Task<bool> AddFromSubscriptionLinkAsync(string link, Node targetNodeOrNull, Action<Dictionary<Guid, Guid>> publishAction)
+        public Task<bool> AddFromSubscriptionLinkAsync(string link, Node targetNodeOrNull, Func<Dictionary<Guid, Guid>, Task> publishAction)
         {
             return Task.Run(delegate
             {
-                return DownloadSubscriptionPackage(link, async delegate (Stream stream, SharedDistributedVersion distVersion)
+                return DownloadSubscriptionPackage(link, delegate (Stream stream, SharedDistributedVersion distVersion)
                 {
                     // The stream belongs to the subscription session, so the archive is opened
                     // with leaveOpen and does not close it.
@@ -317,7 +317,7 @@ namespace ElbeRix.Flow.Designer.Presenter
 
                     var objects = UnpackServerObjects(archive);
 
-                    await CreateOrUpdateSubscribedServerObjects(objects, root.Identifier, distVersion);
+                    CreateOrUpdateSubscribedServerObjects(objects, root.Identifier, distVersion).GetAwaiter().GetResult();
 
                     AdminSession.WorkflowAdminSession.ReloadServerObjects(false);
 
@@ -326,12 +326,12 @@ namespace ElbeRix.Flow.Designer.Presenter
                     var objectMappings = objects.Where(o => o.Value.Type != ServerObjectType.Fragment)
                         .ToDictionary(k => k.Key, v => v.Value.VersionIdentifier);
 
-                    publishAction(objectMappings);
+                    publishAction(objectMappings).GetAwaiter().GetResult();
                 });
             });
         }
 
-        public Task<bool> UpdateSubscriptionToLatestVersionAsync(SubscriptionTreeNode subscriptionNode, Action publishAction)
+        public Task<bool> UpdateSubscriptionToLatestVersionAsync(SubscriptionTreeNode subscriptionNode, Func<Task> publishAction)
         {
             return Task.Run(delegate
             {
@@ -340,18 +340,18 @@ namespace ElbeRix.Flow.Designer.Presenter
             });
         }
 
-        public Task<bool> UpdateFromSubscriptionLinkAsync(string link, SubscriptionTreeNode targetNode, Action finishedAction)
+        public Task<bool> UpdateFromSubscriptionLinkAsync(string link, SubscriptionTreeNode targetNode, Func<Task> finishedAction)
         {
             return Task.Run(delegate
             {
-                return DownloadSubscriptionPackage(link, async delegate (Stream stream, SharedDistributedVersion distVersion)
+                return DownloadSubscriptionPackage(link, delegate (Stream stream, SharedDistributedVersion distVersion)
                 {
                     using var archive = new ZipArchive(stream, ZipArchiveMode.Read, true);
 
                     var folder = AdminSession.WorkflowAdminSession.ServerFolders.First(f => f.Identifier == targetNode.Identifier);
                     var objects = UnpackServerObjects(archive);
 
-                    await CreateOrUpdateSubscribedServerObjects(objects, folder.Identifier, distVersion);
+                    CreateOrUpdateSubscribedServerObjects(objects, folder.Identifier, distVersion).GetAwaiter().GetResult();
 
                     // Once its objects are updated, the folder leaves the set of subscription
                     // folders flagged as having an update.
@@ -362,7 +362,7 @@ namespace ElbeRix.Flow.Designer.Presenter
 
                     AdminSession.WorkflowAdminSession.ReloadServerObjects(false);
 
-                    finishedAction();
+                    finishedAction().GetAwaiter().GetResult();
                 });
             });
         }
@@ -399,6 +399,10 @@ namespace ElbeRix.Flow.Designer.Presenter
                         objects.Each((o, i) => o.Value.WorkflowData = edited[i]);
 
                         var identifierMappings = SaveServerObjects(objects, folders, targetNodeOrNull, remappingFunc);
+                        if (identifierMappings == null)
+                        {
+                            return false;
+                        }
 
                         var menus = UnpackServerMenus(archive);
                         SaveServerMenus(menus, folders, targetNodeOrNull, identifierMappings);
@@ -600,6 +604,10 @@ namespace ElbeRix.Flow.Designer.Presenter
                 var parentId = parentExportFolder?.Identifier ?? fallback;
                 var identifiers = StartUploadImportedObject(exportInformation.Value, parentId,
                     targetNodeOrNull.ApplicationPackageIdOrEmpty());
+                if (identifiers == null)
+                {
+                    return null;
+                }
                 uploadedObjects.Add(new Tuple<ExportInformation, Tuple<Guid, Guid>>(exportInformation.Value, identifiers));
                 identifierMappings.Add(new IdentifierMapping
                 {
@@ -615,7 +623,10 @@ namespace ElbeRix.Flow.Designer.Presenter
             foreach (var uploadedObject in uploadedObjects)
             {
                 var versionData = remappingFunc(identifierMappings, uploadedObject.Item1, uploadedObject.Item2.Item2);
-                EndUploadImportedObject(uploadedObject.Item2, versionData, false, false);
+                if (!EndUploadImportedObject(uploadedObject.Item2, versionData, false, false).GetAwaiter().GetResult())
+                {
+                    return null;
+                }
             }
 
             return identifierMappings;
@@ -1429,6 +1440,11 @@ namespace ElbeRix.Flow.Designer.Presenter
             var targetNodeId = GetTargetIdentifierFromNode(targetNodeOrNull);
             var uploadedObject = StartUploadImportedObject(exportObject, targetNodeId, applicationPackageId);
 
+            if (uploadedObject == null)
+            {
+                return false;
+            }
+
             if (environmentRemap != null)
             {
                 exportObject.WorkflowData = await environmentRemap(exportObject.WorkflowData, applicationPackageId);
@@ -2018,7 +2034,7 @@ namespace ElbeRix.Flow.Designer.Presenter
             var metadata = CreateMetadataForExportInformation(exportObject, folderIdentifier);
             var identifiers = CreateServerObjectAndFirstVersion(metadata, false, appPackageId);
 
-            if ((identifiers.Item1 == Guid.Empty) || (identifiers.Item2 == Guid.Empty))
+            if ((identifiers == null) || (identifiers.Item1 == Guid.Empty) || (identifiers.Item2 == Guid.Empty))
             // creation failed!
             {
                 return null;
