@@ -112,16 +112,15 @@ namespace ElbeRix.Flow.Designer.Presenter
         }
 
         /// <summary>
-        /// Reads one LanguageString per Strings child into a translation. Each LanguageString must
+        /// Reads every LanguageString under each Strings child into a translation. Each LanguageString must
         /// have LanguageCode and Text.
         /// </summary>
         private static SharedMultilanguageString GetSharedMultilanguageStringFromXElement(XElement element)
         {
             var str = new SharedMultilanguageString();
 
-            foreach (var stringsEl in element.Elements(XName.Get("Strings")))
+            foreach (var lString in element.Elements(XName.Get("Strings")).Elements(XName.Get("LanguageString")))
             {
-                var lString = stringsEl.Element(XName.Get("LanguageString"));
                 str.Translations.Add(new SharedTranslation()
                 {
                     LanguageCode = lString.Element("LanguageCode").Value,
@@ -467,7 +466,7 @@ namespace ElbeRix.Flow.Designer.Presenter
                 // helper. The "SPECIAL" entry only marks the name as known.
                 if (methodName == "GetActivityCodeAssignments")
                 {
-                    var rowCount = stepConfig.Descendants(dotNetXNamespace + "dotNetMethodCall").First().Descendants(dotNetXNamespace + "MethodCallParameterConfiguration").Count();
+                    var rowCount = stepConfig.Descendants(dotNetXNamespace + "dotNetMethodCall").First().Descendants("MethodCallParameterConfiguration").Count();
                     if (rowCount == 1) { conversionTable[methodName] = "P6Helper.Activities." + methodName; } else { conversionTable[methodName] = "P6Helper.CodesAssignmentsOwnersSteps." + methodName; }
                 }
 
