@@ -43,6 +43,26 @@ namespace ElbeRix.Flow.Designer.Tests
             Assert.Equal(new[] { "Orders" }, view.Items.GetChildren(new TreePath(categoryNode)).Cast<Node>().Select(n => n.Text));
         }
 
+        [Fact]
+        public async Task AnItemDroppedOntoItselfStaysInTheMenu()
+        {
+            var server = new TestServer();
+            var workflow = server.Workflow("Orders");
+            var menu = new SharedFlowMenuConfiguration { Identifier = Guid.NewGuid(), Name = "Menu" };
+            server.Repository.MenuConfigurations.Add(menu);
+            server.Session.WorkflowAdminSession.ReloadServerObjects(true);
+            server.Session.MenuConfigurationSession.ReloadMenuConfigurations(true);
+            var view = new FakeMenuView();
+            var presenter = new MenuConfigurationMainPresenter(view, server.Session);
+            await presenter.OnLoadConfigurationAsync(menu.Identifier, "en");
+            Assert.True(await presenter.AddObjectToMenuAsync(workflow.Identifier, null, false));
+            var itemNode = view.Items.GetChildren(TreePath.Empty).OfType<MenuWorkflowItemNode>().Single();
+
+            await presenter.MoveItemNextToItem(itemNode, itemNode, true);
+
+            Assert.Equal(workflow.Identifier, server.Repository.MenuConfigurations.Single().RootItems.Single().WorkflowItemOrNull.ServerObjectIdentifier);
+        }
+
         private sealed class FakeMenuView : IMenuConfigurationView
         {
             public SharedFlowMenuConfiguration Bound { get; private set; }

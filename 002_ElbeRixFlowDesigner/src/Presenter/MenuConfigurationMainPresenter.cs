@@ -707,7 +707,7 @@ namespace ElbeRix.Flow.Designer.Presenter
                 // category means the target lives in the root items.
                 var categoryOfTarget = CurrentMenu.FindCategory(targetItem);
 
-                if (item != null && targetItem != null)
+                if (item != null && targetItem != null && item != targetItem)
                 {
                     CurrentMenu.RemoveMenuItemOrNull(item);
 
