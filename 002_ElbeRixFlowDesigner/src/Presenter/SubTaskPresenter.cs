@@ -32,9 +32,10 @@ namespace ElbeRix.Flow.Designer.Presenter
                 if (serverObject == null)
                     return "UNKNOWN SERVER OBJECT";
 
-                // Only the object is null-checked; if the version is missing, serverVersion is
-                // null and the next line throws inside the task.
+                // A missing version also yields the placeholder.
                 var serverVersion = AdminSession.WorkflowAdminSession.GetServerVersionFromObject(serverObject, versionIdentifier, false);
+                if (serverVersion == null)
+                    return "UNKNOWN SERVER OBJECT";
                 // Example: "Order approval, jdoe, 3 Mar", using the check-in time in local time
                 // with day and abbreviated month only.
                 return $"{serverObject.MetaData.Name}, {serverVersion.CheckInUser}, {serverVersion.CheckInTimeLocal().ToString("d MMM")}";
