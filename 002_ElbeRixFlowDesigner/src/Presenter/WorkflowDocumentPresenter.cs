@@ -85,6 +85,8 @@ namespace ElbeRix.Flow.Designer.Presenter
             // One timer is kept per version identifier. The dataFunc and delay passed on later
             // calls are ignored while a timer for that version already exists; only the first
             // call's values are used.
+            lock (saveTimerSource)
+            {
             if (!saveTimerSource.ContainsKey(versionIdentifier))
             {
                 var saveTimer = new Timer();
@@ -118,7 +120,10 @@ namespace ElbeRix.Flow.Designer.Presenter
                                         // when it finishes, so a later ScheduleSave builds a fresh
                                         // timer that can overlap a save still running for the same
                                         // version.
-                                        saveTimerSource.Remove(versionIdentifier);
+                                        lock (saveTimerSource)
+                                        {
+                                            saveTimerSource.Remove(versionIdentifier);
+                                        }
                                     };
                 saveTimerSource.Add(versionIdentifier, saveTimer);
             }
@@ -127,6 +132,7 @@ namespace ElbeRix.Flow.Designer.Presenter
             // 1000 ms, edits at 0, 400 and 900 ms give one save near 1900 ms.
             saveTimerSource[versionIdentifier].Stop();
             saveTimerSource[versionIdentifier].Start();
+            }
         }
 
         public override void RemoveFileIfExists(SharedFlowServerVersionData versionData)
