@@ -62,16 +62,16 @@ namespace ElbeRix.Flow.Designer.CanvasItems
         }
 
         /// <summary>
-        /// This is the location offset by one full image size, not half, so the point lies at the
-        /// image's far corner.
+        /// This is the location offset by half the image size, so the point lies at the
+        /// image's center.
         /// </summary>
         public PointF Center
         {
             get
             {
                 return new PointF(
-                    Location.X + Image.Width,
-                    Location.Y + Image.Height);
+                    Location.X + Image.Width / 2f,
+                    Location.Y + Image.Height / 2f);
             }
         }
 
