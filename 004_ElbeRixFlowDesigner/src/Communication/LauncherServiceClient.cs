@@ -20,8 +20,8 @@ namespace ElbeRix.Flow.Designer.Communication
 
         public void LauncherOpened(StartParameters parameters)
         {
-            // The supplied parameters are not forwarded; the launcher always receives null.
-            service.LauncherOpened(null);
+            // The supplied parameters are forwarded to the launcher.
+            service.LauncherOpened(parameters);
         }
     }
 }
