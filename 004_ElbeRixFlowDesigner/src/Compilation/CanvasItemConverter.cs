@@ -219,23 +219,24 @@ namespace ElbeRix.Flow.Designer.Compilation
             // Collapses each run of consecutive sub task list templates into one template.
             // unwrappedItems counts the positions removed so far, so later layout rows shift up by
             // that amount. Example: templates [A, S1(2 subtasks), S2(1 subtask), B] give [A, S(3
-            // subtasks) at row 1, B at row 3 - 2 = 1].
+            // subtasks) at row 1, B at row 3 - 1 = 2].
             for (int i = 0; i < convertedInstructions.Length; i++)
             {
                 if (convertedInstructions[i] is SubTaskListItemTemplate)
                 {
-                    // Counts subtasks, not templates, so the skip below is exact only when every
-                    // wrapped template holds one subtask. The run always starts at the current
+                    // Gathers the subtasks of every template in the run; the skip below uses the
+                    // number of templates. The run always starts at the current
                     // index because of the Skip(i).
                     var subtasks = convertedInstructions.Skip(i).TakeWhile(x => x is SubTaskListItemTemplate).Cast<SubTaskListItemTemplate>().SelectMany(x => x.SubTaskTemplates).ToList();
+                    var templateCount = convertedInstructions.Skip(i).TakeWhile(x => x is SubTaskListItemTemplate).Count();
 
                     // The merged template takes the row of the first template in the run, shifted
                     // by the items already removed.
                     finalInstructions.Add(new SubTaskListItemTemplate(subtasks) { LayoutRow = i - unwrappedItems });
-                    // The run replaces subtasks.Count entries with one, so all later rows move up
-                    // by Count - 1.
-                    unwrappedItems += subtasks.Count - 1;
-                    i += subtasks.Count - 1;
+                    // The run replaces templateCount entries with one, so all later rows move up
+                    // by templateCount - 1.
+                    unwrappedItems += templateCount - 1;
+                    i += templateCount - 1;
                 }
                 else
                 {
@@ -272,7 +273,7 @@ namespace ElbeRix.Flow.Designer.Compilation
         private static ComponentStep ConvertComponentItem(IncludedWorkflowItem includedItem, WorkflowCompilationResult result)
         {
             if (includedItem.Configuration == null)
-                return new ComponentStep(Guid.Empty, Guid.Empty, "{}", "__", result.Workflow, Enumerable.Empty<DataNode>());
+                return new ComponentStep(Guid.Empty, includedItem.Key, "{}", "__", result.Workflow, Enumerable.Empty<DataNode>());
 
             return new ComponentStep(includedItem.Configuration.ComponentId, includedItem.Key, includedItem.Configuration.ParametersExpression, includedItem.Configuration.TargetVariableName, result.Workflow, Enumerable.Empty<DataNode>());
         }
