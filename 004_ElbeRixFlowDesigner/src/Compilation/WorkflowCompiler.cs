@@ -719,9 +719,9 @@ namespace ElbeRix.Flow.Designer.Compilation
 							var exitTag = t.Connection.Arrow.Tag as ElbeRix.Flow.Designer.StepConfiguration.User.UserStepExitConfiguration;
 							userStep.Connect(t.Compiled,
 								(exitTag?.Text).ToLocalizedTemplateString(),
-								exitTag.Condition,
-								exitTag.IsDefault,
-								exitTag.IsAlwaysEnabled);
+								exitTag?.Condition,
+								exitTag?.IsDefault ?? false,
+								exitTag?.IsAlwaysEnabled ?? false);
 						}
 					}
 					else if (sink is SplitStep splitStep)
@@ -729,9 +729,9 @@ namespace ElbeRix.Flow.Designer.Compilation
 						// Connect the "continuation" connection of the split step
 						Swimlane swimlane = canvasItem.ParentSwimlane;
 						// The first target in the split's own lane continues the current flow.
-						// Every target in another lane is started as a separate spawn.
+						// Every other target is started as a separate spawn.
 						CompiledConnection<ConnectableItem.Connection, WorkflowStep> continuation = targets.FirstOrDefault(t => t.Connection.TargetSwimlane == swimlane);
-						IEnumerable<CompiledConnection<ConnectableItem.Connection, WorkflowStep>> spawns = targets.Where(t => t.Connection.TargetSwimlane != swimlane);
+						IEnumerable<CompiledConnection<ConnectableItem.Connection, WorkflowStep>> spawns = targets.Where(t => t != continuation);
 
 						if (continuation != null)
 						{
