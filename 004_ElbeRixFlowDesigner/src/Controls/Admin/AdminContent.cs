@@ -564,9 +564,6 @@ namespace ElbeRix.Flow.Designer.Controls.Admin
             this.gridViewStateController.SetCurrentTask(task, GetRowObjectKey);
             this.textBoxSearch.Text = this.gridViewStateController.GetCurrentFilter();
             this.Enabled = true;
-            // currentTask is set after textBoxSearch.Text; that assignment only starts the
-            // debounce timer, so the delayed Filter call sees the new task.
-            this.currentTask = task;
             this.buttonAddRow.Visible = true;
             this.buttonDeleteRow.Visible = true;
             this.buttonExportAll.Visible = false;
@@ -633,6 +630,9 @@ namespace ElbeRix.Flow.Designer.Controls.Admin
                 default:
                     break;
             }
+            // currentTask is set only once loading has finished, so a debounced Filter call that
+            // fires during loading still pairs the previous task with its own source.
+            this.currentTask = task;
             ShowHidePanels(task);
         }
 
@@ -1566,8 +1566,7 @@ namespace ElbeRix.Flow.Designer.Controls.Admin
             }
             else
             {
-                this.buttonDeleteRow.Enabled = true;
-                this.buttonDeleteRow.BackColor = Color.White;
+                this.CheckAndExecuteAccessLevel(SharedAccessLevel.Superuser, DisableGridButtons, EnableGridButtons);
             }
         }
 
