@@ -59,16 +59,24 @@ namespace ElbeRix.Flow.Designer.Controls.Admin.Details
             }
 
             // An empty or whitespace password is saved unchanged rather than encrypted.
+            var plainPassword = this.AdConfiguration.Password;
             if (!String.IsNullOrWhiteSpace(this.AdConfiguration.Password))
             {
-                // The password is replaced in place by its encrypted form, so after this the model
-                // no longer holds the plain text.
+                // The password is replaced in place by its encrypted form until the save call
+                // finishes, after which the plain text is put back.
                 this.AdConfiguration.Password = Crypto.EncryptStringAES(this.AdConfiguration.Password, Crypto.SharedSecret.AdminEncryptionSharedSecret2021Sep.ToString());
             }
 
             // Returns true once the awaited save completes; a failing save propagates as an
             // exception instead of returning false.
-            await this.ProgressService.ExecuteWithProgress(this.Presenter.SaveAdLdapConfigAsync(this.AdConfiguration));
+            try
+            {
+                await this.ProgressService.ExecuteWithProgress(this.Presenter.SaveAdLdapConfigAsync(this.AdConfiguration));
+            }
+            finally
+            {
+                this.AdConfiguration.Password = plainPassword;
+            }
             return true;
         }
 

@@ -54,14 +54,22 @@ namespace ElbeRix.Flow.Designer.Controls.Admin.Details
             }
 
             // An empty or whitespace secret is saved unchanged rather than encrypted.
+            var plainSecret = this.AzureAdConfiguration.ApplicationSecret;
             if (!String.IsNullOrWhiteSpace(this.AzureAdConfiguration.ApplicationSecret))
             {
-                // The secret is replaced in place by its encrypted form, so the model no longer
-                // holds the plain text afterwards.
+                // The secret is replaced in place by its encrypted form until the save call
+                // finishes, after which the plain text is put back.
                 this.AzureAdConfiguration.ApplicationSecret = Crypto.EncryptStringAES(this.AzureAdConfiguration.ApplicationSecret, Crypto.SharedSecret.AdminEncryptionSharedSecret2021Sep.ToString());
             }
 
-            await this.ProgressService.ExecuteWithProgress(this.Presenter.SaveAdAzureConfigAsync(this.AzureAdConfiguration));
+            try
+            {
+                await this.ProgressService.ExecuteWithProgress(this.Presenter.SaveAdAzureConfigAsync(this.AzureAdConfiguration));
+            }
+            finally
+            {
+                this.AzureAdConfiguration.ApplicationSecret = plainSecret;
+            }
             return true;
         }
     }
