@@ -461,7 +461,8 @@ namespace ElbeRix.Flow.Designer.Controls.Admin.Details
 			var d = new AdminDetailsSaveService(this.ProgressService, this.Presenter);
 
 			// When the save fails, the editor stays open with the unsaved edits intact.
-			if (!await d.SaveConnectorConfiguration(this.ConnectorConfiguration.ToShared(), this.IsNew))
+			var sharedConfiguration = this.ConnectorConfiguration.ToShared();
+			if (!await d.SaveConnectorConfiguration(sharedConfiguration, this.IsNew))
 			{
 				return false;
 			}
@@ -470,7 +471,7 @@ namespace ElbeRix.Flow.Designer.Controls.Admin.Details
 			// up server-assigned values such as the id.
 			if (this.IsNew)
 			{
-				await Reload(this.ConnectorConfiguration.ToShared());
+				await Reload(sharedConfiguration);
 			}
 
 			return true;
