@@ -55,7 +55,7 @@ namespace ElbeRix.Flow.Designer.Controls.Admin.Details
         public void Reload(SharedDevice sharedDevice)
         {
             SharedDevice = sharedDevice;
-
+            this.UpdateButtons();
 
             var adapter = new ReflectingPropertyGridAdapter(SharedDevice);
             // Status is hidden from the grid because it changes only through the Block and Approve
