@@ -25,7 +25,7 @@ namespace ElbeRix.Flow.Designer.Controls.Admin.Details
         {
             // A null argument starts a new, empty provider, so the same panel serves both adding
             // and editing.
-            ExternalProvider = externalProvider ?? new SharedExternalProvider();
+            ExternalProvider = externalProvider = externalProvider ?? new SharedExternalProvider();
 
             buttonSave.Visible = true;
             buttonSave.Enabled = true;
