@@ -19,11 +19,14 @@ namespace ElbeRix.Flow.Designer.Controls.Admin.Details
     {
         protected SharedRoleTree RoleTree { get; set; }
 
+        private string loadedName;
+
         public void Reload(SharedRoleTree roleTree)
         {
             // Edits go to a JSON round-trip copy, so the caller's object stays unchanged until
             // Save sends the copy.
             RoleTree = Clone(roleTree);
+            loadedName = RoleTree?.Name;
 
             // The user list starts empty and is shared with the role tree control, which feeds it.
             var users = new UsersByRoleControl(new List<string>(), Presenter);
@@ -115,9 +118,9 @@ namespace ElbeRix.Flow.Designer.Controls.Admin.Details
             }
 
             var roleTrees = await Presenter.GetRoleTreesAsync();
-            // Any existing group with the same name fails the check, including the one being
-            // edited.
-            if (roleTrees.Any(r => r.Name == RoleTree.Name))
+            // Any other existing group with the same name fails the check; the group loaded for
+            // editing keeps its own name.
+            if (roleTrees.Any(r => r.Name == RoleTree.Name && (string.IsNullOrEmpty(loadedName) || r.Name != loadedName)))
             {
                 MessageBox.Show($"Role group with name {RoleTree.Name} already exists!", "Role already exists", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 // Clearing the name and reloading re-enables the name box, so the user can enter a
