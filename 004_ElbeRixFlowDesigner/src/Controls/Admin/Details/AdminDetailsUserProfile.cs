@@ -245,9 +245,9 @@ namespace ElbeRix.Flow.Designer.Controls.Admin.Details
                 // "john_doe".
                 DesignerProfile.Login = DesignerProfile.Login.Replace(" ", "_");
 
-                // Any access level other than User with a null PasswordHash asks for confirmation.
+                // Any access level other than User with a null or empty PasswordHash asks for confirmation.
                 // Answering No aborts the save.
-                if (DesignerProfile.AccessLevel != SharedAccessLevel.User && DesignerProfile.PasswordHash == null)
+                if (DesignerProfile.AccessLevel != SharedAccessLevel.User && string.IsNullOrEmpty(DesignerProfile.PasswordHash))
                 {
                     var result = MessageBox.Show(
                         @"You are trying to save a user with administrative rights without setting the password." + Environment.NewLine + @"Are you sure you want to continue?", @"No password provided", MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
