@@ -87,6 +87,10 @@ namespace ElbeRix.Flow.Designer.Controls.ApplicationPackage
             // The colour comes from the active theme by the package's colour index; if no
             // presenter was set through SetBrandingPresenter, color is null.
             var color = BrandingPresenter?.ActiveTheme?.ColorForIndexOrFirstOrEmpty(applicationPackageBasic.BackgroundColorIndex);
+            if (color == null)
+            {
+                return;
+            }
             this.workflowIcon.BackColor = color.Value;
             this.BackColor = color.Value;
         }
