@@ -101,7 +101,7 @@ namespace ElbeRix.Flow.Designer.Controls.ApplicationPackage.GridView
             if ((e.State & DrawItemState.Selected) == DrawItemState.Selected)
             {
                 e.Graphics.FillRectangle(BlueBrush, e.Bounds);
-                if (comboBox.Items.Count > 0)
+                if (comboBox.Items.Count > 0 && e.Index >= 0)
                 {
                     using (SolidBrush brush = new SolidBrush(Color.White))
                     {
@@ -112,7 +112,7 @@ namespace ElbeRix.Flow.Designer.Controls.ApplicationPackage.GridView
             else if ((e.State & DrawItemState.ComboBoxEdit) == DrawItemState.ComboBoxEdit)
             {
                 e.Graphics.FillRectangle(BlueBrush, e.Bounds);
-                if (comboBox.Items.Count > 0)
+                if (comboBox.Items.Count > 0 && e.Index >= 0)
                 {
                     using (SolidBrush brush = new SolidBrush(Color.White))
                     {
