@@ -56,9 +56,9 @@ namespace ElbeRix.Flow.Designer.Controls.ApplicationPackage
             if (RoleTree == null)
                 throw new Exception("Empty role group");
 
-            // Lookup is by the edited name, so renaming an existing group finds no match and
-            // throws below.
-            var existingRoleGroup = PackageRoleGroups.FirstOrDefault(g => g.Name == RoleTree.Name);
+            // A new group is looked up by the edited name; an existing group by its original name,
+            // so a renamed group is still found.
+            var existingRoleGroup = PackageRoleGroups.FirstOrDefault(g => g.Name == (IsNew ? RoleTree.Name : CurrentRoleGroup.Name));
             if (IsNew)
             {
                 if (existingRoleGroup != null)
@@ -72,6 +72,13 @@ namespace ElbeRix.Flow.Designer.Controls.ApplicationPackage
             {
                 if (existingRoleGroup == null)
                     throw new Exception("Edited role group doesn't exist");
+
+                if (RoleTree.Name != CurrentRoleGroup.Name && PackageRoleGroups.Any(g => g.Name == RoleTree.Name))
+                {
+                    MessageBox.Show("Role group with this name already exists.", "Invalid name",
+                                    MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    return false;
+                }
 
                 // The old entry is removed and the rebuilt one appended, so an edited group moves
                 // to the end of the list.
