@@ -125,7 +125,7 @@ public partial class BrandingLogo : UserControl
         await ShowLogo().ConfigureAwait(false);
     }
 
-    private void UploadLogoClick(object sender, EventArgs e)
+    private async void UploadLogoClick(object sender, EventArgs e)
     {
         try
         {
@@ -137,7 +137,7 @@ public partial class BrandingLogo : UserControl
             {
                 // The dialog has been closed by now; the file is read from it after ShowDialog
                 // returns OK.
-                UploadLogo(openFileDialog).ConfigureAwait(false);
+                await UploadLogo(openFileDialog);
             }
         }
         catch (Exception ex)
@@ -159,8 +159,15 @@ public partial class BrandingLogo : UserControl
             FileName = "default_logo.png",
             Data = memory.ToArray()
         };
-        await _progressService.ExecuteWithProgress(_basicAdminPresenter?.SaveLogo(logo));
-        await ShowLogo().ConfigureAwait(false);
+        try
+        {
+            await _progressService.ExecuteWithProgress(_basicAdminPresenter?.SaveLogo(logo));
+            await ShowLogo().ConfigureAwait(false);
+        }
+        catch (Exception ex)
+        {
+            MessageBox.Show(ex.Message, "Default logo error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+        }
     }
 
     private void RemoveLogoClick(object sender, EventArgs e)
