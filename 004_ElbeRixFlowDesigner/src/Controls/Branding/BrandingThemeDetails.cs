@@ -363,7 +363,7 @@ namespace ElbeRix.Flow.Designer.Controls.Branding
                 case MessageChangeType.Change:
 
                     // Activation messages for other themes are ignored.
-                    if (messageObject.Identifier != CurrentSharedTheme.Identifier) return;
+                    if (CurrentSharedTheme == null || messageObject.Identifier != CurrentSharedTheme.Identifier) return;
 
                     // Activation changes both copies, so it is never reported as an unsaved change
                     // and is not undone by Revert.
@@ -379,7 +379,7 @@ namespace ElbeRix.Flow.Designer.Controls.Branding
                 case MessageChangeType.Delete:
                     {
                         // Only the removal of the theme being shown clears the panel.
-                        if (messageObject.Identifier != CurrentSharedTheme.Identifier) break;
+                        if (CurrentSharedTheme == null || messageObject.Identifier != CurrentSharedTheme.Identifier) break;
 
                         ClearDetailsGrid();
                     }
