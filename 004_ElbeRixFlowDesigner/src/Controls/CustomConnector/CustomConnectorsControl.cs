@@ -24,7 +24,7 @@ namespace ElbeRix.Flow.Designer.Controls.CustomConnector
 
         private CustomConnectorsPresenter Presenter { get; set; }
 
-        private CustomConnectorsListControl ConnectorsListControl { get; }
+        private CustomConnectorsListControl ConnectorsListControl { get; set; }
 
         /// <summary>
         /// Constructor
@@ -33,13 +33,19 @@ namespace ElbeRix.Flow.Designer.Controls.CustomConnector
         {
             InitializeComponent();
             SessionHandler.Current.RegisterSessionDependentObject(this);
-            // Presenter is still null here unless ProvideSession ran during registration, so the
-            // list gets whatever value it holds at this moment, not later replacements.
-            ConnectorsListControl = new CustomConnectorsListControl(Presenter) { Dock = DockStyle.Fill };
-            ConnectorsListControl.ShowDetailsClicked += ConnectorsListControl_ShowDetailsClicked;
-            ConnectorsListControl.RefreshClicked += ConnectorsListControl_RefreshClicked;
-            ConnectorsListControl.DeleteClicked += ConnectorsListControl_DeleteClicked;
+            // Presenter is still null here unless ProvideSession ran during registration; the
+            // list is rebuilt whenever a later session is provided.
+            ConnectorsListControl = CreateConnectorsListControl();
             splitContainer.Panel1.Controls.Add(ConnectorsListControl);
+        }
+
+        private CustomConnectorsListControl CreateConnectorsListControl()
+        {
+            var listControl = new CustomConnectorsListControl(Presenter) { Dock = DockStyle.Fill };
+            listControl.ShowDetailsClicked += ConnectorsListControl_ShowDetailsClicked;
+            listControl.RefreshClicked += ConnectorsListControl_RefreshClicked;
+            listControl.DeleteClicked += ConnectorsListControl_DeleteClicked;
+            return listControl;
         }
 
         private void ConnectorsListControl_DeleteClicked()
@@ -82,9 +88,16 @@ namespace ElbeRix.Flow.Designer.Controls.CustomConnector
 
         public void ProvideSession(AdminSession adminSession)
         {
-            // Replaces the presenter for new editors only; the list control keeps the instance it
-            // was built with.
+            // Replaces the presenter and rebuilds the list control so it uses the new instance.
             Presenter = new CustomConnectorsPresenter(adminSession);
+            if (ConnectorsListControl != null)
+            {
+                ClearConnectorsDetails();
+                splitContainer.Panel1.Controls.Remove(ConnectorsListControl);
+                ConnectorsListControl.Dispose();
+                ConnectorsListControl = CreateConnectorsListControl();
+                splitContainer.Panel1.Controls.Add(ConnectorsListControl);
+            }
         }
 
         public void SessionEnded(bool hard)
