@@ -155,6 +155,7 @@ namespace ElbeRix.Flow.Designer.Controls
 
         private void languageSelectorCombo_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (this.languageSelectorCombo.SelectedIndex == -1) return;
             // The same index reads both strings. This relies on UpdateLanguages having listed
             // items only when both strings have equal counts.
             this.firstStringEditor.Text = this.firstMultilanguageString.Strings[this.languageSelectorCombo.SelectedIndex]?.Text ?? string.Empty;
