@@ -24,6 +24,13 @@ namespace ElbeRix.Flow.Designer.Tests
         }
 
         [Fact]
+        public void ARightClickOnABuiltInStepInTheStepsPanelRaisesNoError()
+        {
+            // Built-in steps such as End have no right-click actions, so no menu is built for them.
+            Assert.Equal(new[] { "End: right click handled" }, Run("menu"));
+        }
+
+        [Fact]
         public void ResetPanelLayoutPutsStepsAndNavigatorBackOnTheLeft()
         {
             Assert.Equal(new[] { "Steps: DockLeft", "Navigator: DockLeft" }, Run("reset"));
@@ -44,6 +51,8 @@ namespace ElbeRix.Flow.Designer.Tests
                     ClickTab(Ui(CanvasTab));
                     if (scenario == "steps")
                         shown.Add(Ui(HoverEndRow));
+                    else if (scenario == "menu")
+                        shown.Add(Ui(RightClickEndRow));
                     else
                     {
                         Ui(() => Field<ToolStripMenuItem>(mainForm, "resetPanelLayoutToolStripMenuItem").PerformClick());
@@ -69,6 +78,16 @@ namespace ElbeRix.Flow.Designer.Tests
                 .Invoke(fount, new object[] { new MouseEventArgs(MouseButtons.None, 0, at.X, at.Y, 0) });
             var hovered = (DragFountItem)typeof(DragFount).GetProperty("MouseOverItem", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(fount);
             return hovered?.Text ?? "nothing";
+        }
+
+        /// <summary>Right-clicks the middle of the Steps panel's row drawn as End.</summary>
+        private string RightClickEndRow()
+        {
+            var fount = Field<DragFount>(DockPanelOf(mainForm).Contents.OfType<FlowElementsDockable>().Single(), "dragFount");
+            var at = new Point(fount.Width / 2, fount.Items.ToList().FindIndex(item => item.Text == "End") * fount.ItemHeight + fount.ItemHeight / 2);
+            typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(fount, new object[] { new MouseEventArgs(MouseButtons.Right, 1, at.X, at.Y, 0) });
+            return "End: right click handled";
         }
     }
 }

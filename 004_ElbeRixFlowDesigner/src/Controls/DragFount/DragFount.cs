@@ -79,8 +79,10 @@ namespace ElbeRix.Flow.Designer.Controls.DragFount
             var overItem = ItemAtY(e.Y);
             if (e.Button == MouseButtons.Right)
             {
-                // overItem is used here without a null check and with no Enabled test, so disabled
+                // overItem is used here with no Enabled test, so disabled
                 // items still show their actions.
+                if (overItem?.Actions == null)
+                    return;
                 var cm = new ContextMenu();
                 cm.MenuItems.AddRange(overItem.Actions.Select(p => new MenuItem(p.Key, (sender, args) => p.Value())).ToArray());
                 cm.Show(this, e.Location);
