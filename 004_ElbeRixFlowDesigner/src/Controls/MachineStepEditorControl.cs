@@ -239,7 +239,7 @@ namespace ElbeRix.Flow.Designer.Controls
 
                 var connectorInstanceName = configuration.ConnectorInstanceName;
                 // The saved connector is matched by ConnectorId. If no item matches, selectedItem
-                // is null, and the call that reads NewConnectorName further down would throw.
+                // is null, and no command editor is created for the saved command.
                 var selectedItem = this.connectorTypeComboBox.Items.OfType<ElbeRix.Flow.Communication.DC.SharedDesignerConnector>().FirstOrDefault(c => c.ConnectorId == configuration.ConnectorId);
                 // Selection events are suppressed so that
                 // ConnectorTypeComboBox_SelectedIndexChanged does not create an empty task editor
@@ -263,7 +263,7 @@ namespace ElbeRix.Flow.Designer.Controls
 
                 this.clientMessageEditor.WireEvents(trans);
 
-                if (connectorInstanceName != null)
+                if (connectorInstanceName != null && selectedItem != null)
                 {
                     if (!configuration.ConnectorId.HasValue)
                         throw new Exception("Connector ID is null.");
