@@ -376,10 +376,13 @@ namespace ElbeRix.Flow.Designer.Controls.Monitoring.HelpRequests
         /// </summary>
         private async void OnHelpRequestApply(SharedHelpRequest request, IEnumerable<Flow.Engine.Runtime.Data.NamedTrinket> items)
         {
-            var context = ((IPackingKit)Presenter.AdminSession.FlowSession.FlowClient.ClientContext).CreatePackingContext();
+            var packingKit = (IPackingKit)Presenter.AdminSession.FlowSession.FlowClient.ClientContext;
+            var context = packingKit.CreatePackingContext();
             // An in-memory treasurer is enough here because the execution is only unpacked, given
             // new variables and packed again. Nothing is downloaded or cached.
             context.Push<Flow.Engine.Runtime.Data.ITreasurer>(new Flow.Engine.Runtime.Data.InMemoryTreasurer());
+            context.Push<IPackingKit>(packingKit);
+            context.Push<Flow.Engine.Runtime.Data.SQLite.Platform.ISQLitePlatform>(new StudioSQLitePlatform());
             context.Push<Flow.Engine.IWorkflowSupplier>(new RuntimeSession(Presenter.AdminSession.FlowSession));
 
             var deliverableExecution =
@@ -397,7 +400,12 @@ namespace ElbeRix.Flow.Designer.Controls.Monitoring.HelpRequests
             // had before.
             request.Status = SharedHelpRequestStatus.InProgress;
 
-            await _progressService.ExecuteWithProgress(Presenter.SaveHelpRequestAsync(request));
+            var taskResult = await _progressService.ExecuteWithProgress(Presenter.SaveHelpRequestAsync(request));
+            if (!taskResult)
+            {
+                MessageBox.Show("An error occured while saving help request. Please check logs for more details. ", "Error", MessageBoxButtons.OK, MessageBoxIcon.Stop);
+                return;
+            }
             ChangesSaved?.Invoke();
 
             // Rebuilds the view from the saved request so the button states match the new
