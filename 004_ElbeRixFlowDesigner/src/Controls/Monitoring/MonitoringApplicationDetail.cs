@@ -39,6 +39,7 @@ namespace ElbeRix.Flow.Designer.Controls.Monitoring
         private List<SharedMonitoringApplication> SharedApplications { get; set; }
         private SharedMonitoringApplication CurrentApplication { get; set; }
         private string lastFilter = "";
+        private Font previousBoldFont;
 
         public MonitoringApplicationDetail(SharedMonitoringApplication SharedApplication, MonitorApplicationPresenter appPresenter)
         {
@@ -218,7 +219,12 @@ namespace ElbeRix.Flow.Designer.Controls.Monitoring
 
             // An unsorted grid (SortOrder.None) is requested as ascending.
             var publicPropertyPage = await AppPresenter.GetApplicationInstances(CurrentApplication.ApplicationIdentifier, "", CurrentFilter, sortBy, this.SelectedSortOrder == SortOrder.Ascending || this.SelectedSortOrder == SortOrder.None, pageNum, pageSize);
-            if (publicPropertyPage == null) return;
+            if (publicPropertyPage == null)
+            {
+                this.loadingGif.Hide();
+                NoMonitored.Show();
+                return;
+            }
 
             // The server's page count and page number are clamped to at least 1, so an empty
             // result still shows page 1 of 1.
@@ -250,7 +256,7 @@ namespace ElbeRix.Flow.Designer.Controls.Monitoring
             applicationDetailDataGrid.Rows.Clear();
             applicationDetailDataGrid.Refresh();
 
-            // The font is created per build and disposed at the end of this method.
+            // The font is created per build and disposed when the next build replaces it.
             var boldFont = new Font("Segoe UI", 8, FontStyle.Bold | FontStyle.Underline);
 
             // Set columns
@@ -338,7 +344,8 @@ namespace ElbeRix.Flow.Designer.Controls.Monitoring
                 this.isInitialized = true;
             }
 
-            boldFont.Dispose();
+            previousBoldFont?.Dispose();
+            previousBoldFont = boldFont;
         }
 
         private async Task GetApplicationInfo()
@@ -385,6 +392,7 @@ namespace ElbeRix.Flow.Designer.Controls.Monitoring
                 {
                     CurrentApplication = SharedApplications[0];
                 }
+                currentIndexInList = SharedApplications.FindIndex(cur => cur.ApplicationIdentifier == CurrentApplication.ApplicationIdentifier);
 
                 SetBanner();
 
@@ -413,7 +421,7 @@ namespace ElbeRix.Flow.Designer.Controls.Monitoring
 
                 for (int col = 0; col < applicationDetailDataGrid.ColumnCount; col++)
                 {
-                    if ((applicationDetailDataGrid.ColumnCount > col) && (indexes.ToArray().Length > col))
+                    if ((applicationDetailDataGrid.ColumnCount > col) && (indexes.ToArray().Length > col) && (indexes.ToArray()[col] < applicationDetailDataGrid.ColumnCount))
                     {
                         applicationDetailDataGrid.Columns[col].DisplayIndex = indexes.ToArray()[col];
                     }
