@@ -218,8 +218,8 @@ namespace ElbeRix.Flow.Designer.Controls.Monitoring {
         }
 
         /// <summary>
-        /// async void because it is an event handler; an exception from RemoveTask is not caught
-        /// here.
+        /// async void because it is an event handler; an exception from RemoveTask is caught and
+        /// shown here.
         /// </summary>
         private async void KillProcessButtonOnClick(object sender, System.EventArgs eventArgs) {
             if (this.Task == null) {
@@ -237,8 +237,17 @@ namespace ElbeRix.Flow.Designer.Controls.Monitoring {
 
             // TaskModifed is raised only after removal completes, so listeners reload the state
             // after removal.
-            await this.Presenter.RemoveTask(this.Task.HandoverIdentity, this.Task.ProcessIdentity);
-            this.TaskModifed?.Invoke();
+            try {
+                await this.Presenter.RemoveTask(this.Task.HandoverIdentity, this.Task.ProcessIdentity);
+                this.TaskModifed?.Invoke();
+            }
+            catch (Exception ex) {
+                MessageBox.Show(
+                    ex.Message,
+                    "Remove monitoring task exception",
+                    MessageBoxButtons.OK,
+                    MessageBoxIcon.Error);
+            }
         }
 
         /// <summary>
