@@ -135,10 +135,15 @@ namespace ElbeRix.Flow.Designer.Controls
                             if (sourceNodeTag.Model is SharedRole sourceRole)
                             {
                                 var targetRole = targetNodeTag.Model as SharedRole;
-                                // When the target is a direct child of the source, that child is
+                                // When the target is a descendant of the source, that descendant is
                                 // first lifted to the source's level, so the source can then go
-                                // under it without being placed inside its own child.
-                                if (!(targetRole is null) && sourceRole.Children.Any(x => x.Equals(targetRole)))
+                                // under it without being placed inside its own subtree.
+                                var ancestor = targetNodeTag.Parent;
+                                while (ancestor != null && !sourceNodeTag.Equals(ancestor))
+                                {
+                                    ancestor = ancestor.Parent;
+                                }
+                                if (!(targetRole is null) && ancestor != null)
                                 {
                                     targetNodeTag.Parent.Nodes.Remove(targetNodeTag);
                                     sourceNodeTag.Parent.Nodes.Add(targetNodeTag);
