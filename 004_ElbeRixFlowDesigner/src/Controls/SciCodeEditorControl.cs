@@ -109,7 +109,7 @@ namespace ElbeRix.Flow.Designer.Controls
             var markerMargin = scintilla.Margins[2];
             markerMargin.Width = 22;
             markerMargin.Type = MarginType.Symbol;
-            markerMargin.Mask = 0;
+            markerMargin.Mask = (1 << AssertionErrorMarker) | (1 << AssertionSucceededMarker);
             markerMargin.IsMarkerMargin = true;
 
             // The list stays open when no item matches the typed prefix.
