@@ -372,12 +372,14 @@ namespace ElbeRix.Flow.Designer.Controls
 		/// </summary>
 		public void OnServerContentLoadedEnqueue(Action action)
 		{
-			this.onServerContentLoaded = (a, b) =>
+			EventHandler handler = null;
+			handler = (a, b) =>
 			                             {
 				                             action();
-				                             this.ServerContentLoaded -= this.onServerContentLoaded;
+				                             this.ServerContentLoaded -= handler;
 			                             };
-			this.ServerContentLoaded += this.onServerContentLoaded;
+			this.onServerContentLoaded = handler;
+			this.ServerContentLoaded += handler;
 		}
 
 		/// <summary>
@@ -892,6 +894,7 @@ namespace ElbeRix.Flow.Designer.Controls
 		/// </summary>
 		public async Task DeleteMenuItemOnClick(List<Node> nodes)
         {
+            if (!nodes.Any()) return;
             if (this.checkNodeInLockedPackage(nodes)) return; // if one of them is in locked package - cancel
 
 			var itemName = nodes.Count > 1 ? string.Format("all {0} objects", nodes.Count) : nodes.First().Text;
@@ -1076,6 +1079,7 @@ namespace ElbeRix.Flow.Designer.Controls
 							MessageBox.Show("Make sure all workflows connected with this menu are firstly moved outside of Application Package.",
 								"Cannot move menu outside of Application Package.",
 								MessageBoxButtons.OK);
+							this.dragNodes = null;
 							return;
 						}
 					}
@@ -1108,6 +1112,8 @@ namespace ElbeRix.Flow.Designer.Controls
 
 				MakeVisibleAndSelected(this.dragNodes);
 			}
+
+			this.dragNodes = null;
 		}
 
 		/// <summary>
@@ -1223,10 +1229,12 @@ namespace ElbeRix.Flow.Designer.Controls
 				if (firstDragNode != null && this.presenter.IsFragment(firstDragNode.Identifier))
 				{
 					// do not allow drag and drop of fragments
+					this.dragNodes = null;
 					return;
 				}
 
-				this.serverObjectTreeView.DoDragDrop(treeNodeAdvs, DragDropEffects.Move);
+				if (this.serverObjectTreeView.DoDragDrop(treeNodeAdvs, DragDropEffects.Move) != DragDropEffects.Move)
+					this.dragNodes = null;
 			}
 		}
 
