@@ -328,6 +328,10 @@ namespace ElbeRix.Flow.Designer.Controls
             // With nothing linked this falls back to Guid.Empty, and PrepareOpenVersionAsync
             // decides what that returns.
             var versionIdentifier = _configuration?.VersionIdentifier ?? _terminateConfigOrNull?.LinkedVersionIdentifier ?? Guid.Empty;
+            if (_presenter == null)
+            {
+                return;
+            }
             var args = await ProgressService.ExecuteWithProgress(_presenter.PrepareOpenVersionAsync(versionIdentifier));
 
             if (args == null)
