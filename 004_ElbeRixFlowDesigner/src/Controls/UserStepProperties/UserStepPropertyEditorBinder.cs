@@ -240,8 +240,8 @@ namespace ElbeRix.Flow.Designer.Controls.UserStepProperties
             var editor = new ColumnCollectionPropertyGridItemControl("No Variables Mapped");
 
             var outputVariables = (SerializableWorkflowVariableCollection)e.PropertyInfo.GetValue(e.Owner);
-            // This name snapshot is taken once, when the control is built. Every later dialog
-            // opens with these original names, not with the value saved by an earlier OK.
+            // This name snapshot is taken when the control is built and refreshed after each OK,
+            // so every later dialog opens with the value saved by the previous OK.
             var outputVariableMappings = outputVariables.WorkflowVariableCollection.Select(w => w.Name).ToArray();
             editor.ColumnNames = outputVariableMappings;
 
@@ -256,7 +256,8 @@ namespace ElbeRix.Flow.Designer.Controls.UserStepProperties
                         outputVariables = new SerializableWorkflowVariableCollection(new WorkflowVariableCollection(form.SelectedVariables.ToList()?
                             .Select(VariableSpace.GetVariableOrNull)
                             .Where(v => v != null) ?? Enumerable.Empty<WorkflowVariable>()));
-                        editor.ColumnNames = outputVariables.WorkflowVariableCollection.Select(w => w.Name).ToArray();
+                        outputVariableMappings = outputVariables.WorkflowVariableCollection.Select(w => w.Name).ToArray();
+                        editor.ColumnNames = outputVariableMappings;
                         e.PropertyInfo.SetValue(e.Owner, outputVariables);
                     }
                 }
