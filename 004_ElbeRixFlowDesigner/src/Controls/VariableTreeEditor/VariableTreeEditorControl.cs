@@ -290,17 +290,31 @@ namespace ElbeRix.Flow.Designer.Controls.VariableTreeEditor
                 {
                     foreach (var node in nodes)
                     {
-                        // A node dropped onto itself is skipped. It is moved from its old parent
-                        // and inserted just before the target's add row.
-                        if (node != target)
+                        // A node dropped onto itself or one of its descendants is skipped. It is moved
+                        // from its old parent and inserted just before the target's add row, or last if
+                        // the target has no add row.
+                        if (node != target && !VariableTreeEditorControl.IsDescendantOf(target, node))
                         {
                             (node.Tag as Node)?.Parent.Nodes.Remove((TagNode)node.Tag);
-                            ((TagNode)target.Tag).Nodes.Insert(((TagNode)target.Tag).Nodes.Count - 1, node.Tag as Node);
+                            var targetNodes = ((TagNode)target.Tag).Nodes;
+                            targetNodes.Insert(targetNodes.Count - (targetNodes.LastOrDefault() is TagNode last && last.Tag == null ? 1 : 0), node.Tag as Node);
                             this.Changed?.Invoke(this, EventArgs.Empty);
                         }
                     }
                 }
             }
+        }
+
+        private static bool IsDescendantOf(TreeNodeAdv node, TreeNodeAdv ancestor)
+        {
+            for (var p = node?.Parent; p != null; p = p.Parent)
+            {
+                if (p == ancestor)
+                {
+                    return true;
+                }
+            }
+            return false;
         }
     }
 }
