@@ -8,6 +8,8 @@ using System.Threading;
 using System.Windows.Forms;
 using ElbeRix.Flow.Designer.CanvasItems;
 using ElbeRix.Flow.Designer.Controls;
+using ElbeRix.Flow.Designer.Controls.DragFount;
+using ElbeRix.Flow.Designer.Dockables;
 using ElbeRix.Flow.Designer.Forms;
 using Xunit;
 
@@ -44,6 +46,12 @@ namespace ElbeRix.Flow.Designer.Tests
             // The start step copied alone pastes nothing, and that paste leaves the undo history as it was.
             Assert.Equal(new[] { "start steps 1, steps 2, undo Paste Item, redo ", "start steps 1, steps 1, undo , redo Paste Item", "start steps 1, steps 1, undo , redo Paste Item" },
                 Run(nameof(EditingRunner.StartStepStaysSingle)));
+        }
+
+        [Fact]
+        public void AnEndStepDroppedFromTheStepsPanelIsTakenBackByUndo()
+        {
+            Assert.Equal(new[] { "end steps 1, undo Create Item", "end steps 0, undo " }, Run(nameof(EditingRunner.DropEndStep)));
         }
 
         private static List<string> Run(string scenario) =>
@@ -106,6 +114,31 @@ namespace ElbeRix.Flow.Designer.Tests
             Ui(() => canvas.SelectItem(canvas.Items.OfType<InitialStepItem>().Single(), false));
             Click("copyToolStripMenuItem");
             Click("pasteToolStripMenuItem");
+            seen.Add(State());
+            return seen;
+        }
+
+        public List<string> DropEndStep()
+        {
+            var seen = new List<string>();
+            var tab = Ui(CanvasTab);
+            var canvas = Ui(() => tab.WorkflowEditor.ObjectCanvas);
+            string State() => Ui(() => "end steps " + canvas.Items.OfType<TerminateTaskItem>().Count() + ", undo " + canvas.UndoText);
+            UiAnswering(() => { _ = tab.StartEdit(false); return 0; });
+            WaitFor(() => Ui(() => canvas.InEditMode));
+            var steps = Ui(() => DockPanelOf(mainForm).Contents.OfType<FlowElementsDockable>().First());
+            var end = Ui(() => Field<DragFount>(steps, "dragFount").Items.First(i => i.Text == "End"));
+            Ui(() =>
+            {
+                // The End row's drag as the Steps panel hands it over, entering and moving over the editor before the drop.
+                var xml = (string)end.GetType().GetProperty("XmlData").GetValue(end);
+                var args = new DragEventArgs(new DataObject(typeof(PasteBucket).FullName, new PasteBucket { XmlData = xml }), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.None);
+                foreach (var step in new[] { "OnDragEnter", "OnDragOver", "OnDragDrop" })
+                    if (step == "OnDragEnter" || args.Effect != DragDropEffects.None)
+                        typeof(Control).GetMethod(step, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tab.WorkflowEditor, new object[] { args });
+            });
+            seen.Add(State());
+            Click("undoToolStripMenuItem");
             seen.Add(State());
             return seen;
         }

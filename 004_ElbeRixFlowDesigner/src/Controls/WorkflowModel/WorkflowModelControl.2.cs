@@ -67,8 +67,8 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
                 ObjectCanvas.RevisionManager.StartRevision("Create Item");
                 ObjectCanvas.AddInContext(item);
 
-                // Annotations, splits, joins and terminates get no text label. Of these, only the
-                // annotation branch below closes the revision started above.
+                // Annotations, splits, joins and terminates get no text label. For these, the
+                // else branch below closes the revision started above.
                 if (!(item is AnnotationItem) && !(item is SplitTaskItem) && !(item is JoinTaskItem) && !(item is TerminateTaskItem))
                 {
                     var textLabel = ObjectCanvas.CreateTextLabel(item, CreateDefaultTextForTextLabel(item));
@@ -110,12 +110,13 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
                     if (!(item is IncludedWorkflowItem))
                         ObjectCanvas.StartEditingText(textLabel);
                 }
-                else if (item is AnnotationItem)
+                else
                 {
                     if (ObjectCanvas.RevisionManager.IsActive)
                         ObjectCanvas.RevisionManager.FinishRevision(true);
 
-                    ObjectCanvas.StartEditingText(item as AnnotationItem);
+                    if (item is AnnotationItem)
+                        ObjectCanvas.StartEditingText(item as AnnotationItem);
                 }
             }
         }
