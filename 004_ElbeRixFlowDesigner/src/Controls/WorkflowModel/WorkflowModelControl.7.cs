@@ -466,6 +466,7 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
             if (asset == null)
             {
                 MessageBox.Show("The asset is not available.");
+                return;
             }
 
             handler?.Invoke(this, asset);
