@@ -794,7 +794,6 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
             this.editComponentToolStripMenuItem.Name = "editComponentToolStripMenuItem";
             this.editComponentToolStripMenuItem.Size = new System.Drawing.Size(234, 22);
             this.editComponentToolStripMenuItem.Text = "Edit Asset";
-            this.editComponentToolStripMenuItem.Click += new System.EventHandler(this.editComponentToolStripMenuItem_Click);
             // 
             // editConfigurationToolStripMenuItem
             // 
