@@ -366,6 +366,7 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
         {
             this.workflowEditorTag = editorTag;
             this._isComponent = isComponent;
+            this.ObjectCanvas.EnableSwimlanes = !this.IsSubworkflowEditor && !this._isComponent;
             // Tag is set to the same object so MyTagOrNull and WorkflowEditorTag agree for
             // controls built through this constructor.
             this.Tag = this.workflowEditorTag;
@@ -416,8 +417,8 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
 
             this.ObjectCanvas.DefaultSwimlaneMode = isMachineWorkflow ? SwimlaneMode.Machine : SwimlaneMode.Online;
             // This runs inside the chained constructor before the internal constructor assigns
-            // _isComponent, so the flag is still false here and only the subworkflow argument has
-            // effect when the control is built through that constructor.
+            // _isComponent, so the flag is still false here; that constructor sets swimlanes again
+            // once the flag is assigned.
             this.ObjectCanvas.EnableSwimlanes = !subworkflow && !this._isComponent;
             this.ObjectCanvas.SwimlanePhaseConfiguration = new SwimlanePhaseConfiguration();
             this.SetupMenuIcons();
