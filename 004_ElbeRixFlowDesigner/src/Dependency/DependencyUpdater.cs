@@ -219,9 +219,9 @@ namespace ElbeRix.Flow.Designer.Dependency
 					if (suiteCaseItem.Configuration.ComponentId.HasValue && workflowTarget.ServerObjectId == await this.workflowDocumentPresenter.GetObjectIdentifierAsync(suiteCaseItem.Configuration.ComponentId.Value) && workflowTarget.VersionId != suiteCaseItem.Configuration.VersionIdentifier)
 					{
 						var versionInformation = await this.workflowDocumentPresenter.GetVersionInformationAsync(workflowTarget.VersionId);
-						// The label is built from the item's old version display name followed by
+						// The label is built from the target workflow's display name followed by
 						// "V." and the new version information.
-						var versionString = $"{this.workflowDocumentPresenter.GetDisplayName(suiteCaseItem.Configuration.VersionIdentifier)}V.{versionInformation}";
+						var versionString = $"{this.workflowDocumentPresenter.GetDisplayName(workflowTarget.ServerObjectId)}V.{versionInformation}";
 						suiteCaseItem.Configuration.UpdateConfiguration(workflowTarget.VersionId, versionString, workflowTarget.OutputVariableCollection, workflowTarget.StartParameters, workflowTarget.IsMachineWorkflow);
 						changedItems.Add(suiteCaseItem);
 					}
