@@ -152,12 +152,12 @@ namespace ElbeRix.Flow.Designer.Dependency
         private static IVariableSpace GetCombinedSpace(IVariableSpace space, IReadOnlyList<InstructionBase> instructions)
         {
             var rootDictionary = new Dictionary<string, WorkflowVariable>();
-            // The caller's space is chained first and the collected outputs second. Outputs go
+            // The collected outputs are chained first and the caller's space second. Outputs go
             // into a dictionary that the chain already holds, so templates later in the loop
             // resolve against earlier outputs.
             var root = new ChainedVariableSpace(
-                space,
-                new DictionaryVariableSpace(rootDictionary));
+                new DictionaryVariableSpace(rootDictionary),
+                space);
             // The result is only valid when the instructions are in sorted order. Otherwise a
             // template may resolve against variables that do not exist yet.
             foreach (InstructionBase template in instructions)
@@ -209,7 +209,7 @@ namespace ElbeRix.Flow.Designer.Dependency
                 // Dictionary for containing variables that are previously produced, i.e self-referencing variables are not included in this space.
                 var rootDictionary = new Dictionary<string, WorkflowVariable>();
                 var scopedDictionary = new Dictionary<string, WorkflowVariable>();
-                // Unlike GetCombinedSpace, the collected outputs are chained ahead of the initial
+                // As in GetCombinedSpace, the collected outputs are chained ahead of the initial
                 // space here.
                 var root = new ChainedVariableSpace(
                     new DictionaryVariableSpace(rootDictionary),
