@@ -62,8 +62,9 @@ namespace ElbeRix.Flow.Designer.Diagnostic
             // it.
             if (service == null)
             {
-                service = new ServiceHost(Instance);
-                service.Open();
+                var host = new ServiceHost(Instance);
+                host.Open();
+                service = host;
             }
 
             return true;
