@@ -89,9 +89,18 @@ namespace ElbeRix.Flow.Designer.Dockables
 
 				detailsTokenSource = new CancellationTokenSource();
 				_loading = true;
-				await adminDetails.CheckChanges();
-				await adminDetails.HandleDetails(data, detailsTokenSource.Token);
-				_loading = false;
+				try
+				{
+					await adminDetails.CheckChanges();
+					await adminDetails.HandleDetails(data, detailsTokenSource.Token);
+				}
+				catch (OperationCanceledException)
+				{
+				}
+				finally
+				{
+					_loading = false;
+				}
 			}
 
 			adminContent.HandleDetails += HandleDetails;
