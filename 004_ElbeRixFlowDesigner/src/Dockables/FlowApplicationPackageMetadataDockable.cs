@@ -204,7 +204,7 @@ namespace ElbeRix.Flow.Designer.Dockables
         {
             if (messageChangeType.Equals(MessageChangeType.Change))
             {
-                if (messageObject.Identifier.Equals(ApplicationPackageIdentifier))
+                if (messageObject.Identifier.Equals(ApplicationPackageIdentifier) && this.BasicApplicationPackage != null)
                 {
                     // BasicApplicationPackage is set only by a successful reload, so this line
                     // depends on one having run for the tracked package.
