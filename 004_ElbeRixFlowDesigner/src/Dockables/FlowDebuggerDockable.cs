@@ -98,6 +98,7 @@ public class FlowDebuggerDockable : FlowDockContent
     if (tabData != null)
     {
       tabControl1.TabPages.Remove(tabData.Tab);
+      tabs.Remove(listener.ListenerGuid);
     }
 
     if (!tabs.Any())
