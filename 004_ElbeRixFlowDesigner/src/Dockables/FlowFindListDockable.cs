@@ -110,10 +110,11 @@ namespace ElbeRix.Flow.Designer.Dockables
                 _searchTextBox.Enabled = _searchButton.Enabled = value != null;
                 _editor = value;
 
-                // Detaching resets the filters to all checked; each checkbox change runs a search,
-                // which for an empty term clears the list.
+                // Detaching clears the list and stored results and resets the filters to all
+                // checked; each checkbox change runs a search.
                 if (value == null)
                 {
+                    SearchResult = null;
                     _searchTextBox.Text = string.Empty;
                     _assignmentsCheckBox.Checked = true;
                     _usageCheckBox.Checked = true;
