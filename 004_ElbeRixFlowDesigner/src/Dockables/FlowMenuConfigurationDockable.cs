@@ -41,6 +41,7 @@ namespace ElbeRix.Flow.Designer.Dockables
         private MenuConfigurationMainPresenter mainPresenter;
         private IEnumerable<string> languageCodes;
         private Node dragNode;
+        private bool isSaving;
 
         private RolesService userRolesService;
         private ApplicationPackageService applicationPackageService;
@@ -311,7 +312,7 @@ namespace ElbeRix.Flow.Designer.Dockables
                 // Tag is unset before a menu is bound, in which case Guid.Empty is looked up.
                 var menuId = Tag != null ? (Guid)Tag : Guid.Empty;
                 SharedFlowMenuConfiguration menu = await mainPresenter.GetMenuConfiguration(menuId);
-                var objectInExternalPackage = applicationPackageService.IsObjectExternalToPackageMenu(menu.ApplicationPackageId, objectIdentifier);
+                var objectInExternalPackage = menu != null && applicationPackageService.IsObjectExternalToPackageMenu(menu.ApplicationPackageId, objectIdentifier);
                 await mainPresenter.AddObjectToMenuAsync(objectIdentifier, selectedItemIdentifier, objectInExternalPackage);
                 pickForm.Close();
             }));
@@ -329,7 +330,7 @@ namespace ElbeRix.Flow.Designer.Dockables
         {
             // Leave, LostFocus and Closed all call this, so the dirty check stops one edit from
             // being saved several times.
-            if (!IsDirty) return;
+            if (!IsDirty || isSaving) return;
 
             // An empty title is replaced with "Menu" before saving so the stored title is never
             // blank.
@@ -338,8 +339,16 @@ namespace ElbeRix.Flow.Designer.Dockables
                 titleTextBox.BindTranslationBoxText("Menu");
             }
 
-            await progressService.ExecuteWithProgress(
-                mainPresenter.SaveCurrentMenuConfigWithReloadAsync(UserSettings.Instance.PrimaryLanguageCode));
+            isSaving = true;
+            try
+            {
+                await progressService.ExecuteWithProgress(
+                    mainPresenter.SaveCurrentMenuConfigWithReloadAsync(UserSettings.Instance.PrimaryLanguageCode));
+            }
+            finally
+            {
+                isSaving = false;
+            }
             // The dirty flag is cleared only after the save completes; if the save throws, the
             // asterisk stays and a later save retries.
             TabText = titleTextBox.IsTranslationBoxTextEmpty()
