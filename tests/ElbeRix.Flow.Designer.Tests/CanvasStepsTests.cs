@@ -40,6 +40,17 @@ namespace ElbeRix.Flow.Designer.Tests
                     DesignerHarness.Run<RestoreRunner>(server, (runner, host) => runner.Run(host), keepAutosaves: true));
             }
         }
+
+        [Fact]
+        public void ARestoredUnsavedChangeOpensItsTabAsUnsaved()
+        {
+            using (var server = DesignerHarness.StartServer(DesignerHarness.NewStore()))
+            {
+                DesignerHarness.Run<CanvasStepsRunner>(server, (runner, host) => runner.Run(host));
+                Assert.Equal(new[] { "Restore Unsaved answered Yes", "unsaved" },
+                    DesignerHarness.Run<RestoreRunner>(server, (runner, host) => runner.RunForDirty(host), keepAutosaves: true));
+            }
+        }
     }
 
     /// <summary>Opens the app again after a run that left changes unsaved, and answers Yes to restoring them.</summary>
@@ -54,6 +65,15 @@ namespace ElbeRix.Flow.Designer.Tests
                     var items = mainForm.FrontmostWorkflowEditor.ObjectCanvas.Items;
                     return string.Join(", ", items.OfType<ImageItem>().Select(i => i.GetType().Name).OrderBy(n => n)) + ", " + items.OfType<SequenceArrow>().Count() + " arrows";
                 }));
+            return Close();
+        }
+
+        /// <summary>Tells whether the restored app's tab counts as unsaved (closing it then asks before its changes go).</summary>
+        public List<string> RunForDirty(string cloudHost)
+        {
+            Start(cloudHost, DesignerHarness.Link);
+            if (WaitForMainForm(() => mainForm.FrontmostWorkflowEditor?.ObjectCanvas.Items.OfType<InitialStepItem>().Any() == true))
+                shown.Add(Ui(() => mainForm.FrontmostWorkflowEditor.IsDirty ? "unsaved" : "saved"));
             return Close();
         }
 

@@ -55,6 +55,20 @@ namespace ElbeRix.Flow.Designer.Tests
             Assert.Contains("tab: Test Component (component)", shown);
         }
 
+        [Fact]
+        public void ProblemEvaluationTogglesWhileAModuleIsOpenBesideTheApp()
+        {
+            var store = DesignerHarness.NewStore();
+            lock (store.Sync)
+            {
+                var module = store.CreateItem(Guid.Parse(DesignerHarness.Org), Guid.Parse(DesignerHarness.Package), "module", "Test Module", "default", "#2e7d32", store.TestUser.Id);
+                module.Head.Blobs["designerXml"] = new Blob(System.Text.Encoding.UTF8.GetBytes("<Module><Name>Test Module</Name><Source></Source></Module>"), "application/xml", CloudStore.NewETag());
+            }
+            using (var server = DesignerHarness.StartServer(store))
+                Assert.Equal(new[] { "module tab open", "problem evaluation: off" },
+                    DesignerHarness.Run<ComponentRunner>(server, (runner, host) => runner.ToggleProblemEvaluationWithModuleOpen(host)));
+        }
+
         private static List<string> RunDesigner(string link, params string[] actions)
         {
             var store = DesignerHarness.NewStore();
@@ -138,6 +152,23 @@ namespace ElbeRix.Flow.Designer.Tests
                         shown.AddRange(steps);
                         break;
                 }
+            return Close();
+        }
+
+        /// <summary>Opens the app, then the toolbox's module for editing, and clicks Workflow Problem Evaluation.</summary>
+        public List<string> ToggleProblemEvaluationWithModuleOpen(string cloudHost)
+        {
+            Start(cloudHost, DesignerHarness.Link);
+            var toolbox = WaitForMainForm(() => CanvasTab() != null) ? Ui(() => DockPanelOf(mainForm).Contents.OfType<FlowElementsDockable>().First()) : null;
+            DragFountItem module = null;
+            if (toolbox == null || !WaitFor(() => (module = Ui(() => Field<DragFount>(toolbox, "dragFount").Items.FirstOrDefault(i => i.Text == "Test Module"))) != null))
+                return Close();
+            UiAnswering(() => { module.Actions["Open for Editing"](); return 0; });
+            if (WaitFor(() => Ui(() => DockPanelOf(mainForm).Contents.OfType<FlowCanvasDockable>().Any(t => t.ModuleEditor != null))))
+                shown.Add("module tab open");
+            var evaluation = Ui(() => Field<ToolStripMenuItem>(mainForm, "workflowProblemEvaluationToolStripMenuItem"));
+            Ui(() => evaluation.PerformClick());
+            shown.Add("problem evaluation: " + (Ui(() => evaluation.Checked) ? "on" : "off"));
             return Close();
         }
 

@@ -673,7 +673,7 @@ namespace ElbeRix.Flow.Designer.Dockables
 		private async void FlowServerContentDockableOnServerObjectRenamed(object sender, ObjectItemEventArgs objectItemEventArgs)
 		{
 			var tabs = _mainDockPanel.Contents.OfType<FlowCanvasDockable>()
-				.Where(t => t.WorkflowEditor.Tag is WorkflowEditorTag a && a.Identifier == objectItemEventArgs.ObjectIdentifier);
+				.Where(t => t.WorkflowEditor?.Tag is WorkflowEditorTag a && a.Identifier == objectItemEventArgs.ObjectIdentifier);
 			foreach (var t in tabs)
 			{
 				string title = await _presenter.ObjectDisplayNameOrNullAsync(((WorkflowEditorTag) t.WorkflowEditor.Tag).Identifier,
@@ -692,7 +692,7 @@ namespace ElbeRix.Flow.Designer.Dockables
 		private void FlowServerContentDockableOnServerObjectDeleted(object sender, ObjectItemEventArgs objectItemEventArgs)
 		{
 			var tabs = _mainDockPanel.Contents.OfType<FlowCanvasDockable>()
-				.Where(t => t.WorkflowEditor.Tag is WorkflowEditorTag a && a.Identifier == objectItemEventArgs.ObjectIdentifier);
+				.Where(t => t.WorkflowEditor?.Tag is WorkflowEditorTag a && a.Identifier == objectItemEventArgs.ObjectIdentifier);
 			// Close removes the tab from the dock panel's documents, and the lazy query is
 			// evaluated again on each pass, so the loop ends once no matching tab is left. A tab
 			// whose Closing handler cancels would stay matched and keep the loop running.
@@ -781,10 +781,9 @@ namespace ElbeRix.Flow.Designer.Dockables
 					await updateHelper.UpdateContentInEditor(wmc, workflowTag, serverData, isDirty: false);
 				}
 
-				// The caller's dirty flag is replaced by the editor's own state after the content
-				// update, so for workflow editors the autosave-based flag passed in is not what
-				// ends up applied.
-				shouldOpenDirty = wmc.IsDirty;
+				// The caller's dirty flag is combined with the editor's own state after the content
+				// update, so for workflow editors the autosave-based flag passed in still applies.
+				shouldOpenDirty = shouldOpenDirty || wmc.IsDirty;
 
 				await wmc.UpdateComponents();
 				await wmc.UpdateErrorList();
@@ -967,8 +966,8 @@ namespace ElbeRix.Flow.Designer.Dockables
 		public int NumberOfUnsavedDocuments()
 		{
 			// Counts only workflow editors that are dirty. Module tabs have no workflow editor, so
-			// this lambda would fail on one.
-			return OpenDocumentDockables.Count(d => d.WorkflowEditor.IsDirty);
+			// they are not counted.
+			return OpenDocumentDockables.Count(d => d.WorkflowEditor?.IsDirty == true);
 		}
 
 		public bool UserChoosesToDiscardChanges(string appName)
@@ -1056,7 +1055,7 @@ namespace ElbeRix.Flow.Designer.Dockables
 					FrontmostWorkflowEditor.Enabled = true;
 				}
 
-				await UpdateEditorEnabled(false);
+				await UpdateEditorEnabled(!(CurrentTab?.AppReference.Edit ?? true));
 
 				_flowElements.Enabled = true;
 			}));
@@ -1114,7 +1113,7 @@ namespace ElbeRix.Flow.Designer.Dockables
 
 		private async Task OnToggleToVersion(DesignerVersionIdentifier version)
 		{
-			var openEditor = OpenWorkflowEditors.FirstOrDefault(e => e.MyTagOrNull != null && e.MyTagOrNull.Identifier == version.ServerObjectIdentifier);
+			var openEditor = OpenWorkflowEditors.FirstOrDefault(e => e?.MyTagOrNull != null && e.MyTagOrNull.Identifier == version.ServerObjectIdentifier);
 			if (openEditor == null)
 			{
 				return;
@@ -1126,7 +1125,7 @@ namespace ElbeRix.Flow.Designer.Dockables
 				return;
 			}
 
-			var tab = _mainDockPanel.Contents.OfType<FlowCanvasDockable>().FirstOrDefault(t => t.WorkflowEditor.Tag is WorkflowEditorTag a && a.Identifier == version.ServerObjectIdentifier);
+			var tab = _mainDockPanel.Contents.OfType<FlowCanvasDockable>().FirstOrDefault(t => t.WorkflowEditor?.Tag is WorkflowEditorTag a && a.Identifier == version.ServerObjectIdentifier);
 
 			tab.TabText = await _presenter.ObjectDisplayNameOrNullAsync(version.ServerObjectIdentifier, version.VersionIdentifier);
 			// The tag has to point at the new version before UpdateEditor runs, because
@@ -1144,7 +1143,7 @@ namespace ElbeRix.Flow.Designer.Dockables
 		{
 			var editor = OpenWorkflowEditors.FirstOrDefault(x =>
 			{
-				return x.Tag is WorkflowEditorTag a && a.Identifier == serverObjectIdentifier;
+				return x?.Tag is WorkflowEditorTag a && a.Identifier == serverObjectIdentifier;
 			});
 			if (editor == null)
 			{
@@ -1190,13 +1189,19 @@ namespace ElbeRix.Flow.Designer.Dockables
 			// The save is chained after the dependency lookup. Prerequisites found by the server
 			// are merged with the ones gathered from the canvas, or the local ones are used alone
 			// when the server returns none.
-			dependentVersionsCollectionTask.ContinueWith(t => _presenter.SaveVersionContentAsync(tag.Identifier, tag.VersionIdentifier, data, t.Result.Dependencies, firstLevelVersions.ToList(), t.Result.Prerequisites != null ? t.Result.Prerequisites.Union(prerequisites) : prerequisites));
-			// This blocks the calling thread until the dependency lookup ends, not until the
-			// chained save ends, so the method can return true while the save is still running or
-			// has failed.
+			var saveTask = dependentVersionsCollectionTask.ContinueWith(t => _presenter.SaveVersionContentAsync(tag.Identifier, tag.VersionIdentifier, data, t.Result.Dependencies, firstLevelVersions.ToList(), t.Result.Prerequisites != null ? t.Result.Prerequisites.Union(prerequisites) : prerequisites)).Unwrap();
+			// This blocks the calling thread until the dependency lookup ends and then until the
+			// chained save ends, so the method returns false when the save has failed.
 			dependentVersionsCollectionTask.Wait();
 			_ = dependentVersionsCollectionTask.Result;
-			return true;
+			try
+			{
+				return saveTask.Result != Guid.Empty;
+			}
+			catch (AggregateException)
+			{
+				return false;
+			}
 		}
 
 		public async Task<bool> NewServerObject(
@@ -1370,7 +1375,7 @@ namespace ElbeRix.Flow.Designer.Dockables
 			{
 				var disk = _mainDockPanel.Documents
 					.OfType<FlowCanvasDockable>()
-					.FirstOrDefault(tab => tab.WorkflowEditor.Tag is WorkflowEditorTag tag &&
+					.FirstOrDefault(tab => tab.WorkflowEditor?.Tag is WorkflowEditorTag tag &&
 					                       tag.VersionIdentifier == openObjectEventArgs.VersionIdentifier);
 				disk?.EnableCommitButton();
 			}));
@@ -1388,7 +1393,7 @@ namespace ElbeRix.Flow.Designer.Dockables
 			{
 				_mainDockPanel.Documents
 					.OfType<FlowCanvasDockable>()
-					.FirstOrDefault(tab => tab.WorkflowEditor.Tag is WorkflowEditorTag tag &&
+					.FirstOrDefault(tab => tab.WorkflowEditor?.Tag is WorkflowEditorTag tag &&
 					                       tag.VersionIdentifier == openObjectEventArgs.VersionIdentifier);
 			}));
 		}
@@ -1443,6 +1448,10 @@ namespace ElbeRix.Flow.Designer.Dockables
 				var helper = new UpdateHelper(_progressService, _presenter);
 				var editor = CurrentEditor;
 				var tag = CurrentTag;
+				if (editor == null)
+				{
+					return;
+				}
 
 				// The imported data is upgraded before it replaces the current editor's content.
 				var upgraded = helper.UpgradeFromFlow6(export.WorkflowData);
@@ -1519,7 +1528,7 @@ namespace ElbeRix.Flow.Designer.Dockables
 		internal void SetRuntimeEvaluation(bool runtimeEvaluation)
 		{
 			_runtimeEvaluation = runtimeEvaluation;
-			foreach (var model in OpenWorkflowEditors)
+			foreach (var model in OpenWorkflowEditors.Where(m => m != null))
 			{
 				model.RuntimeEvaluation = _runtimeEvaluation;
 			}
