@@ -44,8 +44,8 @@ namespace ElbeRix.Flow.Designer.Extensions
             if (timeSinceNow < TimeSpan.FromMinutes(15))
             {
                 // Minutes is the minutes part, not the total; below 15 minutes they are the same.
-                // A future time gives a negative span and so "0 minutes" wording, e.g. "Just now".
-                if (timeSinceNow.Minutes == 0)
+                // A future time gives a negative span, which is worded as "Just now".
+                if (timeSinceNow.Minutes <= 0)
                     return withPreposition ? "just now" : "Just now";
                 else if (timeSinceNow.Minutes == 1)
                     return withPreposition ? "one minute ago" : "One minute ago";
