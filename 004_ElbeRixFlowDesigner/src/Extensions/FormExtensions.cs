@@ -47,9 +47,9 @@ namespace ElbeRix.Flow.Designer.Extensions
             if (!form.InvokeRequired)
                 return func(arg);
 
-            // The returned task ends when Invoke returns, that is when func first yields on the UI
-            // thread, not when func completes; func's exceptions do not reach this task.
-            return Task.Run(() => form.Invoke((Action) (async () => await func(arg))));
+            // The returned task ends when func completes on the UI thread and carries func's
+            // exceptions.
+            return Task.Run(() => (Task) form.Invoke(new Func<Task>(() => func(arg))));
         }
 
         /// <summary>
@@ -65,7 +65,7 @@ namespace ElbeRix.Flow.Designer.Extensions
                 return func();
 
             // Same completion rule as the generic overload.
-            return Task.Run(() => form.Invoke((Action)(async () => await func())));
+            return Task.Run(() => (Task)form.Invoke(new Func<Task>(() => func())));
         }
 
         /// <summary>
