@@ -35,6 +35,10 @@ namespace ElbeRix.Flow.Designer.Extensions
                 .First();
 
             var userItem = GetUserStepItem(subworkflowItem);
+            if (userItem == null)
+            {
+                return;
+            }
             var subTask = GetSubTaskItem(subworkflowItem, userItem);
 
             var vs = workflowAnalysis.GetVariableSpace(userItem);
@@ -47,6 +51,11 @@ namespace ElbeRix.Flow.Designer.Extensions
                 "_",
                 recordVars
             ).ToType().Name;
+
+            if (subTask == null)
+            {
+                return;
+            }
 
             subTask.OutputVariableCollection = new(
                 workflowAnalysis.GetReturnVariableSpace(initialStepItem)
