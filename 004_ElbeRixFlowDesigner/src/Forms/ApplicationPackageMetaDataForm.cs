@@ -293,6 +293,8 @@ namespace ElbeRix.Flow.Designer.Forms
 
 		private void SaveColorAndIconToMetaData()
 		{
+			if (SharedApplicationPackageBasic.MetaData?.ApplicationMetaData == null)
+				return;
 			SharedApplicationPackageBasic.MetaData.ApplicationMetaData["BackgroundColorIndex"] = SharedApplicationPackageBasic.BackgroundColorIndex.ToString();
 			SharedApplicationPackageBasic.MetaData.ApplicationMetaData["ImageString"] = SharedApplicationPackageBasic.ImageString;
 		}
