@@ -62,13 +62,14 @@ namespace ElbeRix.Flow.Designer.Forms.ConnectorsMapping
                 if(mappingControl.SelectedTargetConnector != null)
                 {
                     // Add throws if two rows carry the same source instance name. The query is
-                    // lazy and is run inside the progress task.
+                    // evaluated here, before any step is renamed.
                     stepsByOriginalConnector.Add(
                         mappingControl.FromConnectorInstanceName,
                         StepsThatUseConnectors
                             .Where(t => t.Tag is IConnectorStepConfiguration)
                             .Select(t => t.Tag as IConnectorStepConfiguration)
-                            .Where(c => c.ConnectorInstanceName == mappingControl.FromConnectorInstanceName));
+                            .Where(c => c.ConnectorInstanceName == mappingControl.FromConnectorInstanceName)
+                            .ToList());
                 }
             }
 
