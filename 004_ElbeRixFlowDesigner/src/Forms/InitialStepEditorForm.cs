@@ -19,6 +19,7 @@ namespace ElbeRix.Flow.Designer.Forms
 	{
 		private InboxItemEditorControl inboxEditor;
 		private SciCodeEditorControl   contractEditor;
+		private bool isComponentStep;
 
 		/// <summary>
 		/// These indexes follow the item order in the designer list; removing the inbox entry
@@ -40,7 +41,7 @@ namespace ElbeRix.Flow.Designer.Forms
 
 		public void SetEditable(bool isEditable)
 		{
-			startMethodCombo.Enabled = isEditable;
+			startMethodCombo.Enabled = isEditable && !isComponentStep;
 			// The edit button appears only in read-only mode and only when the feature flag is on.
 			editButton.Visible = !isEditable && ElbeRix.Coding.FeatureFlags.FeatureSet.Local.HasFeature(ElbeRix.Coding.FeatureFlags.FlowFeature.EditInTaskEditor);
 			editorPanel.Enabled = isEditable;
@@ -75,6 +76,7 @@ namespace ElbeRix.Flow.Designer.Forms
 				startMethodCombo.Items.RemoveAt(InboxIndex);
 			}
 
+			isComponentStep = isComponent;
 			if (isComponent)
 			{
 				// Components always start with parameters, so the choice is locked.
@@ -85,7 +87,7 @@ namespace ElbeRix.Flow.Designer.Forms
 			else
 			{
 				// An inbox configuration wins over a parameter expression.
-				if (config.InboxItemConfiguration != null)
+				if (config.InboxItemConfiguration != null && allowSeedTable)
 				{
 					startMethodCombo.SelectedIndex = InboxIndex;
 				}
