@@ -661,7 +661,7 @@ namespace ElbeRix.Flow.Designer.Forms
 
         private void redoToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            this.FrontmostWorkflowEditor.ObjectCanvas.Redo();
+            this.FrontmostWorkflowEditor?.ObjectCanvas.Redo();
         }
 
 
