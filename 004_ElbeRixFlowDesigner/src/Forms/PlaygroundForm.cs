@@ -652,6 +652,7 @@ namespace ElbeRix.Flow.Designer.Forms
             function asTree(self value: unknown) {
                 return { 
                     ""playground.presentation.tree"": value
+                }
             }
         ";
     }
