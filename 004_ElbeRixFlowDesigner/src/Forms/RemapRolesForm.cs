@@ -51,11 +51,12 @@ namespace ElbeRix.Flow.Designer.Forms
                     Dock = DockStyle.Top
                 };
                 c.Bind(r, roles, "Role", b => b);
+                c.MappingChanged += (s, e) => this.buttonOK.Enabled = this.AllMappingsOk;
                 this.flowLayoutPanel1.Controls.Add(c);
             }
 
-            // OK is checked once here, so it reflects the state of the rows when they are first
-            // bound.
+            // OK is checked here for the rows as first bound, and again whenever a row's mapping
+            // changes.
             this.buttonOK.Enabled = this.AllMappingsOk;
         }
 
