@@ -137,11 +137,11 @@ namespace ElbeRix.Flow.Designer.Forms
             switch (type)
             {
                 case WorkflowVariable.VariableType.Unknown: return 0;
-                case WorkflowVariable.VariableType.Simple: return 1;
-                case WorkflowVariable.VariableType.Record: return 2;
-                case WorkflowVariable.VariableType.Table: return 4;
+                case WorkflowVariable.VariableType.Simple: return 0;
+                case WorkflowVariable.VariableType.Record: return 1;
+                case WorkflowVariable.VariableType.Table: return 2;
                 case WorkflowVariable.VariableType.Union: return 3;
-                case WorkflowVariable.VariableType.Untyped: return 0;
+                case WorkflowVariable.VariableType.Untyped: return 3;
                 default: return 0;
             }
         }
