@@ -38,6 +38,8 @@ namespace ElbeRix.Flow.Designer.Forms
     };
     private TypeControl customProcessControl;
     private bool wasMonitored;
+    private bool closeStarted;
+    private bool closeFinished;
     #endregion
 
     #region Private properties
@@ -84,9 +86,34 @@ namespace ElbeRix.Flow.Designer.Forms
         // async void handlers: the click returns before saving completes; DialogResult is set only
         // after a successful save, so the form stays open on failure.
         okButton.Click += async (s, e) => await OnOkButtonClick();
-        // Closing does not wait for this handler, so the reload and reset below run after the
-        // close has already proceeded.
-        Closing += async (s, e) => await OnClosing();
+        // The first close is held back until the reload and reset below have finished, then the
+        // close is repeated with the original result.
+        Closing += async (s, e) =>
+        {
+          if (closeFinished)
+          {
+            return;
+          }
+          e.Cancel = true;
+          if (closeStarted)
+          {
+            return;
+          }
+          closeStarted = true;
+          var result = DialogResult;
+          // Yields first, so this close has ended as cancelled before it is repeated.
+          await Task.Yield();
+          await OnClosing();
+          closeFinished = true;
+          if (Modal)
+          {
+            DialogResult = result;
+          }
+          else
+          {
+            Close();
+          }
+        };
         DesignerModel.BackroundColorIndexChanged += OnBackroundColorIndexChanged;
 
         // Pushes picker changes into the model; the model event handled below then writes the
@@ -499,6 +526,10 @@ namespace ElbeRix.Flow.Designer.Forms
       if (disposing && components != null)
       {
         components.Dispose();
+      }
+      if (disposing && MetaDataPresenter != null)
+      {
+        DesignerModel.BackroundColorIndexChanged -= OnBackroundColorIndexChanged;
       }
       base.Dispose(disposing);
     }
