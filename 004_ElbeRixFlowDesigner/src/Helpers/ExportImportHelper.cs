@@ -296,7 +296,10 @@ namespace ElbeRix.Flow.Designer.Helpers
                 // shown.
                 string fullPath = Path.Combine(defaultExportPath, Guid.NewGuid().ToString("N") + ".wap");
                 if (!await progressService.ExecuteWithProgress(presenter.ExportServerNodesToPackageAsync(fullPath, nodes)))
+                {
                     MessageBox.Show("Export failed.", "Done", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                    return null;
+                }
                 return fullPath;
             }
             
