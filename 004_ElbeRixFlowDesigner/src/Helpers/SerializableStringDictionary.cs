@@ -22,9 +22,13 @@ namespace ElbeRix.Flow.Designer.Helpers
 
         public void ReadXml(XmlReader reader)
         {
-            // Reads until the end element whose local name equals the runtime type name, so a
-            // derived class must be wrapped in an element named after itself.
-            while (reader.Read() && (reader.NodeType != XmlNodeType.EndElement || reader.LocalName != this.GetType().Name))
+            // Reads until the end element that closes the wrapper element, whatever its name.
+            if (reader.IsEmptyElement)
+            {
+                return;
+            }
+            int wrapperDepth = reader.Depth;
+            while (reader.Read() && (reader.NodeType != XmlNodeType.EndElement || reader.Depth != wrapperDepth))
             {
                 var dictionaryKey = reader["Name"];
                 // Every element read inside the wrapper must carry a Name attribute, otherwise the
