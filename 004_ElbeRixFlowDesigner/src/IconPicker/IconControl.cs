@@ -68,7 +68,7 @@ public class IconControl : UserControl
         if (pictureBox.Image == null && _icon != null)
         {
             int size = (int) (_imageScale * pictureBox.Width);
-            Task.Run(() => _icon.Data.Get(size)).ContinueWith(t => pictureBox.Image = t.Result);
+            Task.Run(() => _icon.Data.Get(size)).ContinueWith(t => pictureBox.Image = t.Result, TaskScheduler.FromCurrentSynchronizationContext());
         }
         base.OnPaint(e);
     }
