@@ -128,11 +128,12 @@ namespace ElbeRix.Flow.Designer
                 yield return e.Item.ToWorkflowProblem(step);
             }
 
-            // No early exit here, so the member loop below still reads contents after this blocker
+            // Exit early here, so the member loop below never reads contents after this blocker
             // is yielded.
             if (!result.Type.IsRecord(out var contents))
             {
                 yield return WorkflowProblem.Blocker("Parameters must be a record type.", step);
+                yield break;
             }
 
             // check for collisions with local variables if this is a master worklfow
