@@ -122,8 +122,17 @@ namespace ElbeRix.Flow.Designer.JsonHelpers
 
                 if (!string.IsNullOrEmpty(sharedCustomProperty.Columns))
                 {
-                    // TableValues is read without a null check whenever columns are present, so a
-                    // file with columns but no rows in TableValues throws here.
+                    // TableValues must be present whenever columns are present, so a file with
+                    // columns but no TableValues rejects the whole property.
+                    if (TableValues == null)
+                    {
+                        MessageBoxWrapper.Show(null, $@"Table values are missing for property {sharedCustomProperty.Name}.",
+                            "Import failed.",
+                            MessageBoxButtons.OK,
+                            MessageBoxIcon.Error);
+                        return null;
+                    }
+
                     foreach (var dataRow in TableValues.Rows.Cast<DataRow>())
                     {
                         // Each row must match the column count exactly; for example, three columns
