@@ -147,8 +147,8 @@ namespace ElbeRix.Flow.Designer.JsonHelpers
         /// </summary>
         private async Task CreateProperties(IReadOnlyCollection<CustomPropertyJson> propertyList)
         {
-            // An exception in one property is only reported, and the loop moves on to the next, so
-            // that property can still reach the save pass.
+            // An exception in one property is reported and ends the import before the save pass,
+            // so nothing is saved.
             foreach (var property in propertyList)
             {
                 try
@@ -186,6 +186,7 @@ namespace ElbeRix.Flow.Designer.JsonHelpers
                         "Failed to import file.",
                         MessageBoxButtons.OK,
                         MessageBoxIcon.Error);
+                    return;
                 }
             }
 
@@ -251,9 +252,10 @@ namespace ElbeRix.Flow.Designer.JsonHelpers
                     continue;
                 }
 
-                // This overwrites Configuration on the object passed in, so the caller's item is
-                // changed as well as the returned list.
+                // This overwrites Configuration and ClientAuthDefinition on the object passed in, so
+                // the caller's item is changed as well as the returned list.
                 connectorConfig.Configuration = connectorConfigForJsonExport;
+                connectorConfig.ClientAuthDefinition = connectorAuthConfigForJsonExport;
                 exportList.Add(connectorConfig);
             }
 
