@@ -158,8 +158,13 @@ namespace ElbeRix.Flow.Designer.Layout
 		/// </remarks>
 		private void RenderInsertionBetweenRows(Graphics g, Rectangle frame, int rowIndex)
 		{
-			// Throws when the layout has no visual rows, so callers must only render an insertion
-			// on a populated layout.
+			// An empty layout has no visual rows, so the insertion bar is drawn at the top of the frame.
+			if (_visualRows.Length == 0)
+			{
+				VisualLayoutPaint.DrawHorizonalInsertionBar(g, new Point(frame.Left, frame.Top), frame.Width);
+				return;
+			}
+
 			var lastRow = _visualRows.Last();
 
 			// If we're to insert before, and the insertion index is greater than the row index of the last
