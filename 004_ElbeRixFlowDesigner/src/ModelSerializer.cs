@@ -716,6 +716,10 @@ namespace ElbeRix.Flow.Designer
                             item = new TagItem();
                             break;
 
+                        case ItemType.VoiceTaskItem:
+                            item = new VoiceTaskItem();
+                            break;
+
                         case ItemType.EventItem:
                             item = new EventItem();
                             break;

@@ -5,6 +5,8 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using CloudService;
+using ElbeRix.Flow.Designer.Canvas.Items;
+using ElbeRix.Flow.Designer.CanvasItems;
 using ElbeRix.Flow.Designer.Dockables;
 using ElbeRix.Flow.Designer.Forms;
 using Xunit;
@@ -61,6 +63,16 @@ namespace ElbeRix.Flow.Designer.Tests
                     Assert.Equal(1, EndSteps(committed));
                     Assert.Equal(2, EndSteps(app.Head));
                 }
+            }
+        }
+
+        [Fact]
+        public void ASavedVoiceStepReopens()
+        {
+            using (var server = DesignerHarness.StartServer(DesignerHarness.NewStore()))
+            {
+                Assert.Contains("saved", RunDesigner(server, "edit", "insert voice step", "save"));
+                Assert.Contains("canvas item: VoiceTaskItem", RunDesigner(server));
             }
         }
 
@@ -143,6 +155,10 @@ namespace ElbeRix.Flow.Designer.Tests
                 case "insert end step":
                     // The canvas's context menu entry "End".
                     Field<ToolStripMenuItem>(tab.WorkflowEditor, "terminateStripMenuItem").PerformClick();
+                    break;
+                case "insert voice step":
+                    // No menu entry adds one; a stored design from elsewhere holds it.
+                    tab.WorkflowEditor.ObjectCanvas.Add((CanvasItem)Activator.CreateInstance(typeof(InitialStepItem).Assembly.GetType("ElbeRix.Flow.Designer.CanvasItems.VoiceTaskItem")));
                     break;
                 default:
                     // File > Save, File > Commit: the menu is opened first, as that sets which entries are enabled.
