@@ -31,6 +31,11 @@ namespace ElbeRix.Flow.Designer
         {
             // Replacing an id keeps only the newest version; there is no history per id.
             _dict[moduleId] = new Versioned<FlowModule>(mod, moduleVersion);
+            var maybeOld = _dictByName.FirstOrNone(p => p.Value.GuidName == moduleId);
+            if (maybeOld.TryGetValue(out var old) && old.Key != name)
+            {
+                _dictByName.Remove(old.Key);
+            }
             // A second module put under an existing name replaces the name entry, so lookups by
             // name return the last one put.
             _dictByName[name] = (moduleId, mod);
