@@ -181,9 +181,9 @@ namespace ElbeRix.Flow.Designer.Rules
 		{
 			if (IsRightOperandLiteral)
 			{
-				// The literal is emitted as a quoted primitive with inner double quotes escaped.
+				// The literal is emitted as a quoted primitive with backslashes and inner double quotes escaped.
 				// For example, the literal a"b becomes identity<primitive>("a\"b").
-				return $"identity<primitive>(\"{RightOperandLiteral.Replace("\"", "\\\"")}\")";
+				return $"identity<primitive>(\"{RightOperandLiteral.Replace("\\", "\\\\").Replace("\"", "\\\"")}\")";
 			}
 			else
 			{
