@@ -172,9 +172,8 @@ namespace ElbeRix.Flow.Designer.Services
                 return false;
             }
 
-            // Only the first dragged node's ancestors are checked for a locked package. The other
-            // nodes are covered only through their own subtrees.
-            if (NodeOrParentIsApplicationPackage(node, true))
+            // Every dragged node's ancestors are checked for a locked package.
+            if (nodes.Any(n => NodeOrParentIsApplicationPackage(n, true)))
             {
                 return false;
             }
