@@ -345,6 +345,7 @@ namespace ElbeRix.Flow.Designer.Services
                     .ToList();
 
                 var result = new Dictionary<string, string>();
+                Exception mappingError = null;
 
                 // Starts at zero so WaitAsync blocks until the dialog callback or the no-tasks
                 // branch releases it exactly once; without a release the method would never
@@ -374,9 +375,9 @@ namespace ElbeRix.Flow.Designer.Services
                         }
                         catch (Exception ex)
                         {
-                            // This throw happens inside a UI-thread async void lambda, so it does
-                            // not reach the surrounding catch of this method.
-                            throw new Exception("Connectors mapping failed: " + ex.Message);
+                            // Kept and thrown after the wait below, so it reaches the surrounding
+                            // catch of this method instead of the UI thread.
+                            mappingError = new Exception("Connectors mapping failed: " + ex.Message);
                         }
                         finally
                         {
@@ -395,6 +396,11 @@ namespace ElbeRix.Flow.Designer.Services
                 }
 
                 await resetEvent.WaitAsync();
+
+                if (mappingError != null)
+                {
+                    throw mappingError;
+                }
 
                 return result;
             }
