@@ -174,9 +174,8 @@ namespace ElbeRix.Flow.Designer
 
         private SimplifiedRule.SimplifiedRuleOperator SelectedOperator
         {
-            // Needs a selected item. With none, the nullable is null and .Value throws
-            // InvalidOperationException.
-            get { return (this.operatorCombo.SelectedItem as KeyValuePair<SimplifiedRule.SimplifiedRuleOperator, string>?).Value.Key; }
+            // With no selected item, the nullable is null and None is returned.
+            get { return (this.operatorCombo.SelectedItem as KeyValuePair<SimplifiedRule.SimplifiedRuleOperator, string>?)?.Key ?? SimplifiedRule.SimplifiedRuleOperator.None; }
         }
 
         /// <summary> Chooses the right literal editor whenever the operator changes. </summary>
