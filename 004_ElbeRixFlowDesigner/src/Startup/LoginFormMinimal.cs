@@ -130,7 +130,11 @@ namespace ElbeRix.Flow.Designer.Startup
             }
             catch (AggregateException ex)
             {
-                ex.Handle(x => { throw LoginPresenter.GetMostInnerException(x); });
+                var inner = LoginPresenter.GetMostInnerException(ex);
+                if (inner is FlowClientUserMessageException)
+                    MessageBox.Show(inner.Message, "Error occurred", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                else
+                    Debug.WriteLine(inner);
                 this.LockForm(false);
             }
             catch (FlowClientUserMessageException ex)
