@@ -71,7 +71,7 @@ namespace ElbeRix.Flow.Designer.StepConfiguration
             HashSet<string> suitcaseVariableNames, bool isSubworkflow = false)
         {
             // One problem list per assignment, flattened in assignment order.
-            return Assignments.SelectMany(a => FindProblems(a, step, variableSpace, modules, suitcaseVariableNames));
+            return (Assignments ?? Enumerable.Empty<Assignment>()).SelectMany(a => FindProblems(a, step, variableSpace, modules, suitcaseVariableNames));
         }
 
         private IEnumerable<WorkflowProblem> FindProblems(Assignment assignment, ImageItem step, IVariableSpace variableSpace, 
