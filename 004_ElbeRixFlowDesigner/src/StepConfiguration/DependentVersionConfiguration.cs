@@ -78,11 +78,11 @@ namespace ElbeRix.Flow.Designer.StepConfiguration {
         public IEnumerable<WorkflowProblem> FindProblems(ImageItem step, IVariableSpace variableSpace, Connector.Designer.IConnectorProvider connectorProvider, IEnvironment<IModule<Symbol>> modules, IReadOnlyDictionary<Guid, Asset> components, HashSet<string> suitcaseVariableNames, bool isSubworkflow = false) {
             // A Fragment mapping adds a blocker but does not stop the per-mapping checks below, so
             // the same step can report several problems.
-            if (VariableMappings.VariableMappingCollection.Mappings.Any(m => m.VariableType == WorkflowVariable.VariableType.Fragment)) {
+            if ((VariableMappings?.VariableMappingCollection ?? Enumerable.Empty<VariableMapping>()).Any(m => m.VariableType == WorkflowVariable.VariableType.Fragment)) {
                 yield return WorkflowProblem.Blocker("Fragments are not yet supported.", step);
             }
 
-            foreach (var problem in VariableMappings.VariableMappingCollection.Mappings.SelectMany(m => FindProblemsInMapping(m, step, variableSpace))) {
+            foreach (var problem in (VariableMappings?.VariableMappingCollection ?? Enumerable.Empty<VariableMapping>()).SelectMany(m => FindProblemsInMapping(m, step, variableSpace))) {
                 yield return problem;
             }
         }
