@@ -604,8 +604,9 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.Rest
                                 }
                                 else
                                 {
-                                    // For JSON, textResponse is still used below with ".contents".
-                                    text2 = "textResponse";
+                                    // For JSON, textResponse is wrapped so it can be used below with ".contents".
+                                    stringBuilder.AppendLine("let textResult = { contents: textResponse };");
+                                    text2 = "textResult";
                                 }
                             }
                             else
@@ -633,9 +634,8 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.Rest
                         else if (FailOnUnsuccessfulResponse)
                         {
                             // With FailOnUnsuccessfulResponse set, a failed call has already
-                            // raised an error, so the contents are deserialized directly. This
-                            // record has no headers field.
-                            stringBuilder.AppendLine("return { contents: JSON.deserialize<Response>(" + text2 + ".contents),  statusCode: response.statusCode, reasonPhrase: response.reasonPhrase }");
+                            // raised an error, so the contents are deserialized directly.
+                            stringBuilder.AppendLine("return { contents: JSON.deserialize<Response>(" + text2 + ".contents),  statusCode: response.statusCode, reasonPhrase: response.reasonPhrase, headers: response.headers }");
                         }
                         else
                         {
