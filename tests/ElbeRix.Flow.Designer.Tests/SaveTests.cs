@@ -9,6 +9,8 @@ using ElbeRix.Flow.Designer.Canvas.Items;
 using ElbeRix.Flow.Designer.CanvasItems;
 using ElbeRix.Flow.Designer.Dockables;
 using ElbeRix.Flow.Designer.Forms;
+using ElbeRix.Flow.Designer.StepConfiguration;
+using ElbeRix.Flow.Engine.Model.Variables;
 using Xunit;
 
 namespace ElbeRix.Flow.Designer.Tests
@@ -74,6 +76,14 @@ namespace ElbeRix.Flow.Designer.Tests
                 Assert.Contains("saved", RunDesigner(server, "edit", "insert voice step", "save"));
                 Assert.Contains("canvas item: VoiceTaskItem", RunDesigner(server));
             }
+        }
+
+        [Fact]
+        public void AnEndStepWhoseMappingHasNoChildListIsSaved()
+        {
+            var shown = DesignerHarness.Run<SaveRunner>((runner, host) => runner.Run(host, new[] { "edit", "insert end step", "map end step", "save" }));
+            Assert.Contains("saved", shown);
+            Assert.DoesNotContain(shown, s => s.StartsWith("Save failed"));
         }
 
         [Fact]
@@ -159,6 +169,15 @@ namespace ElbeRix.Flow.Designer.Tests
                 case "insert voice step":
                     // No menu entry adds one; a stored design from elsewhere holds it.
                     tab.WorkflowEditor.ObjectCanvas.Add((CanvasItem)Activator.CreateInstance(typeof(InitialStepItem).Assembly.GetType("ElbeRix.Flow.Designer.CanvasItems.VoiceTaskItem")));
+                    break;
+                case "map end step":
+                    // A linked workflow's mapping as a design stored without child lists loads it.
+                    tab.WorkflowEditor.ObjectCanvas.Items.OfType<TerminateTaskItem>().Single().Configuration = new TerminateConfiguration
+                    {
+                        LinkedVersionIdentifier = Guid.NewGuid(),
+                        LinkedStartVariableMappings = new SerializableVariableMappingCollection(new VariableMappingCollection(new[]
+                            { new VariableMapping { VariableName = "result", VariableType = WorkflowVariable.VariableType.Text, MappingExpression = "'done'", Childs = null } })),
+                    };
                     break;
                 default:
                     // File > Save, File > Commit: the menu is opened first, as that sets which entries are enabled.

@@ -64,8 +64,8 @@ namespace ElbeRix.Flow.Designer.StepConfiguration
 
 
         /// <summary>
-        /// Recurses into Childs without a null check, so every mapping being saved must have a
-        /// non-null Childs list.
+        /// Recurses into Childs; a null Childs list is written as null, matching what
+        /// FromSerializable reads back.
         /// </summary>
         private static SerializableVariableMapping ToSerializable(VariableMapping mapping)
         {
@@ -74,7 +74,7 @@ namespace ElbeRix.Flow.Designer.StepConfiguration
                 Mapping = mapping.MappingExpression,
                 VariableName = mapping.VariableName,
                 VariableType = mapping.VariableType,
-                Childs = mapping.Childs.Select(m => ToSerializable(m)).ToList(),
+                Childs = mapping.Childs?.Select(m => ToSerializable(m)).ToList(),
             };
         }
 
