@@ -225,7 +225,7 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.User.CalendarView
 				return value.Strings.SelectMany(s => GetVariableNamesForTemplateString(s.Text, variableSpace));
 			else
 			{
-				return GetVariableNamesForTemplateString((string)sourceProp, variableSpace);
+				return GetVariableNamesForTemplateString(sourceProp as string, variableSpace);
 			}
 		}
 
