@@ -104,8 +104,8 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.User
 			{
 				return true;
 			}
-			// PreBlurbs has no initializer and is iterated without a null check.
-			foreach (SubTaskItemBlurb preBlurb in PreBlurbs)
+			// PreBlurbs has no initializer; a null list is searched as empty.
+			foreach (SubTaskItemBlurb preBlurb in PreBlurbs ?? Enumerable.Empty<SubTaskItemBlurb>())
 			{
 				if (DesignerWorkflowSearch.TryMatchString(preBlurb.Title, searchTerm, out matchingText))
 				{
@@ -147,7 +147,7 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.User
 				}
 				// Computed once and reused for every pre-blurb title and value.
 				IVariableSpace preBlurbsVariableSpace = this.PreBlurbsVariableSpace(variableSpace);
-				foreach (WorkflowProblem item2 in PreBlurbs.SelectMany((SubTaskItemBlurb p) => TemplateStringAnalysis.FindProblems(p.Title, preBlurbsVariableSpace, modules, parent).Concat(TemplateStringAnalysis.FindProblems(p.Value, preBlurbsVariableSpace, modules, parent))))
+				foreach (WorkflowProblem item2 in (PreBlurbs ?? Enumerable.Empty<SubTaskItemBlurb>()).SelectMany((SubTaskItemBlurb p) => TemplateStringAnalysis.FindProblems(p.Title, preBlurbsVariableSpace, modules, parent).Concat(TemplateStringAnalysis.FindProblems(p.Value, preBlurbsVariableSpace, modules, parent))))
 				{
 					yield return item2;
 				}
