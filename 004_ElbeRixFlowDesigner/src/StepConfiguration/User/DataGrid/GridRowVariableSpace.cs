@@ -39,7 +39,7 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.User.DataGrid
 			{
 				// If the write order cannot be found, only text columns are exposed, so later
 				// validation can still proceed while the cycle is reported elsewhere.
-				varCollection.AddRange(columns.Where(c => c.ConfigurationOrNull is TextColumnConfiguration).Select(c => c.GetOutputVariableOrNull(sourceRowSpace, rowSpace)).ToArray());
+				varCollection.AddRange(columns.Where(c => c.ConfigurationOrNull is TextColumnConfiguration).Select(c => c.GetOutputVariableOrNull(sourceRowSpace, rowSpace)).Where(v => v != null).ToArray());
             }
 			return varCollection;
 		}
