@@ -187,7 +187,13 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.User
                     yield break;
                 }
 
-                sourceTable = Actually.Yes(variableSpace.Resolve<TableVariable>(Source));
+                var legacyResolved = variableSpace.Resolve<TableVariable>(Source);
+                if (legacyResolved == null)
+                {
+                    yield return WorkflowProblem.Blocker("File gallery source must be a sequence of records", parent).ToInstructionProblem(this, nameof(SourceReference));
+                    yield break;
+                }
+                sourceTable = Actually.Yes(legacyResolved);
             }
             else
             {
