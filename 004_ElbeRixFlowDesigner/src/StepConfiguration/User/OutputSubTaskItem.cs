@@ -97,9 +97,9 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.User
 					return true;
 				}
 			}
-			// PostBlurbs is iterated without a null check, so an item whose blurbs were never set
-			// throws here.
-			foreach (SubTaskItemBlurb postBlurb in PostBlurbs)
+			// PostBlurbs stays null on an item whose blurbs were never set; it is then treated as
+			// empty.
+			foreach (SubTaskItemBlurb postBlurb in PostBlurbs ?? Enumerable.Empty<SubTaskItemBlurb>())
 			{
 				if (DesignerWorkflowSearch.TryMatchString(postBlurb.Title, searchTerm, out matchingText))
 				{
@@ -129,7 +129,7 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.User
 			}
 			// Computed once and shared by the title and value checks of every post-blurb.
 			IVariableSpace postBlurbsVariableSpace = this.PostBlurbsVariableSpace(variableSpace);
-			foreach (WorkflowProblem item3 in from p in PostBlurbs
+			foreach (WorkflowProblem item3 in from p in (PostBlurbs ?? Enumerable.Empty<SubTaskItemBlurb>())
 				from problem in TemplateStringAnalysis.FindProblems(p.Title, postBlurbsVariableSpace, modules, parent).Concat(TemplateStringAnalysis.FindProblems(p.Value, postBlurbsVariableSpace, modules, parent))
 				select problem)
 			{
