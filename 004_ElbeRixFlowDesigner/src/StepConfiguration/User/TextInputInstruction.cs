@@ -79,7 +79,7 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.User
 
         /// <summary>
         /// Problems are tagged with the property name so the designer can point at the offending
-        /// field. Base class problems are not included here, unlike in the time input.
+        /// field. Base class problems are included here, as in the time input.
         /// </summary>
         public override IEnumerable<WorkflowProblem> FindProblems(IVariableSpace variableSpace, ImageItem parent, IEnvironment<IModule<Symbol>> modules)
         {
@@ -91,6 +91,11 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.User
             foreach (WorkflowProblem a in TemplateStringAnalysis.FindProblems(DefaultText, variableSpace, modules, parent))
             {
                 yield return a.ToInstructionProblem(this, nameof(DefaultText));
+            }
+
+            foreach (WorkflowProblem a in base.FindProblems(variableSpace, parent, modules))
+            {
+                yield return a;
             }
         }
         
