@@ -40,8 +40,8 @@ namespace ElbeRix.Flow.Designer.DebugClient.UI.Controls
 
 			if (subTaskListItem.SubTasks.Any(x => x is VerbSubTask))
 			{
-				// If the first sub-task is not a verb, nothing is shown even when a later one is.
-				if (!(subTaskListItem.SubTasks.First() is VerbSubTask subTask))
+				// Takes the first verb sub-task, wherever it sits in the list.
+				if (!(subTaskListItem.SubTasks.First(x => x is VerbSubTask) is VerbSubTask subTask))
 					return;
 				var control = new SubTaskTesterControl(executionHandlers).Bind(subTask, Color.AliceBlue);
 				control.Width = Width;
