@@ -112,14 +112,17 @@ namespace ElbeRix.Flow.Designer.DebugClient.Tests
             var started = new System.Collections.Generic.List<SubTask>();
             var handlers = new DebugExecutionHandlers { RunSubworkflow = (task, errand) => { started.Add(task); return Task.FromResult(errand == null); } };
 
-            Click(new SubTaskListTesterControl(list, handlers, () => { }).Controls.OfType<SubTaskTesterControl>().Single());
-            Assert.Empty(started);
+            // A verb that may not run repeatedly still runs once.
+            var once = new SubTaskListTesterControl(list, handlers, () => { }).Controls.OfType<SubTaskTesterControl>().Single();
+            Click(once);
+            Click(once);
+            Assert.Single(started);
 
             verb.CanRunSubTask = true;
             var row = new SubTaskListTesterControl(list, handlers, () => { }).Controls.OfType<SubTaskTesterControl>().Single();
             Click(row);
             Click(row);
-            Assert.Equal(new SubTask[] { verb, verb }, started);
+            Assert.Equal(new SubTask[] { verb, verb, verb }, started);
         }
     }
 }

@@ -59,7 +59,7 @@ namespace ElbeRix.Flow.Designer.DebugClient.UI.Controls
             var result = false;
 			// With no handler or no task returned, result stays false and the control stays
 			// runnable.
-			if (canRunSubTask && verbCanMultipleRun)
+			if (canRunSubTask)
     		{
 	            var task = handlers?.RunSubworkflow?.Invoke(subTask, null);
 				if (task != null)
