@@ -50,6 +50,21 @@ namespace ElbeRix.Flow.Designer.DebugClient.Tests
         }
 
         [Fact]
+        public void BlankTimePickerStoresNoTime()
+        {
+            var item = new TimePickerItem { AllowEmpty = true };
+            var picker = new TimePickerTesterControl(item, () => { }).Controls.OfType<DateTimePicker>().Single();
+            Action<MouseButtons> mouseDown = button => typeof(Control).GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(picker, new object[] { new MouseEventArgs(button, 1, 0, 0, 0) });
+
+            Assert.Equal(string.Empty, item.Value);
+            mouseDown(MouseButtons.Left);
+            Assert.Equal("00:00", item.Value);
+            mouseDown(MouseButtons.Right);
+            Assert.Equal(string.Empty, item.Value);
+        }
+
+        [Fact]
         public void ImageSelectionKeepsOnePictureSelectedUnlessMultiSelect()
         {
             var item = new ImageSelectionItem { Prompt = "Damage" };

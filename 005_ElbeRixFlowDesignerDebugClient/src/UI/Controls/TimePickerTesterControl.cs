@@ -51,7 +51,10 @@ namespace ElbeRix.Flow.Designer.DebugClient.UI.Controls
 		private void OnDateTimePickerOnValueChanged(object sender, EventArgs e)
 		{
 			// Only hours and minutes are stored, in invariant culture, e.g. 14:30 gives "14:30".
-			timePickerItem.Value = dateTimePicker.Value.ToString("HH:mm", CultureInfo.InvariantCulture);
+			// A blank picker stores an empty value.
+			timePickerItem.Value = dateTimePicker.CustomFormat == " "
+				? string.Empty
+				: dateTimePicker.Value.ToString("HH:mm", CultureInfo.InvariantCulture);
 			updateInputAcceptable.Invoke();
 		}
 
@@ -60,11 +63,13 @@ namespace ElbeRix.Flow.Designer.DebugClient.UI.Controls
 			if (e.Button == MouseButtons.Left)
 			{
 				dateTimePicker.CustomFormat = "HH:mm";
+				OnDateTimePickerOnValueChanged(dateTimePicker, EventArgs.Empty);
 			}
 			else if (e.Button == MouseButtons.Right)
 			{
 				dateTimePicker.CustomFormat = " ";
 				dateTimePicker.Value = DateTime.FromOADate(0);
+				OnDateTimePickerOnValueChanged(dateTimePicker, EventArgs.Empty);
 			}
 		}
 
