@@ -93,7 +93,7 @@ namespace ElbeRix.Flow.Designer.Cloud
                 dto.mainBranch.latestCommitted?.VersionNumber,
                 dto.mainBranch.latestCommitted?.comment,
                 dto.mainBranch.latestCommitted?.Timestamp ?? DateTimeOffset.Now,
-                dto.mainBranch.latestCommitted?.versionInfo.assets.Select(ToComponentUsage).ToArray() ?? Array.Empty<ComponentUsage>(),
+                dto.mainBranch.latestCommitted?.versionInfo?.assets?.Select(ToComponentUsage).ToArray() ?? Array.Empty<ComponentUsage>(),
                 inputType,
                 outputType,
                 dto.mainBranch.versionInfo?.errors > 0,
