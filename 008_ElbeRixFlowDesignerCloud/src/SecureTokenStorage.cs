@@ -28,7 +28,7 @@ namespace ElbeRix.Flow.Designer.Cloud
                 return _secureStorage
                     .GetValue(_tokenKey)
                     .ToMaybe()
-                    .Where(t => t != null)
+                    .Where(t => !string.IsNullOrEmpty(t))
                     .Select(t => new JsonDotNetSerializer().Deserialize<TokenBag>(t));
             }
 
