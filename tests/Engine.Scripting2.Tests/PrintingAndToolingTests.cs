@@ -1,3 +1,4 @@
+using Engine.Scripting2.Compat;
 using Engine.Scripting2.Parsing;
 using Engine.Scripting2.Typing;
 using Engine.Scripting2.Typing.Tooling;
@@ -38,5 +39,13 @@ public class PrintingAndToolingTests
         var items = completion.GetItems(source.LastIndexOf("cou")).ToList();
 
         Assert.Contains(items, i => i.Name == "counter" && i.IsValue(out var type) && type == Tau.Number);
+    }
+
+    [Fact]
+    public void AnOldScriptWithANestedIfElseUpgradesToOneThatParses()
+    {
+        var upgraded = Flow6Upgrader.ConvertProgram("IF a THEN\n  IF b THEN\n    x = 1\n  ELSE\n    x = 2\n  END\nELSE\n  x = 3\nEND");
+
+        Assert.Empty(ExpressionParser.Instance.ParseProgram(upgraded).ParseErrors);
     }
 }

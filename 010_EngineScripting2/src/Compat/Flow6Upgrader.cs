@@ -156,9 +156,11 @@ public static class Flow6Upgrader
                     }
                     else
                     {
-                        // This `{` pushes no context; the block is closed by the next `End`, which
-                        // appends `}` whatever the stack holds.
+                        // This `{` opens a branch body that the next `End` closes, so the context
+                        // is pushed like after `then`.
                         builder.Append("else {");
+
+                        contextStack.Push(Context.MultiStmtConditionalBranchBody);
                     }
                 }
                 else
@@ -387,12 +389,8 @@ public static class Flow6Upgrader
             // bodies.
             builder.Append("=> ");
         }
-        // skip `=>`
-        if (reader.CurrentIs(Flow6Tokenizer.TokenType.Lambda))
-        {
-            // The original arrow is consumed here so it is never emitted twice.
-            reader.Read();
-        }
+        // The original arrow `=>` is left current, so the caller's next Read skips it and it is
+        // never emitted twice.
     }
 
     /// <summary>
