@@ -34,13 +34,16 @@ public static class HybridCompiler
     }
 
     /// <summary>
-    /// This is the net count of opens minus closes over the whole list, not the peak depth. Two
-    /// loops in sequence give 0, not 1.
+    /// This is the peak depth of open iterators reached while walking the list. Two
+    /// loops in sequence give 1.
     /// </summary>
     private static int FindMaxLoopDepth(IEnumerable<Operation> ops) =>
-        ops.Aggregate(0, (acc, next) =>
-            next.Code == OperationCode.OpenIterator ? acc + 1 :
-            next.Code == OperationCode.CloseIterator ? acc - 1 : acc);
+        ops.Aggregate((depth: 0, max: 0), (acc, next) =>
+        {
+            var depth = next.Code == OperationCode.OpenIterator ? acc.depth + 1 :
+                next.Code == OperationCode.CloseIterator ? acc.depth - 1 : acc.depth;
+            return (depth, System.Math.Max(acc.max, depth));
+        }).max;
 
     /// <summary>
     /// Locals are the distinct target names of assignments and iterator pulls, in first-occurrence
