@@ -152,7 +152,7 @@ public class FlowTextTemplate {
     }
 
     public IEnumerable<Located<TypeError>> FindErrors(IEnvironment<Symbol> environment, IEnvironment<TypeConstructor> universe, IEnvironment<IModule<Tau>> modules) =>
-        _segments.SelectMany(seg => seg.Match<IEnumerable<Located<TypeError>>>(_ => [], e => TypeChecker.Check(e, environment, null, RuntimeCapabilities.None).Errors));
+        _segments.SelectMany(seg => seg.Match<IEnumerable<Located<TypeError>>>(_ => [], e => TypeChecker.Check(e, types => types.Extend(environment), cons => cons.Extend(universe), mods => mods, null, RuntimeCapabilities.None).Errors));
 
     public string ToFlowExpression() {
         // A single segment is emitted bare; several are each turned into text and joined, e.g. "Hi
