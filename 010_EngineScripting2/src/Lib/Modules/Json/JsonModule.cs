@@ -62,9 +62,10 @@ public class JsonModule<T> : FunctionLibrary<T>, IModule<T>
         Functions.Add("deserializeNarrow", (deserializeNarrow, _ => _impl.DeserializeNarrow(deserializeNarrow)));
         AddDocumentation("deserializeNarrow", "Parses a JSON string and returns the corresponding value, removing properties not present in the specified type. Raises an error if the string is not valid JSON or cannot be converted to the specified type.");
 
-        // This reuses the scope created for deserializeNarrow instead of taking a new one. The
+        // This takes its own scope, separate from the one created for deserializeNarrow. The
         // result is T made nullable, which is how failure is returned as null rather than raised
         // as an error.
+        b = TypeVariableScope.New();
         var tryDeserialize = HostFunctionSignature.UnaryNonSelf(b, ValueParameterName, Tau.Text, Tau.Nullable(Tau.TypeVariable(GenericArgumentName, b), Nullness.Unknown), _typeArgumentNames);
         Functions.Add("tryDeserialize", (tryDeserialize, _ => _impl.TryDeserialize(tryDeserialize)));
         AddDocumentation("tryDeserialize", "Parses a JSON string and returns the corresponding value. Returns null if the string is not valid JSON or cannot be converted to the specified type.");
