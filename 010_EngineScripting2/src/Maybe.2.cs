@@ -93,9 +93,8 @@ public readonly struct Maybe<T>
 
 			if (maybe.IsSome && IsSome)
 			{
-				// A Some holding null throws here when compared, because Equals is called on the
-				// null value.
-				return _value.Equals(maybe._value);
+				// Compared with the default comparer, so a Some holding null is handled.
+				return EqualityComparer<T>.Default.Equals(_value, maybe._value);
 			}
 		}
 
@@ -104,7 +103,7 @@ public readonly struct Maybe<T>
 
 	public override int GetHashCode()
 	{
-		// Some(null) throws here, and a Some whose value hashes to 0 shares a hash with None.
-		return IsNone ? 0 : _value.GetHashCode();
+		// A Some holding null, or whose value hashes to 0, shares a hash with None.
+		return IsNone ? 0 : EqualityComparer<T>.Default.GetHashCode(_value);
 	}
 }
