@@ -456,6 +456,7 @@ namespace Engine.Scripting2.Parsing
             else
             {
                 stream = operandStream;
+                errors = errors.AddOther(operandErrors);
             }
 
             // Any count other than two still yields a node, with a null literal operand and an
@@ -565,8 +566,9 @@ namespace Engine.Scripting2.Parsing
             errors = errors.AddOther(tailErrors);
 
             // A missing "end" is only reported. The stream stays where the tail ended.
-            if (!Parse.CaseInsensitiveString(EndKeyword, stream)
-                .TryGetValue(out var end, out var endStream))
+            var hasEnd = Parse.CaseInsensitiveString(EndKeyword, stream)
+                .TryGetValue(out var end, out var endStream);
+            if (!hasEnd)
             {
                 errors = errors.Add(ParseError.ShouldGiveParseSuggestion(stream, tail)
                     ? ParseError.AtHead(stream, "Expected 'end'.", EndKeyword)
@@ -578,7 +580,7 @@ namespace Engine.Scripting2.Parsing
             }
 
             return ParseResult.Ok(
-                Located.Union(caseKeyword, end)
+                (hasEnd ? Located.Union(caseKeyword, end) : Located.Union(caseKeyword, tail))
                     .Replace<ISynExpr>(new SynCaseExpr(cases, tail)),
                 stream,
                 errors);
