@@ -75,6 +75,7 @@ internal static partial class ExpressionGrammar
         if (Parse.CaseInsensitiveString("is", stream).TryGetValue(out _, out var afterIs))
         {
             var found = false;
+            var parsedNot = false;
             Located<TypeExpression> targetTypeSyntax = default!;
             CharStream restAfterType = default!;
             IReadOnlyCollection<ParseError> typeErrors = default!;
@@ -84,6 +85,7 @@ internal static partial class ExpressionGrammar
             if (Parse.CaseInsensitiveString("not", afterIs).TryGetValue(out _, out var afterNot))
             {
                 found = TypeLevelGrammar.TypeExpression(afterNot, goal).TryGetValue(out targetTypeSyntax, out restAfterType, out typeErrors);
+                parsedNot = found;
             }
 
             if (found is false)
@@ -96,9 +98,8 @@ internal static partial class ExpressionGrammar
                 stream = restAfterType;
                 var unit = Unit.Instance;
                 var narrowingSlice = Located.Union(expr.Replace(in unit), targetTypeSyntax);
-                // Negation is true whenever 'not' follows 'is', checked again here against the
-                // text after 'is'.
-                var negate = Parse.CaseInsensitiveString("not", afterIs).TryGetValue(out _, out _);
+                // Negation is true only when the type was parsed after a 'not' following 'is'.
+                var negate = parsedNot;
                 ISynExpr tn = new TypeNarrowing(expr, targetTypeSyntax, negate);
                 // Type errors are listed before the value's errors.
                 return ParseResult.Ok(narrowingSlice.Replace(in tn),
@@ -233,9 +234,9 @@ internal static partial class ExpressionGrammar
 
         if (any is false)
         {
-            // With no clauses, only the sequence's own errors are returned, so any error from a
-            // bad 'as' is not passed on.
-            return ParseResult.Ok(sequence, stream, errors2);
+            // With no clauses, the sequence's own errors and any error from a bad 'as' are
+            // returned.
+            return ParseResult.Ok(sequence, stream, errors);
         }
 
         return ParseResult.Ok(left, stream, errors);
