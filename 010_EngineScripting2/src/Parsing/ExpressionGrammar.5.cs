@@ -149,7 +149,7 @@ internal static partial class ExpressionGrammar
 
         var result = new SynJoinOnField(otherIds, thisHole);
 
-        return ParseResult.Ok(Located.Union(otherIds, thisIds).Replace(result), stream, errors);
+        return ParseResult.Ok(Located.Union(otherIds, thisHole).Replace(result), stream, errors);
     }
 
     static ParseResult<UnaryCombiner<ISynExpr>> GroupByOp(Maybe<string> alias, CharStream stream, ParseGoal goal)
