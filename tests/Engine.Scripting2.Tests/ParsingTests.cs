@@ -65,4 +65,13 @@ public class ParsingTests
         Assert.Equal("Expected 'then'.", error.Message.Item);
         Assert.Contains("then", error.ParseSuggestion.Otherwise(default(Located<Typing.Suggestion>)).Item.Environment.KnownNames());
     }
+
+    [Fact]
+    public void AnEscapedQuoteStaysInsideASingleQuotedText()
+    {
+        var program = ExpressionParser.Instance.ParseProgram("return 'it\\'s'");
+
+        Assert.Empty(program.ParseErrors);
+        Assert.Single(program.Program.Statements);
+    }
 }

@@ -191,7 +191,7 @@ internal static partial class ExpressionGrammar
                     {
                         switch (stream.Peek(length))
                         {
-                            case '/' or '\\' or '"':
+                            case '/' or '\\' or '"' or '\'':
                                 length += 1;
                                 builder.Append(stream.Peek(length - 1));
                                 break;
