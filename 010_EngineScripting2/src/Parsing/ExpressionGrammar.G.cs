@@ -145,11 +145,11 @@ internal static partial class ExpressionGrammar
             return ParseResult.None;
         }
         if (Expression(stream, goal)
-                .TryGetValue(out var message, out stream, out var messageErrors))
+                .TryGetValue(out var message, out var afterMessage, out var messageErrors))
         {
             var located = locatedError.Union(message);
             var result = SynExpr.Error(message);
-            return located.Replace(result).Ok(stream, messageErrors);
+            return located.Replace(result).Ok(afterMessage, messageErrors);
         }
         else
         {
