@@ -188,7 +188,7 @@ internal static partial class ExpressionGrammar
             // If the identifier has no body after it, parsing falls through to the parenthesized
             // check below; that check fails on a non-`(` head, so a plain identifier is left for
             // later alternatives.
-            if (ProgramGrammar.SingleExpressionBody(s, goal).TryGetValue(out var body, out s))
+            if (ProgramGrammar.SingleExpressionBody(s, goal).TryGetValue(out var body, out s, out var bodyErrors))
             {
                 Located<string> paramName = MaterializeSymbol(stream.Options, param);
                 var argLoc = paramName.Replace(new SynFunctionArgument(paramName, Maybe.None, Maybe.None, Maybe.None));
@@ -198,7 +198,7 @@ internal static partial class ExpressionGrammar
                 // A single bare parameter has no type, default or other attributes, so all three
                 // optional parts are None.
                 ISynExpr lambdaExpr = SynExpr.Lambda(argListLoc, [], false, body.Item);
-                return ParseResult.Ok(token.Replace(lambdaExpr), s, ImmutableList<ParseError>.Empty);
+                return ParseResult.Ok(token.Replace(lambdaExpr), s, bodyErrors);
             }
         }
 
