@@ -143,9 +143,9 @@ internal static class TypeLevelGrammar
 
         if (prefixes != null)
         {
-            // Prefixes are applied in source order, so the last-written prefix becomes the
-            // outermost wrapper: "seq of nullable T" ends as Nullable(Sequence(T)).
-            foreach (var pre in prefixes)
+            // Prefixes are applied in reverse source order, so the first-written prefix becomes the
+            // outermost wrapper: "seq of nullable T" ends as Sequence(Nullable(T)).
+            foreach (var pre in Enumerable.Reverse(prefixes))
             {
                 var union = Located.Union(expr, pre);
                 expr = union.Replace(pre.Item(expr));
