@@ -22,7 +22,10 @@ internal class LineDoc : Doc
 		if (flat)
 		{
 			if (this._keepWhenFlattening)
+			{
 				builder.Append(' ');
+				state.LineWidth++;
+			}
 		}
 		else
 		{
