@@ -267,8 +267,8 @@ public class PrintContext
     }
 
     /// <summary>
-    /// Besides whole comment lines, any line holding a comment marker counts, so code followed by a
-    /// trailing comment still joins the trivia.
+    /// Besides whole comment lines, a line closing a block comment counts even when text comes
+    /// before the closing marker; code followed by a trailing comment does not.
     /// </summary>
     private static bool TryExtractComment(
         string source,
@@ -282,10 +282,8 @@ public class PrintContext
         if (IsCommentLine(source, trimmedStart, trimmedEnd, insideBlockComment))
             return trimmedEnd > trimmedStart;
 
-        if (ContainsPair(source, lineStart, lineEnd, '/', '/'))
-            return true;
-
-        if (ContainsPair(source, lineStart, lineEnd, '/', '*'))
+        if (ContainsPair(source, lineStart, lineEnd, '*', '/')
+            && !ContainsPair(source, lineStart, lineEnd, '/', '*'))
             return true;
 
         return false;
