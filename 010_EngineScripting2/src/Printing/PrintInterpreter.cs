@@ -310,7 +310,17 @@ public class PrintInterpreter : IInterpreter<Doc, PrintContext>
     Located<ISynExpr> source,
     Located<ISynExpr> filter,
     Maybe<string> alias
-  ) => Print(context, source.Item) + " except where " + Print(context, filter.Item);
+  )
+  {
+    var ret = Print(context, source.Item);
+
+    if (!IsAliasedQuery(source) && alias.TryGetValue(out var a))
+    {
+      ret += " as " + a;
+    }
+
+    return ret + " except where " + Print(context, filter.Item);
+  }
 
   public Doc Except(PrintContext context, Located<ISynExpr> source, Located<ISynExpr> except) =>
     Print(context, source.Item) + " except " + Print(context, except.Item);
