@@ -42,6 +42,14 @@ public class PrintingAndToolingTests
     }
 
     [Fact]
+    public void ModulesUsedInTheArgumentsOfAMemberCallAreFound()
+    {
+        var program = ExpressionParser.Instance.ParseProgram("return Files.write(JSON.serialize(data))");
+
+        Assert.Equal(new[] { "Files", "JSON" }, program.GetUsedModules(new[] { "Files", "JSON" }).OrderBy(m => m));
+    }
+
+    [Fact]
     public void AnOldScriptWithANestedIfElseUpgradesToOneThatParses()
     {
         var upgraded = Flow6Upgrader.ConvertProgram("IF a THEN\n  IF b THEN\n    x = 1\n  ELSE\n    x = 2\n  END\nELSE\n  x = 3\nEND");

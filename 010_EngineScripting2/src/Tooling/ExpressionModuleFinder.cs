@@ -77,11 +77,12 @@ internal sealed class ExpressionModuleFinder : DefaultExpressionInterpreter<Immu
         IReadOnlyList<Located<ISynExpr>> arguments,
         Located<Unit> dotCharacter)
     {
-        // Same rule as member access: `a.f(x)` yields only "a", so modules referenced inside the
-        // arguments are not collected.
+        // Same rule as member access: `a.f(x)` yields "a", followed by any modules referenced
+        // inside the arguments.
         if (container.Item.IsSingleIdentifier(out var identifier))
         {
-            return ImmutableList.Create(identifier);
+            return ImmutableList.Create(identifier)
+                .AddRange(base.MemberCall(context, container, memberName, arguments, dotCharacter));
         }
 
         return base.MemberCall(context, container, memberName, arguments, dotCharacter);
