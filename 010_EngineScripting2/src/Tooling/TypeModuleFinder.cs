@@ -20,15 +20,16 @@ internal class TypeModuleFinder : ITypeInterpreter<ImmutableList<string>>
         IEnumerable<Located<ImmutableList<string>>> arguments)
     {
         // Only a qualified name such as `m.T` refers to a module; an unqualified type name
-        // contributes nothing, and its type arguments are ignored either way.
+        // contributes nothing itself, but its type arguments' modules are always included.
+        var fromArguments = arguments.SelectMany(x => x.Item).ToImmutableList();
         if (!dot.IsSome)
         {
-            return [];
+            return fromArguments;
         }
 
-        // The module is the part before the dot; the type arguments' module lists are not
-        // included.
-        return ImmutableList.Create(firstPart.Name.Item);
+        // The module is the part before the dot, followed by the type arguments' module
+        // lists.
+        return ImmutableList.Create(firstPart.Name.Item).AddRange(fromArguments);
     }
 
     public ImmutableList<string> RecordTypeLiteral(
