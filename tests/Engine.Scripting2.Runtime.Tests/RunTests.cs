@@ -46,4 +46,15 @@ public class RunTests
         Assert.Equal(message, error.LocatedMessage.Item);
         Assert.Equal(script.IndexOf(name), error.LocatedMessage.Start);
     }
+
+    [Fact]
+    public async Task AnExtendedTypeGivesAMemberItOverridesItsOwnDefault()
+    {
+        const string script = "type A = { x: number = 1, y: text }\n" +
+            "type B = A + { x: text = 'q' }\n" +
+            "let b = new B { y: 'a' }\n" +
+            "return b.x";
+
+        Assert.Equal("\"q\"", await Playground.Print(script));
+    }
 }

@@ -51,7 +51,9 @@ internal class ExtendedComplexContents : IComplexContents {
     }
 
     public Maybe<ISynExpr> MemberDefaultValue(string name) {
-        // Unlike types and doc comments, a default value from Left wins over Right.
-        return Left.MemberDefaultValue(name).OrElse(Right.MemberDefaultValue(name));
+        // Like optionality, the default value follows whichever side supplies the member's type.
+        return Right.Member(name).IsSome
+            ? Right.MemberDefaultValue(name)
+            : Left.MemberDefaultValue(name);
     }
 }
