@@ -78,7 +78,7 @@ public static class FunctionSignatureExtensions
         GetArgumentDefault(sig, index).IsSome;
 
     public static bool AcceptsArgumentCount(this IFunctionSignature sig, int count) =>
-        sig.Args.Count > 0 && sig.GetRequiredArgumentCount() <= 1;
+        count >= sig.GetRequiredArgumentCount() && (sig.IsVariadic || count <= sig.Args.Count);
 
     /// <summary>
     /// Counts the arguments before the first one with a default. The arguments after that are
