@@ -289,7 +289,7 @@ public abstract class Tau
         // Return types join (covariant) and argument types meet (contravariant), so the combined
         // function accepts what both accept.
         if (a.IsFunction( out var aFunc ) && b.IsFunction( out var bFunc ))
-            return CombineFunctions( aFunc, bFunc, Join, Meet );
+            return CombineFunctions( aFunc, bFunc, Join, Meet ).Select( f => wasNullable ? Nullable( f ) : f );
 
         // These checks use the types before nullable unwrapping, so a nullable that already covers
         // the other side is returned unchanged rather than rewrapped.
