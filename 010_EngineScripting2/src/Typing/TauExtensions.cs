@@ -443,6 +443,7 @@ public static class TauExtensions
         // null or an empty list. Such a member does not force the reference.
         if (t.IsRecord(out var contents)) 
             return contents.Members.Any(m =>
+                !contents.IsOptional(m.Key) &&
                 !m.Value.IsAvoidableField(contents.MemberDefaultValue(m.Key).IsSome) &&
                 m.Value.ContainsUnavoidableReference(name, visited));
             
