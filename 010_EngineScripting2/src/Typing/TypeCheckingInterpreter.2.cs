@@ -305,12 +305,12 @@ namespace Engine.Scripting2.Typing
 
 		public TypeResult Where(TypeCheckingContext context, Located<ISynExpr> source, Located<ISynExpr> filter, Maybe<string> alias)
 		{
-			return SequenceFiltering(context, source, filter, alias);
+			return SequenceFiltering(context, source, filter, alias, true);
 		}
 
 		public TypeResult ExceptWhere(TypeCheckingContext context, Located<ISynExpr> source, Located<ISynExpr> filter, Maybe<string> alias)
 		{
-			return SequenceFiltering(context, source, filter, alias);
+			return SequenceFiltering(context, source, filter, alias, false);
 		}
 
 		public TypeResult Except(TypeCheckingContext context, Located<ISynExpr> source, Located<ISynExpr> except)
@@ -333,7 +333,7 @@ namespace Engine.Scripting2.Typing
 			return sourceResult.Include(exceptResult);
 		}
 
-		private TypeResult SequenceFiltering(TypeCheckingContext context, Located<ISynExpr> source, Located<ISynExpr> filter, Maybe<string> alias)
+		private TypeResult SequenceFiltering(TypeCheckingContext context, Located<ISynExpr> source, Located<ISynExpr> filter, Maybe<string> alias, bool narrow)
 		{
 			IEnvironment<Symbol> queryScope = EmptyEnvironment<Symbol>.Instance;
 
@@ -369,7 +369,7 @@ namespace Engine.Scripting2.Typing
 
 			sourceResult = sourceResult.Include(filterResult.Item);
 
-			if (filterResult.Item.Implication.TryGetValue(out var impl))
+			if (narrow && filterResult.Item.Implication.TryGetValue(out var impl))
 			{
 				// Re-checks the source type after Include, so if the source was not a sequence no
 				// narrowing is attempted and only the error already reported stands.
