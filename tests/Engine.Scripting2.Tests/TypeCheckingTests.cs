@@ -61,4 +61,20 @@ public class TypeCheckingTests
 
         Assert.NotEmpty(result.Errors);
     }
+
+    [Fact]
+    public void APlaceholderPastTheDeclaredArgumentsOfAVariadicFunctionMakesAPartialCall()
+    {
+        var result = Check("function g(...a: seq of number): number { return 1 }\nlet h = g(1, _, _)\nreturn h(2, 3)");
+
+        Assert.Empty(result.Errors);
+    }
+
+    [Fact]
+    public void ALaterCaseBranchKnowsThatTheEarlierConditionsFailed()
+    {
+        var result = Check("function f(x: nullable number, y: number): number { return case when x == null then 0 when y > 3 then x + 1 else 2 end }\nreturn f(null, 1)");
+
+        Assert.Empty(result.Errors);
+    }
 }

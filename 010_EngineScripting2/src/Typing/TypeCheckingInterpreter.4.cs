@@ -96,7 +96,7 @@ internal partial class TypeCheckingInterpreter
             {
                 // A placeholder cannot stand for an optional argument, since the resulting
                 // function would have no way to leave that argument out.
-                if (hasUnvariadicArg)
+                if (argIndex < functionSignature.Args.Count)
                 {
                     var _def = functionSignature.GetArgumentDefault(argIndex);
                     if (_def.IsSome)
@@ -241,7 +241,7 @@ internal partial class TypeCheckingInterpreter
 
             // A branch result sees the true side of its own condition's implication. A condition
             // without one uses NoImplication.
-            var resultType = @case.Result.Select(e => e.Interpret(this, context.WithTrueImplication(impl)));
+            var resultType = @case.Result.Select(e => e.Interpret(this, context.WithEnvironment(currentEnvironment).WithTrueImplication(impl)));
             branchTypes.Add(resultType.Item.Type);
             branchSnapshots?.Add(_consumptionTracker!.TakeSnapshot());
 
