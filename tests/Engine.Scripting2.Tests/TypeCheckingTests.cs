@@ -77,4 +77,12 @@ public class TypeCheckingTests
 
         Assert.Empty(result.Errors);
     }
+
+    [Fact]
+    public void ASelectionIsGroupedByAMemberOfItsRows()
+    {
+        var result = Check("let rows = [{ a: 1, b: 'x' }, { a: 2, b: 'y' }]\nreturn select b from rows group by b");
+
+        Assert.Empty(result.Errors);
+    }
 }

@@ -212,7 +212,7 @@ internal partial class TypeCheckingInterpreter : IInterpreter<TypeResult, TypeCh
                 {
                     _diagnostics.AddError(wildcards[0].Replace(TypeError.WildcardInGroupedSelection()));
                 }
-                var groupKeysTypes = namedGroupFields.Select(t => (Name: t.Key, Result: t.Value.Interpret(this, context)));
+                var groupKeysTypes = namedGroupFields.Select(t => (Name: t.Key, Result: t.Value.Interpret(this, context.WithEnvironment(selectionEnvironment).WithNoTargetType()))).ToArray();
                 result = result.Include(groupKeysTypes.Select(t => t.Result));
                 _diagnostics.AddErrors(groupByFields.Choose(t => !t.Item.Alias.TryGetValue(out _) && t.Item.Expression is not SynIdentifier
                                                                  ? t.Replace(TypeError.Expected("an alias for a field"))
