@@ -410,7 +410,7 @@ internal partial class TypeCheckingInterpreter
                 // A key with neither an explicit alias nor an implicit name gets "", which is
                 // reported below and left out of the output record.
                 var alias = field.Item.Alias.Otherwise(field.Item.Expression.ToImplicitName().Otherwise(""));
-                var fieldType = field.Item.Expression.Interpret(this, context.WithEnvironment(localScope));
+                var fieldType = field.Item.Expression.Interpret(this, context.WithEnvironment(localScope).WithNoTargetType());
                 if (fieldType.Type.IsSimpleType() is false)
                 {
                     _diagnostics.AddError(
