@@ -85,4 +85,14 @@ public class TypeCheckingTests
 
         Assert.Empty(result.Errors);
     }
+
+    [Fact]
+    public void AnInequalityWithAValueDoesNotMakeANullableNotNull()
+    {
+        const string source = "function f(x: nullable number): number { if x != 5 { return x + 1 } return 0 }\nreturn f(null)";
+
+        var error = Assert.Single(Check(source).Errors);
+
+        Assert.Equal(source.IndexOf("x + 1"), error.Start);
+    }
 }

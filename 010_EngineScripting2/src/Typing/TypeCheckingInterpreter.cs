@@ -568,13 +568,13 @@ internal partial class TypeCheckingInterpreter(
             return containerResult.WithType(memberValueType);
         }
 
-        // Without full diagnostics an unknown record member is not reported. Sequence and
-        // non-record access report their errors in every mode.
+        // An unknown record member is reported in every mode, like sequence and non-record access.
         if (FullDiagnostics)
         {
             _diagnostics.AddSuggestion(dotCharacter.Replace(suggestion));
-            _diagnostics.AddError(memberLocation.Replace(TypeError.UnknownMember(memberName)));
         }
+
+        _diagnostics.AddError(memberLocation.Replace(TypeError.UnknownMember(memberName)));
 
         return containerResult.WithType(Tau.Any);
     }
@@ -755,8 +755,9 @@ internal partial class TypeCheckingInterpreter(
         }
 
         // x == y, with x nullable and y not, implies that x is not null. This holds only for ==,
-        // because the implication is added even when not is true; the Not case flips it.
-        if (leftResult.Type.IsNullable(out _, out var leftN) &&
+        // so no implication is added when not is true.
+        if (!not &&
+            leftResult.Type.IsNullable(out _, out var leftN) &&
             !rightResult.Type.IsNullable(out _, out var rightN) &&
             left.Item.IsMemberPath(out var leftTrackable))
         {
