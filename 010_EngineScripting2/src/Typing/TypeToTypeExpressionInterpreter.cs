@@ -147,8 +147,8 @@ internal class TypeToTypeExpressionInterpreter : ITypeVisitor<Unit, TypeExpressi
 		// The type's own name then goes into the name-location slot instead.
 		var qualifiedName = module.Select(m => ToQualifiedTypeName(m))
 			.Otherwise(new QualifiedTypeName(Located.Nonlocated(name), Maybe.None));
-		// The qualifier marker is set even when no module is given.
-		Maybe<Location> qualifier = Location.Empty;
+		// The qualifier marker is set only when a module is given.
+		Maybe<Location> qualifier = module.Select(_ => Location.Empty);
 		var nameLocation = module.Select(_ => name).Select(Located.Nonlocated);
 		return new TypeApplication(qualifiedName, qualifier, nameLocation,
 			arguments.Select(t => t.Accept(this, context)).Select(Located.Nonlocated).ToList());
