@@ -130,7 +130,8 @@ namespace ElbeRix.Flow.Designer.Canvas {
 
       GraphicsPathIterator i1;
       // The inputs are cloned so that flattening never changes the caller's paths.
-      using (GraphicsPath p1 = (GraphicsPath)path1.Clone()) {
+      GraphicsPath p1 = (GraphicsPath)path1.Clone();
+      {
         // flatten the curves (bezier curves, in particular)
         i1 = new GraphicsPathIterator(p1);
         if (i1.HasCurve()) {
@@ -144,7 +145,8 @@ namespace ElbeRix.Flow.Designer.Canvas {
       }
 
       GraphicsPathIterator i2;
-      using (GraphicsPath p2 = (GraphicsPath)path2.Clone()) {
+      GraphicsPath p2 = (GraphicsPath)path2.Clone();
+      {
         // flatten the curves (bezier curves, in particular)
         i2 = new GraphicsPathIterator(p2);
         if (i2.HasCurve()) {
@@ -222,9 +224,11 @@ namespace ElbeRix.Flow.Designer.Canvas {
         }
       }
 
-      // The iterators outlive the cloned paths they were made from and are only disposed here.
+      // The iterators and the cloned paths they read are only disposed here.
       i2.Dispose();
       i1.Dispose();
+      p2.Dispose();
+      p1.Dispose();
 
       return intersections;
     }
