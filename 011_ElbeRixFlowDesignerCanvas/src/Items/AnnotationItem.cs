@@ -226,7 +226,7 @@ namespace ElbeRix.Flow.Designer.Canvas.Items
                     // Outside edit mode the text is replaced by grey rounded bars, one per
                     // Font.Height + 8 units of text height; a 28-high area with a 15-unit font
                     // gives one bar.
-                    if (Text != string.Empty)
+                    if (!string.IsNullOrEmpty(Text))
                     {
                         var count = _renderedRectangle.Height / (Font.Height + 8);
                         using (var pen = new Pen(Color.Gray, Font.Height * .67f) {StartCap = LineCap.Round, EndCap = LineCap.Round})
