@@ -268,9 +268,9 @@ namespace ElbeRix.Flow.Designer.Canvas.Items
                 sinkItem = value;
                 if (sinkItem != null)
                 {
-                    // Points[1] is read whenever any point exists, so a collection holding only
-                    // one point throws here.
-                    SinkPoint = sinkItem.GetNearestPoint(Points.Count != 0 ? Points[1] : sinkItem.Location);
+                    // Points[1] is read only when a second point exists; otherwise the item's own
+                    // location is used.
+                    SinkPoint = sinkItem.GetNearestPoint(Points.Count > 1 ? Points[1] : sinkItem.Location);
 
                     if (targetItem == null)
                         TargetPoint = SinkItem.GetNearestPoint(SinkItem.Location);
