@@ -27,6 +27,7 @@ namespace ElbeRix.Flow.Designer.Canvas.Items
         protected void SetLocation(BoundedItem item, Image image)
         {
             var newLoc = item.Location;
+            var imageSize = image != null ? image.Size : Size.Empty;
             // Point placement uses only Offset from the item's top-left and ignores the image
             // size.
             if (this.Placement == AdornmentLocation.Point)
@@ -38,19 +39,19 @@ namespace ElbeRix.Flow.Designer.Canvas.Items
             {
                 // if "Center" has anything in it, move the location down by half the height
                 if (this.Placement.In(AdornmentLocation.Center, AdornmentLocation.CenterRight, AdornmentLocation.CenterLeft))
-                    newLoc.Y += (item.Bounds.Height / 2f - image.Height / 2);
+                    newLoc.Y += (item.Bounds.Height / 2f - imageSize.Height / 2);
 
                 // if any of the "Lower", move the location down by the full height
                 if (this.Placement.In(AdornmentLocation.LowerCenter, AdornmentLocation.LowerLeft, AdornmentLocation.LowerRight))
-                    newLoc.Y += item.Bounds.Height - image.Height;
+                    newLoc.Y += item.Bounds.Height - imageSize.Height;
 
                 // if "Center" has anything in it, move the location to the right by half the width
                 if (this.Placement.In(AdornmentLocation.Center, AdornmentLocation.LowerCenter, AdornmentLocation.UpperCenter))
-                    newLoc.X += (item.Bounds.Width / 2f - image.Width / 2);
+                    newLoc.X += (item.Bounds.Width / 2f - imageSize.Width / 2);
 
                 // if any of the "Right", move the location to the right by the full width
                 if (this.Placement.In(AdornmentLocation.CenterRight, AdornmentLocation.LowerRight, AdornmentLocation.UpperRight))
-                    newLoc.X += item.Bounds.Width - image.Width;
+                    newLoc.X += item.Bounds.Width - imageSize.Width;
             }
 
             Location = newLoc;
