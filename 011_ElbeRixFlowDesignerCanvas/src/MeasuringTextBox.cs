@@ -115,9 +115,11 @@ namespace ElbeRix.Flow.Designer.Canvas {
       char ch = GetAsciiCharacter((int)keyCode, (int)keyCode);
 
       if (ch != 0) {
-        // The size is set only when a printable character is found; Backspace or Delete leave the
-        // old size.
+        // From a key, the size is set only when a printable character is found; Backspace or Delete
+        // leave the old size.
         Size = MeasureText(Text + ch.ToString());
+      } else if (keyCode == Keys.None) {
+        Size = MeasureText(Text);
       }
 
       if (TextAlign == HorizontalAlignment.Center) {
