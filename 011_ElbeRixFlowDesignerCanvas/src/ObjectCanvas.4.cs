@@ -603,6 +603,8 @@ namespace ElbeRix.Flow.Designer.Canvas
                     arrow.RefreshTargetPoint();
                 }
             }
+
+            Invalidate();
         }
 
         protected override void OnMouseUp(MouseEventArgs e)
