@@ -47,6 +47,10 @@ namespace ElbeRix.Flow.Designer.Canvas.Swimlanes.Phases
         public void Render(Graphics graphics)
         {
             RenderBackground(graphics);
+            if (ConfigurationButtonRect.IsEmpty)
+            {
+                return;
+            }
             RenderItems(graphics);
         }
 
@@ -55,10 +59,11 @@ namespace ElbeRix.Flow.Designer.Canvas.Swimlanes.Phases
             // The leftmost 30 pixels belong to the lane name strip, so the bar starts after that
             // point.
             var visibleAreaStartX = graphics.ClipBounds.X + 30f;
-            // When the stage ends before the name strip does, nothing is drawn and the previous
-            // hit rectangle is left unchanged.
+            // When the stage ends before the name strip does, nothing is drawn and the hit
+            // rectangle is cleared.
             if (visibleAreaStartX >= Phase.SwimLanePhaseRectangle.X + Phase.SwimLanePhaseRectangle.Width)
             {
+                ConfigurationButtonRect = RectangleF.Empty;
                 return;
             }
             
