@@ -149,8 +149,8 @@ namespace ElbeRix.Flow.Designer.Canvas.Swimlanes.Phases
             if (phase == null)
             {
                 var centerHeaderX = Canvas.ViewLeft + MIN_WIDTH;
-                // Min throws on an empty sequence, so at least one BoundedItem must exist here.
-                var min = Canvas.Items.OfType<BoundedItem>().Min(i => i.X);
+                // An empty canvas yields the default value; no items are moved in that case.
+                var min = Canvas.Items.OfType<BoundedItem>().Select(i => i.X).DefaultIfEmpty().Min();
                 // Items left of the divider are pushed right until the leftmost one sits on it;
                 // e.g. ViewLeft 0, divider 110, leftmost item at 40 gives delta 70.
                 float delta = min < centerHeaderX
@@ -227,7 +227,7 @@ namespace ElbeRix.Flow.Designer.Canvas.Swimlanes.Phases
                 // Mirror of the left case: the divider is placed MIN_WIDTH in from the right edge
                 // of the view and items overrunning it are pulled left.
                 var maxX = Canvas.ViewLeft + Canvas.Width - MIN_WIDTH;
-                var max = Canvas.Items.OfType<BoundedItem>().Select(i => i.X + i.Width).Max();
+                var max = Canvas.Items.OfType<BoundedItem>().Select(i => i.X + i.Width).DefaultIfEmpty().Max();
                 var delta = max > maxX ? max - maxX : 0;
                 MoveAllItems(-delta);
                 
