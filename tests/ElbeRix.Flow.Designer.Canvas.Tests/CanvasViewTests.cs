@@ -35,6 +35,27 @@ namespace ElbeRix.Flow.Designer.Canvas.Tests
         }
 
         [Fact]
+        public void DeletingTheLastStageHandsItsRoomToTheStageBeforeIt()
+        {
+            using (var canvas = new TestCanvas())
+            {
+                canvas.EnableSwimlanes = true;
+                canvas.SwimlaneContainer.AddSwimlane(new TopSwimlane(200, new SwimlaneButton { ConfigIcon = new Bitmap(16, 16) }, Color.LightYellow, SwimlaneMode.Online));
+                canvas.SwimlaneContainer.AddSwimlane(new BottomSwimlane(200, new SwimlaneButton { ConfigIcon = new Bitmap(16, 16) }, Color.LightGreen, SwimlaneMode.Online));
+                var first = new LeftSwimlanePhase(200);
+                var last = new RightSwimlanePhase(400);
+                canvas.SwimlanePhaseContainer.AddSwimlanePhase(first);
+                canvas.SwimlanePhaseContainer.AddSwimlanePhase(new MidleSwimlanePhase(200, 400));
+                canvas.SwimlanePhaseContainer.AddSwimlanePhase(last);
+
+                canvas.SwimlanePhaseContainer.DeleteSwimlanePhase(last);
+
+                Assert.Equal(new SwimlanePhase[] { first, last }, canvas.SwimlanePhaseContainer.SwimlanesPhases);
+                Assert.Equal(200f, last.StartX);
+            }
+        }
+
+        [Fact]
         public void ZoomKeepsThePointUnderTheMouseAndStopsAtItsBounds()
         {
             using (var canvas = new TestCanvas())

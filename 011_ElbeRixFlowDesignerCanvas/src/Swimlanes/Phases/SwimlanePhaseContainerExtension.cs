@@ -36,14 +36,14 @@ namespace ElbeRix.Flow.Designer.Canvas.Swimlanes.Phases
         }
 
         /// <summary>
-        /// Orders ascending by EndX, so among the phases ending before this one it returns the
-        /// leftmost, not the nearest.
+        /// Orders descending by EndX, so among the phases ending before this one it returns the
+        /// nearest.
         /// </summary>
         public static SwimlanePhase PreviousSwimlanePhase(this SwimlanePhaseContainer container, SwimlanePhase phase)
         {
             return container.SwimlanesPhases
                             .Where(p => p.EndX < phase.EndX)
-                            .OrderBy(p =>p.EndX)
+                            .OrderByDescending(p =>p.EndX)
                             .FirstOrDefault();
         }
 
