@@ -360,8 +360,8 @@ namespace ElbeRix.Flow.Designer.Canvas.Swimlanes
                     // In phase mode, only the fill uses BackColor; the machine pattern is tiled
                     // only when there are no phases.
                     float x = Math.Max(phase.StartX, g.Graphics.VisibleClipBounds.Left);
-                    float width = Math.Min(phase.EndX, (float)g.PageSize.Width);
-                    RectangleF rect = new RectangleF(x, startY, width, Math.Min(width - startY, height));
+                    float width = Math.Min(phase.EndX, (float)g.PageSize.Width + g.Graphics.VisibleClipBounds.Left) - x;
+                    RectangleF rect = new RectangleF(x, startY, width, height);
 
                     if (!printFriendly)
                     {
