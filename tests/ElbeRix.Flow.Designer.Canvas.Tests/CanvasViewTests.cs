@@ -35,6 +35,23 @@ namespace ElbeRix.Flow.Designer.Canvas.Tests
         }
 
         [Fact]
+        public void LanesAndStagesAreAddedToAnEmptyCanvas()
+        {
+            using (var canvas = new TestCanvas())
+            {
+                canvas.EnableSwimlanes = true;
+                canvas.Draw().Dispose();
+
+                // The add button at the bottom left splits the empty view in the middle.
+                canvas.Click(new Point(8, 392));
+                Assert.Equal(200f, canvas.SwimlaneContainer.Swimlanes.OfType<BottomSwimlane>().Single().StartY);
+
+                canvas.SwimlanePhaseContainer.AddPhaseOnLeft(new PointF(300, 100));
+                Assert.Equal(2, canvas.SwimlanePhaseContainer.SwimlanesPhases.Count());
+            }
+        }
+
+        [Fact]
         public void DeletingTheLastStageHandsItsRoomToTheStageBeforeIt()
         {
             using (var canvas = new TestCanvas())

@@ -365,9 +365,9 @@ namespace ElbeRix.Flow.Designer.Canvas.Swimlanes
 
             if (itemsBelongToTop)
             {
-                // Max throws when there are no BoundedItems on the canvas. The split line falls
-                // below the lowest item, so every item ends up in the top lane.
-                var itemBounds = Canvas.Items.OfType<BoundedItem>().Max(i => i.Center.Y + i.Height);
+                // With no BoundedItems on the canvas the split line falls in the middle of the view.
+                // Otherwise it falls below the lowest item, so every item ends up in the top lane.
+                var itemBounds = Canvas.Items.OfType<BoundedItem>().Select(i => i.Center.Y + i.Height).DefaultIfEmpty((Canvas.ViewTop + Canvas.Height / 2f) / Canvas.ViewScale).Max();
                 // No lanes exist yet at this point, so TopSwimlane is null and the mode falls back
                 // to Online.
                 AddAndRegisterSwimlane(new TopSwimlane(itemBounds, new SwimlaneButton() { ConfigIcon = ConfigButtonIcon }, SwimlaneColors.GetNextTop(Color.Empty), TopSwimlane?.SwimlaneMode ?? SwimlaneMode.Online));
@@ -376,7 +376,7 @@ namespace ElbeRix.Flow.Designer.Canvas.Swimlanes
             else
             {
                 // Splits above the highest item, so every item ends up in the bottom lane.
-                var itemBounds = Canvas.Items.OfType<BoundedItem>().Min(i => i.Center.Y - i.Height);
+                var itemBounds = Canvas.Items.OfType<BoundedItem>().Select(i => i.Center.Y - i.Height).DefaultIfEmpty((Canvas.ViewTop + Canvas.Height / 2f) / Canvas.ViewScale).Min();
                 AddAndRegisterSwimlane(new BottomSwimlane(itemBounds, new SwimlaneButton() { ConfigIcon = ConfigButtonIcon }, SwimlaneColors.GetNextBottom(Color.Empty), BottomSwimlane?.SwimlaneMode ?? SwimlaneMode.Online));
                 AddAndRegisterSwimlane(new TopSwimlane(itemBounds, new SwimlaneButton() { ConfigIcon = ConfigButtonIcon }, SwimlaneColors.GetNextTop(Color.Empty), SwimlaneMode.Machine));
             }
