@@ -632,6 +632,7 @@ namespace ElbeRix.Flow.Designer.Model
         /// </summary>
         private void UpdateVersionProperties(Dictionary<string, string> versionMetaData)
         {
+            versionMetaData = versionMetaData ?? new Dictionary<string, string>();
             SetIfExists(versionMetaData, "PublishedBy", string.Empty,
                 s => { VersionPublishedBy = s; });
 
