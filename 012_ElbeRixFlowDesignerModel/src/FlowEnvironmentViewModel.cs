@@ -64,9 +64,10 @@ namespace ElbeRix.Flow.Designer.Model
         public void ReloadServerContent(Func<SharedFlowServerObject, bool> showServerObjects, bool showMenuConfigs, bool showApplicationPackageConfigs, bool silent)
         {
             // Reloads are serialized, and IsServerContentReloading reports true while this thread
-            // holds the mutex. If any step up to the release at the end throws, the mutex stays
-            // held by this thread.
+            // holds the mutex. The mutex is released at the end even if any step throws.
             serverContentReloadingMutex.WaitOne();
+            try
+            {
             session.WorkflowAdminSession.ReloadServerObjects(silent);
             session.MenuConfigurationSession.ReloadMenuConfigurations(silent);
             session.ApplicationPackageConfigurationSession.ReloadApplicationPackageConfigurations(silent);
@@ -110,7 +111,11 @@ namespace ElbeRix.Flow.Designer.Model
                 }
             }
 
-            serverContentReloadingMutex.ReleaseMutex();
+            }
+            finally
+            {
+                serverContentReloadingMutex.ReleaseMutex();
+            }
         }
 
         private int GetIndexForNode(Node node, TreePath parentPath)

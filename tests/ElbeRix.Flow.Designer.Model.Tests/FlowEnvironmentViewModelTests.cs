@@ -106,5 +106,17 @@ namespace ElbeRix.Flow.Designer.Model.Tests
             Assert.True(node.LockedByCurrentUser);
             Assert.Equal(new[] { 0 }, changed[0].Indices);
         }
+
+        [Fact]
+        public void AFailedReloadLeavesNoReloadRunning()
+        {
+            var server = new TestServer();
+            server.Workflow("wf");
+            var model = new FlowEnvironmentViewModel(server.Session);
+
+            Assert.Throws<InvalidOperationException>(() => model.ReloadServerContent(s => throw new InvalidOperationException("server gone"), false, false, true));
+
+            Assert.False(System.Threading.Tasks.Task.Run(() => model.IsServerContentReloading()).Result);
+        }
     }
 }
