@@ -113,8 +113,9 @@ namespace ElbeRix.Flow.Designer.Model
 
             SharedFlowMenuConfiguration menuConfig = session.MenuConfigurationSession.GetMenuConfiguration(selectedMenuIdentifier);
 
-            // When the configuration is null this sequence is null.
-            var categoryNodes = menuConfig?.Categories.Select(x => new MenuCategoryNode(x, x.Title.LanguageOrFirstOrEmptyValue(primaryLanguage)));
+            // When the configuration is null this sequence is empty.
+            var categoryNodes = menuConfig?.Categories.Select(x => new MenuCategoryNode(x, x.Title.LanguageOrFirstOrEmptyValue(primaryLanguage)))
+                ?? Enumerable.Empty<MenuCategoryNode>();
             // Categories go through the diff before items, so FullParentPath can find an item's
             // category in the updated list.
             valueTuples.AddRange(UpdateListIfNeeded(categoryNodes, categories, CompareCategories).Select(t => new Tuple<Node, TreeViewAction>(t.Item1, t.Item2)));

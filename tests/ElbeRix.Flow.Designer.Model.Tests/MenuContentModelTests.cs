@@ -81,5 +81,18 @@ namespace ElbeRix.Flow.Designer.Model.Tests
             var categoryNode = model.GetChildren(TreePath.Empty).OfType<MenuCategoryNode>().Single();
             Assert.Equal(new[] { "Published" }, model.GetChildren(new TreePath(categoryNode)).Cast<Node>().Select(n => n.Text));
         }
+
+        [Fact]
+        public void AMenuGoneFromTheServerLeavesAnEmptyTree()
+        {
+            var model = new MenuContentModel(this.server.Session);
+            model.UpdateItems(this.menu.Identifier);
+
+            this.server.Repository.MenuConfigurations.Clear();
+            this.server.Session.MenuConfigurationSession.ReloadMenuConfigurations(true);
+            model.UpdateItems(this.menu.Identifier);
+
+            Assert.Empty(model.GetChildren(TreePath.Empty));
+        }
     }
 }
