@@ -385,6 +385,9 @@ namespace Connector.EdgeService.Html2PdfBuilder.Html2Pdf
             catch (System.ArgumentException)
             {
             }
+            catch (RegexMatchTimeoutException)
+            {
+            }
 
             return html;
         }
@@ -499,9 +502,10 @@ namespace Connector.EdgeService.Html2PdfBuilder.Html2Pdf
 
                 if (bitmap != null)
                 {
-                    using (var memoryStream = new MemoryStream())
+                    var memoryStream = new MemoryStream();
                     {
                         bitmap.Save(memoryStream, ImageFormat.Png);
+                        memoryStream.Position = 0;
                         e.Callback(XImage.FromStream(memoryStream));
                     }
                     return;
@@ -512,10 +516,11 @@ namespace Connector.EdgeService.Html2PdfBuilder.Html2Pdf
             var imageData = _taskConfig.ImagesData.Invoke(e.Src);
             if (imageData != null)
             {
-                using (var memoryStream = new MemoryStream())
+                var memoryStream = new MemoryStream();
                 using (var image = Image.FromStream(imageData))
                 {
                     image.Save(memoryStream, ImageFormat.Png);
+                    memoryStream.Position = 0;
                     e.Callback(XImage.FromStream(memoryStream));
                 }
             }
