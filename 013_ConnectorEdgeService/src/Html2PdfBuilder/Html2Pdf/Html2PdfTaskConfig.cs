@@ -185,10 +185,28 @@ namespace Connector.EdgeService.Html2PdfBuilder.Html2Pdf
 
             ValidatePageMargins(errorStringList);
 
+            bool prependPagesUsed = EnablePrependPdf && !PrependUseAllPages;
+            bool appendPagesUsed = EnableAppendPdf && !AppendUseAllPages;
+            PrependStartPageAsInt = ParsePage(PrependStartPage, "Prepend Start Page", prependPagesUsed, errorStringList);
+            PrependEndPageAsInt = ParsePage(PrependEndPage, "Prepend End Page", prependPagesUsed, errorStringList);
+            AppendStartPageAsInt = ParsePage(AppendStartPage, "Append Start Page", appendPagesUsed, errorStringList);
+            AppendEndPageAsInt = ParsePage(AppendEndPage, "Append End Page", appendPagesUsed, errorStringList);
+
             errorString = String.Join(", ", errorStringList);
 
 
             return String.IsNullOrEmpty(errorString);
+        }
+
+        private static int ParsePage(string value, string name, bool inUse, List<string> errorStringList)
+        {
+            int result;
+            if (!int.TryParse(value?.Trim(), out result) && inUse && !String.IsNullOrWhiteSpace(value))
+            {
+                errorStringList.Add($"{name} must be an integer or empty. Current value: {value}");
+            }
+
+            return result;
         }
 
 
