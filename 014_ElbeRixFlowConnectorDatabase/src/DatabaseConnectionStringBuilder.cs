@@ -33,22 +33,21 @@ namespace ElbeRix.Flow.Connector.Database
                         var extendedSettings = instance.Split(';');
                         foreach (var extendedSetting in extendedSettings)
                         {
-                            // Split('=') means a value that contains '=' is cut at the first one
-                            // and the rest is dropped. For example "Data Source=a=b" keeps only
-                            // "a".
+                            // Only the first '=' separates key and value, so a value may itself
+                            // contain '='. For example "Data Source=a=b" keeps
+                            // "a=b".
                             if (extendedSetting.IndexOf('=') != -1)
                             {
-                                var temp = extendedSetting.Split('=');
+                                var temp = extendedSetting.Split(new[] { '=' }, 2);
                                 // Keys are matched after removing spaces and underscores and
                                 // uppercasing, so "data_source", "Data Source" and "DATASOURCE"
                                 // all match. Keys that are not recognised are ignored silently.
                                 switch (temp[0].Trim().ToUpperInvariant().Replace(" ", "").Replace("_", ""))
                                 {
                                     case "DATASOURCE":
-                                        // Dictionary.Add throws ArgumentException if a key appears
-                                        // twice, including a named Data Source together with a
-                                        // bare entry.
-                                        settingsOledb.Add("Data Source", temp[1]);
+                                        // A later data source, named or bare, replaces an earlier
+                                        // one.
+                                        settingsOledb["Data Source"] = temp[1];
                                         break;
                                     case "CONNECTIONLIFETIME":
                                         int connectionLifetime;
@@ -87,8 +86,9 @@ namespace ElbeRix.Flow.Connector.Database
                             else
                             {
                                 // A bare entry with no '=' is treated as the data source, and an
-                                // empty entry from a trailing ';' is also added this way.
-                                settingsOledb.Add("Data Source", extendedSetting);
+                                // empty entry from a trailing ';' is skipped.
+                                if (!string.IsNullOrWhiteSpace(extendedSetting))
+                                    settingsOledb["Data Source"] = extendedSetting;
                             }
                         }
                     }
@@ -121,7 +121,7 @@ namespace ElbeRix.Flow.Connector.Database
                         {
                             if (extendedSetting.IndexOf('=') != -1)
                             {
-                                var temp = extendedSetting.Split('=');
+                                var temp = extendedSetting.Split(new[] { '=' }, 2);
                                 switch (temp[0].Trim().ToUpperInvariant().Replace( " ", "").Replace("_", ""))
                                 {
                                     case "DATASOURCE":
@@ -161,7 +161,8 @@ namespace ElbeRix.Flow.Connector.Database
                             }
                             else
                             {
-                                settingsOra.DataSource = extendedSetting;
+                                if (!string.IsNullOrWhiteSpace(extendedSetting))
+                                    settingsOra.DataSource = extendedSetting;
                             }
                         }
                     }
@@ -255,7 +256,8 @@ namespace ElbeRix.Flow.Connector.Database
                             }
                             else
                             {
-                                settingsSQL.DataSource = extendedSetting;
+                                if (!string.IsNullOrWhiteSpace(extendedSetting))
+                                    settingsSQL.DataSource = extendedSetting;
                             }
                         }
                     }
