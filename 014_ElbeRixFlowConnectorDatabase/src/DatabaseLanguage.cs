@@ -117,11 +117,8 @@ namespace ElbeRix.Flow.Connector.Database
         public static WashedCommandText WashCommandText(string commandText)
         {
             return new WashedCommandText(
-                Regex.Replace(
-                    Regex.Replace(ClearStringLiterals(commandText), @"/\*(?>(?:(?>[^*]+)|\*(?!/))*)\*/", 
-                    match => new string(' ', match.Value.Length)), 
-                "--.*$", 
-                match => new string(' ', match.Value.Length), RegexOptions.Multiline));
+                Regex.Replace(commandText, @"'(?:[^']|'')*'?|/\*(?>(?:(?>[^*]+)|\*(?!/))*)\*/|--.*$",
+                match => match.Value.StartsWith("'") ? ClearStringLiterals(match.Value) : new string(' ', match.Value.Length), RegexOptions.Multiline));
         }
 
         private static string ClearStringLiterals(string code)
@@ -398,7 +395,7 @@ namespace ElbeRix.Flow.Connector.Database
                     
                     var outVariableName = "out_" + outputVariable;
                     var replacementVariableName = string.Format("out_o{0}", parameterIdentifier);
-                    var regex = ":" + outVariableName + "(?=[^a-zA-Z0-9])";
+                    var regex = ":" + outVariableName + "(?=[^a-zA-Z0-9_])";
                     if (Regex.IsMatch(commandText, regex))
                     {
                         // The replacements map goes from the new name back to the original "out_"
