@@ -23,7 +23,7 @@ namespace ElbeRix.Flow.Connector.Database
                 {
                     // Fallback when the value does not fit a .NET decimal; it goes through double
                     // and its text, so precision can be lost.
-                    value = decimal.Parse(reader.GetDouble(index).ToString());
+                    value = decimal.Parse(reader.GetDouble(index).ToString(), System.Globalization.NumberStyles.Float);
                 }
                 return value;
             }
