@@ -24,13 +24,7 @@ namespace ElbeRix.Flow.Designer.Tests
             var externalWorkflow = server.Workflow("Elsewhere");
             var category = new SharedFlowMenuCategory { Identifier = Guid.NewGuid(), Title = new SharedMultilanguageString("en", "Sales") };
             var menu = new SharedFlowMenuConfiguration { Identifier = Guid.NewGuid(), Name = "Menu", Categories = { category } };
-            server.Repository.MenuConfigurations.Add(menu);
-            server.Session.WorkflowAdminSession.ReloadServerObjects(true);
-            server.Session.MenuConfigurationSession.ReloadMenuConfigurations(true);
-            var view = new FakeMenuView();
-            var presenter = new MenuConfigurationMainPresenter(view, server.Session);
-
-            await presenter.OnLoadConfigurationAsync(menu.Identifier, "en");
+            var (view, presenter) = await LoadMenuAsync(server, menu);
             var categoryNode = view.Items.GetChildren(TreePath.Empty).OfType<MenuCategoryNode>().Single();
             Assert.Same(menu, view.Bound);
 
@@ -49,18 +43,25 @@ namespace ElbeRix.Flow.Designer.Tests
             var server = new TestServer();
             var workflow = server.Workflow("Orders");
             var menu = new SharedFlowMenuConfiguration { Identifier = Guid.NewGuid(), Name = "Menu" };
-            server.Repository.MenuConfigurations.Add(menu);
-            server.Session.WorkflowAdminSession.ReloadServerObjects(true);
-            server.Session.MenuConfigurationSession.ReloadMenuConfigurations(true);
-            var view = new FakeMenuView();
-            var presenter = new MenuConfigurationMainPresenter(view, server.Session);
-            await presenter.OnLoadConfigurationAsync(menu.Identifier, "en");
+            var (view, presenter) = await LoadMenuAsync(server, menu);
             Assert.True(await presenter.AddObjectToMenuAsync(workflow.Identifier, null, false));
             var itemNode = view.Items.GetChildren(TreePath.Empty).OfType<MenuWorkflowItemNode>().Single();
 
             await presenter.MoveItemNextToItem(itemNode, itemNode, true);
 
             Assert.Equal(workflow.Identifier, server.Repository.MenuConfigurations.Single().RootItems.Single().WorkflowItemOrNull.ServerObjectIdentifier);
+        }
+
+        /// <summary>Stores the menu on the server and opens it in a presenter, as the menu dockable does.</summary>
+        private static async Task<(FakeMenuView View, MenuConfigurationMainPresenter Presenter)> LoadMenuAsync(TestServer server, SharedFlowMenuConfiguration menu)
+        {
+            server.Repository.MenuConfigurations.Add(menu);
+            server.Session.WorkflowAdminSession.ReloadServerObjects(true);
+            server.Session.MenuConfigurationSession.ReloadMenuConfigurations(true);
+            var view = new FakeMenuView();
+            var presenter = new MenuConfigurationMainPresenter(view, server.Session);
+            await presenter.OnLoadConfigurationAsync(menu.Identifier, "en");
+            return (view, presenter);
         }
 
         private sealed class FakeMenuView : IMenuConfigurationView

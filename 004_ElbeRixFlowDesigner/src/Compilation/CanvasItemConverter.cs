@@ -227,8 +227,9 @@ namespace ElbeRix.Flow.Designer.Compilation
                     // Gathers the subtasks of every template in the run; the skip below uses the
                     // number of templates. The run always starts at the current
                     // index because of the Skip(i).
-                    var subtasks = convertedInstructions.Skip(i).TakeWhile(x => x is SubTaskListItemTemplate).Cast<SubTaskListItemTemplate>().SelectMany(x => x.SubTaskTemplates).ToList();
-                    var templateCount = convertedInstructions.Skip(i).TakeWhile(x => x is SubTaskListItemTemplate).Count();
+                    var run = convertedInstructions.Skip(i).TakeWhile(x => x is SubTaskListItemTemplate).Cast<SubTaskListItemTemplate>().ToList();
+                    var subtasks = run.SelectMany(x => x.SubTaskTemplates).ToList();
+                    var templateCount = run.Count;
 
                     // The merged template takes the row of the first template in the run, shifted
                     // by the items already removed.
