@@ -83,7 +83,7 @@ namespace ElbeRix.Flow.Connector.Database
         {
             get
             {
-                return this[this.GetOrdinal(fieldName)];
+                return this[Array.IndexOf(this.fieldOrder, fieldName)];
             }
         }
 
@@ -110,9 +110,8 @@ namespace ElbeRix.Flow.Connector.Database
                             val = (val as string).TrimEnd();
                         }
                     }
-                    // The field type is looked up by the fieldOrder index, not by the reader
-                    // ordinal used for the value.
-                    return DatabaseTrinketConvert.GetTrinket(val, reader.GetFieldType(index));
+                    // The field type is looked up by the same reader ordinal used for the value.
+                    return DatabaseTrinketConvert.GetTrinket(val, reader.GetFieldType(ordinal));
                 }
             }
         }
