@@ -35,8 +35,8 @@ namespace ElbeRix.Flow.Connector.Database.Validation
         }
 
         /// <summary>
-        /// ForceParserToAcceptToken pops the head of this list on each use, so once all entries are
-        /// used up no more substitutions happen for the rest of the instance's life.
+        /// ForceParserToAcceptToken pops the head of this list on each use. ValidateSql restores the
+        /// list after its substitutions, so every call starts with all entries available.
         /// </summary>
         public List<string> AcceptedTokens { get; } = new List<string> { "BzU0cSr6EK2QZHeksR4jA", "zqVABDPEK0y1M4xlFm8qw", "qa2U9VRZ00SE1ZcKGzdRYA", "rgEjOTxIAEC46VJnptN6g", "IyPmXy8DuECqJNJoiZEMIQ", "BAcBTuqOTkyUblRO9GPaw", "YdS8Oi9LP0KP7ACOfapbow", "FfFAy2841kWsJzkZTJCQmw", "SxsnIDoUQ0Ke3h6NPfPw3A", "d3ag0SQVME6LqRtS5gkoVA", "cLmF0pRmUkacfQXy5YXosQ", "yFsQsZQdpEyNHjLROIuyQ", "RQxjHRRV0pzm6eAyZVQ", "JMjtZQF6OER1BjskbSNPg", "FlaioA8ZkCDzvd1cjzRzw", "nUGlPEdgn0aSaPJEcitCKA", "OQwzDK6NsESZqAYnVGcbSg", "nj6LyP60AEygvQ2ZcJUBQ", "OzlzYinBUUyjdEhwF3C1g", "mAjGQrZFU2vInD5u14l6A" };
 
@@ -68,20 +68,25 @@ namespace ElbeRix.Flow.Connector.Database.Validation
                 valuesToIgnoreValidationErrorsOn.AddRange(validationHack.Values);
             }
 
+            var acceptedTokensBefore = AcceptedTokens.ToList();
             sqlToValidate = ForceParserToAcceptTokens(sqlToValidate);
+            AcceptedTokens.Clear();
+            AcceptedTokens.AddRange(acceptedTokensBefore);
 
             parser.SqlText.Text = sqlToValidate;
 
             var validationErrors = new List<DataBaseCommandSqlValidationError>();
 
-            // A new handler is attached on every call and never removed. Because the parser is
-            // shared, older handlers stay attached and still fire on later parses.
-            parser.OnTableToken += delegate (object sender, TSourceToken token, TCustomSqlStatement psqlstatement)
+            // The handler is attached for this parse only and removed afterwards, because the
+            // parser is shared.
+            TOnTableTokenEvent onTableToken = delegate (object sender, TSourceToken token, TCustomSqlStatement psqlstatement)
             {
                 validationErrors.AddRange(CheckForErrorsOnTableToken(token));
             };
+            parser.OnTableToken += onTableToken;
 
             var result = parser.Parse();
+            parser.OnTableToken -= onTableToken;
 
             if (result == 0)
             {
@@ -168,7 +173,7 @@ namespace ElbeRix.Flow.Connector.Database.Validation
         /// <summary>
         /// Gives every field in the first statement an alias that is unique and double-quoted, then
         /// returns the pretty-printed SQL. If parsing fails, the input comes back with flow
-        /// variables still replaced by placeholders.
+        /// variables restored from their placeholders.
         /// </summary>
         public string GenerateAliases(string sqlToValidate, bool handleFlowVariables)
         {
@@ -184,6 +189,15 @@ namespace ElbeRix.Flow.Connector.Database.Validation
 
             if (result != 0 || parser.SqlStatements.Count() == 0)
             {
+                if (handleFlowVariables)
+                {
+                    foreach (var kvp in validationHack)
+                    {
+                        sqlToValidate = sqlToValidate.Replace(kvp.Value, kvp.Key);
+                    }
+                }
+
+                valuesToIgnoreValidationErrorsOn.Clear();
                 return sqlToValidate;
             }
 
