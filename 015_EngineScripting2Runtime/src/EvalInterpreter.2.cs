@@ -512,6 +512,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
                 QualifiedIdentifierLookup otherLookup = new QualifiedIdentifierLookup(otherLocals: otherMatches, PerspectiveAlias: otherAliasValue);
 
                 EvalContext matchContext = new EvalContext(BuildQualifiedContext(context.RecordContext, sourceLookup));
+                bool allEqual = joinOnFields.Or([]).Count > 0;
 
                 foreach (Located<SynJoinOnField> field in joinOnFields.Or([]))
                 {
@@ -521,9 +522,15 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
                     Value left = await field.Item.Left.Item.Interpret(this, matchContext),
                         right = await field.Item.Right.Item.Interpret(this, matchContext);
                     bool areEqual = await ValueComparer.EqualsAwait(left, right);
-                    // A pair is emitted once for each join condition it satisfies, so a pair
-                    // meeting two conditions yields two rows.
-                    if (!areEqual) continue;
+                    // A pair is emitted once, and only when it satisfies every join condition.
+                    if (!areEqual)
+                    {
+                        allEqual = false;
+                        break;
+                    }
+                }
+                if (allEqual)
+                {
                     List<(Maybe<string>, Value)> rows = [
                         (sourceAlias, Value.CreateRecord(rRecord)),
                         (otherAliasValue, Value.CreateRecord(oRecord)),
