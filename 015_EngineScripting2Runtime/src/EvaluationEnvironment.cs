@@ -53,7 +53,7 @@ public sealed class EvaluationEnvironment : IEnvironment<Value>, IDisposable
 	/// </summary>
 	public static EvaluationEnvironment FromEnvironment(IEnvironment<Value> topEnvironment, IEnvironment<Value> environment, IEnvironment<IModule<Value>> modules, RuntimeOptions options, CancellationToken cancellationToken = default)
 	{
-		return new EvaluationEnvironment(topEnvironment.Extend(RuntimeGlobals.Instance.Environment), environment, modules, options, cancellationToken);
+		return new EvaluationEnvironment(RuntimeGlobals.Instance.Environment.Extend(topEnvironment), environment, modules, options, cancellationToken);
 	}
 
 	/// <summary>Releases all disposables registered during evaluation.</summary>
