@@ -125,16 +125,15 @@ public static class FlowTextTemplateExtensions
         return template.Evaluate(environment.Interpreter, EvalContext.Instance, CoerceValueToTextFunc);
     }
 
-    private static ValueTask<string> EvaluateTemplate(
+    private static async ValueTask<string> EvaluateTemplate(
         this FlowTextTemplate template,
         IEnvironment<Value> environment,
         IEnvironment<IModule<Value>> modules,
         RuntimeOptions? runtimeOptions,
         CancellationToken cancellationToken)
     {
-        // The bag is disposed when this method returns, even though the template's ValueTask may
-        // not have finished by then. Resources used asynchronously by the template can therefore
-        // be released before it completes.
+        // The bag is disposed only after the template's evaluation has completed, so resources
+        // used asynchronously by the template stay available until it finishes.
         using var disposalBag = new DisposalBag();
 
         var options = runtimeOptions ?? RuntimeOptions.Default;
@@ -149,6 +148,6 @@ public static class FlowTextTemplateExtensions
             new CallDepthGuard(options.MaxCallDepth),
             cancellationToken);
 
-        return template.Evaluate(evaluationInterpreter, EvalContext.Instance, CoerceValueToTextFunc);
+        return await template.Evaluate(evaluationInterpreter, EvalContext.Instance, CoerceValueToTextFunc);
     }
 }
