@@ -314,7 +314,7 @@ public class HttpModuleProvider
         if (record.TryGetValue("contentType", out var contentTypeValue) &&
             contentTypeValue.IsText(out var contentType))
         {
-            content.Headers.ContentType = new MediaTypeHeaderValue(contentType);
+            content.Headers.ContentType = MediaTypeHeaderValue.Parse(contentType);
         }
 
         if (record.TryGetValue("contentDisposition", out var contentDispositionValue) &&
