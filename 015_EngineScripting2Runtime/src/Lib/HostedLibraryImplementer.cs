@@ -86,13 +86,13 @@ internal static class HostedLibraryImplementer {
             return func(a, b, fSig);
         }, sig);
     /// <summary>
-    /// Unlike the overload above, this passes the signature captured at registration, so a
-    /// different signature given at call time never reaches func.
+    /// Like the overload above, this passes the signature supplied at call time (fSig), not the
+    /// one captured at registration.
     /// </summary>
     public static IFunctionImplementation Implement(Func<Value, Value, IFunctionCallContext, IFunctionSignature, System.Threading.Tasks.ValueTask<Value>> func, IFunctionSignature sig)
-        => new HostFunctionImplementation((xs, s) => {
+        => new HostFunctionImplementation((xs, s, fSig) => {
             var (a, b) = Spread2(xs, sig);
-            return func(a, b, s, sig);
+            return func(a, b, s, fSig);
         }, sig);
     public static IFunctionImplementation Implement(Func<Value, Value, Value, IFunctionCallContext, System.Threading.Tasks.ValueTask<Value>> func, IFunctionSignature sig)
         => new HostFunctionImplementation((xs, s) => {
