@@ -97,9 +97,9 @@ internal class RuntimeMathModule : IMathModuleImplementation<Value>
     private static Value ToDegreesImpl(Value value)
     {
         var x = Coerce.ToNumber(value).Otherwise(0m);
-        // The result is rounded to whole degrees, so 1 radian gives 57 and 0.5 gives 29; ToRadians
-        // does no such rounding, so converting back and forth does not round-trip.
-        var result = (decimal)System.Math.Round((180 / System.Math.PI) * (double)x, 0);
+        // No rounding is applied, matching ToRadians, so converting back and forth round-trips
+        // to the precision that survives the double-to-decimal cast.
+        var result = (decimal)((180 / System.Math.PI) * (double)x);
         return Value.CreateNumber(result);
     }
 
