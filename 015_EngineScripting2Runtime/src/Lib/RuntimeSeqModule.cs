@@ -889,7 +889,7 @@ internal class RuntimeSeqModule : ISeqModuleImplementation<Value>
                                         b
                                     ],
                                     state,
-                                    sig
+                                    cmp.Signature
                                 )
                             ).Otherwise(0)
                     ),
