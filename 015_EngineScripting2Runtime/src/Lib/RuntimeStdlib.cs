@@ -368,11 +368,10 @@ internal class RuntimeStdlib : IStdlibImplementation<Value>
 		var n = (int)Coerce.ToNumber(count).Otherwise(0);
 		var s = (int)Coerce.ToNumber(index).Otherwise(0);
 		n = n < 0 ? 0 : n;
-		s = s < 0 ? 0 : s;
+		s = s < 0 ? 0 : Math.Min(s, inputString.Length);
 		n = Math.Min(n, inputString.Length);
-		// Clamping n to the remaining length after clamping s keeps Substring in range only while
-		// s is no greater than the length; with "abc", s=1 and n=5, n becomes 3 and then 2, giving
-		// "bc".
+		// Clamping n to the remaining length after clamping s keeps Substring in range; with
+		// "abc", s=1 and n=5, n becomes 3 and then 2, giving "bc".
 		n = n > inputString.Length - s ? inputString.Length - s : n;
 		return Value.CreateText(inputString.Substring(s, n));
 	}
@@ -723,12 +722,22 @@ internal class RuntimeStdlib : IStdlibImplementation<Value>
 	
 	private static Encoding GetEncoding(string codepage)
 	{
-		// The name must equal a registered encoding's Name exactly, including case, before
-		// Encoding.GetEncoding is called; otherwise NotSupportedException is thrown.
-		if (Encoding.GetEncodings().FirstOrDefault(e => e.Name == codepage) == null)
+		// The name or alias is resolved by Encoding.GetEncoding in any case, and the result must
+		// match a registered encoding's code page; otherwise NotSupportedException is thrown.
+		Encoding? encoding;
+		try
+		{
+			encoding = Encoding.GetEncoding(codepage);
+		}
+		catch (ArgumentException)
+		{
+			encoding = null;
+		}
+
+		if (encoding == null || Encoding.GetEncodings().FirstOrDefault(e => e.CodePage == encoding.CodePage) == null)
 			throw new NotSupportedException($"The encoding {codepage} is not supported.");
 
-		return Encoding.GetEncoding(codepage);
+		return encoding;
 	}
 
 	private static Value EncodeTextImpl(Value textValue, Value codepageValue)
@@ -838,10 +847,15 @@ internal class RuntimeStdlib : IStdlibImplementation<Value>
 			Value result = new FunctionValue(new FuncFunctionImplementation(signature,
 				async (args, funcContext, sig) =>
 				{
-					// The cache key is only the first argument as text, and every non-text first
-					// argument shares the empty-string key, so such calls all reuse the first
-					// cached result.
-					var key = Coerce.AsText(args[0], out var fargs) ? fargs : string.Empty;
+					// The cache key combines every argument's type name and text form, so calls
+					// share a cached result only when all their arguments match.
+					var keyBuilder = new StringBuilder();
+					foreach (var arg in args)
+					{
+						var argText = Coerce.AsText(arg, out var fargs) ? fargs : await arg.Accept(ValueToStringVisitor.Instance);
+						keyBuilder.Append((await arg.ToType()).Name).Append('|').Append(argText.Length).Append(':').Append(argText);
+					}
+					var key = keyBuilder.ToString();
 					return await dict
 						.GetOrAdd(key, _ => new Lazy<Task<Value>>(() => funcImpl.Call(args, funcContext, sig).AsTask()))
 						.Value;
