@@ -131,13 +131,14 @@ internal static class QueryHelper
         var groups = locatedGroups.Select(lg => lg.Item);
         // Groups with neither an alias nor an implicit name are left out of the name map, though
         // their values still take part in the grouping key.
-        var groupNames = groups.Choose(g => g.Alias.TryGetValue(out var alias)
+        var groupNames = groups.Select(g => g.Alias.TryGetValue(out var alias)
             ? alias
             : g.Expression.ToImplicitName());
 
         var groupNameMap = groupNames
             .Select((name, index) => (name, index))
-            .ToFrozenDictionary(n => n.name, n => n.index);
+            .Where(n => n.name.TryGetValue(out _))
+            .ToFrozenDictionary(n => n.name.Otherwise(string.Empty), n => n.index);
 
         // One environment is shared by all rows and swapped per row, so key evaluation must finish
         // for a row before the next row is keyed.
