@@ -99,11 +99,22 @@ public class CsvReader
         while (!parser.IsPastEof(0))
         {
             fields.Clear();
-            // Reads a fixed number of fields per record; a short line takes the following line's
-            // fields, because the CR is skipped just like a delimiter.
+            // Blank lines, including a trailing one, hold no record when there are several columns;
+            // with one column a blank line is an empty field, as the CSV writers write it.
+            if (names.Count > 1 && parser.Peek() == _linebreak)
+            {
+                parser.MoveAhead();
+                continue;
+            }
+            // Reads a fixed number of fields per record; a line with fewer or more fields is rejected.
             for (int i = 0; i < names.Count; i++)
             {
                 fields.Add(ParseNextField(parser, _delimiter));
+                bool isLastField = i == names.Count - 1;
+                if (isLastField ? parser.Peek() == _delimiter : parser.Peek() != _delimiter)
+                {
+                    throw new ArgumentException("Invalid CSV data");
+                }
                 // Passes the delimiter or CR after the field; at the end of the text MoveAhead
                 // clamps, so this is harmless.
                 parser.MoveAhead();
