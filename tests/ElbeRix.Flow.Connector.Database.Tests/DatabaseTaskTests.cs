@@ -22,6 +22,17 @@ namespace ElbeRix.Flow.Connector.Database.Tests
         }
 
         [Fact]
+        public void QueryKeepsEachColumnsValueAndTypeWhenTheSelectOrderDiffersFromTheTextOrder()
+        {
+            var table = MariaDb.FreshTable("query_column_order");
+            var result = (TableTrinket)MariaDb.Run(MariaDb.Connector(),
+                MariaDb.Task("query", $"with s as (select id, name \"name\", amount \"amount\" from {table}) select amount \"amount\", name \"name\" from s order by id"));
+
+            Assert.Equal(new[] { "Ada", "Bo", "Cy" }, result.Rows.Select(r => r["name"].ToString()));
+            Assert.True(((NumericTrinket)result.Rows.Last()["amount"]).IsNotANumber);
+        }
+
+        [Fact]
         public void SingleValueQueryReturnsTheFirstValueOrTheDefault()
         {
             var table = MariaDb.FreshTable("single_value");

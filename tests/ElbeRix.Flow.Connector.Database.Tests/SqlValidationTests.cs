@@ -62,6 +62,14 @@ namespace ElbeRix.Flow.Connector.Database.Tests
         }
 
         [Fact]
+        public void AliasGenerationGivesBackSqlThatFailsToParseWithItsFlowVariables()
+        {
+            var sql = "select c.id form ifsapp.customer c where c.id = {Schema}";
+
+            Assert.Equal(sql, Validator(DatabaseType.OracleDatabaseManaged).GenerateAliases(sql, true));
+        }
+
+        [Fact]
         public void IfsTasksRejectUserSwitchingAndWarnOnSessionApis()
         {
             var connector = new DatabaseConnector();
