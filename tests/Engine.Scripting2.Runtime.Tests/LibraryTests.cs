@@ -93,6 +93,27 @@ public class LibraryTests
         Assert.Equal(new[] { "{step: 1}" }, logger.Messages);
     }
 
+    [Fact]
+    public async Task MidFromAStartPastTheEndGivesEmptyText()
+        => Assert.Equal("\"\"", await Playground.Print("return mid('abc', 5, 1)"));
+
+    [Fact]
+    public async Task AnEncodingNameIsTakenInAnyCase()
+        => Assert.Equal("\"é\"", await Playground.Print("return decodeText(encodeText('é', 'UTF-8'), 'Utf-8')"));
+
+    [Fact]
+    public async Task AMemoizedFunctionKeepsOneResultPerArgument()
+        => Assert.Equal("[3, 4]", await Playground.Print("let f = memoize((a, b) => a + b)\nreturn [f(1, 2), f(1, 3)]"));
+
+    [Fact]
+    public async Task ToDegreesKeepsTheFractionOfADegree()
+        => Assert.Equal("57.2957795130823", await Playground.Print("return Math.toDegrees(1)"));
+
+    [Fact]
+    public async Task AContentTypeWithACharsetIsSentAsGiven()
+        => Assert.Equal("\"text/plain; charset=utf-8\"", await Playground.Print("return HTTP.request('http://127.0.0.1/', { method: 'POST', body: HTTP.textContent('text/plain; charset=utf-8', 'x') }).asText()",
+            options: RuntimeOptions.Default.WithHttpSender(new ContentTypeEchoSender())));
+
     private static int FreePort()
     {
         var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);

@@ -66,3 +66,10 @@ internal sealed class PlainHttpClientFactory : IHttpClientFactory
 {
     public HttpClient CreateClient(string name) => new();
 }
+
+/// <summary>Answers every request with the Content-Type of its body, without a network.</summary>
+internal sealed class ContentTypeEchoSender : Lib.IHttpSender
+{
+    public async Task<HttpResponseMessage> SendAsync(Func<ValueTask<HttpRequestMessage>> messageFactory, Lib.OpenIDConnectParameters authParameters, CancellationToken cancellationToken)
+        => new(HttpStatusCode.OK) { Content = new StringContent((await messageFactory()).Content.Headers.ContentType.ToString()) };
+}
