@@ -114,6 +114,18 @@ public class LibraryTests
         => Assert.Equal("\"text/plain; charset=utf-8\"", await Playground.Print("return HTTP.request('http://127.0.0.1/', { method: 'POST', body: HTTP.textContent('text/plain; charset=utf-8', 'x') }).asText()",
             options: RuntimeOptions.Default.WithHttpSender(new ContentTypeEchoSender())));
 
+    [Fact]
+    public async Task BlankCsvLinesHoldNoRecord()
+        => Assert.Equal("[{a: 1, b: \"x\"}, {a: 2, b: \"y\"}]", await Playground.Print("return CSV.deserialize<{a: number, b: text}>('a,b\\n1,x\\n\\n2,y\\n\\n', ',')"));
+
+    [Fact]
+    public async Task ACsvLineWithTooFewFieldsIsRefused()
+    {
+        var error = await Assert.ThrowsAsync<ScriptException>(() => Playground.Run("return CSV.deserialize<{a: text, b: text}>('a,b\\n1\\n2,y', ',')"));
+
+        Assert.Equal("Invalid CSV data", error.LocatedMessage.Item);
+    }
+
     private static int FreePort()
     {
         var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);

@@ -57,4 +57,12 @@ public class RunTests
 
         Assert.Equal("\"q\"", await Playground.Print(script));
     }
+
+    [Fact]
+    public async Task ATemplateKeepsItsRequestOpenUntilItsEvaluationEnds()
+    {
+        var template = FlowTextTemplate.Parse("{HTTP.request('http://127.0.0.1/', { method: 'POST', body: 'hi' }).asText()}");
+
+        Assert.Equal("hi", await template.Evaluate(EmptyEnvironment<Value>.Instance, RuntimeOptions.Default.WithHttpSender(new DelayedEchoSender())));
+    }
 }

@@ -73,3 +73,14 @@ internal sealed class ContentTypeEchoSender : Lib.IHttpSender
     public async Task<HttpResponseMessage> SendAsync(Func<ValueTask<HttpRequestMessage>> messageFactory, Lib.OpenIDConnectParameters authParameters, CancellationToken cancellationToken)
         => new(HttpStatusCode.OK) { Content = new StringContent((await messageFactory()).Content.Headers.ContentType.ToString()) };
 }
+
+/// <summary>Answers after a pause with the body of the request, without a network.</summary>
+internal sealed class DelayedEchoSender : Lib.IHttpSender
+{
+    public async Task<HttpResponseMessage> SendAsync(Func<ValueTask<HttpRequestMessage>> messageFactory, Lib.OpenIDConnectParameters authParameters, CancellationToken cancellationToken)
+    {
+        var request = await messageFactory();
+        await Task.Delay(20, cancellationToken);
+        return new(HttpStatusCode.OK) { Content = new StringContent(await request.Content.ReadAsStringAsync()) };
+    }
+}
