@@ -65,4 +65,12 @@ public class RunTests
 
         Assert.Equal("hi", await template.Evaluate(EmptyEnvironment<Value>.Instance, RuntimeOptions.Default.WithHttpSender(new DelayedEchoSender())));
     }
+
+    [Fact]
+    public async Task AGroupNameReadsItsOwnGroupAfterAnUnnamedGroup()
+    {
+        const string script = "return select k from [{a: 1, b: 'x'}, {a: 2, b: 'y'}] group by Math.abs(a), b as k";
+
+        Assert.Equal("[{k: \"x\"}, {k: \"y\"}]", await Playground.Print(script));
+    }
 }
