@@ -1,5 +1,5 @@
 // Stand-in for the cloud service (see CloudService.csproj): answers, on 127.0.0.1, the routes of the
-// application, version, security, organization, variables and admin-connector services that 008's
+// application, version, security, organization, variables and admin-connector services that the cloud client's
 // StudioApiClient and ConnectorApiClient call, whatever base path comes before "/api/", and a plain
 // sign-in token route, POST /connect/token, that hands out tokens for the store's test user.
 using System;

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace CloudService.Tests
 {
-    /// <summary>What the designer does with the cloud service, through 008's client against the stand-in.</summary>
+    /// <summary>What the designer does with the cloud service, through the cloud client (ElbeRix.Flow.Designer.Cloud) against the stand-in.</summary>
     public class DesignerJobsTests : IDisposable
     {
         private readonly StandIn _cloud = new StandIn();

@@ -84,7 +84,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
 		// whose environment is frozen to the clause names.
 		if (scopeValue.ToSequence().TryGetValue(out var sequence))
 		{
-			// Collects the labels each clause's record literal writes; the parser (010) builds no
+			// Collects the labels each clause's record literal writes; the parser (Engine.Scripting2) builds no
 			// other update shapes, and any other expression contributes no names.
 			var clauseNames = clauses.SelectMany(clause => clause.Item.Update switch
 			{

@@ -1,5 +1,5 @@
 using System.Runtime.CompilerServices;
 
-// The designer's script editor (part 004, SciCodeEditorControl) parses modules with the internal
+// The designer's script editor (SciCodeEditorControl) parses modules with the internal
 // ExpressionParser.ParseModule.
 [assembly: InternalsVisibleTo("ElbeRix.Flow.Designer")]

@@ -55,7 +55,7 @@ public readonly struct Maybe<T>
 
 	public bool IsNone => !_hasValue;
 
-	// The runtime (015) matches on these: { Success: true, Value: var v }.
+	// The runtime (Engine.Scripting2.Runtime) matches on these: { Success: true, Value: var v }.
 	public bool Success => _hasValue;
 
 	public T Value => _value;

@@ -1,5 +1,5 @@
 using System.Runtime.CompilerServices;
 
-// The SFTP module (part 001, Connector.EdgeService.EngineScripting) reads script values through
+// The SFTP module (Connector.EdgeService.EngineScripting) reads script values through
 // the runtime's internal To* conversions.
 [assembly: InternalsVisibleTo("Connector.EdgeService.EngineScripting")]

@@ -1,5 +1,5 @@
 using System.Runtime.CompilerServices;
 
-// The runtime (part 015, Engine.Scripting2.Runtime) is built on this assembly's internal syntax
+// The runtime (Engine.Scripting2.Runtime) is built on this assembly's internal syntax
 // nodes and environments.
 [assembly: InternalsVisibleTo("Engine.Scripting2.Runtime")]
