@@ -1,4 +1,5 @@
 #nullable disable
+using System.Collections.Generic;
 using System.Collections.Immutable;
 
 namespace Engine.Scripting2;
@@ -7,8 +8,25 @@ namespace Engine.Scripting2;
 // scripts must be resolved to a value via the script's environment at the point of reference for execution to succeed,
 // but environments can act as proxies for other environments, to be accessed lazily and potentially well after they're
 // initially declared (see ReplaceableEnvironment).
+/// <summary>
+/// Describes a mapping of identifiers to values.
+/// </summary>
+/// <typeparam name="T">
+/// Value type for all entries in the mapping.
+/// </typeparam>
 public interface IEnvironment<T>
 {
+	/// <summary>
+	/// Retrieves a value from the environment.
+	/// </summary>
+	/// <param name="name">
+	///   The name of the variable to retrieve.
+	/// </param>
+	/// <returns>
+	/// The value of the variable in the environment, or
+	/// <c>Nothing</c> if no such variable is defined in
+	/// the environment.
+	/// </returns>
 	Maybe<T> Get(string name);
 	
 	IEnumerable<string> KnownNames();
