@@ -120,7 +120,7 @@ internal sealed partial class EvalInterpreter : Engine.Scripting2.Syntax.IInterp
 		return Value.Null.ToValueTask();
 	}
 
-#if false // duplicate: the copy in EvalInterpreter.9.cs is built
+#if false // duplicate: the copy in EvalInterpreter.PlusRecordsAndSelection.cs is built
 	/// <inheritdoc />
 	public async ValueTask<Value> Plus(EvalContext context,
 		Located<ISynExpr> left,
@@ -133,7 +133,7 @@ internal sealed partial class EvalInterpreter : Engine.Scripting2.Syntax.IInterp
 	}
 #endif
 
-#if false // duplicate: the copy in EvalInterpreter.10.cs is built
+#if false // duplicate: the copy in EvalInterpreter.MultiplyDivideAndWith.cs is built
 	/// <inheritdoc />
 	public async ValueTask<Value> Times(EvalContext context,
 		Located<ISynExpr> left,
@@ -146,7 +146,7 @@ internal sealed partial class EvalInterpreter : Engine.Scripting2.Syntax.IInterp
 	}
 #endif
 
-#if false // duplicate: the copy in EvalInterpreter.8.cs is built
+#if false // duplicate: the copy in EvalInterpreter.MapMemberCallAndOperators.cs is built
 	/// <inheritdoc />
 	public async ValueTask<Value> Minus(EvalContext context,
 		Located<ISynExpr> left,
@@ -159,7 +159,7 @@ internal sealed partial class EvalInterpreter : Engine.Scripting2.Syntax.IInterp
 	}
 #endif
 
-#if false // duplicate: the copy in EvalInterpreter.8.cs is built
+#if false // duplicate: the copy in EvalInterpreter.MapMemberCallAndOperators.cs is built
 	/// <inheritdoc />
 	public async ValueTask<Value> Mod(EvalContext context,
 		Located<ISynExpr> left,
@@ -172,7 +172,7 @@ internal sealed partial class EvalInterpreter : Engine.Scripting2.Syntax.IInterp
 	}
 #endif
 
-#if false // duplicate: the copy in EvalInterpreter.10.cs is built
+#if false // duplicate: the copy in EvalInterpreter.MultiplyDivideAndWith.cs is built
 	/// <inheritdoc />
 	public async ValueTask<Value> Through(EvalContext context,
 		Located<ISynExpr> left,
@@ -219,7 +219,7 @@ internal sealed partial class EvalInterpreter : Engine.Scripting2.Syntax.IInterp
 		return Value.CreateBoolean(!await ValueComparer.EqualsAwait(leftResult, rightResult));
 	}
 
-#if false // duplicate: the copy in EvalInterpreter.4.cs is built
+#if false // duplicate: the copy in EvalInterpreter.BranchingAndQuerySource.cs is built
 	/// <inheritdoc />
 	public async ValueTask<Value> And(EvalContext context,
 		Located<ISynExpr> left,
@@ -239,7 +239,7 @@ internal sealed partial class EvalInterpreter : Engine.Scripting2.Syntax.IInterp
 	}
 #endif
 
-#if false // duplicate: the copy in EvalInterpreter.8.cs is built
+#if false // duplicate: the copy in EvalInterpreter.MapMemberCallAndOperators.cs is built
 	/// <inheritdoc />
 	public async ValueTask<Value> Or(EvalContext context,
 		Located<ISynExpr> left,
@@ -327,7 +327,7 @@ internal sealed partial class EvalInterpreter : Engine.Scripting2.Syntax.IInterp
 		return env.Extend(new DictionaryEnvironment<Value>(frozen, true));
 	}
 
-#if false // duplicate: the copy in EvalInterpreter.6.cs is built
+#if false // duplicate: the copy in EvalInterpreter.ErrorsExceptAndFunctionCalls.cs is built
 	/// <inheritdoc />
 	public async ValueTask<Value> ExceptWhere(EvalContext context,
 		Located<ISynExpr> source,
@@ -363,7 +363,7 @@ internal sealed partial class EvalInterpreter : Engine.Scripting2.Syntax.IInterp
 	}
 #endif
 
-#if false // duplicate: the copy in EvalInterpreter.6.cs is built
+#if false // duplicate: the copy in EvalInterpreter.ErrorsExceptAndFunctionCalls.cs is built
 	/// <inheritdoc />
 	public async ValueTask<Value> Except(EvalContext context,
 		Located<ISynExpr> source,
@@ -510,7 +510,7 @@ internal sealed partial class EvalInterpreter : Engine.Scripting2.Syntax.IInterp
 		return leftValue;
 	}
 
-#if false // duplicate: the copy in EvalInterpreter.7.cs is built
+#if false // duplicate: the copy in EvalInterpreter.IndexingGroupingAndLambdas.cs is built
 	/// <inheritdoc />
 	public async ValueTask<Value> Lambda(EvalContext context, Located<IReadOnlyList<Located<SynFunctionArgument>>> arguments,
 		IReadOnlyList<Located<string>> typeArguments, bool isSelfFunction, Program body)
@@ -569,7 +569,7 @@ internal sealed partial class EvalInterpreter : Engine.Scripting2.Syntax.IInterp
 		return signature;
 	}
 
-#if false // duplicate: the copy in EvalInterpreter.10.cs is built
+#if false // duplicate: the copy in EvalInterpreter.MultiplyDivideAndWith.cs is built
 	/// <inheritdoc />
 	public async ValueTask<Value> With(EvalContext context, Located<ISynExpr> source, Maybe<string> alias,
 		IReadOnlyList<Located<WithClause>> clauses)
@@ -613,7 +613,7 @@ internal sealed partial class EvalInterpreter : Engine.Scripting2.Syntax.IInterp
 		});
 	}
 
-#if false // duplicate: EvaluateWithClauses (EvalInterpreter.7.cs) is built
+#if false // duplicate: EvaluateWithClauses (EvalInterpreter.IndexingGroupingAndLambdas.cs) is built
 	[SuppressMessage("Roslynator", "RCS1046:Asynchronous method name should end with \'Async\'.")]
 	private async ValueTask<Value> GetUpdateField(EvalContext context, Value value, IReadOnlyList<Located<WithClause>> clauses,
 		EvalInterpreter rowInterpreter, Record rowRecord)
@@ -668,7 +668,7 @@ internal sealed partial class EvalInterpreter : Engine.Scripting2.Syntax.IInterp
 	}
 #endif
 
-#if false // duplicate: the copy in EvalInterpreter.6.cs is built
+#if false // duplicate: the copy in EvalInterpreter.ErrorsExceptAndFunctionCalls.cs is built
 	private static async ValueTask<Record> EvaluateUpdateToRecord(EvalContext context,
 		EvalInterpreter interpreter,
 		Record leftRec, Located<ISynExpr> update)
@@ -678,7 +678,7 @@ internal sealed partial class EvalInterpreter : Engine.Scripting2.Syntax.IInterp
 	}
 #endif
 
-#if false // duplicate: the copy in EvalInterpreter.8.cs is built
+#if false // duplicate: the copy in EvalInterpreter.MapMemberCallAndOperators.cs is built
 	/// <summary>
 	/// Implements a member call (i.e., a function call with additional arguments prepended with the left-hand expression being used as the first argument)
 	/// </summary>
@@ -753,7 +753,7 @@ internal sealed partial class EvalInterpreter : Engine.Scripting2.Syntax.IInterp
 		return Maybe.None;
 	}
 
-#if false // duplicate: the copy in EvalInterpreter.5.cs is built
+#if false // duplicate: the copy in EvalInterpreter.ComparisonMemberAccessAndQuerySpec.cs is built
 	/// <summary>
 	/// Implements a dot expression (i.e., a member access where the expression on the right is treated as a constant string)
 	/// </summary>

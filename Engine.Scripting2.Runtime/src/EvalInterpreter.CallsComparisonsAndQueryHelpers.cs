@@ -13,7 +13,7 @@ namespace Engine.Scripting2.Runtime;
 
 internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, EvalContext>, IFunctionCallContext
 {
-#if false // duplicate: the copy in EvalInterpreter.9.cs is built
+#if false // duplicate: the copy in EvalInterpreter.PlusRecordsAndSelection.cs is built
     public async ValueTask<Value> RecordLiteral(
         EvalContext context,
         Maybe<Located<TypeApplication>> type,
@@ -68,7 +68,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
         return Value.CreateSequence(new Sequence(values, Tau.Unknown));
     }
 
-#if false // duplicate: the copy in EvalInterpreter.5.cs is built
+#if false // duplicate: the copy in EvalInterpreter.ComparisonMemberAccessAndQuerySpec.cs is built
     /// <summary>
     /// The left operand is always evaluated before the right. All four ordering operators share
     /// this one three-way comparison.
@@ -109,7 +109,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
         return Value.CreateBoolean(cmp > 0);
     }
 
-#if false // duplicate: the copy in EvalInterpreter.8.cs is built
+#if false // duplicate: the copy in EvalInterpreter.MapMemberCallAndOperators.cs is built
     public async ValueTask<Value> Not(EvalContext context, Located<ISynExpr> value)
     {
         Primitive prim = await value.InterpretPrimitiveValue(this, context);
@@ -118,7 +118,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
     }
 #endif
 
-#if false // duplicate: the copy in EvalInterpreter.8.cs is built
+#if false // duplicate: the copy in EvalInterpreter.MapMemberCallAndOperators.cs is built
     public async ValueTask<Value> Negate(EvalContext context, Located<ISynExpr> value)
     {
         Primitive prim = await value.InterpretPrimitiveValue(this, context);
@@ -138,7 +138,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
         return Value.CreateSequence(new Sequence([x], Tau.Unknown));
     }
 
-#if false // duplicate: the copy in EvalInterpreter.6.cs is built
+#if false // duplicate: the copy in EvalInterpreter.ErrorsExceptAndFunctionCalls.cs is built
     public async ValueTask<Value> FunctionCall(
         EvalContext context,
         Located<ISynExpr> function,
@@ -259,7 +259,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
         }
     }
 
-#if false // duplicate: the copy in EvalInterpreter.4.cs is built
+#if false // duplicate: the copy in EvalInterpreter.BranchingAndQuerySource.cs is built
     public async ValueTask<Value> Case(
         EvalContext context,
         IReadOnlyList<Located<SynCase>> cases,
@@ -292,7 +292,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
         return Value.CreateBoolean(isNegated ? !result : result);
     }
 
-#if false // duplicate: the copy in EvalInterpreter.6.cs is built
+#if false // duplicate: the copy in EvalInterpreter.ErrorsExceptAndFunctionCalls.cs is built
     public async ValueTask<Value> FunctionSpecialization(
         EvalContext context,
         Located<ISynExpr> function,
@@ -433,7 +433,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
         );
     }
 
-#if false // duplicate: the copy in EvalInterpreter.4.cs is built
+#if false // duplicate: the copy in EvalInterpreter.BranchingAndQuerySource.cs is built
     private async ValueTask<IAsyncEnumerable<QueryRow>?> BeginQuery(
         EvalContext context,
         Located<Sequence> source,
@@ -563,7 +563,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
         return expressions.SelectMany(e => e.AllIdentifiers());
     }
 
-#if false // duplicate: the copy in EvalInterpreter.9.cs is built
+#if false // duplicate: the copy in EvalInterpreter.PlusRecordsAndSelection.cs is built
     public async ValueTask<Value> Selection(
         EvalContext context,
         Located<ISynExpr> source,
@@ -679,7 +679,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
     }
 #endif
 
-#if false // duplicate: the copy in EvalInterpreter.6.cs is built
+#if false // duplicate: the copy in EvalInterpreter.ErrorsExceptAndFunctionCalls.cs is built
     private async ValueTask<(string, IComplexContents)> ExpansionRowType(Located<ISynExpr> expansion, EvalContext context, Maybe<string> sourceAlias)
     {
         // An expansion must evaluate to an Expandable. Anything else fails the cast here.
@@ -703,7 +703,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
         return expr.ToImplicitName();
     }
 
-#if false // duplicate: the copy in EvalInterpreter.5.cs is built
+#if false // duplicate: the copy in EvalInterpreter.ComparisonMemberAccessAndQuerySpec.cs is built
     private async ValueTask<Value> CreateQuerySpec(
         EvalContext context,
         IReadOnlyList<Located<SynFieldWithAlias>> fields,

@@ -270,7 +270,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
             sequence);
     }
 
-#if false // duplicate: Minus (EvalInterpreter.8.cs) is built
+#if false // duplicate: Minus (EvalInterpreter.MapMemberCallAndOperators.cs) is built
     private async ValueTask<Value> InterpretDateDifference(
         Located<ISynExpr> left, EvalContext context, Located<ISynExpr> right)
     {
