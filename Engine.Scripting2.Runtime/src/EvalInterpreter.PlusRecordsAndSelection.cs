@@ -103,7 +103,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
             }
         }
 
-        var typeResult = type.Select(tm);
+        var typeResult = type.Select(ResolveTypeApplication);
         var complexContents = typeResult.Then(t => t.Type.ToRecord());
 
         // Normalization only runs when the declared type resolves to a record shape; otherwise the
@@ -170,8 +170,8 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
         // names, so this array can be shorter than the field list.
         var selectedFields =
             fields.Choose(f =>
-                f.Item.Alias.TryGetValue(out var by)
-                    ? by
+                f.Item.Alias.TryGetValue(out var alias)
+                    ? alias
                     : f.Item.Expression.ToImplicitName()).ToArray();
         var isWildcard = wildcards.Any();
 

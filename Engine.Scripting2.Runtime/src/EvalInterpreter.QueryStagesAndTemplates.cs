@@ -139,6 +139,6 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
         return expression.Item.Interpret(this, context);
     }
 
-    private TypeResult tm(Located<TypeApplication> t) => t.Item.ToRuntimeTypeResult(_universe, _modules);
-    private TypeResult tn(Located<TypeExpression> a) => a.Item.ToRuntimeTypeResult(_universe, _modules);
+    private TypeResult ResolveTypeApplication(Located<TypeApplication> t) => t.Item.ToRuntimeTypeResult(_universe, _modules);
+    private TypeResult ResolveTypeExpression(Located<TypeExpression> a) => a.Item.ToRuntimeTypeResult(_universe, _modules);
 }

@@ -378,9 +378,9 @@ public static class CryptoModuleProvider
 
         // Null means no IV was supplied; what that implies is left to the provider.
         byte[]? iv = null;
-        if (optionsRecord.Member("iv").TryGetValue(out var iviv))
+        if (optionsRecord.Member("iv").TryGetValue(out var ivValue))
         {
-            iv = await ExtractBinaryData(iviv);
+            iv = await ExtractBinaryData(ivValue);
         }
 
         return new Cryptography.AesOptions

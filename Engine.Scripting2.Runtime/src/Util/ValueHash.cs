@@ -16,7 +16,7 @@ public static class ValueHash
         // The order of checks matters: date coercion is tried before number coercion, which is
         // tried before raw type checks.
         if (Coerce.AsDateTime(value, out var d)) return d.GetHashCode();
-        if (Coerce.AsNumber(value, out var dd)) return dd.GetHashCode();
+        if (Coerce.AsNumber(value, out var number)) return number.GetHashCode();
         if (value.IsBoolean(out var b)) return b.GetHashCode();
         if (value.IsText(out var t))
         {
@@ -36,7 +36,7 @@ public static class ValueHash
     public static async ValueTask<int> GetHashAsync(Value value)
     {
         if (Coerce.AsDateTime(value, out var d)) return d.GetHashCode();
-        if (Coerce.AsNumber(value, out var dd)) return dd.GetHashCode();
+        if (Coerce.AsNumber(value, out var number)) return number.GetHashCode();
         if (value.IsBoolean(out var b)) return b.GetHashCode();
         if (value.IsText(out var t))
         {
