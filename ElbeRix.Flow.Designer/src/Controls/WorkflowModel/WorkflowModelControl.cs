@@ -57,7 +57,7 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
         private ArrowItem _currentArrow;
 
         private string originalSourceCode;
-        // currentEndStep is built in WorkflowModelControl.4.cs, beside the End key handler that uses it.
+        // currentEndStep is built in WorkflowModelControl.StepEditingAndContextMenus.cs, beside the End key handler that uses it.
         // private int currentEndStep;
         private bool isReadOnlyPanelVisible;
         private readonly WorkflowEditorTag workflowEditorTag;
@@ -209,7 +209,7 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
 
         #region Properties
 
-        // IsEditable is built in WorkflowModelControl.6.cs, where it drives the canvas and the subworkflow editor.
+        // IsEditable is built in WorkflowModelControl.MenusAndSourceCode.cs, where it drives the canvas and the subworkflow editor.
         // public bool IsEditable { get; set; }
 
         public bool InRepairMode { get; set; }
