@@ -138,8 +138,8 @@ namespace ElbeRix.Flow.Designer.Canvas
                     return x.GetNearestEdge(labelByParentItem.Center);
                 });
             // Detaching both ends and clearing the points leaves the arrow connected to nothing.
-            item.SinkItem = (ConnectableItem) null;
-            item.TargetItem = (ConnectableItem) null;
+            item.SinkItem = null;
+            item.TargetItem = null;
             item.Points.Clear();
         }
 
@@ -223,13 +223,13 @@ namespace ElbeRix.Flow.Designer.Canvas
         private void ClearCurrentlyDraggedArrow()
         {
             var arrow = ((StateWithArrows) this.CurrentState).Arrow;
-            arrow.SinkItem = (ConnectableItem) null;
+            arrow.SinkItem = null;
             // The arrow is taken off the item list directly, and its deletion is recorded for
             // revisions when revision tracking is on.
-            this.items.Remove((CanvasItem) arrow);
+            this.items.Remove(arrow);
             if (this.IsRevisionAware)
-                this.PropertyMonitor.RegisterMonitoredObjectDeletion((IMonitoredObject) arrow);
-            this.CurrentState = (StateInformation) new StateNone(this);
+                this.PropertyMonitor.RegisterMonitoredObjectDeletion(arrow);
+            this.CurrentState = new StateNone(this);
             this.Invalidate();
         }
 
@@ -284,9 +284,9 @@ namespace ElbeRix.Flow.Designer.Canvas
                 // unique one.
                 if (string.IsNullOrEmpty(addItem.Identity) || this.ItemIdentityExists(addItem.Identity))
                     addItem.Identity = this.CreateNewItemIdentity();
-                addItem.SetCanvasProvider((ICanvasProvider) new DefaultCanvasProvider(this));
+                addItem.SetCanvasProvider(new DefaultCanvasProvider(this));
                 if (this.IsRevisionAware)
-                    this.PropertyMonitor.RegisterMonitoredObjectCreation((IMonitoredObject) addItem);
+                    this.PropertyMonitor.RegisterMonitoredObjectCreation(addItem);
                 if (addItem is ArrowItem)
                 {
                     this.preferredEdges = this.Items.Where(x => x is ConnectableItem).Cast<ConnectableItem>().ToDictionary(x =>
@@ -316,13 +316,13 @@ namespace ElbeRix.Flow.Designer.Canvas
                 else
                 {
                     this.items.Add(addItem);
-                    addItem.SetCanvasProvider((ICanvasProvider) new DefaultCanvasProvider(this));
+                    addItem.SetCanvasProvider(new DefaultCanvasProvider(this));
                 }
             }
 
             // The added event is raised before alignment and bounds are updated, while the
             // single-item Add raises it afterwards.
-            this.OnCanvasItemsAdded((object) this, new ObjectCanvas.CanvasItemsAddedEventArgs(addItems));
+            this.OnCanvasItemsAdded(this, new ObjectCanvas.CanvasItemsAddedEventArgs(addItems));
             if (this.AutoAlign)
                 this.AlignEverything();
             else
@@ -345,9 +345,9 @@ namespace ElbeRix.Flow.Designer.Canvas
         {
             if (string.IsNullOrEmpty(item.Identity) || this.ItemIdentityExists(item.Identity))
                 item.Identity = this.CreateNewItemIdentity();
-            item.SetCanvasProvider((ICanvasProvider) new DefaultCanvasProvider(this));
+            item.SetCanvasProvider(new DefaultCanvasProvider(this));
             if (this.IsRevisionAware)
-                this.PropertyMonitor.RegisterMonitoredObjectCreation((IMonitoredObject) item);
+                this.PropertyMonitor.RegisterMonitoredObjectCreation(item);
             if (item is ArrowItem)
             {
                 if (!this.items.Any(i => i is ArrowItem))
@@ -364,7 +364,7 @@ namespace ElbeRix.Flow.Designer.Canvas
             else
             {
                 this.items.Add(item);
-                item.SetCanvasProvider((ICanvasProvider) new DefaultCanvasProvider(this));
+                item.SetCanvasProvider(new DefaultCanvasProvider(this));
             }
 
             if (this.AutoAlign)
@@ -375,7 +375,7 @@ namespace ElbeRix.Flow.Designer.Canvas
             this.GenerateItemsBoundingBox();
             if (makeDirty)
                 this.IsDirty = true;
-            this.OnCanvasItemsAdded((object) this,
+            this.OnCanvasItemsAdded(this,
                 new ObjectCanvas.CanvasItemsAddedEventArgs(new Collection<CanvasItem>()
                 {
                     item
