@@ -18,8 +18,7 @@ internal class DisjunctImplication(
         Func<Tau, T, T> wrap) {
         var e1 = left.ConsequentWhenFalse(env, unwrap, wrap);
         // Applied to the left result so narrowing from both sides accumulates.
-        var e2 = right.ConsequentWhenFalse(e1, unwrap, wrap);
-        return e2;
+        return right.ConsequentWhenFalse(e1, unwrap, wrap);
     }
 
     public IEnvironment<T> ConsequentWhenTrue<T>(

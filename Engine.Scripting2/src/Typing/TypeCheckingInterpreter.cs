@@ -211,8 +211,7 @@ internal partial class TypeCheckingInterpreter(
         var producedSequence = elementsAllFitAccepted && acceptedElementTarget.TryGetValue(out var acceptedTarget)
             ? acceptedTarget
             : elementType?.Otherwise(Tau.Unknown) ?? Tau.Unknown;
-        var result1 = result.WithType(Tau.MaterializedSequence(producedSequence));
-        return result1;
+        return result.WithType(Tau.MaterializedSequence(producedSequence));
     }
 
     public TypeResult Boolean(
