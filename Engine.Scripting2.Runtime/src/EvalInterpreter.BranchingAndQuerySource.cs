@@ -62,8 +62,7 @@ internal sealed partial class EvalInterpreter
 			if (!@case.Condition.Replace(condition).ForceCoerceToBoolean())
 				continue;
 
-			var result = await @case.Result.Item.Interpret(this, context);
-			return result;
+			return await @case.Result.Item.Interpret(this, context);
 		}
 
 		// Evaluated only when no case matched, including when the list is empty.

@@ -250,8 +250,7 @@ internal sealed partial class EvalInterpreter : IInterpreter<ValueTask<Value>, E
 
         try
         {
-            IFunctionSignature resolvedSig = func.Signature;
-            return await func.Call(args, this, resolvedSig);
+            return await func.Call(args, this, func.Signature);
         }
         catch (Exception ex) when (ex is not ScriptException and not OperationCanceledException)
         {

@@ -86,8 +86,7 @@ public abstract class Value
             return EmptyEnvironment<Value>.Instance;
         }
 
-        IEnvironment<Value> env = new SingletonEnvironment<Value>(name, this);
-        return env;
+        return new SingletonEnvironment<Value>(name, this);
     }
 
     /// <summary>
