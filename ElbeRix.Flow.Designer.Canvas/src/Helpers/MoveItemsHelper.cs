@@ -197,15 +197,15 @@ namespace ElbeRix.Flow.Designer.Canvas.Helpers
             {
                 if (c.IsOutgoing && c.Arrow.HasJoints)
                 {
-                    var pp = c.Arrow.Points[c.Arrow.FirstJointIndex];
-                    var ppp = c.Arrow.SinkItem.Center;
+                    var jointPoint = c.Arrow.Points[c.Arrow.FirstJointIndex];
+                    var itemCenter = c.Arrow.SinkItem.Center;
                     // X alignment takes precedence; a joint aligned on both axes is listed only in
                     // AlignedJointsX.
-                    if (Math.Abs(pp.X - ppp.X) < 0.001)
+                    if (Math.Abs(jointPoint.X - itemCenter.X) < 0.001)
                     {
                         AlignedJointsX.Add(c.Arrow.GetJoint(c.Arrow.FirstJointIndex));
                     }
-                    else if (Math.Abs(pp.Y - ppp.Y) < 0.001)
+                    else if (Math.Abs(jointPoint.Y - itemCenter.Y) < 0.001)
                     {
                         AlignedJointsY.Add(c.Arrow.GetJoint(c.Arrow.FirstJointIndex));
                     }
@@ -213,13 +213,13 @@ namespace ElbeRix.Flow.Designer.Canvas.Helpers
 
                 if (c.IsIncoming && c.Arrow.HasJoints)
                 {
-                    var pp = c.Arrow.Points[c.Arrow.LastJointIndex];
-                    var ppp = c.Arrow.TargetItem.Center;
-                    if (Math.Abs(pp.X - ppp.X) < 0.001)
+                    var jointPoint = c.Arrow.Points[c.Arrow.LastJointIndex];
+                    var itemCenter = c.Arrow.TargetItem.Center;
+                    if (Math.Abs(jointPoint.X - itemCenter.X) < 0.001)
                     {
                         AlignedJointsX.Add(c.Arrow.GetJoint(c.Arrow.LastJointIndex));
                     }
-                    else if (Math.Abs(pp.Y - ppp.Y) < 0.001)
+                    else if (Math.Abs(jointPoint.Y - itemCenter.Y) < 0.001)
                     {
                         AlignedJointsY.Add(c.Arrow.GetJoint(c.Arrow.LastJointIndex));
                     }
