@@ -113,8 +113,7 @@ namespace ElbeRix.Flow.Designer.Cloud
             var shortOrgId = appRef.OrgId.ToShortGuid();
             var shortAppId = appRef.AppId.ToShortGuid();
             var shortBranchId = appRef.Branch.ToShortGuid();
-            var filename = Path.Combine(_rootDirectory, shortOrgId, shortAppId, shortBranchId);
-            return filename;
+            return Path.Combine(_rootDirectory, shortOrgId, shortAppId, shortBranchId);
         }
     }
 

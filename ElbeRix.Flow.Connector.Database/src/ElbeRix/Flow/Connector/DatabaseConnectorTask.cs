@@ -521,7 +521,7 @@ namespace ElbeRix.Flow.Connector
                 // Surrounding double quotes are stripped from column aliases, so "Name" becomes
                 // Name. The same names are used by the reader and by the table schema, and every
                 // column is typed as a string.
-                var columnNames = multipleRecordsQuery.Columns.Select(c => (string)c.TrimStart('"').TrimEnd('"')); //Remove extra quotations.
+                var columnNames = multipleRecordsQuery.Columns.Select(c => c.TrimStart('"').TrimEnd('"')); //Remove extra quotations.
                 using (IDataReader reader = multipleRecordsQuery.Execute(session.Connection, session.Transaction, queryParameters))
                 {
                     var queryRecordTrinketReader = new QueryRecordTrinketReader(reader, columnNames, treasurer);
