@@ -92,7 +92,7 @@ namespace ElbeRix.Flow.Designer.Canvas
 
         #region Rendering
 
-        #region V-Scroll Indicator
+        #region H-Scroll Indicator
 
         private void DrawHorizontalScrollIndicator(Graphics g)
         {
