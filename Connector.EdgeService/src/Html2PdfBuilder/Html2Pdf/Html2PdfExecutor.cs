@@ -528,15 +528,15 @@ namespace Connector.EdgeService.Html2PdfBuilder.Html2Pdf
 
         public static Document AddPdfPages(Document rootPdf, PdfMergeRecord candidatePdf)
         {
-            var x = PdfReader.Open(candidatePdf.Data, PdfDocumentOpenMode.Import);
+            var candidateDocument = PdfReader.Open(candidatePdf.Data, PdfDocumentOpenMode.Import);
 
             // An empty input adds nothing and is not an error.
-            if (x is null || x.PageCount == 0)
+            if (candidateDocument is null || candidateDocument.PageCount == 0)
             {
                 return rootPdf;
             }
 
-            var numberOfPagesInread = x.PageCount;
+            var numberOfPagesInread = candidateDocument.PageCount;
 
             //Only verify start page if it is set
             var startpage = candidatePdf.UseAllPages ? 1 : ResolvePageIndex((int) candidatePdf.StartPage, 1, numberOfPagesInread);
@@ -547,7 +547,7 @@ namespace Connector.EdgeService.Html2PdfBuilder.Html2Pdf
 
             for (var i = startpage; i <= endpage; i++)
             {
-                rootPdf.AddPage(x.Pages[i - 1]);
+                rootPdf.AddPage(candidateDocument.Pages[i - 1]);
             }
 
             return rootPdf;

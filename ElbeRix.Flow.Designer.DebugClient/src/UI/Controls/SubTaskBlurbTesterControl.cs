@@ -35,9 +35,9 @@ namespace ElbeRix.Flow.Designer.DebugClient.UI.Controls
 			execPictureBox.Image = null;
 			var newIcon = IconBuilderFactory.GetWorkflowItemIcon(task.IconString, new Bitmap(1, 1), iconPictureBox.Width);
 			iconPictureBox.Image = newIcon;
-			var vtc = ControlPaint.Dark(themeColor, 15);
-			_themeColorBrush = new SolidBrush(vtc);
-			BackColor = vtc;
+			var backColor = ControlPaint.Dark(themeColor, 15);
+			_themeColorBrush = new SolidBrush(backColor);
+			BackColor = backColor;
 			taskTextLabel.Text = task.Text;
 			Margin = new Padding(3);
 			// Handlers are added on every Bind call, so each instance should be bound once or a
@@ -56,10 +56,10 @@ namespace ElbeRix.Flow.Designer.DebugClient.UI.Controls
 			execPictureBox.Image = null;
 			var newIcon = IconBuilderFactory.GetWorkflowItemIcon(_subTask.IconString, new Bitmap(1, 1), iconPictureBox.Width);
 			iconPictureBox.Image = newIcon;
-			var vtc = Color.LightSkyBlue;
-			_themeColorBrush = new SolidBrush(vtc);
+			var backColor = Color.LightSkyBlue;
+			_themeColorBrush = new SolidBrush(backColor);
 			this.blurbsTextBox.BackColor = Color.DeepSkyBlue;
-			BackColor = vtc;
+			BackColor = backColor;
 			taskTextLabel.Text = _subTask.Text;
 			Margin = new Padding(3);
 			// Only item-creation and checklist sub-tasks replace the designer's "Blurbs"

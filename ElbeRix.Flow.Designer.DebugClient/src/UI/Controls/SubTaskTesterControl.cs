@@ -30,9 +30,9 @@ namespace ElbeRix.Flow.Designer.DebugClient.UI.Controls
             subTask = task;
             var newIcon = IconBuilderFactory.GetWorkflowItemIcon(task.IconString, new Bitmap(1, 1), iconPictureBox.Width);
             iconPictureBox.Image = newIcon;
-            var vtc = ControlPaint.Dark(themeColor, 15);
-            themeColorBrush = new SolidBrush(vtc);
-            BackColor = vtc;
+            var backColor = ControlPaint.Dark(themeColor, 15);
+            themeColorBrush = new SolidBrush(backColor);
+            BackColor = backColor;
             taskTextLabel.Text = task.Text;
             Margin = new Padding(3);
 			
@@ -42,10 +42,10 @@ namespace ElbeRix.Flow.Designer.DebugClient.UI.Controls
             }
 
             // Item creation shows no icon and a "+ " label, e.g. "+ Order".
-            if (subTask is ItemCreationSubTask iterationTask)
+            if (subTask is ItemCreationSubTask itemCreationTask)
             {
                 iconPictureBox.Image = null;
-                taskTextLabel.Text = "+ " + iterationTask.NewText;
+                taskTextLabel.Text = "+ " + itemCreationTask.NewText;
             }
             // Handlers are added on every Bind call, so bind each instance once.
             Click += OnClick;
