@@ -19,7 +19,7 @@ namespace ElbeRix.Flow.Designer.Tests
     public class AnalysisTests
     {
         [Fact]
-        public void CheckForErrorsListsAMissingEndAndAScriptTypeErrorAndNothingOnceMended()
+        public void CheckForErrorsListsAMissingEndAndAScriptTypeErrorAndNothingOnceFixed()
         {
             var seen = Run();
 
@@ -32,7 +32,7 @@ namespace ElbeRix.Flow.Designer.Tests
                 "blocker Missing end step @ InitialStepItem",
                 // start -> script -> end, the script adding text to a number.
                 "blocker Expected a 'number', but the term has type 'text'. @ ScriptTaskItem",
-                // The script mended: nothing to list.
+                // The script fixed: nothing to list.
                 "",
                 // The Problems panel slides up with its list.
                 "Problems panel shown",
