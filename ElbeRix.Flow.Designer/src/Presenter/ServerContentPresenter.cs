@@ -341,7 +341,7 @@ namespace ElbeRix.Flow.Designer.Presenter
             // exception, so listeners may get the new name even when the server rejected it. The
             // returned task is the save task, not the continuation, so callers do not wait for the
             // publish.
-            task.ContinueWith((kurt) =>
+            task.ContinueWith((saveTask) =>
                 {
                     ServerApplicationPackageFolderTreeNode folderNode = node as ServerApplicationPackageFolderTreeNode;
                     if (folderNode != null)

@@ -223,8 +223,8 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.User
         /// </summary>
         private IEnumerable<IEnumerable<WorkflowProblem>> FindTemplateStringProblems(IVariableSpace variableSpace, TableVariable source, ImageItem parent, IEnvironment<IModule<Symbol>> modules)
         {
-            var sourceeeee = source.ToVariableSubspace( variableSpace );
-            return FindTemplateStringProblems(sourceeeee, (VariableUsage)null, parent, modules);
+            var rowSpace = source.ToVariableSubspace( variableSpace );
+            return FindTemplateStringProblems(rowSpace, (VariableUsage)null, parent, modules);
         }
         /// <summary>
         /// Returns one sequence per property, flattened by the caller. Each yield builds its own
