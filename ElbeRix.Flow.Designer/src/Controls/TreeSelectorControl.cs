@@ -57,9 +57,9 @@ public class TreeSelectorControl : UserControl
 		};
 		// Node controls are added in the order they appear across each row: expand icon, check
 		// box, text, access icon.
-		treeViewAdv.NodeControls.Add((NodeControl)(object)new ExpandedNodeStateIcon());
-		treeViewAdv.NodeControls.Add((NodeControl)(object)chkbx);
-		treeViewAdv.NodeControls.Add((NodeControl)(object)new NodeTextBox
+		treeViewAdv.NodeControls.Add(new ExpandedNodeStateIcon());
+		treeViewAdv.NodeControls.Add(chkbx);
+		treeViewAdv.NodeControls.Add(new NodeTextBox
 		{
 			DataPropertyName = "Text",
 			UseCompatibleTextRendering = true,
@@ -69,7 +69,7 @@ public class TreeSelectorControl : UserControl
 		{
 			LeftMargin = 5
 		};
-		treeViewAdv.NodeControls.Add((NodeControl)(object)roleAccessIconControl);
+		treeViewAdv.NodeControls.Add(roleAccessIconControl);
 		((InteractiveControl)chkbx).IsEditEnabledValueNeeded += delegate (object s, NodeControlValueEventArgs e)
 		{
 			// A box is locked while relatives imply its state: a checked descendant for
