@@ -200,8 +200,7 @@ namespace ElbeRix.Flow.Designer
         private ExpressionTypeResult GetParameterTypeResult()
         {
             var type = ExpressionParser.Instance.ParseType(ParameterTypeExpression ?? "{}");
-            var result = TypeChecker.Check(type);
-            return result;
+            return TypeChecker.Check(type);
         }
 
         /// <summary>

@@ -553,17 +553,13 @@ namespace ElbeRix.Flow.Designer
 
         public static Container DeserializeContainer(String data)
         {
-            var result = containerSerializer.Deserialize(data);
-
-            return result;
+            return containerSerializer.Deserialize(data);
         }
 
         public static IEnumerable<CanvasItem> DeserializeItems(String data)
         {
             var container = DeserializeContainer(data);
-            var result = DeserializeItems(container.Elements);
-
-            return result;
+            return DeserializeItems(container.Elements);
         }
 
         public static IEnumerable<CanvasItem> DeserializeItems(Container container)
