@@ -226,18 +226,18 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
                     }
                 }
 
-                if (item.Tag is UserStepExitConfiguration exitConfiguration && DesignerWorkflowSearch.TryMatchString(exitConfiguration.Text, searchCondition, out var result3))
+                if (item.Tag is UserStepExitConfiguration exitConfiguration && DesignerWorkflowSearch.TryMatchString(exitConfiguration.Text, searchCondition, out var exitTextMatch))
                 {
-                    yield return new WorkflowSearchResult(result3, item);
+                    yield return new WorkflowSearchResult(exitTextMatch, item);
                 }
 
                 if (item.Tag is FlowRuleCollection ruleCollection)
                 {
                     foreach (FlowRule rule in ruleCollection.Rules)
                     {
-                        if (DesignerWorkflowSearch.TryMatchScript(rule.ToFlowScriptExpression(), searchCondition, out var result2))
+                        if (DesignerWorkflowSearch.TryMatchScript(rule.ToFlowScriptExpression(), searchCondition, out var ruleMatch))
                         {
-                            yield return new WorkflowSearchResult(result2, item);
+                            yield return new WorkflowSearchResult(ruleMatch, item);
                         }
                     }
                 }

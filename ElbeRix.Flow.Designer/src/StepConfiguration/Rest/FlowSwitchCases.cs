@@ -580,7 +580,7 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.Rest
                     break;
                 default:
                     {
-                        string text2 = "response";
+                        string responseExpression = "response";
                         // When the body kind and the response kind differ, the contents are
                         // re-encoded as UTF-8. Without this, "contents" would not have the type
                         // that GetResponseVariable declares.
@@ -600,13 +600,13 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.Rest
                                 }
                                 if (ResponseType != RestResponseType.JSON)
                                 {
-                                    text2 = "{ contents: textResponse, statusCode: response.statusCode, reasonPhrase: response.reasonPhrase, headers: response.headers }";
+                                    responseExpression = "{ contents: textResponse, statusCode: response.statusCode, reasonPhrase: response.reasonPhrase, headers: response.headers }";
                                 }
                                 else
                                 {
                                     // For JSON, textResponse is wrapped so it can be used below with ".contents".
                                     stringBuilder.AppendLine("let textResult = { contents: textResponse };");
-                                    text2 = "textResult";
+                                    responseExpression = "textResult";
                                 }
                             }
                             else
@@ -621,7 +621,7 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.Rest
                                 }
                                 if (ResponseType != RestResponseType.JSON)
                                 {
-                                    text2 = "{ contents: binaryResponse, statusCode: response.statusCode, reasonPhrase: response.reasonPhrase, headers: response.headers }";
+                                    responseExpression = "{ contents: binaryResponse, statusCode: response.statusCode, reasonPhrase: response.reasonPhrase, headers: response.headers }";
                                 }
                             }
                         }
@@ -629,19 +629,19 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.Rest
                         // the JSON branches below parse the contents.
                         if (ResponseType == RestResponseType.Text || ResponseType == RestResponseType.Binary)
                         {
-                            stringBuilder.AppendLine("return " + text2);
+                            stringBuilder.AppendLine("return " + responseExpression);
                         }
                         else if (FailOnUnsuccessfulResponse)
                         {
                             // With FailOnUnsuccessfulResponse set, a failed call has already
                             // raised an error, so the contents are deserialized directly.
-                            stringBuilder.AppendLine("return { contents: JSON.deserialize<Response>(" + text2 + ".contents),  statusCode: response.statusCode, reasonPhrase: response.reasonPhrase, headers: response.headers }");
+                            stringBuilder.AppendLine("return { contents: JSON.deserialize<Response>(" + responseExpression + ".contents),  statusCode: response.statusCode, reasonPhrase: response.reasonPhrase, headers: response.headers }");
                         }
                         else
                         {
                             // Without FailOnUnsuccessfulResponse, a failed call gives null data
                             // instead of trying to parse an error body.
-                            stringBuilder.AppendLine("let data = case when success then JSON.deserialize<Response>(" + text2 + ".contents) else null end;");
+                            stringBuilder.AppendLine("let data = case when success then JSON.deserialize<Response>(" + responseExpression + ".contents) else null end;");
                             stringBuilder.AppendLine("return { contents: data, statusCode: response.statusCode, reasonPhrase: response.reasonPhrase, headers: response.headers }");
                         }
                         break;
