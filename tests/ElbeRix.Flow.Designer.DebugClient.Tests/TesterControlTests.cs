@@ -85,6 +85,26 @@ namespace ElbeRix.Flow.Designer.DebugClient.Tests
         }
 
         [Fact]
+        public void ImageSelectionRechecksTheInputOnDeselectAndInMultiSelect()
+        {
+            var item = new ImageSelectionItem { Prompt = "Damage" };
+            for (var i = 0; i < 2; i++)
+                item.Cells.Add(new ImageSelectionItemCell { Index = i, Text = "Picture " + i });
+            var checks = 0;
+            var control = new ImageSelectionItemTesterControl(item, () => checks++);
+            var cells = control.Controls[0].Controls.OfType<ImageSelectionItemCellTesterControl>().ToList();
+
+            Click(cells[0]);
+            Click(cells[0]);
+            Assert.False(item.Cells[0].IsSelected);
+            Assert.Equal(2, checks);
+
+            item.Template.MultiSelect = true;
+            Click(cells[1]);
+            Assert.Equal(3, checks);
+        }
+
+        [Fact]
         public void CheckListRowsStartTheSubworkflowOfOpenItemsOnly()
         {
             var checkList = new CheckListSubTask { Text = "Inspect", WorkflowVersion = Guid.NewGuid() };

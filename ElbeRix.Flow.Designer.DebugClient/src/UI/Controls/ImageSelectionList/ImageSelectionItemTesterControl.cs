@@ -36,8 +36,7 @@ namespace ElbeRix.Flow.Designer.DebugClient.UI.Controls.ImageSelectionList
 
         /// <summary>
         /// Enforces single selection: selecting a picture clears every other selected one.
-        /// Deselecting, or any change in multi-select mode, does not call updateInputAcceptable
-        /// from here.
+        /// Every change, selecting or deselecting in either mode, calls updateInputAcceptable.
         /// </summary>
         private void OnCellSelected(object sender, ImageSelectionItemCell item)
         {
@@ -50,8 +49,8 @@ namespace ElbeRix.Flow.Designer.DebugClient.UI.Controls.ImageSelectionList
                 {
                     c.SetSelection(false);
                 }
-                this.updateInputAcceptable.Invoke();
             }
+            this.updateInputAcceptable.Invoke();
         }
 
         protected override void Dispose(bool disposing)
