@@ -668,6 +668,7 @@ namespace ElbeRix.Flow.Connector.UI
             if (commandTypeComboBox.SelectedIndex == -1)
             {
                 ValidateSql(sqlToValidate, false);
+                return;
             }
 
             // List and record queries have their aliases checked. Scripts get the alias check only
@@ -743,7 +744,7 @@ namespace ElbeRix.Flow.Connector.UI
 
             // Unknown variables reported by the task parser are found in the editor text by prefix
             // and name. Each match becomes a warning at a 1-based line and column.
-            var taskResult = connector.ParseTask(CommandElementContents.First()).FindErrors(variableSpace);
+            var taskResult = CommandElementContents.SelectMany(c => connector.ParseTask(c).FindErrors(variableSpace));
             foreach (var unknownVar in taskResult.OfType<UnknownVariableTaskConfigurationError>())
             {
                 errors.AddRange(scintilla.FindReplace

@@ -1,4 +1,7 @@
+using System;
 using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using System.Xml.Linq;
 using ElbeRix.Flow.Connector.UI;
 using ElbeRix.Flow.Engine.Model.Variables;
@@ -26,6 +29,25 @@ namespace ElbeRix.Flow.Connector.Database.Tests
                 Assert.Equal(FlowConnectorOutputType.Value, editor.RootOutputType);
                 Assert.True(editor.IsAcceptable);
                 Assert.True(editor.IsReversible);
+            }
+        }
+
+        [Fact]
+        public void ValidateWithNoCallTypeSelectedChecksTheSqlAsTyped()
+        {
+            // MySQL connectors are not offered the script call type, so a saved MySQL script opens
+            // with no call type selected.
+            var task = MariaDb.Task("script", "update customers set name = @name where id = 1");
+
+            using (var editor = (DatabaseCommandEditor)new DatabaseConnectorUI().CreateTaskEditor(MariaDb.Connector(), null))
+            {
+                editor.Bind(task, new WorkflowVariableCollection(SimpleVariable.Text("name")));
+                Assert.Empty(editor.CommandElementContents);
+
+                Control Field(string name) => (Control)typeof(DatabaseCommandEditor).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(editor);
+                typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Field("validateSqlButton"), new object[] { EventArgs.Empty });
+
+                Assert.Equal("update customers set name = @name where id = 1", Field("scintilla").Text);
             }
         }
     }
