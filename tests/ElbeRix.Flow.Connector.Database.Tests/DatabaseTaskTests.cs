@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Xml.Linq;
 using ElbeRix.Flow.Engine.Runtime.Data;
 using Xunit;
@@ -121,6 +124,35 @@ namespace ElbeRix.Flow.Connector.Database.Tests
                 new DatabaseConnector().Initialize(new System.Collections.Generic.Dictionary<string, string> { { "serverType", "MySql" } }, null, "db", null));
 
             Assert.Equal("The configuration requires an 'instance' setting", error.Message);
+        }
+
+        [Fact]
+        public void IfsTaskRunInTheProgramsDomainRemovesItsAssemblyResolver()
+        {
+            // Without an own AppDomain the IFS assemblies are resolved in this domain while the task
+            // runs; no IFS provider is installed here, so the run fails before any is resolved.
+            var configPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "IFSConfiguration.xml");
+            File.WriteAllText(configPath, "<IFSConfiguration ownAppDomainRequired=\"false\" />");
+            try
+            {
+                var connector = new DatabaseConnector();
+                connector.Initialize(new Dictionary<string, string>
+                {
+                    { "serverType", "IFSApplications" }, { "instance", "http://127.0.0.1:1/ifs" }, { "userName", "ifsapp" }
+                }, null, "ifs", null);
+                var resolvers = typeof(AppDomain).GetField("AssemblyResolve", BindingFlags.Instance | BindingFlags.NonPublic)
+                                ?? typeof(AppDomain).GetField("_AssemblyResolve", BindingFlags.Instance | BindingFlags.NonPublic);
+                int Count() => ((Delegate)resolvers.GetValue(AppDomain.CurrentDomain))?.GetInvocationList().Length ?? 0;
+                var before = Count();
+
+                Assert.ThrowsAny<Exception>(() => MariaDb.Run(connector, MariaDb.Task("singleValueQuery", "select 1 from dual")));
+
+                Assert.Equal(before, Count());
+            }
+            finally
+            {
+                File.Delete(configPath);
+            }
         }
 
         [Fact]

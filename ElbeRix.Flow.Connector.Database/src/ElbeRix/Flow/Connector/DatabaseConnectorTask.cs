@@ -292,13 +292,10 @@ namespace ElbeRix.Flow.Connector
 
                         ResolveEventHandler assemblyResolve = null;
                         // The handler stays registered until Execute finishes. The cleanup action
-                        // that removes it is set only when the handler first runs, so if no
-                        // assembly is ever resolved, the handler stays attached to the current
-                        // AppDomain after this call.
+                        // that removes it is set as soon as it is added, so it is removed whether
+                        // or not any assembly was resolved through it.
                         assemblyResolve = (sender, args) =>
                         {
-                            cleanupAction = () => AppDomain.CurrentDomain.AssemblyResolve -= assemblyResolve;
-
                             // Lookup uses only the simple name, the part before the first comma of
                             // the full assembly name. For example "Ifs.Fnd.AccessProvider,
                             // Version=..., Culture=neutral" is looked up as
@@ -311,6 +308,7 @@ namespace ElbeRix.Flow.Connector
                         };
 
                         AppDomain.CurrentDomain.AssemblyResolve += assemblyResolve;
+                        cleanupAction = () => AppDomain.CurrentDomain.AssemblyResolve -= assemblyResolve;
                     }
                     
                     return InternalExecute(input, userName, password, taskAuthorization, treasurer, packingKit,
