@@ -1,4 +1,5 @@
 using Engine.Scripting2.Parsing;
+using Engine.Scripting2.Syntax;
 using Xunit;
 
 namespace Engine.Scripting2.Tests;
@@ -64,6 +65,18 @@ public class ParsingTests
         var error = program.ParseErrors.First(e => e.ParseSuggestion.IsSome);
         Assert.Equal("Expected 'then'.", error.Message.Item);
         Assert.Contains("then", error.ParseSuggestion.Otherwise(default(Located<Typing.Suggestion>)).Item.Environment.KnownNames());
+    }
+
+    [Fact]
+    public async Task ARewriteReachesBothSourcesAndTheKeysOfAJoin()
+    {
+        var join = ExpressionParser.Instance.ParseExpression("orders as o join customers as c on o.customer = c.id");
+        Assert.Empty(join.ParseErrors);
+        var count = 0;
+
+        var rewritten = await join.Node.Item.MapChildren(e => new ValueTask<Located<ISynExpr>>(e.Replace(SynExpr.Identifier(e.Replace("n" + count++)))));
+
+        Assert.Equal(new[] { "n0", "n1", "n2", "n3" }, rewritten.AllIdentifiers().OrderBy(n => n));
     }
 
     [Fact]

@@ -21,12 +21,21 @@ internal sealed class SynJoinOn(
         interpreter.JoinOn(context, Source, Alias, OtherSource, OtherAlias, JoinOnField, Type);
 
     /// <summary>
-    /// Returns this node unchanged. Neither the sources nor the join field expressions are passed
-    /// to f.
+    /// The source is mapped first, then the other source, then each join field's left and right in
+    /// order. Each field keeps its own location; aliases and the join type are kept as they are.
     /// </summary>
-    public override ValueTask<ISynExpr> MapChildren(
+    public override async ValueTask<ISynExpr> MapChildren(
         Func<Located<ISynExpr>, ValueTask<Located<ISynExpr>>> f) =>
-        new(this);
+        new SynJoinOn(
+            await f(Source),
+            Alias,
+            await f(OtherSource),
+            OtherAlias,
+            await JoinOnField
+                .ToAsyncEnumerable()
+                .SelectAwaitWithoutCancellation(async fld => fld.Replace(new SynJoinOnField(await f(fld.Item.Left), await f(fld.Item.Right))))
+                .ToListAsync(),
+            Type);
 }
 
 /// <summary>
