@@ -25,6 +25,9 @@ namespace ElbeRix.Flow.Designer
         private System.Windows.Forms.TextBox labelTextBox;
         private System.Windows.Forms.Label clDataSetWarningLabel;
 
+        /// <summary> The relation of each relation combo item, in the order InitializeComponent lists them. </summary>
+        private static readonly FlowRuleCollection.RuleRelation[] comboRelations = { FlowRuleCollection.RuleRelation.Any, FlowRuleCollection.RuleRelation.All, FlowRuleCollection.RuleRelation.None };
+
         public PathEditorControl()
         {
             this.InitializeComponent();
@@ -106,6 +109,7 @@ namespace ElbeRix.Flow.Designer
             if (rulesOrNull != null)
             {
                 int initialTop = this.ruleListEditor.Top;
+                this.conditionRelationCombo.SelectedIndex = Array.IndexOf(comboRelations, rulesOrNull.Relation);
 
                 foreach (FlowRule rule in rulesOrNull.Rules)
                 {
@@ -128,10 +132,11 @@ namespace ElbeRix.Flow.Designer
         {
             get
             {
-                // The collection is rebuilt from the row editors on every get, so it reflects
-                // their current state. Every row must be a SimplifiedRuleEditorControl, or the
-                // cast throws.
-                return new FlowRuleCollection() { Rules = this.ruleListEditor.RowContentControls.Cast<SimplifiedRuleEditorControl>().Select(c => c.Rule).Cast<FlowRule>().ToList() };
+                // The collection is rebuilt from the row editors and the relation combo on every
+                // get, so it reflects their current state. No selection, or "None of the other
+                // routes are taken", which no relation names, gives the default relation. Every
+                // row must be a SimplifiedRuleEditorControl, or the cast throws.
+                return new FlowRuleCollection() { Relation = comboRelations.ElementAtOrDefault(this.conditionRelationCombo.SelectedIndex), Rules = this.ruleListEditor.RowContentControls.Cast<SimplifiedRuleEditorControl>().Select(c => c.Rule).Cast<FlowRule>().ToList() };
             }
         }
 
