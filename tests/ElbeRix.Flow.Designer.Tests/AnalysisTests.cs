@@ -7,6 +7,7 @@ using ElbeRix.Flow.Designer.CanvasItems;
 using ElbeRix.Flow.Designer.Dockables;
 using ElbeRix.Flow.Designer.Forms;
 using ElbeRix.Flow.Designer.StepConfiguration;
+using ElbeRix.Flow.Designer.StepConfiguration.Rest;
 using WeifenLuo.WinFormsUI.Docking;
 using Xunit;
 
@@ -37,6 +38,13 @@ namespace ElbeRix.Flow.Designer.Tests
                 // The Problems panel slides up with its list.
                 "Problems panel shown",
             }, seen);
+        }
+
+        [Fact]
+        public void CheckForErrorsListsATypeErrorInAPostStepsJsonBody()
+        {
+            Assert.Equal(new[] { "blocker Expected a 'number', but the term has type 'text'. @ RestCallItem" },
+                DesignerHarness.Run<AnalysisRunner>((runner, host) => runner.RunRestBody(host)));
         }
 
         private static List<string> Run() =>
@@ -78,6 +86,34 @@ namespace ElbeRix.Flow.Designer.Tests
                     shown.Add(Check(shown.Last()));
                     ClickWhere(Ui(() => DockPanelOf(mainForm).Controls.OfType<AutoHideStripBase>().Single()), content => content == ErrorList());
                     shown.Add(Ui(() => ShownArea(Field<ListView>(ErrorList(), "listView")).Height > 0) ? "Problems panel shown" : "Problems panel blank");
+                }
+                catch (Exception e) { shown.Add("failed: " + e); }
+            }
+            return Close();
+        }
+
+        /// <summary>start -> POST step with a JSON body adding text to a number -> end, then Check for errors.</summary>
+        public List<string> RunRestBody(string cloudHost)
+        {
+            if (StartThenOpenLink(cloudHost))
+            {
+                try
+                {
+                    ClickTab(Ui(CanvasTab));
+                    WaitFor(() => Ui(() => mainForm.FrontmostWorkflowEditor != null && ErrorList().GetType().GetProperty("WorkflowEditor").GetValue(ErrorList()) == mainForm.FrontmostWorkflowEditor));
+                    var canvas = mainForm.FrontmostWorkflowEditor.ObjectCanvas;
+                    Ui(() =>
+                    {
+                        var start = canvas.Items.OfType<InitialStepItem>().Single();
+                        var rest = new RestCallItem { Center = new PointF(start.Center.X + 150, start.Center.Y) };
+                        rest.Tag = new RestCallConfiguration { Method = RestMethod.POST, UrlExpression = "/orders", TargetVariableName = "reply", BodyType = RestRequestBodyType.JsonSerialized, BodyExpression = "{ total: 1 + 'a' }", ResponseType = RestResponseType.Text, ResultTypeExpression = "{}" };
+                        var end = new TerminateTaskItem { Center = new PointF(start.Center.X + 300, start.Center.Y) };
+                        canvas.Add(rest);
+                        canvas.Add(end);
+                        canvas.Add(Arrow(start, rest));
+                        canvas.Add(Arrow(rest, end));
+                    });
+                    shown.Add(Check(""));
                 }
                 catch (Exception e) { shown.Add("failed: " + e); }
             }

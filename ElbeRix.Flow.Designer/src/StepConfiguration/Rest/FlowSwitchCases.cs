@@ -194,7 +194,7 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.Rest
         private string? _bodyExpression;
 
         /// <summary>
-        /// Type check cache for the body expression. It is cleared by the BodyExpression setter.
+        /// The last type check of the body expression. It is cleared by the BodyExpression setter.
         /// </summary>
         [NonSerialized]
         private ExpressionTypeResult? _cachedBodyExpressionTypeResult;
@@ -359,7 +359,7 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.Rest
                 }
                 else if (BodyType == RestRequestBodyType.JsonSerialized)
                 {
-                    ExpressionTypeResult expressionTypeResult = GetBodyTypeResult();
+                    ExpressionTypeResult expressionTypeResult = GetBodyTypeResult(variableSpace, modules);
                     foreach (WorkflowProblem item5 in expressionTypeResult.Errors.Select((Located<TypeError> e) => e.Item.ToWorkflowProblem(step)))
                     {
                         yield return item5;
@@ -398,15 +398,11 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.Rest
             return _cachedResultVariable;
         }
 
-        private ExpressionTypeResult GetBodyTypeResult()
+        private ExpressionTypeResult GetBodyTypeResult(IVariableSpace variableSpace, IEnvironment<IModule<Symbol>> modules)
         {
-            if (_cachedBodyExpressionTypeResult != null)
-            {
-                return _cachedBodyExpressionTypeResult;
-            }
-            // This parses ResultTypeExpression, not BodyExpression. The result is cached until
-            // BodyExpression is set.
-            ExpressionTypeResult expressionTypeResult = TypeChecker.Check(ExpressionParser.Instance.ParseType(ResultTypeExpression));
+            // The body is an expression over the step's variables, which change without
+            // BodyExpression being set, so it is checked anew on every call.
+            ExpressionTypeResult expressionTypeResult = TypeChecker.Check(ExpressionParser.Instance.ParseExpression(BodyExpression), new VariableSpaceEnvironment(variableSpace, modules), modules);
             _cachedBodyExpressionTypeResult = expressionTypeResult;
             return expressionTypeResult;
         }
