@@ -151,12 +151,12 @@ namespace ElbeRix.Flow.Designer.Canvas
             newCanvas.IsRevisionAware = false;
             newCanvas.ViewScale = 1;
             
-            // search our Bounds
-            var points = GetAllPointsFromItems(this.Items);
+            // search our Bounds; an empty canvas counts as the single point 0,0 so the picture is
+            // just the blank margin.
+            var points = GetAllPointsFromItems(this.Items).DefaultIfEmpty();
 
             var backColor = Color.White;
 
-            // If there are no items, Min and Max throw on an empty sequence.
             var minx = points.Min(p => p.X);
             var miny = points.Min(p => p.Y);
             var maxx = points.Max(p => p.X);
@@ -204,9 +204,10 @@ namespace ElbeRix.Flow.Designer.Canvas
                     // image is rendered.
                     newCanvas.Add(innerItems);
                  
-                    var points = GetAllPointsFromItems(subItemsContainer.GetItems());
+                    // A container with no items counts as the single point 0,0, so its picture is
+                    // just the blank margin.
+                    var points = GetAllPointsFromItems(subItemsContainer.GetItems()).DefaultIfEmpty();
 
-                    // A container with no items makes Min throw.
                     var minx = points.Min(p => p.X);
                     var miny = points.Min(p => p.Y);
                     var maxx = points.Max(p => p.X);

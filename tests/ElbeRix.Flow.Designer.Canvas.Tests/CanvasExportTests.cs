@@ -103,5 +103,22 @@ namespace ElbeRix.Flow.Designer.Canvas.Tests
                 File.Delete(file);
             }
         }
+
+        [Fact]
+        public void EmptyCanvasIsExportedAsABlankPictureAndKeepsItsView()
+        {
+            using (var canvas = new TestCanvas())
+            {
+                canvas.ViewScale = 2F;
+
+                var images = canvas.ToImage("Empty");
+
+                // Just the blank margin, and the view is as it was.
+                Assert.Single(images);
+                Assert.Equal(124, images[0].Image.Width);
+                Assert.Equal(2F, canvas.ViewScale);
+            }
+        }
+
     }
 }
