@@ -120,5 +120,23 @@ namespace ElbeRix.Flow.Designer.Canvas.Tests
             }
         }
 
+        [Fact]
+        public void ShapesInsideAnSvgGroupAreDrawnWithTheGroupsTransform()
+        {
+            var svg = SvgDocument.FromSvg<SvgDocument>(
+                "<svg xmlns='http://www.w3.org/2000/svg' width='10' height='10'><g transform='translate(3,4)'><rect x='0' y='0' width='5' height='5' fill='#ff0000'/></g></svg>");
+            var document = new PdfDocument();
+            var page = document.AddPage();
+            using (var g = XGraphics.FromPdfPage(page))
+                g.DrawSvg(svg, new RectangleF(0, 0, 10, 10), XGraphicsExtensions.SvgOptions.None);
+            var content = Encoding.ASCII.GetString(page.Contents.CreateSingleContent().Stream.UnfilteredValue);
+
+            // The red rectangle is filled while the group's translation is still in force: no
+            // graphics state is restored (Q) between the two.
+            var translation = content.IndexOf("1 0 0 1 3 4 cm");
+            var redFill = content.IndexOf("1 0 0 rg");
+            Assert.True(translation >= 0 && redFill > translation, content);
+            Assert.DoesNotContain("Q", content.Substring(translation, redFill - translation));
+        }
     }
 }

@@ -32,17 +32,17 @@ namespace ElbeRix.Flow.Designer.Canvas.Extensions
             // Declared before assignment so the lambda can call itself for child elements.
             drawVis = (vis) =>
             {
+                // Each element's transforms are scoped by Save/Restore so they apply to its
+                // children but never leak to siblings.
+                g.Save();
+                foreach (var transform in vis.Transforms ?? new SvgTransformCollection())
+                {
+                    g.MultiplyTransform(transform.Matrix);
+                }
                 // Elements without path points draw nothing themselves but their children are
                 // still visited.
                 if (vis.Path(renderer).PointCount > 0)
                 {
-                    // Each element's transforms are scoped by Save/Restore so they never leak to
-                    // siblings.
-                    g.Save();
-                    foreach (var transform in vis.Transforms ?? new SvgTransformCollection())
-                    {
-                        g.MultiplyTransform(transform.Matrix);
-                    }
                     var path = GdiConvert.ToXGraphicsPath(vis.Path(renderer).PathPoints.ToArray(), vis.Path(renderer).PathTypes, vis.Path(renderer).FillMode);
 
                     var fill = vis.Fill?.GetBrush(vis, renderer, vis.FillOpacity, false);
@@ -67,13 +67,12 @@ namespace ElbeRix.Flow.Designer.Canvas.Extensions
                             g.DrawPath(options.HasFlag(SvgOptions.Wireframe) ? System.Drawing.Pens.Black : pen, path);
                         }
                     }
-
-                    g.Restore();
                 }
                 foreach (var child in vis.Children.OfType<SvgVisualElement>())
                 {
                     drawVis(child);
                 }
+                g.Restore();
             };
 
             // Using the smaller ratio keeps the aspect ratio. A 100x50 SVG in a 200x200 rect gets
