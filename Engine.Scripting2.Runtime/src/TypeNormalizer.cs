@@ -261,8 +261,7 @@ internal class TypeToDefaultVisitor : ITypeVisitor<Unit, Maybe<Value>>
         IReadOnlyList<Tau> arguments,
         IEnvironment<TypeConstructor> universe,
         IEnvironment<ITypeContainer> modules
-    ) => universe.Get(name)
-        .Select(c => c.Apply(universe, arguments))
+    ) => Tau.TraverseReference(name, module, arguments, universe, modules)
         .Then(t => t.Accept(this, unit));
 
     public Maybe<Value> VisitSequence(Unit unit, Tau elementType, bool isLazy) =>
