@@ -73,4 +73,15 @@ public class RunTests
 
         Assert.Equal("[{k: \"x\"}, {k: \"y\"}]", await Playground.Print(script));
     }
+
+    [Fact]
+    public async Task ATypeCanNameATypeOfAModuleDefinedInTheScript()
+    {
+        const string script = "module M { type T = 'a' | 'b' }\n" +
+            "type R = { t: M.T }\n" +
+            "let r = new R {}\n" +
+            "return r.t";
+
+        Assert.Equal("\"a\"", await Playground.Print(script));
+    }
 }
