@@ -98,7 +98,8 @@ namespace ElbeRix.Flow.Designer.Controls.Branding
 
                 // A theme with an empty identifier is treated as unsaved; it is given a fresh
                 // identifier here, so Save must pass IsNew rather than re-test the identifier.
-                IsNew = (sharedTheme.Identifier == Guid.Empty);
+                // Reverting reloads the same start object, so an unsaved theme stays new.
+                IsNew = (sharedTheme.Identifier == Guid.Empty) || (IsNew && sharedTheme == StartSharedTheme);
 
                 // The new identifier is written onto the caller's object before copying, so start
                 // and current share it and a later Revert keeps the same identifier instead of
@@ -336,6 +337,9 @@ namespace ElbeRix.Flow.Designer.Controls.Branding
 
                 IsNew = false;
                 IsChanged = false;
+                // The saved values become the start that later edits are compared with and that
+                // Revert restores.
+                UpdateThemes(CurrentSharedTheme);
 
                 buttonRevert.Enabled = buttonSave.Enabled = false;
             }
@@ -350,9 +354,8 @@ namespace ElbeRix.Flow.Designer.Controls.Branding
 
         protected override void Revert(bool silent)
         {
-            // Reloading the start theme rebuilds the copy and the grid; IsNew is recomputed from
-            // the identifier, which is no longer empty, so a reverted new theme counts as
-            // existing.
+            // Reloading the start theme rebuilds the copy and the grid; a reverted new theme
+            // stays new although its identifier is no longer empty, so Save still creates it.
             Reload(StartSharedTheme);
         }
 
