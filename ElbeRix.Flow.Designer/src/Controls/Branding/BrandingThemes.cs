@@ -181,13 +181,16 @@ namespace ElbeRix.Flow.Designer.Controls.Branding
             }
         }
         /// <summary>
-        /// Every Modified message sets the buttons from that theme's state, even when it is not the
-        /// selected row.
+        /// A Modified message for the selected row's theme sets the buttons from its new state, by
+        /// the same rule as a selection; messages for other themes leave them as they are.
         /// </summary>
         public void MessageReceived(SharedTheme messageObject, MessageChangeType messageChangeType)
         {
-            if (messageChangeType == MessageChangeType.Change)
-                activateButton.Enabled = deleteButton.Enabled = !messageObject.IsActive;
+            if (messageChangeType == MessageChangeType.Change && messageObject.Identifier == themesGridView.SelectedRowDataOrNull?.Identifier)
+            {
+                deleteButton.Enabled = !messageObject.IsActive && !messageObject.IsDefault;
+                activateButton.Enabled = !messageObject.IsActive;
+            }
         }
     }
 
