@@ -44,7 +44,7 @@ namespace ElbeRix.Flow.Designer.Controls.Monitoring {
         /// Raised after a task is reassigned or removed so the owner can refresh its list.
         /// </summary>
         public event System.Action TaskModifed;
-        private MonitoringPresenter Presenter { get; }
+        internal MonitoringPresenter Presenter { get; set; }
 
         private SharedMonitoringTask Task { get; set; }
 

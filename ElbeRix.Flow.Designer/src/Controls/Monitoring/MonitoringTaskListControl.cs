@@ -19,7 +19,7 @@ namespace ElbeRix.Flow.Designer.Controls.Monitoring
 
         private SharedExtendedQueryResponse<SharedMonitoringTask> PagedTasks { get; set; }
 
-        private MonitoringPresenter Presenter { get; }
+        internal MonitoringPresenter Presenter { get; set; }
 
         private SizeChangeThrottler SizeChangeThrottler { get; }
 

@@ -17,11 +17,8 @@ namespace ElbeRix.Flow.Designer.Controls.Monitoring
         {
             InitializeComponent();
 
-            SessionHandler.Current.RegisterSessionDependentObject(this);
-
-            // Presenter is still null here unless ProvideSession already ran during registration.
-            // These controls hold on to the value they were given, and replacing Presenter later
-            // does not update them.
+            // The list and details start without a presenter; ProvideSession hands each session's
+            // presenter to them as well.
             this.ListControl = new MonitoringTaskListControl(this.Presenter) { Dock = System.Windows.Forms.DockStyle.Fill };
             // A list reload clears the details panel. Selecting a row shows that task.
             this.ListControl.RefreshClicked += async () => { await DetailsControl.Reload(null); };
@@ -37,6 +34,9 @@ namespace ElbeRix.Flow.Designer.Controls.Monitoring
             this.DetailsControl.TaskModifed += async () => await this.DetailsControl_TaskModifed();
 
             this.splitContainer.Panel2.Controls.Add(this.DetailsControl);
+
+            // Registered once the list and details exist, so a session already running reaches them.
+            SessionHandler.Current.RegisterSessionDependentObject(this);
         }
 
         private async System.Threading.Tasks.Task DetailsControl_TaskModifed()
@@ -56,13 +56,14 @@ namespace ElbeRix.Flow.Designer.Controls.Monitoring
 
         public void ProvideSession(AdminSession adminSession)
         {
-            // Each new session creates a new presenter. Ending the session drops it.
-            this.Presenter = new MonitoringPresenter(adminSession);
+            // Each new session creates a new presenter for this control, the list and the details.
+            // Ending the session drops it from all three.
+            this.Presenter = this.ListControl.Presenter = this.DetailsControl.Presenter = new MonitoringPresenter(adminSession);
         }
 
         public void SessionEnded(bool hard)
         {
-            this.Presenter = null;
+            this.Presenter = this.ListControl.Presenter = this.DetailsControl.Presenter = null;
         }
 
         public bool TryUnloadSessionDependencies()
