@@ -22,6 +22,7 @@ internal sealed class HybridExecution : IAsyncDisposable {
 	/// </summary>
 	private readonly Stack<ConfiguredCancelableAsyncEnumerable<Value>.Enumerator> _enumerators;
 	private readonly RuntimeModuleEnvironment _localModules;
+	private bool _hasInitializedModules;
 	private int _pc;
 
 	public HybridExecution(
@@ -40,8 +41,9 @@ internal sealed class HybridExecution : IAsyncDisposable {
 		var runtimeEnvironment = new RuntimeEnvironment(env);
 		_localModules = new RuntimeModuleEnvironment(exe.LocallyDefinedModules, modules, env);
 		// Local modules are built before the types below are resolved, so a type can name a local
-		// module's type. A generator builds its execution only when it is enumerated.
+		// module's type.
 		_localModules.Initialize();
+		_hasInitializedModules = true;
 		var (valueEnv, moduleEnv) = OpenModules(modules, exe.OpenModules, runtimeEnvironment);
 
 		_environment = new HybridExecutionEnvironment(valueEnv, exe.Locals);
@@ -162,6 +164,13 @@ internal sealed class HybridExecution : IAsyncDisposable {
 	}
 
 	public async ValueTask<Maybe<Value>> Run() {
+		// Local modules are built in the constructor, which a generator reaches only when it is
+		// enumerated, so a generator that is never enumerated never runs its module bodies.
+		if (!_hasInitializedModules) {
+			_localModules.Initialize();
+			_hasInitializedModules = true;
+		}
+
 		var pc = _pc;
 		ConfiguredCancelableAsyncEnumerable<Value>.Enumerator? currentEnumerator = _enumerators.Count == 0 ? null : _enumerators.Peek();
 
