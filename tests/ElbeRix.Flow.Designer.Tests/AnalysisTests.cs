@@ -8,6 +8,11 @@ using ElbeRix.Flow.Designer.Dockables;
 using ElbeRix.Flow.Designer.Forms;
 using ElbeRix.Flow.Designer.StepConfiguration;
 using ElbeRix.Flow.Designer.StepConfiguration.Rest;
+using ElbeRix.Flow.Designer.StepConfiguration.User;
+using ElbeRix.Flow.Designer.Util;
+using ElbeRix.Flow.Engine.Model.Variables;
+using Engine.Scripting2;
+using Engine.Scripting2.Typing;
 using WeifenLuo.WinFormsUI.Docking;
 using Xunit;
 
@@ -38,6 +43,18 @@ namespace ElbeRix.Flow.Designer.Tests
                 // The Problems panel slides up with its list.
                 "Problems panel shown",
             }, seen);
+        }
+
+        [Fact]
+        public void ImageSelectionWhoseOldSourceIsNotATableIsABlockerAndYieldsNothing()
+        {
+            var space = new WorkflowVariableCollection(SimpleVariable.Number("total"));
+            var image = new ImageSelectionInstruction { Source = new DesignerVariableUsage { Path = { "total" } }, Target = "pick" };
+
+            Assert.Equal(new[] { "Image Selection input requires a Table Variable to be selected" },
+                image.FindProblems(space, null, EmptyEnvironment<IModule<Symbol>>.Instance).Select(p => p.Text).ToArray());
+            Assert.Empty(new UserInstructionCollection { Instructions = new InstructionBase[] { image } }
+                .GetOutput(null, space, null, EmptyEnvironment<IModule<Symbol>>.Instance, null));
         }
 
         [Fact]

@@ -116,7 +116,7 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.User
                 {
                     return Actually.No<TableVariable>();
                 }
-                tableVariable = variableSpace.Resolve<TableVariable>(Source);
+                tableVariable = variableSpace.Resolve<WorkflowVariable>(Source) as TableVariable;
                 if (tableVariable == null)
                 {
                     return Actually.No<TableVariable>();
@@ -138,7 +138,7 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.User
                     {
                         return Actually.No<TableVariable>();
                     }
-                    tableVariable = variableSpace.Resolve<TableVariable>(usage);
+                    tableVariable = variableSpace.Resolve<WorkflowVariable>(usage) as TableVariable;
                     if (tableVariable == null)
                     {
                         return Actually.No<TableVariable>();
@@ -218,9 +218,18 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.User
                     }
                     else
                     {
-                        // Source has only been checked with CanResolve here. The result is wrapped
-                        // without a null check, unlike the path in GetSourceVariable.
-                        sourceTable = Actually.Yes(variableSpace.Resolve<TableVariable>(Source));
+                        // As for a SourceReference variable below, a variable of the wrong kind
+                        // gives a "requires a Table Variable" blocker rather than a table.
+                        var sourceTableVariable = variableSpace.Resolve<WorkflowVariable>(Source) as TableVariable;
+                        if (sourceTableVariable == null)
+                        {
+                            yield return WorkflowProblem.Blocker("Image Selection input requires a Table Variable to be selected",
+                                parent).ToInstructionProblem(this, nameof(SourceReference));
+                        }
+                        else
+                        {
+                            sourceTable = Actually.Yes(sourceTableVariable);
+                        }
                     }
                 }
                 else if (SourceReference.IsEmpty())
