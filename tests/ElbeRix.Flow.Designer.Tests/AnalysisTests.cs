@@ -58,6 +58,17 @@ namespace ElbeRix.Flow.Designer.Tests
         }
 
         [Fact]
+        public void ListSelectionWithAnEmptySourceReferenceYieldsARowOfItsSourceTable()
+        {
+            var space = new WorkflowVariableCollection(new TableVariable("orders", new WorkflowVariable[] { SimpleVariable.Text("id") }));
+            var list = new ListSelection { SourceReference = new VariableOrExpression(), Source = new DesignerVariableUsage { Path = { "orders" } }, Target = "order" };
+
+            var output = new UserInstructionCollection { Instructions = new InstructionBase[] { list } }
+                .GetOutput(null, space, null, EmptyEnvironment<IModule<Symbol>>.Instance, null);
+            Assert.Equal(new[] { "order: id" }, output.Select(v => v.Name + ": " + string.Join(", ", ((RecordVariable)v).Members.Keys)).ToArray());
+        }
+
+        [Fact]
         public void CheckForErrorsListsATypeErrorInAPostStepsJsonBody()
         {
             Assert.Equal(new[] { "blocker Expected a 'number', but the term has type 'text'. @ RestCallItem" },

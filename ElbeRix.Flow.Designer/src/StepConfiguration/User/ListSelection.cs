@@ -136,7 +136,7 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.User
         string resultTransformationExpression;
 
         /// <summary>
-        /// Yields nothing when no source is set or it does not resolve to a table. A set
+        /// Yields nothing when no source is set or it does not resolve to a table. A non-empty
         /// SourceReference always takes precedence over the Source property, even when the Source
         /// property could be resolved.
         /// </summary>
@@ -148,12 +148,12 @@ namespace ElbeRix.Flow.Designer.StepConfiguration.User
                 }
 
             var tableVar =
-                SourceReference != null
+                SourceReference != null && !SourceReference.IsEmpty()
                 ? SourceReference.Match<WorkflowVariable>(
                     varUsage =>
-                        variableSpace.CanResolve(varUsage) ? variableSpace.Resolve<TableVariable>(varUsage) : null,
+                        variableSpace.CanResolve(varUsage) ? variableSpace.Resolve<WorkflowVariable>(varUsage) : null,
                     expr => GetTableFromExpression(variableSpace, expr))
-                : Source != null && variableSpace.CanResolve(Source) ? variableSpace.Resolve<TableVariable>(Source) : null;
+                : Source != null && variableSpace.CanResolve(Source) ? variableSpace.Resolve<WorkflowVariable>(Source) : null;
             // A variable that resolves but is not a TableVariable yields nothing instead of
             // failing.
             if (!(tableVar is TableVariable table))
