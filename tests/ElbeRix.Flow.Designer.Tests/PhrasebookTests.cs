@@ -65,6 +65,20 @@ namespace ElbeRix.Flow.Designer.Tests
             Assert.Equal(new[] { "50%: discount", "it's: quote", ": discount, price, quote" }, shown.ToArray());
         }
 
+        [Fact]
+        public void LanguagesRefusesADuplicatePhraseNameAndKeepsTheRows()
+        {
+            var shown = DesignerHarness.Run<PhrasebookRunner>((runner, host) => runner.Run(host, nameof(PhrasebookRunner.DuplicateThenLanguages)));
+            Assert.Equal(new[] { "Error: Duplicate phrase name found: 'greeting'. Please fix it before changing languages.", "form open True", "rows: greeting, greeting" }, shown.ToArray());
+        }
+
+        [Fact]
+        public void OkHighlightsTheDuplicateRowInASortedOrSearchedGrid()
+        {
+            var shown = DesignerHarness.Run<PhrasebookRunner>((runner, host) => runner.Run(host, nameof(PhrasebookRunner.DuplicateInSortedAndSearchedGrid)));
+            Assert.Equal(new[] { "Error: Duplicate phrase name found: 'greeting'. Please fix it before saving.", "highlighted: greeting/Bye" }, shown.ToArray());
+        }
+
         private static List<string> Run(CloudService.CloudServer server, string scenario) =>
             DesignerHarness.Run<PhrasebookRunner>(server, (runner, host) => runner.Run(host, scenario));
     }
@@ -192,6 +206,49 @@ namespace ElbeRix.Flow.Designer.Tests
                 }
                 form.Close();
             });
+        }
+
+        /// <summary>Two rows of one name, then Languages... clicked.</summary>
+        public void DuplicateThenLanguages()
+        {
+            var form = OpenPhrasebook();
+            Ui(() =>
+            {
+                Table(form).Rows.Add("greeting", "Hello");
+                Table(form).Rows.Add("greeting", "Bye");
+            });
+            var count = shown.Count;
+            form.BeginInvoke((Action)Field<Button>(form, "langButton").PerformClick);
+            WaitFor(() => shown.Count > count || Forms().OfType<LanguageListForm>().Any(f => f.Visible), 30);
+            shown.Add("form open " + Forms().Contains(form));
+            // The grid's row for a new phrase may have joined the table, unnamed.
+            shown.Add("rows: " + Ui(() => string.Join(", ", Table(form).Rows.Cast<DataRow>().Select(r => r["name"].ToString()).Where(n => n != ""))));
+        }
+
+        /// <summary>
+        /// A duplicate after other phrases, OK pressed with the grid sorted by name (descending) and a
+        /// search showing only the two duplicates: the later duplicate is the row highlighted.
+        /// </summary>
+        public void DuplicateInSortedAndSearchedGrid()
+        {
+            var form = OpenPhrasebook();
+            var grid = Ui(() => Field<DataGridView>(form, "grid"));
+            Ui(() =>
+            {
+                Table(form).Rows.Add("greeting", "Hello");
+                Table(form).Rows.Add("zeta", "Last");
+                Table(form).Rows.Add("alpha", "First");
+                Table(form).Rows.Add("greeting", "Bye");
+                // As a click on the Name header sorts a bound grid: through its binding source.
+                Field<BindingSource>(form, "_bindingSource").Sort = "name DESC";
+                grid.CurrentCell = null;
+                Field<TextBox>(form, "searchTextBox").Text = "greeting";
+            });
+            PressOk(form);
+            // The handler highlights the row once its message box's loop has ended.
+            WaitFor(() => Ui(() => grid.Rows.Cast<DataGridViewRow>().Any(r => r.Selected)), 10);
+            shown.Add("highlighted: " + Ui(() => string.Join(", ", grid.Rows.Cast<DataGridViewRow>()
+                .Where(r => r.Selected).Select(r => (r.DataBoundItem as DataRowView)?.Row is DataRow row ? row["name"] + "/" + row["default"] : "new row"))));
         }
 
         /// <summary>Server > Phrasebook..., shown modally, so not waited for.</summary>

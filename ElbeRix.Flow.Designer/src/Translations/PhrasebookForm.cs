@@ -310,7 +310,13 @@ namespace ElbeRix.Flow.Designer.Translations
 					MessageBoxButtons.OK,
 					MessageBoxIcon.Error);
 				grid.ClearSelection();
-				grid.Rows[duplicateRowIndex.Value].Selected = true;
+				// The grid shows the binding source's rows (sorted or filtered by the search), so the
+				// table row is found by its bound item; a row the search hides is not highlighted.
+				var duplicateGridRow = grid.Rows.Cast<DataGridViewRow>().FirstOrDefault(r => (r.DataBoundItem as DataRowView)?.Row == _table.Rows[duplicateRowIndex.Value]);
+				if (duplicateGridRow is not null)
+				{
+					duplicateGridRow.Selected = true;
+				}
 				return;
 			}
 
@@ -323,7 +329,11 @@ namespace ElbeRix.Flow.Designer.Translations
 					MessageBoxButtons.OK,
 					MessageBoxIcon.Error);
 				grid.ClearSelection();
-				grid.Rows[invalidNameRowIndex.Value].Selected = true;
+				var invalidNameGridRow = grid.Rows.Cast<DataGridViewRow>().FirstOrDefault(r => (r.DataBoundItem as DataRowView)?.Row == _table.Rows[invalidNameRowIndex.Value]);
+				if (invalidNameGridRow is not null)
+				{
+					invalidNameGridRow.Selected = true;
+				}
 				return;
 			}
 
@@ -336,6 +346,17 @@ namespace ElbeRix.Flow.Designer.Translations
 		private void langButton_Click(object sender, EventArgs e)
 		{
 			_bindingSource.EndEdit();
+			// Fill below throws on a repeated name, so duplicates are refused first, as OK does.
+			var duplicateRowIndex = FindFirstDuplicateKeyIndex();
+			if (duplicateRowIndex is not null)
+			{
+				MessageBox.Show(
+					$"Duplicate phrase name found: '{_table.Rows[duplicateRowIndex.Value]["name"]}'. Please fix it before changing languages.",
+					"Error",
+					MessageBoxButtons.OK,
+					MessageBoxIcon.Error);
+				return;
+			}
 			using var form = new LanguageListForm();
 			form.Bind(_languages);
 			if (form.ShowDialog() == DialogResult.OK)
