@@ -133,6 +133,10 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
             // so for a reusable workflow user tasks and checkpoints are never offered.
             createUserTaskToolStripMenuItem.Enabled &= !IsWorkflowType(ServerObjectType.ReusableWorkflow);
             createCheckpointToolStripMenuItem.Enabled &= !IsWorkflowType(ServerObjectType.ReusableWorkflow);
+            // Nor are they, or event steps, offered in a sub-workflow.
+            createUserTaskToolStripMenuItem.Enabled &= !IsWorkflowType(ServerObjectType.SubWorkflow);
+            createCheckpointToolStripMenuItem.Enabled &= !IsWorkflowType(ServerObjectType.SubWorkflow);
+            createEventStepToolStripMenuItem.Enabled &= !IsWorkflowType(ServerObjectType.SubWorkflow);
 
             // One chained assignment gives all these entries the same value: enabled only in the
             // Default state on an editable canvas.

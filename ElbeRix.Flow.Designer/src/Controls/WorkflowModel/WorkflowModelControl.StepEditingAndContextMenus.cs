@@ -470,7 +470,7 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel {
     }
 
     protected bool IsWorkflowType(ServerObjectType type) {
-      return type == ServerObjectType.Workflow;
+      return type == ServerObjectType.SubWorkflow ? IsSubworkflowEditor : WorkflowHeader.Properties.Type == type;
     }
 
     private void objectCanvas_BecameDirty(object sender, EventArgs e) {
