@@ -42,6 +42,8 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
             ParentModelControl.ObjectCanvas.IsOverlayChildCoveredFunc = () => ObjectCanvas.ShowOverlay;
 
             Changed += SubworkflowControlOnChanged;
+            ComponentOpened += (_, c) => { ParentModelControl.InvokeComponentOpened(c); };
+            ComponentViewed += (_, c) => { ParentModelControl.InvokeComponentViewed(c); };
             // A separate header with new identifiers, but it shares the parent's properties
             // object.
             WorkflowHeader = new WorkflowHeader
@@ -88,21 +90,16 @@ namespace ElbeRix.Flow.Designer.Controls.WorkflowModel
             VariableSource = ParentModelControl.VariableSource;
             ModuleLoader = ParentModelControl.ModuleLoader;
             ModuleContainer = ParentModelControl.ModuleContainer;
-            // These handlers are added on every call, so each opening of the editor adds another
-            // forwarding pair.
-            ComponentOpened += (_, c) => { ParentModelControl.InvokeComponentOpened(c); };
-            ComponentViewed += (_, c) => { ParentModelControl.InvokeComponentViewed(c); };
 
             var userTaskItem = subworkflowItem.GetUserStepItem();
             var subTaskItem = subworkflowItem.GetSubTaskItem(userTaskItem);
             WorkflowHeader.OutputVariableCollection = subTaskItem.OutputVariableCollection;
             WorkflowHeader.OutputVariableNames = subTaskItem.WorkflowOutputVariables;
 
+            // An item outside any lane (as in a nested sub-process) takes the parent canvas's mode.
             ObjectCanvas.ParentSwimlaneMode = subworkflowItem.ParentSwimlane?.SwimlaneMode ??
+                                              ParentModelControl.ObjectCanvas.ParentSwimlaneMode ??
                                               (IsWorkflowType(ServerObjectType.ScheduledWorkflow) ? SwimlaneMode.Machine : SwimlaneMode.Online);
-            // This overwrites the value set just above, so the parent's swimlane mode is the one
-            // kept.
-            ObjectCanvas.ParentSwimlaneMode = ParentModelControl.ObjectCanvas.ParentSwimlaneMode;
             ParentModelControl.ObjectCanvas.Enabled = false;
             var items = subworkflowItem.Configuration.Items;
             if (items != null)
