@@ -896,8 +896,7 @@ namespace ElbeRix.Flow.Designer.Analysis
         }
 
         /// <summary>
-        /// Returns false only when both ends have no lane. When just one end has no lane, the null
-        /// is dereferenced.
+        /// Returns false when both ends have no lane, or when the arrow starts outside any lane.
         /// </summary>
         private bool IsCrossingFromQueueLane(SequenceArrow arrow)
         {
@@ -906,7 +905,7 @@ namespace ElbeRix.Flow.Designer.Analysis
                 return false;
             }
 
-            return arrow.SinkItem.ParentSwimlane.SwimlaneMode == Canvas.Swimlanes.SwimlaneMode.Machine &&
+            return arrow.SinkItem.ParentSwimlane?.SwimlaneMode == Canvas.Swimlanes.SwimlaneMode.Machine &&
                    arrow.SinkItem.ParentSwimlane != arrow.TargetItem.ParentSwimlane;
         }
 
