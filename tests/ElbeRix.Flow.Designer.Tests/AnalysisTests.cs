@@ -75,6 +75,13 @@ namespace ElbeRix.Flow.Designer.Tests
                 DesignerHarness.Run<AnalysisRunner>((runner, host) => runner.RunRestBody(host)));
         }
 
+        [Fact]
+        public void CheckForErrorsListsTheProblemsOfAnArrowFromOutsideTheLanesIntoALane()
+        {
+            Assert.Equal("blocker Missing end step @ ScriptTaskItem",
+                string.Join(" | ", DesignerHarness.Run<LaneCrossingRunner>((runner, host) => runner.Run(host))));
+        }
+
         private static List<string> Run() =>
             DesignerHarness.Run<AnalysisRunner>((runner, host) => runner.Run(host));
     }
@@ -165,6 +172,37 @@ namespace ElbeRix.Flow.Designer.Tests
             for (var parent = control.Parent; parent != null; parent = parent.Parent)
                 area.Intersect(parent.RectangleToScreen(parent.ClientRectangle));
             return area;
+        }
+    }
+
+    /// <summary>
+    /// An app whose one lane (as a saved diagram may hold) lies below its start step: an arrow from the
+    /// start step to a script step in the lane, then Workflow > Check for errors.
+    /// </summary>
+    public class LaneCrossingRunner : CanvasStepsRunner
+    {
+        public List<string> Run(string cloudHost)
+        {
+            if (!(OpenCanvas(cloudHost) is PointF start))
+                return Close();
+            try
+            {
+                var script = (ImageItem)Activator.CreateInstance(typeof(InitialStepItem).Assembly.GetType("ElbeRix.Flow.Designer.CanvasItems.ScriptTaskItem"));
+                Ui(() =>
+                {
+                    editor.SetupSwimlanes(new List<Canvas.Swimlanes.Swimlane> { new Canvas.Swimlanes.MiddleSwimlane(start.Y + 50, start.Y + 200, new Canvas.Swimlanes.SwimlaneButton(), Color.LightBlue, Canvas.Swimlanes.SwimlaneMode.Online) });
+                    script.Tag = new ScriptTaskConfiguration { Script = "return 1", TargetVariableName = "total" };
+                    script.Center = new PointF(start.X + 150, start.Y + 100);
+                    canvas.Add(script);
+                    var arrow = new SequenceArrow { SinkItem = canvas.Items.OfType<InitialStepItem>().Single(), TargetItem = script };
+                    arrow.Points.Add(start);
+                    arrow.Points.Add(script.Center);
+                    canvas.Add(arrow);
+                });
+                shown.Add(Check(""));
+            }
+            catch (Exception e) { shown.Add("failed: " + e); }
+            return Close();
         }
     }
 }
