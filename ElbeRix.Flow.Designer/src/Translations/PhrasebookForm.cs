@@ -309,14 +309,7 @@ namespace ElbeRix.Flow.Designer.Translations
 					"Error",
 					MessageBoxButtons.OK,
 					MessageBoxIcon.Error);
-				grid.ClearSelection();
-				// The grid shows the binding source's rows (sorted or filtered by the search), so the
-				// table row is found by its bound item; a row the search hides is not highlighted.
-				var duplicateGridRow = grid.Rows.Cast<DataGridViewRow>().FirstOrDefault(r => (r.DataBoundItem as DataRowView)?.Row == _table.Rows[duplicateRowIndex.Value]);
-				if (duplicateGridRow is not null)
-				{
-					duplicateGridRow.Selected = true;
-				}
+				SelectGridRowOf(duplicateRowIndex.Value);
 				return;
 			}
 
@@ -328,12 +321,7 @@ namespace ElbeRix.Flow.Designer.Translations
 					"Error",
 					MessageBoxButtons.OK,
 					MessageBoxIcon.Error);
-				grid.ClearSelection();
-				var invalidNameGridRow = grid.Rows.Cast<DataGridViewRow>().FirstOrDefault(r => (r.DataBoundItem as DataRowView)?.Row == _table.Rows[invalidNameRowIndex.Value]);
-				if (invalidNameGridRow is not null)
-				{
-					invalidNameGridRow.Selected = true;
-				}
+				SelectGridRowOf(invalidNameRowIndex.Value);
 				return;
 			}
 
@@ -341,6 +329,20 @@ namespace ElbeRix.Flow.Designer.Translations
 			_trans.SetLanguages(_languages);
 			DialogResult = DialogResult.OK;
 			Close();
+		}
+
+		/// <summary>
+		/// The grid shows the binding source's rows (sorted or filtered by the search), so the table
+		/// row is found by its bound item; a row the search hides is not highlighted.
+		/// </summary>
+		private void SelectGridRowOf(int tableRowIndex)
+		{
+			grid.ClearSelection();
+			var gridRow = grid.Rows.Cast<DataGridViewRow>().FirstOrDefault(r => (r.DataBoundItem as DataRowView)?.Row == _table.Rows[tableRowIndex]);
+			if (gridRow is not null)
+			{
+				gridRow.Selected = true;
+			}
 		}
 
 		private void langButton_Click(object sender, EventArgs e)
