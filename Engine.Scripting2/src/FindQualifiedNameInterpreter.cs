@@ -24,12 +24,17 @@ internal class FindQualifiedNameInterpreter : DefaultProgramInterpreter<Maybe<Qu
         var moduleName = new QualifiedName(name.Item, QualifiedNameType.Module, Maybe.None);
         // A position inside the body but not in any nested declaration yields the module itself;
         // outside the body yields nothing.
-        return body.Contains(context) ? Run(body.Item, context).Select(qn => new QualifiedName(qn.Name, qn.Type, moduleName)).Otherwise(moduleName) : Maybe.None;
+        return body.Contains(context) ? Run(body.Item, context).Select(qn => Under(qn, moduleName)).Otherwise(moduleName) : Maybe.None;
     }
 
     public override Maybe<QualifiedName> FunctionDeclaration(int context, Located<string> name, Maybe<Located<TypeExpression>> returnType, bool isSelfFunction, bool isPrivate, IReadOnlyList<Located<SynFunctionArgument>> arguments, IReadOnlyList<Located<string>> typeArguments, Maybe<string> docComment, Program body) {
         var functionName = new QualifiedName(name.Item, QualifiedNameType.Function, Maybe.None);
         // Same rule as for modules, so a nested function gets its enclosing function as parent.
-        return body.Contains(context) ? Run(body, context).Select(qn => new QualifiedName(qn.Name, qn.Type, functionName)).Otherwise(functionName) : Maybe.None;
+        return body.Contains(context) ? Run(body, context).Select(qn => Under(qn, functionName)).Otherwise(functionName) : Maybe.None;
     }
+
+    /// <summary>
+    /// Rebuilds qn with outer hung above its outermost parent, so the scopes in between are kept.
+    /// </summary>
+    private static QualifiedName Under(QualifiedName qn, QualifiedName outer) => new(qn.Name, qn.Type, qn.Parent.Select(p => Under(p, outer)).Otherwise(outer));
 }

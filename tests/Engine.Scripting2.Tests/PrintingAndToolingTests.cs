@@ -50,6 +50,17 @@ public class PrintingAndToolingTests
     }
 
     [Fact]
+    public void AnOffsetInAFunctionInAFunctionInAModuleKeepsEveryEnclosingScope()
+    {
+        const string source = "module A {\n  function f(): number {\n    function g(): number { return 1 }\n    return g()\n  }\n}";
+        var program = ExpressionParser.Instance.ParseProgram(source);
+
+        var found = program.FindQualifiedName(source.IndexOf("return 1"));
+
+        Assert.Equal(QualifiedName.Function("g", QualifiedName.Function("f", QualifiedName.Module("A"))), found.Value);
+    }
+
+    [Fact]
     public void AnOldScriptWithANestedIfElseUpgradesToOneThatParses()
     {
         var upgraded = Flow6Upgrader.ConvertProgram("IF a THEN\n  IF b THEN\n    x = 1\n  ELSE\n    x = 2\n  END\nELSE\n  x = 3\nEND");

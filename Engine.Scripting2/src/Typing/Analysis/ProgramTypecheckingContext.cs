@@ -38,7 +38,7 @@ internal class ProgramTypecheckingContext
         DiagnosticMode diagnosticMode,
         Func<string, Maybe<TypeError>>? onModuleAccess = null)
     {
-        // In FirstError mode the diagnostics sink discards everything, so collected errors, hints
+        // In None mode the diagnostics sink discards everything, so collected errors, hints
         // and suggestions stay empty; the type checker gets the mode too.
         var diagnostics = diagnosticMode == DiagnosticMode.None
             ? (IDiagnostics)NullDiagnostics.Instance
