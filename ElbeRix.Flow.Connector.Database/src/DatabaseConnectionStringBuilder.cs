@@ -364,10 +364,12 @@ namespace ElbeRix.Flow.Connector.Database
                     return settingsDB2z.ToString();
                 case DatabaseType.IFS:
                 case DatabaseType.IFS10:
-                    // Values are inserted as they are, so ';' in the instance, user or password
-                    // would change the string. Doubling quotes in the password only helps inside a
-                    // quoted value.
-                    return string.Format("server={0};User Id={1};Password={2};", instance, userId, password.Replace("\"", "\"\""));
+                    // The instance is inserted as it is; the user and password are quoted where
+                    // needed, so ';' or quotes in them stay part of the value.
+                    var settingsIfs = new StringBuilder(string.Format("server={0};", instance));
+                    System.Data.Common.DbConnectionStringBuilder.AppendKeyValuePair(settingsIfs, "User Id", userId);
+                    System.Data.Common.DbConnectionStringBuilder.AppendKeyValuePair(settingsIfs, "Password", password);
+                    return settingsIfs.Append(';').ToString();
                 default:
                     throw new ArgumentException(string.Format("Unsupported database type '{0}'", type));
             }

@@ -156,6 +156,20 @@ namespace ElbeRix.Flow.Connector.Database.Tests
         }
 
         [Fact]
+        public void IfsConnectionStringKeepsSemicolonsAndQuotesInThePassword()
+        {
+            var create = typeof(DatabaseConnector).Assembly.GetType("ElbeRix.Flow.Connector.Database.DatabaseConnectionStringBuilder")
+                .GetMethod("CreateConnectionString", BindingFlags.Static | BindingFlags.Public);
+
+            var result = (string)create.Invoke(null, new object[] { DatabaseType.IFS, "ifsapp", "pa;ss\"word", "ifsserver", false });
+
+            var parsed = new System.Data.Common.DbConnectionStringBuilder { ConnectionString = result };
+            Assert.Equal("pa;ss\"word", parsed["Password"]);
+            Assert.Equal("ifsapp", parsed["User Id"]);
+            Assert.Equal(3, parsed.Count);
+        }
+
+        [Fact]
         public void FindErrorsReportsUnknownVariablesBracesAndBadSql()
         {
             var task = MariaDb.Connector().ParseTask(
