@@ -1,6 +1,12 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Windows.Forms;
+using ElbeRix.Flow.Client;
 using ElbeRix.Flow.Designer.Dockables;
+using ElbeRix.Flow.Designer.Forms;
+using ElbeRix.Flow.Designer.Startup;
+using ElbeRix.Framework.Util;
 using WeifenLuo.WinFormsUI.Docking;
 using Xunit;
 
@@ -38,6 +44,14 @@ namespace ElbeRix.Flow.Designer.Tests
             Assert.DoesNotContain(shown, s => s.StartsWith("FlowCanvasDockable"));
         }
 
+        [Fact]
+        public void LoginThatFailsWithoutAUserMessageShowsTheError()
+        {
+            var shown = DesignerHarness.Run<StartRunner>((runner, host) => runner.RunLogin(host));
+
+            Assert.Contains(shown, s => s.StartsWith("Error occurred: "));
+        }
+
         /// <summary>
         /// Runs the designer until the main form's documents (type:tab text, and a canvas tab's items)
         /// or a message box (caption: text, closed) show the awaited entry. Gives all that was shown.
@@ -60,6 +74,32 @@ namespace ElbeRix.Flow.Designer.Tests
                 shown.AddRange(DockPanelOf(mainForm).Contents.SelectMany(Describe).Except(shown).ToList());
                 return shown.Contains(awaited);
             });
+            return Close();
+        }
+
+        /// <summary>
+        /// Presses Login in a login form naming a known server whose sign-in server does not answer,
+        /// so the login fails with a network error; notes the message boxes shown.
+        /// </summary>
+        public List<string> RunLogin(string cloudHost)
+        {
+            Start(cloudHost);
+            if (WaitForMainForm(() => true))
+            {
+                FlowServerRepository.Servers["http://flow.test"] = new FlowServerRepository { NcAssemblyVersion = AssemblyUtil.GetAssemblyVersion(typeof(MainForm)) };
+                Environment.SetEnvironmentVariable(SignInServer.HostSetting, "http://127.0.0.1:1");
+                var login = UiAnswering(() =>
+                {
+                    var form = new LoginFormMinimal();
+                    Field<TextBox>(form, "serverBox").Text = "flow.test";
+                    Field<TextBox>(form, "loginBox").Text = "tester";
+                    form.Show();
+                    Field<Button>(form, "loginButton").PerformClick();
+                    return form;
+                });
+                Environment.SetEnvironmentVariable(SignInServer.HostSetting, cloudHost);
+                Ui(login.Close);
+            }
             return Close();
         }
 

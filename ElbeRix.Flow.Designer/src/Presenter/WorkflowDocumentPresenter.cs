@@ -108,9 +108,15 @@ namespace ElbeRix.Flow.Designer.Presenter
                                             .ContinueWith(localTask => { return UploadSavedFileToServer(versionIdentifier, localTask); }, TaskContinuationOptions.NotOnCanceled)
                                             .ContinueWith(saveTask => 
                                             {
+                                                // A write or upload that threw is written to the log.
                                                 // Guid.Empty marks a failed or skipped save, so
                                                 // ObjectVersionSaved is raised only after the server
                                                 // accepted the data and the local file was deleted.
+                                                if (saveTask.IsFaulted)
+                                                {
+                                                    Logger.Log("[WorkflowDocumentPresenter] Failed to save version {0}: {1}", versionIdentifier, saveTask.Exception.GetBaseException().Message);
+                                                    return;
+                                                }
                                                 if (saveTask.Result != Guid.Empty)
                                                 {
                                                     ObjectVersionSaved?.Invoke(this, new OpenObjectEventArgs(saveTask.Result)); 

@@ -134,21 +134,25 @@ namespace ElbeRix.Flow.Designer.Startup
                 if (inner is FlowClientUserMessageException)
                     MessageBox.Show(inner.Message, "Error occurred", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 else
+                {
                     Debug.WriteLine(inner);
+                    MessageBox.Show(inner.Message, "Error occurred", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }
                 this.LockForm(false);
             }
             catch (FlowClientUserMessageException ex)
             {
-                // Only user-message exceptions are shown to the user. The form is unlocked so they
-                // can correct the input and retry.
+                // The message is shown to the user. The form is unlocked so they can correct the
+                // input and retry.
                 MessageBox.Show(ex.Message, "Error occurred", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 this.LockForm(false);
             }
             catch (Exception ex)
             {
-                // Any other failure goes only to the debug output. The form is re-enabled with no
-                // message shown.
+                // Any other failure also goes to the debug output. Its message is shown and the
+                // form is re-enabled.
                 Debug.WriteLine(ex);
+                MessageBox.Show(ex.Message, "Error occurred", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 this.LockForm(false);
             }
         }
