@@ -131,13 +131,9 @@ namespace ElbeRix.Flow.Designer.Startup
             catch (AggregateException ex)
             {
                 var inner = LoginPresenter.GetMostInnerException(ex);
-                if (inner is FlowClientUserMessageException)
-                    MessageBox.Show(inner.Message, "Error occurred", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                else
-                {
+                if (!(inner is FlowClientUserMessageException))
                     Debug.WriteLine(inner);
-                    MessageBox.Show(inner.Message, "Error occurred", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                }
+                MessageBox.Show(inner.Message, "Error occurred", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 this.LockForm(false);
             }
             catch (FlowClientUserMessageException ex)
